@@ -94,9 +94,9 @@ public class ChatCronoBehaviour : MonoBehaviour {
 		
 		string msg = MESSAGES[threshold];
 		// Exactly one unit takes the singular form; zero and all other counts take the plural.
-		GenderNumber mGender = mins==1?GenderNumber.Male_Singular:GenderNumber.Male_Plural;
-		GenderNumber hGender = hours==1?GenderNumber.Male_Singular:GenderNumber.Male_Plural;
-		GenderNumber dGender = days==1?GenderNumber.Male_Singular:GenderNumber.Male_Plural;
+		GenderNumber mGender = mins==1?GenderNumber.ms:GenderNumber.mp;
+		GenderNumber hGender = hours==1?GenderNumber.ms:GenderNumber.mp;
+		GenderNumber dGender = days==1?GenderNumber.ms:GenderNumber.mp;
 		
 		return CyteTec.Localization.Localization.Localize(msg,mins,hours,days,
 		                                                  mGender.ToString(),

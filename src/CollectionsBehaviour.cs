@@ -84,7 +84,7 @@ public class CollectionsBehaviour : MonoBehaviour {
 		// VIP skin visual indicator
         transform.FindChild("VipSkin").gameObject.SetActive(false);
 		transform.FindChild("Discount").gameObject.SetActive(false);
-		transform.FindChild("Discount/Label").GetComponent<UILabel>().text = CyteTec.Localization.Localization.Localize("vip_discount", GameInfo.instance.GetValue("vip_user").ToString());
+		transform.FindChild("Discount/Label").GetComponent<UILabel>().text = CyteTec.Localization.Localization.Localize("vip_discount", GameInfo.instance.GetValue("vip_user", "config").ToString());
 	}
 	#endregion
 

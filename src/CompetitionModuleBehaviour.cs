@@ -21,7 +21,7 @@ public class CompetitionModuleBehaviour : MonoBehaviour
 	{
 		// Shows the current-competition panel with empty text until the backend answers.
 		InitActual(String.Empty, String.Empty);
-		BackendMethods3.EventGetCompetitions(BackendEnumV2.CompetitionSituation.inprogress, Config.instance.COMMUNITY, 1, 1, (bool boolResponse, BackendResponse dataResponse) =>{
+		BackendMethods3.EventGetCompetitions(CompetitionSituation.inprogress, Config.instance.COMMUNITY, 1, 1, (bool boolResponse, BackendResponse dataResponse) =>{
 			if(boolResponse){
 				List<object> listCompetitions = dataResponse.Response["competitions"] as List<object>;
 				if(listCompetitions.Count != 0){
@@ -37,7 +37,7 @@ public class CompetitionModuleBehaviour : MonoBehaviour
 					InitActual(idNameCompetition,idPropertyDescriptionCompetition);
 				}else{
 					//Get future competition.
-					BackendMethods3.EventGetCompetitions(BackendEnumV2.CompetitionSituation.future, Config.instance.COMMUNITY, 1, 1, (bool boolResponseComing, BackendResponse dataResponseComing) =>{
+					BackendMethods3.EventGetCompetitions(CompetitionSituation.future, Config.instance.COMMUNITY, 1, 1, (bool boolResponseComing, BackendResponse dataResponseComing) =>{
 						if(boolResponseComing){
 							listCompetitions = dataResponseComing.Response["competitions"] as List<object>;
 							if(listCompetitions.Count > 0){

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CyteTec.Localization;
+using NvUtil.Blacklist;
 
 /// <summary>
 /// Popup for creating a team: checks the name, the player's credits and whether they already have a

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Logging;
+using Severity = Logging.Severity;
 
 /// Configuración de logging en el grafo de la escena.
 /// Unity no serializa las propiedades estáticas. Para dar acceso sencillo al Severity configurado se emplea una propiedad serializable y sincronizada 
@@ -75,7 +75,7 @@ public class LoggingConfig : MonoBehaviour
     /// Actualiza el Logging.LogSeverity y configSeverity
     private void SetSeverity(Severity severity)
     {
-        Logging.Logging.LogSeverity = severity;
+        Logging.LogSeverity = severity;
         this.configSeverity = severity;
     }
 }

@@ -94,7 +94,7 @@ public class NetStateChecker : MonoBehaviour
     /// Esta coroutina aborta si la resolución del ping demora más del tiempo aceptado PingMaxSeconds
     private IEnumerator NetStateRequestCoroutine(NetStateCheckerRequest request)
     {
-        Logging.Logging.LogDebug("NetStateCheckerRequest({0})", request);
+        Logging.LogDebug("NetStateCheckerRequest({0})", request);
 
         Ping ping = request.ping;
         float coroutineSeconds = 0;
@@ -119,7 +119,7 @@ public class NetStateChecker : MonoBehaviour
         // at exactly PingMaxSeconds also counts as failed. isDone alone does not mean the host
         // answered.
         bool ok = coroutineSeconds < this.PingMaxSeconds;
-        Logging.Logging.LogVerbose("NetStateCheckerRequest({0}): ok={1}", request, ok);
+        Logging.LogVerbose("NetStateCheckerRequest({0}): ok={1}", request, ok);
 
         // Invoque a OnNetStateCheckEnds proporcionando la respuesta
         if (this.onNetStateCheckEnds != null)

@@ -57,7 +57,7 @@ public class NetStateListener : MonoBehaviour
     /// Actualiza el estado y la frecuencia de comprobación; notifica a onNetStateChange si el estado cambia.
     private void OnNetStateChanges(NetStateCheckerResponse response)
     {
-        Logging.Logging.LogVerbose("{0}", response);
+        Logging.LogVerbose("{0}", response);
 
         if (this.netStateChecker != null)
         {

@@ -236,7 +236,7 @@ public class NotificationDealer
 
                 TaskAction action = new TaskAction (callback, clbPar);
 
-                MessagePopup popup = MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
             }
         }
        
@@ -356,7 +356,7 @@ public class NotificationDealer
 
                                     TaskAction action = new TaskAction (callback, clbPar);
 
-                                    MessagePopup popup = MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                                    MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
                                 }
                             }
                         });
@@ -381,7 +381,7 @@ public class NotificationDealer
 
                     TaskAction action = new TaskAction (callback, clbPar);
 
-                    MessagePopup popup = MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                    MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
                 }
             }
         } else {
@@ -456,7 +456,7 @@ public class NotificationDealer
                     // The popup is shown only to user1; for anyone else nothing is shown and the
                     // notification is not confirmed here.
                     if (user1Id == Account.instance.useridInt) {
-                        MessagePopup popup = MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                        MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
                     }
                 }
             }
@@ -580,7 +580,7 @@ public class NotificationDealer
 
                     TaskAction action = new TaskAction (callback, clbPar);
 
-                    MessagePopup popup = MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                    MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
                 }
             }
         } else {

@@ -184,7 +184,7 @@ public class QuickRoundPopup : MonoBehaviour
                            "Error uniendose a la sala, intentalo mas tarde.",
                            action => { if (action == MessagePopupActions.Accept) ConnectRoom(list); },
                            "Reintentar",
-                           closeType: false);
+                           enableQuit: false);
                    }
                });
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Session {
     HashSet<string> keys;
-    public Session(string[] keys=null) {
+    public Session(params string[] keys) {
 		if (keys == null) keys = new string[0]; 
 		this.keys = new HashSet<string>(keys);
 	}

@@ -185,7 +185,7 @@ public class TeamListBehaviour : MonoBehaviour {
 
                         // The flag passed is whether the player has a team, not whether this row
                         // is theirs. Capacity is the member count.
-                        team.GetComponent<CompetitionTeamListItem>().Init(pos, wonCompetitions, teamName, teamIcon, points, idTeam.ToString(), myTeamId != -1, capacity: listMembers.Count);
+                        team.GetComponent<CompetitionTeamListItem>().Init(pos, wonCompetitions, teamName, teamIcon, points, idTeam.ToString(), myTeamId != -1, members: listMembers.Count);
                         team.transform.parent = teamsTable;
                         team.transform.localScale = Vector3.one;
                         team.transform.localPosition = new Vector3(0, 0, - 0.1f);
@@ -245,7 +245,7 @@ public class TeamListBehaviour : MonoBehaviour {
                             }
                         });
 
-                        team.GetComponent<CompetitionTeamListItem>().Init(pos, wonCompetitions, teamName, teamIcon, points, idTeam.ToString(), myTeamId != -1, capacity: listMembers.Count);
+                        team.GetComponent<CompetitionTeamListItem>().Init(pos, wonCompetitions, teamName, teamIcon, points, idTeam.ToString(), myTeamId != -1, members: listMembers.Count);
                         team.transform.parent = teamsTable;
                         team.transform.localScale = Vector3.one;
                         team.transform.localPosition = new Vector3(0, 0, - 0.1f);

@@ -1,0 +1,7 @@
+/// <summary>
+/// The HUD's navigation buttons.
+/// </summary>
+public enum BackButtonType {
+	Back,
+	Home
+}

@@ -1,0 +1,8 @@
+public enum BackendInteractionState
+{
+    requested,
+    accepted,
+    rejected,
+    removed,
+    failed
+}

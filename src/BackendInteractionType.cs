@@ -1,0 +1,8 @@
+public enum BackendInteractionType
+{
+    friendship,
+    recommendation_email,
+    recommendation_fb,
+    teamrequest,
+    teaminvitation
+}

@@ -1,0 +1,30 @@
+using System.Collections;
+
+/// <summary>
+/// A notification for the user: its id, its type and its configuration as JSON text.
+/// </summary>
+public class BackendNotification
+{
+    public BackendNotification(IDictionary data)
+    {
+        long id = 0;
+        if (data.Contains("id") && data["id"] != null)
+            long.TryParse(data["id"].ToString(), out id);
+        Id = id;
+        string type = (data.Contains("type") && data["type"] != null) ? data["type"].ToString() : string.Empty;
+        Type = SecureEnum.Parse<BackendNotificationType>(typeof(BackendNotificationType), type, BackendNotificationType.message);
+        object config = data.Contains("config") ? data["config"] : null;
+        if (config == null)
+            Config = "{}";
+        else if (config is string)
+            Config = (string)config;
+        else
+            Config = MiniJSON.JsonEncode(config);
+    }
+
+    public long Id { get; private set; }
+
+    public BackendNotificationType Type { get; private set; }
+
+    public string Config { get; private set; }
+}

@@ -1,0 +1,9 @@
+public enum BackendNotificationType
+{
+    friendship,
+    teamrequest,
+    teaminvitation,
+    teamjoin,
+    message,
+    entity_object
+}

@@ -1,0 +1,14 @@
+public static class BackendProtocolFactory
+{
+    public static IBackendProtocol NewInstance(BackendProtocolType type)
+    {
+        IBackendProtocol protocol = null;
+        switch (type)
+        {
+        case BackendProtocolType.plain:
+            protocol = new BackendProtocolPlain();
+            break;
+        }
+        return protocol;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Keys of the dictionary given to IBackendProtocol.Init.
+/// </summary>
+public enum BackendProtocolParameter
+{
+    host,
+    port,
+    domain
+}

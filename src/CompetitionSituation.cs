@@ -1,0 +1,6 @@
+public enum CompetitionSituation
+{
+    inprogress,
+    expired,
+    future
+}

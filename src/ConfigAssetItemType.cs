@@ -1,0 +1,9 @@
+public enum ConfigAssetItemType
+{
+    String,
+    Decimal,
+    Integer,
+    Check,
+    Radio,
+    Group
+}

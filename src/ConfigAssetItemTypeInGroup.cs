@@ -1,0 +1,8 @@
+public enum ConfigAssetItemTypeInGroup
+{
+    String,
+    Decimal,
+    Integer,
+    Check,
+    Radio
+}

@@ -1,0 +1,6 @@
+public enum ConfigAssetVersion
+{
+    release,
+    beta,
+    debug
+}

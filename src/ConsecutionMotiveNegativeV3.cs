@@ -1,0 +1,4 @@
+public enum ConsecutionMotiveNegativeV3
+{
+    use
+}

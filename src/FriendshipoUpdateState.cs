@@ -1,0 +1,5 @@
+public enum FriendshipoUpdateState
+{
+    accepted,
+    rejected
+}

@@ -1,0 +1,5 @@
+public interface IRegistar
+{
+    bool IsSolitary();
+    bool IsRegisterBy(RegisterType register);
+}

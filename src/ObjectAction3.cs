@@ -1,0 +1,5 @@
+public enum ObjectAction3
+{
+    add,
+    @set
+}

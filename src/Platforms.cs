@@ -1,0 +1,7 @@
+public enum Platforms
+{
+    and,
+    ios,
+    wp8,
+    web
+}

@@ -1,0 +1,5 @@
+public enum RegisterType
+{
+    inn,
+    fb
+}

@@ -1,0 +1,11 @@
+public enum RewardSituation
+{
+    singedin,
+    ranking,
+    endgame,
+    present,
+    levelup,
+    vip,
+    powerupsbought,
+    collectionconsecution
+}

@@ -1,0 +1,5 @@
+public enum TeamRequestUpdateState
+{
+    accepted,
+    rejected
+}

@@ -1,0 +1,4 @@
+public enum TextAssetBundleType
+{
+    language
+}

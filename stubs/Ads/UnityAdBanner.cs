@@ -1,0 +1,7 @@
+// Stand-in for the AllaTix ad SDK's banner view (UnityAllaTix.UnityAdBanner): nothing is shown.
+namespace UnityAllaTix
+{
+	public class UnityAdBanner : UnityAdView
+	{
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Facebook SDK for Unity (FBResult): the answer of a Facebook call.
+public class FBResult
+{
+	public FBResult(string text, string error = null)
+	{
+		Text = text;
+		Error = error;
+	}
+
+	public string Text
+	{
+		get;
+		private set;
+	}
+
+	public string Error
+	{
+		get;
+		private set;
+	}
+}

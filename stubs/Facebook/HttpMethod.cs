@@ -1,0 +1,8 @@
+// Stand-in for the Facebook SDK for Unity (Facebook.HttpMethod): the method of an FB.API call.
+namespace Facebook
+{
+	public enum HttpMethod
+	{
+		GET
+	}
+}

@@ -1,0 +1,439 @@
+// Stand-in for the NGUI UI toolkit (widgets: UIWidget, UILabel, UISprite, UITexture, UIPanel, UIRoot, UIInput, UISlider, UILocalize, anchors and stretches): components hold the state the code sets and reads; nothing is drawn.
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Base of every drawn element. As in NGUI 2, a widget is centred on its position and its size is
+/// its transform's scale.
+/// </summary>
+public class UIWidget : MonoBehaviour
+{
+	[SerializeField] Color mColor = Color.white;
+	[SerializeField] int mDepth = 0;
+
+	public Color color
+	{
+		get { return mColor; }
+		set { mColor = value; }
+	}
+
+	public float alpha
+	{
+		get { return mColor.a; }
+		set { Color c = mColor; c.a = value; mColor = c; }
+	}
+
+	public int depth
+	{
+		get { return mDepth; }
+		set { mDepth = value; }
+	}
+
+	/// <summary>
+	/// Sets the scale to the natural size of what the widget shows, when it is known.
+	/// </summary>
+	virtual public void MakePixelPerfect ()
+	{
+		Vector3 pos = transform.localPosition;
+		transform.localPosition = new Vector3((float)System.Math.Round(pos.x), (float)System.Math.Round(pos.y), pos.z);
+	}
+}
+
+public class UILabel : UIWidget
+{
+	[SerializeField] string mText = "";
+
+	/// <summary>
+	/// The shown text; null is kept as an empty string, as the toolkit does.
+	/// </summary>
+	public string text
+	{
+		get { return mText; }
+		set { mText = value == null ? "" : value; }
+	}
+}
+
+/// <summary>
+/// The sprite sheet a UISprite takes its sprites from.
+/// </summary>
+public class UIAtlas : MonoBehaviour
+{
+	[System.Serializable]
+	public class Sprite
+	{
+		public string name = "Unity Bug";
+		public Rect outer;
+	}
+
+	public List<Sprite> spriteList = new List<Sprite>();
+
+	public Sprite GetSprite (string name)
+	{
+		if (!string.IsNullOrEmpty(name))
+		{
+			for (int i = 0; i < spriteList.Count; ++i)
+			{
+				Sprite s = spriteList[i];
+				if (!string.IsNullOrEmpty(s.name) && name == s.name) return s;
+			}
+		}
+		return null;
+	}
+}
+
+public class UISprite : UIWidget
+{
+	public enum FillDirection
+	{
+		Horizontal,
+		Vertical,
+		Radial90,
+		Radial180,
+		Radial360,
+	}
+
+	public UIAtlas atlas;
+
+	[SerializeField] string mSpriteName;
+	[SerializeField] FillDirection mFillDirection = FillDirection.Radial360;
+	[SerializeField] float mFillAmount = 1.0f;
+	[SerializeField] bool mInvert = false;
+
+	public string spriteName
+	{
+		get { return mSpriteName; }
+		set { mSpriteName = value; }
+	}
+
+	public FillDirection fillDirection
+	{
+		get { return mFillDirection; }
+		set { mFillDirection = value; }
+	}
+
+	/// <summary>
+	/// Filled part, from 0 to 1.
+	/// </summary>
+	public float fillAmount
+	{
+		get { return mFillAmount; }
+		set { mFillAmount = Mathf.Min(1f, Mathf.Max(0f, value)); }
+	}
+
+	public bool invert
+	{
+		get { return mInvert; }
+		set { mInvert = value; }
+	}
+
+	/// <summary>
+	/// The atlas entry named by spriteName, or null when there is no atlas or no such sprite.
+	/// </summary>
+	public UIAtlas.Sprite GetAtlasSprite ()
+	{
+		if (atlas == null) return null;
+		return atlas.GetSprite(mSpriteName);
+	}
+
+	override public void MakePixelPerfect ()
+	{
+		base.MakePixelPerfect();
+		UIAtlas.Sprite sp = GetAtlasSprite();
+
+		if (sp != null)
+		{
+			transform.localScale = new Vector3((float)System.Math.Round(sp.outer.width), (float)System.Math.Round(sp.outer.height), 1f);
+		}
+	}
+}
+
+public class UITexture : UIWidget
+{
+	[SerializeField] Texture mTexture;
+
+	public Texture mainTexture
+	{
+		get { return mTexture; }
+		set { mTexture = value; }
+	}
+
+	override public void MakePixelPerfect ()
+	{
+		base.MakePixelPerfect();
+
+		if (mTexture != null)
+		{
+			transform.localScale = new Vector3(mTexture.width, mTexture.height, 1f);
+		}
+	}
+}
+
+/// <summary>
+/// Groups widgets; clipRange is the visible window (x, y centre; z, w width and height).
+/// </summary>
+public class UIPanel : MonoBehaviour
+{
+	public enum Clipping
+	{
+		None,
+		HardClip,
+		AlphaClip,
+		SoftClip,
+	}
+
+	public Clipping clipping = Clipping.None;
+
+	[SerializeField] Vector4 mClipRange;
+	[SerializeField] float mAlpha = 1f;
+
+	public Vector4 clipRange
+	{
+		get { return mClipRange; }
+		set { mClipRange = value; }
+	}
+
+	public float alpha
+	{
+		get { return mAlpha; }
+		set { mAlpha = Mathf.Min(1f, Mathf.Max(0f, value)); }
+	}
+}
+
+/// <summary>
+/// Top of the UI hierarchy: the virtual height the UI is laid out for.
+/// </summary>
+public class UIRoot : MonoBehaviour
+{
+	public int manualHeight = 720;
+
+	public int activeHeight
+	{
+		get { return manualHeight; }
+	}
+
+	/// <summary>
+	/// UI units per screen pixel: the active height over the height the main camera draws.
+	/// </summary>
+	public float pixelSizeAdjustment
+	{
+		get
+		{
+			Camera cam = Camera.main;
+			if (cam == null) return 1f;
+			float height = cam.pixelRect.height;
+			if (height < 2f) return 1f;
+			return (float)activeHeight / height;
+		}
+	}
+}
+
+/// <summary>
+/// Text entry field. When empty it shows defaultText in its label.
+/// </summary>
+public class UIInput : MonoBehaviour
+{
+	public UILabel label;
+	public int maxChars = 0;
+
+	string mText = "";
+	string mDefaultText = "";
+
+	void Awake ()
+	{
+		if (label == null) label = GetComponentInChildren<UILabel>();
+		UpdateLabel();
+	}
+
+	public string text
+	{
+		get { return mText; }
+		set
+		{
+			mText = value == null ? "" : value;
+			if (maxChars > 0 && mText.Length > maxChars) mText = mText.Substring(0, maxChars);
+			UpdateLabel();
+		}
+	}
+
+	public string defaultText
+	{
+		get { return mDefaultText; }
+		set
+		{
+			mDefaultText = value == null ? "" : value;
+			UpdateLabel();
+		}
+	}
+
+	void UpdateLabel ()
+	{
+		if (label != null) label.text = string.IsNullOrEmpty(mText) ? mDefaultText : mText;
+	}
+}
+
+/// <summary>
+/// Slider from 0 to 1, optionally in steps; a change is sent to eventReceiver as functionName.
+/// </summary>
+public class UISlider : MonoBehaviour
+{
+	public delegate void OnValueChange (float val);
+
+	public GameObject eventReceiver;
+	public string functionName = "OnSliderChange";
+	public int numberOfSteps = 0;
+	public OnValueChange onValueChange;
+
+	[SerializeField] float rawValue = 1f;
+
+	public float sliderValue
+	{
+		get
+		{
+			float val = rawValue;
+			if (numberOfSteps > 1) val = (float)System.Math.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1);
+			return val;
+		}
+		set
+		{
+			float before = sliderValue;
+			rawValue = Mathf.Min(1f, Mathf.Max(0f, value));
+			float after = sliderValue;
+
+			if (before != after)
+			{
+				if (onValueChange != null) onValueChange(after);
+				GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
+				if (!string.IsNullOrEmpty(functionName))
+					receiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+}
+
+/// <summary>
+/// Puts the localized text of key, filled with parameters, into the label (or the input's default
+/// text) on the same object.
+/// </summary>
+public class UILocalize : MonoBehaviour
+{
+	public string key;
+
+	string[] mParameters;
+	bool mStarted = false;
+
+	public string[] parameters
+	{
+		get { return mParameters; }
+		set
+		{
+			mParameters = value;
+			if (mStarted) Localize();
+		}
+	}
+
+	void Start ()
+	{
+		mStarted = true;
+		Localize();
+	}
+
+	void OnEnable ()
+	{
+		if (mStarted) Localize();
+	}
+
+	/// <summary>
+	/// Sent by the localization when the language changes.
+	/// </summary>
+	void OnLocalize ()
+	{
+		Localize();
+	}
+
+	public void Localize ()
+	{
+		UILabel lbl = GetComponent<UILabel>();
+		if (lbl == null) return;
+		if (string.IsNullOrEmpty(key)) key = lbl.text;
+
+		string val = string.IsNullOrEmpty(key) ? "" :
+			(mParameters != null ? CyteTec.Localization.Localization.Localize(key, mParameters) : CyteTec.Localization.Localization.Localize(key));
+
+		UIInput input = NGUITools.FindInParents<UIInput>(lbl.gameObject);
+		if (input != null && input.label == lbl) input.defaultText = val;
+		else lbl.text = val;
+	}
+}
+
+/// <summary>
+/// Keeps a sprite within the bounds it had before: the sprite takes its natural size and is scaled
+/// down, keeping its proportions, when that is larger than the previous scale.
+/// </summary>
+static public class UISpriteUtil
+{
+	static public void ShrinkSprite (UISprite sprite)
+	{
+		if (sprite == null) return;
+
+		Vector3 bounds = sprite.transform.localScale;
+		sprite.MakePixelPerfect();
+		Vector3 size = sprite.transform.localScale;
+
+		float factor = 1f;
+		if (size.x > bounds.x && size.x > 0f) factor = Mathf.Min(factor, bounds.x / size.x);
+		if (size.y > bounds.y && size.y > 0f) factor = Mathf.Min(factor, bounds.y / size.y);
+
+		if (factor < 1f)
+			sprite.transform.localScale = new Vector3(size.x * factor, size.y * factor, size.z);
+	}
+}
+
+/// <summary>
+/// Anchors an object to a side of the screen; relativeOffset is the offset in screen fractions.
+/// </summary>
+public class UIAnchor : MonoBehaviour
+{
+	public enum Side
+	{
+		BottomLeft,
+		Left,
+		TopLeft,
+		Top,
+		TopRight,
+		Right,
+		BottomRight,
+		Bottom,
+		Center,
+	}
+
+	public Side side = Side.Center;
+	public Vector2 relativeOffset;
+}
+
+/// <summary>
+/// Anchor whose offset is given in pixels. Only its enabled state is used here.
+/// </summary>
+public class UIAnchorRelativeOffsetInPixels : MonoBehaviour
+{
+	public Vector2 relativeOffset;
+	public Vector2 pixelOffset;
+}
+
+/// <summary>
+/// Stretches its object to the size of widgetContainer less the padding on each side, every frame
+/// while enabled.
+/// </summary>
+public class UIStretchWithPadding : MonoBehaviour
+{
+	public UIWidget widgetContainer;
+	public Vector2 padding;
+
+	void Update ()
+	{
+		if (widgetContainer == null) return;
+
+		Vector3 size = widgetContainer.transform.localScale;
+		Vector3 scale = transform.localScale;
+		transform.localScale = new Vector3(size.x - padding.x * 2f, size.y - padding.y * 2f, scale.z);
+	}
+}

@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine (UnityEngine): Time, real time counted from EngineLoop.Reset and advanced once per frame.
+using System;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static readonly Stopwatch sinceStartup = Stopwatch.StartNew();
+		internal static float m_Time;
+		internal static float m_DeltaTime;
+		internal static int m_FrameCount;
+		static float m_TimeScale = 1f;
+
+		public static float time
+		{
+			get { return m_Time; }
+		}
+
+		public static float deltaTime
+		{
+			get { return m_DeltaTime; }
+		}
+
+		public static int frameCount
+		{
+			get { return m_FrameCount; }
+		}
+
+		public static float timeScale
+		{
+			get { return m_TimeScale; }
+			set { m_TimeScale = value; }
+		}
+
+		public static float realtimeSinceStartup
+		{
+			get { return (float)sinceStartup.Elapsed.TotalSeconds; }
+		}
+
+		internal static double RealSeconds()
+		{
+			return sinceStartup.Elapsed.TotalSeconds;
+		}
+
+		internal static void Reset()
+		{
+			m_Time = 0f;
+			m_DeltaTime = 0f;
+			m_FrameCount = 0;
+			m_TimeScale = 1f;
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// What every test starts from: one backend stand-in for the test run, a fresh engine and empty
+	/// PlayerPrefs, and the first scene loaded as the program loads it, pointed at that backend.
+	/// </summary>
+	public static class GameRun
+	{
+		static BackendStandIn.BackendServer server;
+
+		public static int BackendPort
+		{
+			get
+			{
+				if (server == null)
+				{
+					string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+					Directory.CreateDirectory(prefs);
+					Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefs);
+					TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+					probe.Start();
+					int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+					probe.Stop();
+					server = BackendStandIn.BackendServer.Start(port, null);
+				}
+				return server.Port;
+			}
+		}
+
+		/// <summary>Fresh engine and prefs, then the program's first scene.</summary>
+		public static void Start()
+		{
+			int port = BackendPort;
+			EngineLoop.Reset();
+			PlayerPrefs.DeleteAll();
+			ConfigAsset.Instance.Items.Find(i => i.Id == "BackendPort").Value = port.ToString();
+			Program.LoadFirstScene();
+		}
+
+		/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
+		public static void Until(Func<bool> condition, float seconds = 15f, string what = "condition")
+		{
+			Assert.True(EngineLoop.RunUntil(condition, seconds), "timed out waiting for " + what);
+		}
+
+		public static void UntilConnected()
+		{
+			Until(() => Backend.instance.state == Backend.BackendState.CONNECTED, 15f, "backend CONNECTED");
+		}
+
+		/// <summary>Starts with no saved player and waits for the account machine to settle.</summary>
+		public static void StartLoggedOut()
+		{
+			Start();
+			UntilConnected();
+			Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_OUT, 15f, "LOGGED_OUT");
+		}
+	}
+}
