@@ -50,9 +50,14 @@ public static class Program
 		Application.LoadLevel(FIRST_SCENE);
 		EngineLoop.Step();
 
-		// The roots the menus hang from; the menus themselves are the scene's, not built here.
-		GameObject.DontDestroyOnLoad(new GameObject("MenusRoot"));
+		// The roots the menus hang from, and an empty place for the main menu that the menu
+		// controller shows after a login; the menus themselves are the scene's, not built here.
+		GameObject guiRoot = new GameObject("GUIRoot");
+		GameObject.DontDestroyOnLoad(guiRoot);
 		GameObject.DontDestroyOnLoad(new GameObject("PopupsRoot"));
+		GameObject mainMenu = new GameObject("MainMenu");
+		mainMenu.transform.parent = guiRoot.transform;
+		mainMenu.SetActive(false);
 
 		GameObject perpetuous = new GameObject("PerpetuousObject");
 		perpetuous.SetActive(false);
@@ -62,9 +67,9 @@ public static class Program
 		perpetuous.AddComponent<LoggingConfig>();
 		perpetuous.AddComponent<SFS>();
 		MenuControllerBehaviour menuController = perpetuous.AddComponent<MenuControllerBehaviour>();
-		menuController.menusRootPath = "MenusRoot";
+		menuController.menusRootPath = "GUIRoot";
 		menuController.mainMenuName = "MainMenu";
-		menuController.rootPaths = new List<string> { "MenusRoot", "PopupsRoot" };
+		menuController.rootPaths = new List<string> { "GUIRoot", "PopupsRoot" };
 		NotificationChecker notificationChecker = perpetuous.AddComponent<NotificationChecker>();
 		notificationChecker.taskQueueId = "NotificationsQueue";
 		notificationChecker.period = 30000;
@@ -84,7 +89,55 @@ public static class Program
 		manager.AddComponent<ProgressHUD>();
 		manager.AddComponent<SFSConnection>();
 
+		// The HUD and the recommendation popup, which the login reaches, with the children their
+		// Awake looks up by path.
+		GameObject hud = new GameObject("HUD");
+		hud.SetActive(false);
+		GameObject.DontDestroyOnLoad(hud);
+		Child(hud, "Options/Buttons").AddComponent<UIGrid>();
+		Child(hud, "Options/Buttons/0_Settings");
+		Child(hud, "Options/Buttons/1_Back");
+		Child(hud, "Options/Buttons/2_Home/Background").AddComponent<UISprite>();
+		Child(hud, "Options/MainChain");
+		Child(hud, "Options/CadenaL");
+		Child(hud, "Options/CadenaR");
+		hud.AddComponent<HUDBehaviour>();
+
+		GameObject recommendation = new GameObject("PopupRecommendation");
+		recommendation.SetActive(false);
+		recommendation.transform.parent = GameObject.Find("PopupsRoot").transform;
+		Child(recommendation, "Popup/FrontPanel/Tabs/MailTab/Background");
+		Child(recommendation, "Popup/FrontPanel/Tabs/MailTab/Checkmark");
+		Child(recommendation, "Popup/FrontPanel/Tabs/FacebookTab/Background");
+		Child(recommendation, "Popup/FrontPanel/Tabs/FacebookTab/Checkmark");
+		foreach (string label in new string[] { "Popup/FrontPanel/ConditionLabel", "Popup/BackPanel/InformationLabel",
+			"Popup/FrontPanel/MailInput/InputLabel", "Popup/FrontPanel/Tabs/MailTab/Label", "Popup/FrontPanel/Tabs/FacebookTab/Label",
+			"Popup/FrontPanel/MailSendButton/Label", "Popup/FrontPanel/FacebookSendButton/Label" })
+			Child(recommendation, label).AddComponent<UILabel>();
+		recommendation.AddComponent<PopupRecommendationBehaviour>();
+
 		perpetuous.SetActive(true);
 		manager.SetActive(true);
+		hud.SetActive(true);
+		recommendation.SetActive(true);
+	}
+
+	/// <summary>
+	/// The object at a path below root, made (empty) where the path does not exist yet.
+	/// </summary>
+	static GameObject Child(GameObject root, string path)
+	{
+		Transform current = root.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = current.Find(name);
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.parent = current;
+			}
+			current = next;
+		}
+		return current.gameObject;
 	}
 }

@@ -57,6 +57,27 @@ namespace Game.Tests
 			Until(() => Backend.instance.state == Backend.BackendState.CONNECTED, 15f, "backend CONNECTED");
 		}
 
+		/// <summary>
+		/// Starts logged out, creates a guest as the pre-login menu's play button does, and waits
+		/// until the player has loaded. Returns the new user id.
+		/// </summary>
+		public static int StartAsGuest(string userName = "guest")
+		{
+			StartLoggedOut();
+			bool answered = false;
+			BackendMethods.CreateUserAnonymous(userName, Config.instance.ID_AFFILIATE, "ES", LanguageManager.instance.CurrentLanguage, "m",
+				MenuCreateAccountBehaviour.POSTPRO_CREATE_ANONYMOUS, (bool ok, BackendResponse response) => {
+					Assert.True(ok);
+					Account.instance.userid = response.Response["userId"].ToString();
+					Account.instance.UserName = userName;
+					StartGameManagerBehaviour.instance.LoginSuccessful();
+					answered = true;
+				});
+			Until(() => answered, 15f, "guest created");
+			Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+			return Account.instance.useridInt;
+		}
+
 		/// <summary>Starts with no saved player and waits for the account machine to settle.</summary>
 		public static void StartLoggedOut()
 		{
