@@ -66,6 +66,7 @@ public static class Program
 		perpetuous.AddComponent<PerpetuousObjectBehaviour>();
 		perpetuous.AddComponent<LoggingConfig>();
 		perpetuous.AddComponent<SFS>();
+		perpetuous.AddComponent<BlackListBehaviour>();
 		MenuControllerBehaviour menuController = perpetuous.AddComponent<MenuControllerBehaviour>();
 		menuController.menusRootPath = "GUIRoot";
 		menuController.mainMenuName = "MainMenu";
@@ -85,8 +86,6 @@ public static class Program
 		manager.AddComponent<GameInfo>().type_object_avatarcomplement = "avatarcomplement";
 		manager.AddComponent<EldeZo>();
 		manager.AddComponent<LanguageManager>();
-		manager.AddComponent<WaitingPopUpBehaviour>();
-		manager.AddComponent<ProgressHUD>();
 		manager.AddComponent<SFSConnection>();
 
 		// The HUD and the recommendation popup, which the login reaches, with the children their

@@ -2,25 +2,25 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Loads a texture from a URL through the TextureCache and, when given one, shows it on its
-/// UITexture. The callback gets the texture, or null when the URL is empty or the download fails.
+/// Loads a texture from a URL through the TextureCache and shows it on its UITexture: the one it
+/// was given, else the one on its own object. The callback gets the texture, or null when the URL
+/// is empty or the download fails.
 /// </summary>
-public class Texture2DCached
+public class Texture2DCached : MonoBehaviour
 {
 	private UITexture uiTexture;
-	private bool keepInCache;
-
-	private Texture2DCached(UITexture uiTexture, bool keepInCache)
-	{
-		this.uiTexture = uiTexture;
-		this.keepInCache = keepInCache;
-	}
+	private bool keepInCache = true;
+	private bool ownObject;
 
 	/// <param name="uiTexture">Shows the texture once loaded (may be null).</param>
 	/// <param name="keepInCache">Keeps the downloaded texture in the TextureCache.</param>
 	public static Texture2DCached NewInstance(UITexture uiTexture = null, bool keepInCache = true)
 	{
-		return new Texture2DCached(uiTexture, keepInCache);
+		Texture2DCached cached = new GameObject("Texture2DCached").AddComponent<Texture2DCached>();
+		cached.uiTexture = uiTexture;
+		cached.keepInCache = keepInCache;
+		cached.ownObject = true;
+		return cached;
 	}
 
 	/// <summary>
@@ -59,9 +59,14 @@ public class Texture2DCached
 
 	private void Done(Texture texture, Action<Texture> onDone)
 	{
-		if (uiTexture != null && texture != null)
+		UITexture target = (uiTexture != null) ? uiTexture : GetComponent<UITexture>();
+		if (target != null && texture != null)
 		{
-			uiTexture.mainTexture = texture;
+			target.mainTexture = texture;
+		}
+		if (ownObject)
+		{
+			Destroy(gameObject);
 		}
 		if (onDone != null)
 		{
