@@ -488,14 +488,14 @@ public class Account : MonoBehaviour, IRegistar
             {
                 methodChange = (amountLambda, whenDoneLambda) =>
                 {
-                    BackendMethods.SubCredits(-amountLambda, userid, whenDoneLambda);
+                    BackendMethods.SubCredits(-amountLambda, userId.ToString(), whenDoneLambda);
                 };
             }
             else
             {
                 methodChange = (amountLambda, whenDoneLambda) =>
                 {
-                    BackendMethods.AddCredits(amountLambda, userid, whenDoneLambda);
+                    BackendMethods.AddCredits(amountLambda, userId.ToString(), whenDoneLambda);
                 };
             }
 

@@ -78,9 +78,9 @@ public class PowerupItemBehaviour : MonoBehaviour {
         // clip. UpdatedPowerUp picks between them.
         this.powerUpSound = new AudioClip[2];
         this.powerUpSound[0] = this.gameObject.GetComponent<UIButtonSound>().audioClip;
-        // This depends on an active object named ShopPowerUpsMenu that carries
+        // This depends on an active object named ShopPowerupsMenu that carries
         // PowerupsShopBehaviour when Start runs.
-        this.powerUpSound[1] = GameObject.Find("ShopPowerUpsMenu").GetComponent<PowerupsShopBehaviour>().powerupsErrorSounds;
+        this.powerUpSound[1] = GameObject.Find("ShopPowerupsMenu").GetComponent<PowerupsShopBehaviour>().powerupsErrorSounds;
 
         this.UpdatedPowerUp();
     }

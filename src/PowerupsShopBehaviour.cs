@@ -126,7 +126,7 @@ public class PowerupsShopBehaviour : MonoBehaviour {
 
             // The VIP price rounds up. With price 250 and vip_user 15, 250/100*85 = 212.5, which
             // becomes 213.
-            string price = (Account.instance.IsVIP)? Mathf.CeilToInt (Convert.ToInt32 (gameInfo["price"].ToString()) / 100f * (100 - Convert.ToInt32 (GameInfo.instance.GetValue("vip_user", "info/config"))) ).ToString () : gameInfo["price"].ToString ();
+            string price = (Account.instance.IsVIP)? Mathf.CeilToInt (Convert.ToInt32 (gameInfo["price"].ToString()) / 100f * (100 - Convert.ToInt32 (GameInfo.instance.GetValue("vip_user", "config"))) ).ToString () : gameInfo["price"].ToString ();
             vals.Add ("price", price );
 
             string progid = gameInfo["progid"].ToString ();

@@ -394,7 +394,10 @@ public class RandomQuestion : MonoBehaviour
 		}
 
 
-		Question q = lQuestions.Find(qt => {
+		// The stored question is copied (answers too) before decoding, so the stored one keeps its
+		// data order and category bit when it is asked again.
+		Question q = new Question();
+		q.SetQuestion(lQuestions.Find(qt => {
 			bool match = false;
 
 
@@ -406,7 +409,8 @@ public class RandomQuestion : MonoBehaviour
 
 			}
 			return (match);
-		});
+		}));
+		q.SetAnswers((string[])q.GetAnswers().Clone());
 
 		q.Decode (json);
 
@@ -414,7 +418,7 @@ public class RandomQuestion : MonoBehaviour
         int icatsearch = 0;
         // The loop reads categories[icatsearch] before checking the bound; if bitCat was never
         // set, -1 is compared against every entry. If the name matches no loaded question, Find
-        // returns null and the q.Decode call above it throws.
+        // returns null and the copy above it throws.
         for (icatsearch = 0; categories[icatsearch] != bitCat && icatsearch < categories.Length; icatsearch++)
         {
         }

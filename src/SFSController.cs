@@ -275,7 +275,7 @@ public class SFSController : MonoBehaviour
     }
 
     /// <summary>
-    /// Elects the host as the lowest-id user still in the room, skipping names that contain "_bot"
+    /// Elects the host as the lowest-id user still in the room, skipping names that contain "_BOT"
     /// and every user in hostsGone. Every client runs the same rule on the same user list, so they
     /// all agree without exchanging votes. Returns null when no user qualifies. Passing oldHost
     /// records it as gone first, so it cannot be picked again until it re-enters the room.
@@ -306,7 +306,7 @@ public class SFSController : MonoBehaviour
 
             foreach (SFSUser user in clientUserList)
             {
-                if (user.Id < smallest && !user.Name.Contains("_bot"))
+                if (user.Id < smallest && !user.Name.Contains("_BOT"))
                 {
                     smallest = user.Id;
                     result = user;

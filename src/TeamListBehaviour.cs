@@ -84,7 +84,7 @@ public class TeamListBehaviour : MonoBehaviour {
                 if (listCompetitions.Count != 0)
                 {
                     Dictionary<string, object> competitionData = listCompetitions[0] as Dictionary<string, object>;
-                    string competitionProgId = "ToroFunCompetition" + ((int)competitionData["id"]).ToString();
+                    string competitionProgId = "AlbeRixCompetition" + ((int)competitionData["id"]).ToString();
                     xpProgId = competitionProgId;
                     BackendMethods3.GetRanking(competitionProgId, Config.instance.COMMUNITY, Config.instance.COMMUNITY, teamId, callback: (boolRanking, dataRanking) =>
                     {
@@ -105,7 +105,7 @@ public class TeamListBehaviour : MonoBehaviour {
                             if (listCompetitions.Count != 0)
                             {
                                 Dictionary<string, object> competitionData = listCompetitions[0] as Dictionary<string, object>;
-                                string competitionProgId = "ToroFunCompetition" + ((int) competitionData["id"]).ToString();
+                                string competitionProgId = "AlbeRixCompetition" + ((int) competitionData["id"]).ToString();
                                 xpProgId = competitionProgId;
                                 BackendMethods3.GetRanking(competitionProgId, Config.instance.COMMUNITY, Config.instance.COMMUNITY, teamId, callback: (boolRanking, dataRanking) =>
                                 {

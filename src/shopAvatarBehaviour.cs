@@ -585,7 +585,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         // The filtered list is built only when empty. SelectTab clears it on a tab switch but not
         // on a page change, so paging reuses the same list.
         if (totalItemsToShow.Count == 0)
-            LoadAvatarComplements(bdTab, tabComplementsId as List<int>);
+            LoadAvatarComplements(bdTab, new List<int>(tabComplementsId));
 
         // 2. Get sublist
         int itemsToShow = 0;

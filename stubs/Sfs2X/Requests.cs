@@ -174,6 +174,7 @@ namespace Sfs2X.Requests
 
 		internal override void Execute(SmartFox sfs)
 		{
+			RoomExtension.Request(sfs, extCmd, parameters, room);
 		}
 	}
 

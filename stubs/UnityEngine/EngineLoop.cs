@@ -729,7 +729,10 @@ namespace UnityEngine
 				if (m == null)
 					continue;
 				received = true;
-				Invoke(mb, m, arg);
+				// As in Unity, a message naming a coroutine starts it.
+				IEnumerator routine = Invoke(mb, m, arg) as IEnumerator;
+				if (routine != null)
+					mb.StartCoroutine(routine);
 			}
 			return received;
 		}

@@ -141,17 +141,27 @@ namespace UnityEngine
 		Space = 32
 	}
 
-	// No keyboard: nothing is ever pressed.
+	// No keyboard: a key is down only when a program or a test presses it with PressKey, for the
+	// whole of the next frame.
 	public static class Input
 	{
+		static KeyCode pressedKey = KeyCode.None;
+		static int pressedFrame = -1;
+
+		public static void PressKey(KeyCode key)
+		{
+			pressedKey = key;
+			pressedFrame = Time.frameCount + 1;
+		}
+
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return false;
+			return key == pressedKey && Time.frameCount == pressedFrame;
 		}
 
 		public static bool GetKey(KeyCode key)
 		{
-			return false;
+			return GetKeyDown(key);
 		}
 	}
 

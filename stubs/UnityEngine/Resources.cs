@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources.Load gives a TextAsset for a file under <app folder>/Resources; prefabs and other assets are not held (null).
+// Stand-in for the Unity engine (UnityEngine): Resources.Load gives a TextAsset for a file under <app folder>/Resources; prefabs and other assets are not held (null) unless a test registers one.
 using System;
 using System.IO;
 using System.Text;
@@ -37,6 +37,15 @@ namespace UnityEngine
 
 	public static class Resources
 	{
+		// Test-only: the prefabs a scene's assets would hold, registered by tests (the project holds no prefabs).
+		static System.Collections.Generic.Dictionary<string, Object> prefabs = new System.Collections.Generic.Dictionary<string, Object>();
+
+		// Test-only: Load(path) gives this object from now on.
+		public static void RegisterPrefab(string path, Object prefab)
+		{
+			prefabs[path] = prefab;
+		}
+
 		static string Folder()
 		{
 			return Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -54,6 +63,9 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object registered;
+			if (path != null && prefabs.TryGetValue(path, out registered) && registered != null && systemTypeInstance.IsAssignableFrom(registered.GetType()))
+				return registered;
 			if (string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 				return null;
 			string relative = path.Replace('\\', '/').Trim('/');

@@ -98,6 +98,13 @@ namespace UnityEngine
 			{
 				if (part.Length == 0)
 					continue;
+				if (part == "..")
+				{
+					current = current.parent;
+					if (ReferenceEquals(current, null))
+						return null;
+					continue;
+				}
 				Transform next = null;
 				foreach (Transform child in current.m_Children)
 				{

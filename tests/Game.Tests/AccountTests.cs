@@ -1,0 +1,254 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Accounts: guest, password and Facebook logins, the player's load and logout, coins, error reports.
+	/// </summary>
+	public class AccountTests
+	{
+		[Fact]
+		public void GuestFromThePreLoginMenuLoads()
+		{
+			GameRun.StartLoggedOut();
+			GameObject menu = BuildPreLoginMenu();
+
+			menu.SendMessage("AnonymousLogin");
+
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+			Assert.True(Account.instance.useridInt > 0);
+			Assert.Equal(MenuPreLoginBehaviour.AnonymousNameGenerated, Account.instance.UserName);
+			Assert.Equal("m", Account.instance.GetUserValue("gender"));
+			Assert.True(Backend.instance.IsAnonymous());
+		}
+
+		[Fact]
+		public void UserLogsInWithItsPasswordLoadsAndLogsOut()
+		{
+			GameRun.StartLoggedOut();
+			MenuLoginBehaviour menu = BuildLoginMenu("ana", "ana123");
+
+			menu.SendMessage("Login");
+
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+			int id = Account.instance.useridInt;
+			Assert.Equal("ana", Account.instance.UserName);
+			Assert.Equal("ES", Account.instance.GetUserValue("country"));
+			Assert.True(Account.instance.IsRegisterBy(RegisterType.inn));
+			Assert.Equal(ServerAmount(id, "credits"), Account.instance.Credits);
+			Assert.Equal(ServerAmount(id, "trivial_tickets_TriviaFun"), Account.instance.GetUserObjectAmount("trivial_tickets_TriviaFun"));
+			Assert.True(GameStats.Instance.Get("logins") >= 1);
+
+			StartGameManagerBehaviour.instance.Logout();
+
+			Assert.Equal(StartGameManagerBehaviour.AccountState.LOGGED_OUT, StartGameManagerBehaviour.instance.State);
+			Assert.Null(Account.instance.userid);
+			Assert.Equal(string.Empty, Account.instance.UserName);
+		}
+
+		[Fact]
+		public void WrongPasswordIsRefused()
+		{
+			GameRun.StartLoggedOut();
+			MenuLoginBehaviour menu = BuildLoginMenu("ana", "wrong");
+
+			menu.SendMessage("Login");
+
+			GameObject error = menu.transform.Find("Username/dataIncorrect").gameObject;
+			GameRun.Until(() => error.activeSelf, 15f, "the user name marked wrong");
+			EngineLoop.RunFrames(5);
+			Assert.Equal(StartGameManagerBehaviour.AccountState.LOGGED_OUT, StartGameManagerBehaviour.instance.State);
+			Assert.Null(Account.instance.userid);
+		}
+
+		[Fact]
+		public void FacebookLoginEndsInTheNotAvailablePath()
+		{
+			GameRun.StartAsGuest("fbguest");
+			BuildMessagePopup();
+			GameObject button = new GameObject("bFacebook");
+			button.AddComponent<FbButtonBehaviour>();
+
+			button.SendMessage("OnClick");
+
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShown, 10f, "a popup");
+			Assert.Equal(MessagePopupPredefined.MESSAGE_CONNECTION_TRIAL, MessagePopupBehaviour.instance.MessageId);
+			Assert.False(Account.instance.IsRegisterBy(RegisterType.fb));
+			Assert.Equal(0f, GameStats.Instance.Get("facebookLinked"));
+		}
+
+		[Fact]
+		public void CoinsAreAddedAndSpent()
+		{
+			int id = GameRun.StartAsGuest("coins");
+			int before = Account.instance.Credits;
+			Assert.Equal(ServerAmount(id, "credits"), before);
+			List<bool> answers = new List<bool>();
+
+			Account.instance.AddCredits(50, delegate(bool ok, int credits) { answers.Add(ok); });
+			Account.instance.SubCredits(20, delegate(bool ok, int credits) { answers.Add(ok); });
+
+			Assert.Equal(before + 30, Account.instance.Credits);
+			GameRun.Until(() => answers.Count == 2, 10f, "both credit changes answered");
+			Assert.Equal(new List<bool> { true, true }, answers);
+			Assert.Equal(before + 30, ServerAmount(id, "credits"));
+		}
+
+		/// <summary>
+		/// A change still in progress when the game stops is retried on the next run; the retry goes to
+		/// the user it was made for, not to whoever is logged in then (Account.cs:491, :498).
+		/// </summary>
+		[Fact]
+		public void CreditChangeCutOffIsRetriedForItsOwnUser()
+		{
+			int first = GameRun.StartAsGuest("first");
+			int firstBefore = ServerAmount(first, "credits");
+			Account.instance.AddCredits(30, null);
+
+			// The game stops before the reply, and starts again with its saved prefs.
+			EngineLoop.Reset();
+			Program.LoadFirstScene();
+			StartGameManagerBehaviour.instance.retrySecondsCredits = 600f;
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "first user resumed");
+			StartGameManagerBehaviour.instance.Logout();
+			BuildPreLoginMenu().SendMessage("AnonymousLogin");
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "second user LOGGED_IN");
+			int second = Account.instance.useridInt;
+			Assert.NotEqual(first, second);
+			int secondBefore = ServerAmount(second, "credits");
+
+			StartGameManagerBehaviour.instance.retryInCredits = 0f;
+
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (ServerAmount(first, "credits") != firstBefore + 60 && watch.Elapsed.TotalSeconds < 8)
+				EngineLoop.RunFrames(10);
+			Assert.Equal(firstBefore + 60, ServerAmount(first, "credits"));
+			Assert.Equal(secondBefore, ServerAmount(second, "credits"));
+		}
+
+		[Fact]
+		public void ErrorReportReachesTheServer()
+		{
+			int id = GameRun.StartAsGuest("reporter");
+			StringWriter log = new StringWriter();
+			TextWriter console = System.Console.Out;
+			System.Console.SetOut(log);
+			try
+			{
+				Debug.LogError("report me");
+				GameRun.Until(() => ReportLine(log.ToString()) != null, 10f, "the report answered");
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+			string line = ReportLine(log.ToString());
+			Assert.Contains("userId=" + id + "&", line);
+			Assert.Contains("=>{\"result\":true", line);
+		}
+
+		/// <summary>The backend's log line of the report of "report me" and its reply.</summary>
+		static string ReportLine(string log)
+		{
+			foreach (string line in log.Split('\n'))
+			{
+				if (line.Contains("action=Report") && line.Contains("text=report+me") && line.Contains("=>"))
+					return line;
+			}
+			return null;
+		}
+
+		/// <summary>The amount of an object the server holds for a user, through the game's own call.</summary>
+		internal static int ServerAmount(int userId, string progId)
+		{
+			int amount = int.MinValue;
+			bool answered = false;
+			BackendMethods3.GetEntityObjects(userId, progId, delegate(bool ok, BackendResponse response) {
+				if (ok)
+					amount = (int)((Dictionary<string, object>)((List<object>)response.Response["objects"])[0])["amount"];
+				answered = true;
+			});
+			GameRun.Until(() => answered, 10f, "GetEntityObjects");
+			return amount;
+		}
+
+		/// <summary>Finds or makes the objects along a path under a root.</summary>
+		internal static GameObject Child(GameObject root, string path)
+		{
+			GameObject current = root;
+			foreach (string name in path.Split('/'))
+			{
+				Transform found = current.transform.Find(name);
+				if (found == null)
+				{
+					GameObject made = new GameObject(name);
+					made.transform.parent = current.transform;
+					found = made.transform;
+				}
+				current = found.gameObject;
+			}
+			return current;
+		}
+
+		/// <summary>The scene's pre-login menu under GUIRoot: the gender check box and the play button's label.</summary>
+		static GameObject BuildPreLoginMenu()
+		{
+			GameObject menu = new GameObject("MenuPrelogin");
+			menu.SetActive(false);
+			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			Child(menu, "Gender/CheckMale").AddComponent<UICheckbox>();
+			Child(menu, "bPlay/Label").AddComponent<UILabel>();
+			menu.AddComponent<MenuPreLoginBehaviour>();
+			menu.SetActive(true);
+			return menu;
+		}
+
+		/// <summary>The scene's login menu under GUIRoot, shown, with the fields filled in.</summary>
+		static MenuLoginBehaviour BuildLoginMenu(string userName, string password)
+		{
+			GameObject menu = new GameObject("MenuLogin");
+			menu.SetActive(false);
+			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			Child(menu, "Username/dataIncorrect");
+			Child(menu, "Password/dataIncorrect");
+			Child(menu, "bFacebook/fbError/Label").AddComponent<UILabel>();
+			UIInput user = menu.transform.Find("Username").gameObject.AddComponent<UIInput>();
+			UIInput pass = menu.transform.Find("Password").gameObject.AddComponent<UIInput>();
+			MenuLoginBehaviour login = menu.AddComponent<MenuLoginBehaviour>();
+			menu.SetActive(true);
+			user.text = userName;
+			pass.text = password;
+			return login;
+		}
+
+		/// <summary>The scene's message popup under PopupsRoot, with the children it looks up and a "default" entry.</summary>
+		internal static MessagePopupBehaviour BuildMessagePopup()
+		{
+			GameObject host = new GameObject("MessagePopup");
+			host.SetActive(false);
+			host.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject popup = Child(host, "Popup");
+			popup.AddComponent<WaitingPopupPopupBehaviour>();
+			Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
+			Child(host, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
+			Child(host, "Popup/FrontPanel/Quit Button");
+			Child(host, "Popup/FrontPanel/UnlockedIconBackground");
+			Child(host, "Popup/BackPanel/Popup Background");
+			popup.SetActive(false);
+			MessagePopupBehaviour behaviour = host.AddComponent<MessagePopupBehaviour>();
+			MessagePopup entry = new MessagePopup();
+			entry.id = "default";
+			entry.sound = new SoundConfig();
+			behaviour.popups = new List<MessagePopup> { entry };
+			host.SetActive(true);
+			return behaviour;
+		}
+	}
+}

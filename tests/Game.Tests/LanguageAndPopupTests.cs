@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Localization = CyteTec.Localization.Localization;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Languages (J23), the message popup (J24) and the chat's blacklist (J20).
+	/// </summary>
+	public class LanguageAndPopupTests
+	{
+		[Fact]
+		public void ChosenLanguageChangesTheTextsAndIsKeptForTheNextStart()
+		{
+			GameRun.Start();
+			Assert.Equal("English", Localization.Localize("language_name_english"));
+
+			// The menu's Awake stops at the button prefab (not held: Resources.Load gives null), after it
+			// has read the languages and the "Block" overlay; the buttons are the ones the scene would hold.
+			LanguageSelectionMenuBehaviour menu = BuildLanguageMenu();
+			GameObject spanish = new GameObject("LanguageButtonSpanish");
+			spanish.AddComponent<LanguageButtonBehaviour>();
+			spanish.transform.parent = menu.transform.FindChild("FrontPanel/LanguagePanel/Grid");
+			LanguageButtonBehaviour.NewInstance(menu, spanish, "Spanish");
+			GameObject confirm = new GameObject("ConfirmButton");
+			confirm.transform.parent = menu.transform;
+			confirm.AddComponent<ConfirmLanguageButtonBehaviour>();
+
+			spanish.SendMessage("SetLanguage");
+			Assert.Equal("Spanish", menu.CurrentLanguage);
+			Assert.Equal("English", Localization.Localize("language_name_english"));
+			confirm.SendMessage("SetLanguage");
+			Assert.Equal("Inglés", Localization.Localize("language_name_english"));
+			Assert.True(GameObject.Find("Block").activeSelf);
+			GameRun.Until(() => !menu.gameObject.activeSelf, 5f, "menu closed after the delay");
+
+			// The next start keeps the prefs.
+			EngineLoop.Reset();
+			Program.LoadFirstScene();
+			Assert.Equal("Spanish", LanguageManager.instance.CurrentLanguage);
+			Assert.Equal("Aceptar", Localization.Localize("button_accept"));
+		}
+
+		[Fact]
+		public void MessagePopupShowsItsLocalizedTextAndCallsBackOnceWithTheButton()
+		{
+			GameRun.Start();
+			MessagePopupBehaviour popup = BuildMessagePopup();
+			List<MessagePopupActions> pressed = new List<MessagePopupActions>();
+
+			MessagePopupBehaviour.instance.Show("default", "quit_game", (MessagePopupActions action) => { pressed.Add(action); }, "button_accept", "button_cancel");
+			EngineLoop.Step();
+
+			Transform front = popup.transform.FindChild("Popup/FrontPanel");
+			Assert.True(popup.IsShown);
+			Assert.Equal("Do you want to leave the game?\n", front.FindChild("Warning Label").GetComponent<UILabel>().text);
+			Assert.Equal("Accept", front.FindChild("Action Button/Label").GetComponent<UILabel>().text);
+			Assert.Equal("Cancel", front.FindChild("Cancel Button/Label").GetComponent<UILabel>().text);
+
+			// The cancel button's message, then a stray close: one callback only.
+			popup.gameObject.SendMessage("Cancel");
+			popup.gameObject.SendMessage("Close");
+			Assert.Equal(new List<MessagePopupActions> { MessagePopupActions.Cancel }, pressed);
+			Assert.False(popup.IsShown);
+		}
+
+		[Fact]
+		public void ChatMasksABlacklistedWordOnSend()
+		{
+			GameRun.StartAsGuest();
+			SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
+			GameRun.Until(() => sfs.State == SFS.SFSState.JOINED, 15f, "lobby joined");
+			List<string> echoed = new List<string>();
+			sfs.onPublicMessage += (object sender, SFSArgs e) => { echoed.Add(e.args["obj"] as string); };
+
+			GameObject chat = BuildPublicChat();
+			chat.transform.FindChild("UpperPanel/chatInput").GetComponent<UIInput>().text = "you Idiot, hi";
+			chat.SendMessage("Send");
+
+			GameRun.Until(() => echoed.Count > 0, 10f, "own line echoed by the room");
+			Assert.Equal("you *****, hi", echoed[0]);
+		}
+
+		/// <summary>"LanguageSelectionMenu" under GUIRoot with its grid and the "Block" overlay.</summary>
+		private static LanguageSelectionMenuBehaviour BuildLanguageMenu()
+		{
+			GameObject menu = new GameObject("LanguageSelectionMenu");
+			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			menu.SetActive(false);
+			Child(Child(Child(menu, "FrontPanel"), "LanguagePanel"), "Grid").AddComponent<UIGrid>();
+			Child(menu, "Block");
+			LanguageSelectionMenuBehaviour behaviour = menu.AddComponent<LanguageSelectionMenuBehaviour>();
+			behaviour.delay = 0.2f;
+			menu.SetActive(true);
+			return behaviour;
+		}
+
+		/// <summary>The popup host as the scene holds it, under PopupsRoot, with the "default" popup.</summary>
+		private static MessagePopupBehaviour BuildMessagePopup()
+		{
+			GameObject root = new GameObject("MessagePopup");
+			root.transform.parent = GameObject.Find("PopupsRoot").transform;
+			root.SetActive(false);
+			GameObject popup = Child(root, "Popup");
+			GameObject front = Child(popup, "FrontPanel");
+			Child(Child(front, "Action Button"), "Label").AddComponent<UILabel>();
+			Child(Child(front, "Cancel Button"), "Label").AddComponent<UILabel>();
+			Child(front, "Warning Label").AddComponent<UILabel>();
+			Child(front, "Stacktrace Label").AddComponent<UILabel>();
+			Child(front, "Icon").AddComponent<UITexture>();
+			Child(front, "UnlockedIcon").AddComponent<UISprite>();
+			Child(front, "Quit Button");
+			Child(front, "UnlockedIconBackground");
+			Child(Child(popup, "BackPanel"), "Popup Background").transform.localScale = new Vector3(400f, 300f, 1f);
+			popup.SetActive(false);
+			MessagePopupBehaviour behaviour = root.AddComponent<MessagePopupBehaviour>();
+			MessagePopup entry = new MessagePopup();
+			entry.id = "default";
+			entry.sound = new SoundConfig();
+			behaviour.popups = new List<MessagePopup> { entry };
+			root.SetActive(true);
+			return behaviour;
+		}
+
+		/// <summary>The public chat view as the chat root holds it, beside its "UsersComponent".</summary>
+		private static GameObject BuildPublicChat()
+		{
+			GameObject root = new GameObject("ChatRoot");
+			Child(root, "UsersComponent");
+			GameObject chat = Child(root, "PublicChatComponent");
+			Child(chat, "ChatGridPanel").AddComponent<UIDraggablePanel>();
+			Child(chat.transform.FindChild("ChatGridPanel").gameObject, "ChatTable").AddComponent<UITablePositioned>();
+			Child(Child(chat, "UpperPanel"), "chatInput").AddComponent<UIInput>();
+			Child(chat, "MoreInfoPanel").AddComponent<MoreInfoBehaviour>();
+			chat.AddComponent<PublicChatBehaviour>();
+			EngineLoop.Step();
+			return chat;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+	}
+}

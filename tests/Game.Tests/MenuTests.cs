@@ -1,0 +1,266 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Menus and popups (issue [13], J24): the menu controller's stacks and the back key, over the
+	/// few scene objects the controller finds by name.
+	/// </summary>
+	public class MenuTests
+	{
+		[Fact]
+		public void MenusAndPopupsMoveThroughTheStacksAndTheBackKeyClosesTheTopPopup()
+		{
+			GameRun.Start();
+			BuildPopupSingletons();
+			GameObject prelogin = Child("GUIRoot", "MenuPrelogin");
+			GameObject credits = Child("GUIRoot", "CreditsMenu");
+			GameObject help = Child("PopupsRoot", "HelpPopup");
+			GameObject vip = Child("PopupsRoot", "VipPopup");
+			MenuControllerBehaviour menus = MenuControllerBehaviour.instance;
+			GameRun.UntilConnected();
+			GameRun.Until(() => menus.IsThisMenuActual("MenuPrelogin") && prelogin.activeSelf, 15f, "pre-login menu");
+
+			menus.AvanceToMenu("CreditsMenu");
+			GameRun.Until(() => credits.activeSelf, 5f, "credits menu");
+			Assert.False(prelogin.activeSelf);
+			Assert.True(menus.IsThisMenuActual("CreditsMenu"));
+
+			menus.ShowPopupByName("HelpPopup");
+			menus.ShowPopupByName("VipPopup");
+			Assert.True(help.activeSelf && vip.activeSelf);
+			Assert.Equal(-50f, help.transform.localPosition.z);
+			Assert.Equal(-110f, vip.transform.localPosition.z);
+
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Step();
+			Assert.False(vip.activeSelf);
+			Assert.True(help.activeSelf);
+
+			menus.GoBack();
+			Assert.False(help.activeSelf);
+			Assert.True(credits.activeSelf);
+
+			menus.GoBack();
+			Assert.False(credits.activeSelf);
+			Assert.True(prelogin.activeSelf);
+			Assert.True(menus.IsThisMenuActual("MenuPrelogin"));
+		}
+
+		[Fact]
+		public void SettingsKeepTheSoundSwitchesAndConvertAndRegisterLeadToAccountCreation()
+		{
+			GameRun.Start();
+			BuildPopupSingletons();
+			Child("GUIRoot", "MenuPrelogin");
+			GameObject createAccount = Child("GUIRoot", "MenuCreateAccount");
+			new GameObject("AudioManager").AddComponent<AudioManager>();
+			GameObject music = new GameObject("Music");
+			music.AddComponent<UICheckbox>();
+			music.AddComponent<MusicCheckBox>();
+			GameObject fx = new GameObject("Fx");
+			fx.AddComponent<UICheckbox>();
+			fx.AddComponent<FxCheckBox>();
+			GameObject convert = new GameObject("Convert");
+			convert.AddComponent<SettingConvertBehaviour>();
+			MenuControllerBehaviour menus = MenuControllerBehaviour.instance;
+			GameRun.UntilConnected();
+			GameRun.Until(() => menus.IsThisMenuActual("MenuPrelogin"), 15f, "pre-login menu");
+
+			music.SendMessage("OnClick");
+			fx.SendMessage("OnClick");
+			Assert.False(AudioManager.instance.MusicOn);
+			Assert.False(AudioManager.instance.FxOn);
+			Assert.Equal(0, PlayerPrefs.GetInt("music", 1));
+			Assert.Equal(0, PlayerPrefs.GetInt("fx", 1));
+			music.SendMessage("OnClick");
+			Assert.True(AudioManager.instance.MusicOn);
+
+			convert.SendMessage("OnClick");
+			GameRun.Until(() => createAccount.activeSelf, 5f, "account creation from convert");
+			menus.GoBack();
+			Assert.False(createAccount.activeSelf);
+			GameObject register = new GameObject("Register");
+			register.SetActive(false);
+			register.AddComponent<SettingRegisterButtonBehaviour>().SendMessage("OnClick", register);
+			GameRun.Until(() => createAccount.activeSelf, 5f, "account creation from register");
+			Assert.True(menus.IsThisMenuActual("MenuCreateAccount"));
+		}
+
+		// ---- avatar shop (J15, issue [12])
+
+		[Fact]
+		public void AvatarShopOpensOnTheFacialTabTheCatalogueLacks()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject shop = BuildShopAvatarMenu();
+			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
+			UICheckbox facialTab = shop.transform.Find("Tabs/Facial").GetComponent<UICheckbox>();
+			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
+			EngineLoop.Step();
+			Assert.False(facialTab.isChecked);
+
+			// The catalogue has no "facial" tab, so GameInfo gives a HashSet and the shop's load
+			// stopped on the List cast before it reached the facial tab (issue [12]).
+			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
+			Assert.Equal(0, shop.transform.Find("Grid/Root/ClippingPanel/Grid").childCount);
+		}
+
+		[Fact]
+		public void AvatarShopBuyUploadsTheCombinedImageAndSavesTheAvatarConfig()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject shop = BuildShopAvatarMenu();
+			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
+			UICheckbox facialTab = shop.transform.Find("Tabs/Facial").GetComponent<UICheckbox>();
+			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
+			EngineLoop.Step();
+			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
+
+			shop.SendMessage("comprar");
+			GameRun.Until(() => !string.IsNullOrEmpty(Account.instance.AvatarConfig), 10f, "avatar config saved");
+			Assert.StartsWith("130:", Account.instance.AvatarConfig);
+			Assert.Contains("/files/", Account.instance.AvatarURL);
+			Assert.Contains("avatar_guest_", Account.instance.AvatarURL);
+		}
+
+		// ---- rest (J23)
+
+		[Fact]
+		public void GuestLogoutAfterTheWarningReturnsToLoggedOutAndThePreloginMenu()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject prelogin = Child("GUIRoot", "MenuPrelogin");
+			GameObject logout = new GameObject("Logout");
+			logout.AddComponent<SettingLoggoutBehaviour>();
+
+			logout.SendMessage("OnClick");
+			Assert.True(MessagePopupBehaviour.instance.transform.Find("Popup").gameObject.activeSelf);
+			MessagePopupBehaviour.instance.Cancel();
+			GameRun.Until(() => prelogin.activeSelf, 5f, "pre-login menu");
+			Assert.Equal(StartGameManagerBehaviour.AccountState.LOGGED_OUT, StartGameManagerBehaviour.instance.State);
+			Assert.True(string.IsNullOrEmpty(Account.instance.userid));
+		}
+
+		// ---- scene objects the code finds by name
+
+		static GameObject Child(string rootPath, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = GameObject.Find(rootPath).transform;
+			go.SetActive(false);
+			return go;
+		}
+
+		static GameObject Node(GameObject parent, string path)
+		{
+			GameObject current = parent;
+			foreach (string name in path.Split('/'))
+			{
+				Transform found = current.transform.Find(name);
+				if (found == null)
+				{
+					GameObject go = new GameObject(name);
+					go.transform.parent = current.transform;
+					found = go.transform;
+				}
+				current = found.gameObject;
+			}
+			return current;
+		}
+
+		/// <summary>
+		/// The avatar shop menu under GUIRoot with the children its Awake finds, the toolbar its
+		/// OnEnable reaches, and the slot and item prefabs the scene's assets hold.
+		/// </summary>
+		static GameObject BuildShopAvatarMenu()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject slot = Node(prefabs, "Slot");
+			slot.AddComponent<SlotBehaviour>();
+			Node(slot, "Texture").AddComponent<UITexture>();
+			Node(slot, "Texture").AddComponent<Texture2DCached>();
+			Resources.RegisterPrefab("ShopAvatar/Slot", slot);
+			GameObject item = Node(prefabs, "Item");
+			Node(item, "Checkbox").AddComponent<UICheckbox>().startsChecked = false;
+			Node(item, "Checkbox").AddComponent<UIDragPanelContents>();
+			Node(item, "Checkbox/Wardrobe");
+			Node(item, "Checkbox/Cross");
+			Node(item, "Checkbox/bigBg").AddComponent<UISprite>();
+			Node(item, "Checkbox/Precio").AddComponent<UILabel>();
+			foreach (string texture in new string[] { "Checkbox/Maniqui", "Checkbox/texture" })
+			{
+				Node(item, texture).AddComponent<UITexture>();
+				Node(item, texture).AddComponent<Texture2DCached>();
+			}
+			Resources.RegisterPrefab("ShopAvatar/Item", item);
+
+			GameObject toroBar = new GameObject("ToroBarRoot");
+			toroBar.SetActive(false);
+			Node(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
+			Node(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
+			toroBar.AddComponent<ToroBarBehaviour>();
+			toroBar.SetActive(true);
+
+			GameObject shop = Child("GUIRoot", "ShopAvatarMenu");
+			Node(shop, "Profile/atachLeft/Avatar/reference");
+			foreach (string label in new string[] { "Profile/Coins/Label", "Profile/Name/Label", "Profile/Level/Label", "PrecioTotal/Total" })
+				Node(shop, label).AddComponent<UILabel>();
+			Node(shop, "Profile/Bandera/Texture").AddComponent<UITexture>();
+			Node(shop, "Profile/Bandera/Texture").AddComponent<Texture2DCached>();
+			Node(shop, "Tabs/Facial").AddComponent<UICheckbox>().startsChecked = false;
+			Node(shop, "Grid/Root/ClippingPanel").AddComponent<UIDraggablePanel>();
+			Node(shop, "Grid/Root/ClippingPanel/Grid").AddComponent<UITable>();
+			Node(shop, "Grid/Root/colliderClipping");
+			Node(shop, "VipSkin");
+			Node(shop, "NormalSkin");
+			Node(shop, "Discount");
+			shop.AddComponent<shopAvatarBehaviour>();
+			return shop;
+		}
+
+		/// <summary>
+		/// The popups the controller closes through their own Hide (rewards and message popups)
+		/// and the ad root it asks for an interstitial on going back, as the scene holds them.
+		/// </summary>
+		static void BuildPopupSingletons()
+		{
+			GameObject rewards = new GameObject("RewardsPopup");
+			rewards.SetActive(false);
+			Node(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
+			Node(rewards, "Popup/LevelUp");
+			Node(rewards, "Popup/Vip");
+			Node(rewards, "Popup").SetActive(false);
+			rewards.AddComponent<RewardsBehaviour>();
+			rewards.SetActive(true);
+
+			GameObject message = new GameObject("MessagePopup");
+			message.SetActive(false);
+			foreach (string path in new string[] { "Popup/FrontPanel/Action Button", "Popup/FrontPanel/Cancel Button",
+				"Popup/FrontPanel/Icon", "Popup/FrontPanel/UnlockedIcon", "Popup/FrontPanel/Quit Button",
+				"Popup/FrontPanel/UnlockedIconBackground", "Popup/BackPanel/Popup Background" })
+				Node(message, path);
+			Node(message, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Node(message, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Node(message, "Popup").SetActive(false);
+			MessagePopupBehaviour messagePopup = message.AddComponent<MessagePopupBehaviour>();
+			MessagePopup defaultPopup = new MessagePopup();
+			defaultPopup.id = "default";
+			defaultPopup.sound = new SoundConfig();
+			messagePopup.popups = new List<MessagePopup> { defaultPopup };
+			message.SetActive(true);
+
+			GameObject ads = new GameObject("MenuRootAd");
+			ads.SetActive(false);
+			Node(ads, "Interstitial").AddComponent<AdInterstitial>();
+			ads.AddComponent<MenuRootAdBehaviour>();
+			ads.SetActive(true);
+		}
+	}
+}

@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using com.valravo.CyteTec.Payment;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Levels and rewards, the coin store and its transactions, power-up packs, tickets and the daily
+	/// slot machine, through the game's own components against the backend stand-in.
+	/// </summary>
+	public class ShopTests
+	{
+		// ---- J7 levels and rewards ----
+
+		[Fact]
+		public void PointsCrossingALevelBringTheLevelUpRewards()
+		{
+			GameRun.StartAsGuest();
+			BuildRewards();
+			EngineLoop.RunFrames(3);
+			int credits = Account.instance.Credits;
+			// A player who has reached level 1 (a new account holds no lastlevel object yet).
+			Account.instance.SetUserObjectAmount("lastlevel_TriviaFun", 1);
+
+			// 150 points at the end of a game cross level 2's price (100), as the results screen deals them.
+			List<object> rewards = null;
+			BackendMethods3.GetRewards(Config.instance.CONCRETE_GAME_NAME, RewardSituation.endgame, Account.instance.useridInt, ConsecutionMotiveV3.got,
+				Config.instance.BACKEND_ENGINE, Config.instance.COMMUNITY, Config.instance.COMMUNITY, new Dictionary<string, string> { { "xp", "150" } },
+				(bool ok, BackendResponse response) => { rewards = (List<object>)response.Response["rewards"]; });
+			GameRun.Until(() => rewards != null, 10f, "endgame rewards");
+			Account.instance.DealWithRewards(rewards);
+
+			Assert.Equal(2, Account.instance.GetUserObjectAmount("lastlevel_TriviaFun", 0));
+			// The level-up reward of the catalogue: 20 coins.
+			GameRun.Until(() => Account.instance.Credits == credits + 20, 10f, "level-up rewards");
+		}
+
+		[Fact]
+		public void VipGrantBringsTheVipRewards()
+		{
+			GameRun.StartAsGuest();
+			BuildRewards();
+			EngineLoop.RunFrames(3);
+			int credits = Account.instance.Credits;
+
+			GrantVip();
+
+			// The VIP reward of the catalogue: 100 coins.
+			GameRun.Until(() => Account.instance.Credits == credits + 100, 10f, "VIP rewards");
+		}
+
+		// ---- J9 coins ----
+
+		[Fact]
+		public void CoinsShopUnpaidPurchaseCreditsNothing()
+		{
+			StartAsUser("bruno", "bruno123");
+			int credits = Account.instance.Credits;
+			int unfinished = BackendAmount("unfinished_gw_transactions");
+			GameObject shop = BuildCoinsShop();
+			GameObject.Find("GUIRoot/ShopMenu").SendMessage("OpenCoinsShop");
+			GameRun.Until(() => shop.activeSelf, 5f, "coins shop shown");
+			EngineLoop.RunFrames(5);
+
+			shop.SendMessage("Buy");
+
+			// The attempt is counted as unfinished on the backend, and no coins come without a paid answer.
+			EngineLoop.Run(1f);
+			Assert.Equal(unfinished + 1, BackendAmount("unfinished_gw_transactions"));
+			Assert.Equal(credits, Account.instance.Credits);
+			Assert.Equal(credits, BackendAmount("credits"));
+		}
+
+		[Fact]
+		public void TransactionCheckerCreditsOnlyWhatTheBackendReportsPaid()
+		{
+			StartAsUser("bruno", "bruno123");
+			int credits = Account.instance.Credits;
+
+			// A transaction the backend never got stays unpaid: nothing is credited.
+			TransactionChecker.Instance.AddTransaction("never-paid");
+			EngineLoop.Run(2.5f);
+			Assert.Equal(credits, Account.instance.Credits);
+
+			// A paid purchase, registered on the backend by the game's own call.
+			PaymentWaySkuItem sku = null;
+			PaymentWay.Instance.GetSkus(null, (List<PaymentWaySkuItem> skus) => { sku = skus[0]; });
+			GameRun.Until(() => sku != null, 5f, "skus");
+			PaymentWay.SetNextPurchasePaid(true);
+			PaymentWayTransaction paid = null;
+			PaymentWay.Instance.Buy(sku, null, (PaymentWayTransaction transaction) => { paid = transaction; });
+			GameRun.Until(() => paid != null, 5f, "purchase");
+			Assert.True(paid.Success);
+			bool registered = false;
+			BackendMethods.RegisterTransactionCompleted(Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, paid.Id, (int)sku.Amount, sku.Price,
+				string.Empty, string.Empty, sku.Currency, (bool ok, BackendResponse response) => { registered = ok; });
+			GameRun.Until(() => registered, 5f, "transaction registered");
+
+			TransactionChecker.Instance.AddTransaction(paid.Id);
+			GameRun.Until(() => Account.instance.Credits == credits + (int)sku.Amount, 10f, "paid transaction credited");
+			// Checked again as already paid (status 1): not credited twice.
+			TransactionChecker.Instance.AddTransaction(paid.Id, 1);
+			EngineLoop.Run(2.5f);
+			Assert.Equal(credits + (int)sku.Amount, Account.instance.Credits);
+		}
+
+		// ---- J10 power-up packs ----
+
+		[Fact]
+		public void BuyPowerupsTakesThePriceAndAddsThePacksPowerups()
+		{
+			GameRun.StartAsGuest();
+			BuildMessagePopup();
+			GameObject shop = BuildPowerupsShop();
+			Transform packs = shop.transform.Find("FrontPanel/PowerupsGrid");
+			GameObject pack = packs.GetChild(0).gameObject;
+			Assert.Equal("Pack3_TriviaFun", pack.GetComponent<ValuesDictionary>().Get("progid"));
+			int credits = Account.instance.Credits;
+
+			// Too few coins for Pack10 (150): the no-coins popup, nothing bought.
+			Assert.True(credits < 150);
+			shop.SendMessage("BuyPowerups", packs.GetChild(1).gameObject);
+			Assert.True(MessagePopupBehaviour.instance.IsShown);
+			Assert.Equal("no_toros", MessagePopupBehaviour.instance.MessageId);
+			MessagePopupBehaviour.instance.Close();
+
+			shop.SendMessage("BuyPowerups", pack);
+			GameRun.Until(() => Account.instance.Credits == credits - 50, 10f, "price taken");
+			Assert.Equal(credits - 50, BackendAmount("credits"));
+			int powerups = 0;
+			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("powerup"))
+				powerups += Account.instance.GetUserObjectAmount(progId, 0);
+			Assert.Equal(3, powerups);
+		}
+
+		[Fact]
+		public void VipPaysThePackWithTheVipDiscount()
+		{
+			GameRun.StartAsGuest();
+			GrantVip();
+			GameObject shop = BuildPowerupsShop();
+			GameObject pack = shop.transform.Find("FrontPanel/PowerupsGrid").GetChild(0).gameObject;
+
+			// Pack3 costs 50; vip_user's config gives VIPs 20% off.
+			Assert.Equal("40", pack.GetComponent<ValuesDictionary>().Get("price"));
+			int credits = Account.instance.Credits;
+			shop.SendMessage("BuyPowerups", pack);
+			GameRun.Until(() => Account.instance.Credits == credits - 40, 10f, "VIP price taken");
+		}
+
+		[Fact]
+		public void PowerupItemUnlocksWhatThePlayersLevelReaches()
+		{
+			GameRun.StartAsGuest();
+			GameObject shop = BuildPowerupsShop();
+			GameObject item = BuildPowerupItem("PUp-01_TriviaFun", shop.transform.Find("FrontPanel/PowerUpsPanel/Grid"));
+			EngineLoop.RunFrames(3);
+
+			// Level 1 reaches PUp-01 (level 1): its locker goes off once Start has found the shop.
+			Assert.False(item.transform.Find("Locker").gameObject.activeSelf);
+		}
+
+		// ---- J11 tickets ----
+
+		[Fact]
+		public void TicketsAreBoughtWithCoins()
+		{
+			GameRun.StartAsGuest();
+			GameObject menu = BuildBuyTicketsMenu();
+			MenuBuyingController buying = menu.GetComponent<MenuBuyingController>();
+			GameObject cards5 = menu.transform.Find("cards5_TriviaFun").gameObject;
+
+			int credits = Account.instance.Credits;
+			int tickets = buying.Tickets;
+
+			buying.UpdateBalace(cards5);
+			Assert.Equal(tickets + 5, buying.Tickets);
+			GameRun.Until(() => Account.instance.Credits == credits - 40, 10f, "ticket price taken");
+			Assert.Equal(tickets + 5, BackendAmount("trivial_tickets_TriviaFun"));
+			Assert.Equal(credits - 40, BackendAmount("credits"));
+			Assert.True(menu.transform.Find("playButton").GetComponent<UIButton>().isEnabled);
+		}
+
+		// ---- J14 daily slot machine ----
+
+		[Fact]
+		public void SlotMachineAwardFollowsTheMatchingReels()
+		{
+			GameRun.StartAsGuest();
+			int credits = Account.instance.Credits;
+			GameObject machine = BuildSlotMachine();
+			Transform reels = machine.transform.Find("ClippingSlots/Slots");
+
+			// Reels stopped on items 2, 5, 2: two match, the second prize of slot_machine's config.
+			int[] stops = new int[] { 2, 5, 2 };
+			for (int i = 0; i < stops.Length; i++)
+			{
+				Slot reel = reels.GetChild(i).GetComponent<Slot>();
+				reel.transform.localPosition = new Vector3(0, stops[i] * reel.SlotItemsHeight, 0);
+			}
+			machine.GetComponent<SlotMachineBehaviour>().onFinishSlot(reels.GetChild(2).GetComponent<Slot>(), EventArgs.Empty);
+
+			string[] prizes = GameInfo.instance.GetValue("slot_machine", "config", null).ToString().Split(',');
+			int prize = int.Parse(prizes[1]);
+			Assert.Equal("+" + prize, machine.transform.Find("Win/RewardSlotAnimation/TextNum").GetComponent<UILabel>().text);
+			Assert.Equal(credits + prize, Account.instance.Credits);
+			Assert.Equal(credits + prize, BackendAmount("credits"));
+		}
+
+		// ---- helpers ----
+
+		/// <summary>Starts logged out and logs in a registered user as the login menu does.</summary>
+		static void StartAsUser(string userName, string password)
+		{
+			GameRun.StartLoggedOut();
+			bool answered = false;
+			BackendMethods.DoLoginInn(userName, password, (bool ok, BackendResponse response) => {
+				Assert.True(ok);
+				Account.instance.userid = ((int)response.Response["userId"]).ToString();
+				StartGameManagerBehaviour.instance.LoginSuccessful();
+				answered = true;
+			});
+			GameRun.Until(() => answered, 15f, "login");
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+		}
+
+		/// <summary>VIP granted on the backend, then set on the account as the game sets a granted object.</summary>
+		static void GrantVip()
+		{
+			int total = 0;
+			BackendMethods3.NotifyObjectConsecution3(GameInfo.instance.GameObjects.GetId("vip_user"), ConsecutionMotiveV3.got, Account.instance.useridInt,
+				Config.instance.CONCRETE_GAME_NAME, 1, (bool ok, BackendResponse response) => { total = (int)response.Response["total"]; });
+			GameRun.Until(() => total > 0, 10f, "VIP granted");
+			Account.instance.SetUserObjectAmount("vip_user", total);
+			Assert.True(Account.instance.IsVIP);
+		}
+
+		static int BackendAmount(string progId)
+		{
+			int amount = int.MinValue;
+			BackendMethods3.GetEntityObjects(Account.instance.useridInt, progId, (bool ok, BackendResponse response) => {
+				List<object> objects = (List<object>)response.Response["objects"];
+				amount = (int)((Dictionary<string, object>)objects[0])["amount"];
+			});
+			GameRun.Until(() => amount != int.MinValue, 10f, "backend amount of " + progId);
+			return amount;
+		}
+
+		static GameObject Child(GameObject root, string path)
+		{
+			Transform current = root.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = current.Find(name);
+				if (next == null)
+				{
+					next = new GameObject(name).transform;
+					next.parent = current;
+				}
+				current = next;
+			}
+			return current.gameObject;
+		}
+
+		static GameObject Under(string root, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.parent = GameObject.Find(root).transform;
+			return go;
+		}
+
+		static void BuildRewards()
+		{
+			GameObject rewards = Under("PopupsRoot", "Rewards");
+			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
+			Child(rewards, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
+			Child(rewards, "Popup/Vip");
+			Child(rewards, "Popup").SetActive(false);
+			rewards.AddComponent<RewardsBehaviour>();
+			rewards.SetActive(true);
+		}
+
+		static void BuildMessagePopup()
+		{
+			GameObject root = Under("PopupsRoot", "MessagePopup");
+			foreach (string button in new string[] { "Action Button", "Cancel Button" })
+				Child(root, "Popup/FrontPanel/" + button + "/Label").AddComponent<UILabel>();
+			Child(root, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Child(root, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Child(root, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
+			Child(root, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
+			Child(root, "Popup/FrontPanel/Quit Button");
+			Child(root, "Popup/FrontPanel/UnlockedIconBackground");
+			Child(root, "Popup/BackPanel/Popup Background");
+			Child(root, "Popup").SetActive(false);
+			MessagePopupBehaviour popup = root.AddComponent<MessagePopupBehaviour>();
+			MessagePopup crying = new MessagePopup();
+			crying.id = "default";
+			crying.sound = new SoundConfig();
+			popup.popups = new List<MessagePopup> { crying };
+			root.SetActive(true);
+		}
+
+		static GameObject BuildCoinsShop()
+		{
+			GameObject shop = Under("GUIRoot", "ShopCoinsMenu");
+			Child(shop, "FrontPanel/OptionsGrid").AddComponent<UIGrid>();
+			shop.AddComponent<CoinsShopBehaviour>();
+			// The menu that opens the shop.
+			GameObject opener = Under("GUIRoot", "ShopMenu");
+			opener.AddComponent<ShopBehaviour>();
+			opener.SetActive(true);
+			return shop;
+		}
+
+		static GameObject BuildPowerupsShop()
+		{
+			GameObject shop = Under("GUIRoot", "ShopPowerupsMenu");
+			foreach (string label in new string[] { "Name", "Amount", "Description" })
+				Child(shop, "FrontPanel/MyPowerups/" + label).AddComponent<UILabel>();
+			GameObject grid = Child(shop, "FrontPanel/PowerUpsPanel/Grid");
+			grid.AddComponent<UIGrid>();
+			grid.AddComponent<UIDraggablePanel>();
+			Child(shop, "FrontPanel/UserTitle");
+			Child(shop, "FrontPanel/VipTitle");
+			foreach (string pack in new string[] { "Pack0", "Pack1" })
+			{
+				GameObject packObj = Child(shop, "FrontPanel/PowerupsGrid/" + pack);
+				packObj.AddComponent<ValuesDictionary>();
+				Child(packObj, "Price/Label").AddComponent<UILabel>();
+				Child(packObj, "Counter/Label").AddComponent<UILabel>();
+			}
+			PowerupsShopBehaviour behaviour = shop.AddComponent<PowerupsShopBehaviour>();
+			behaviour.powerupsSounds = new AudioClipsDictionary();
+			shop.SetActive(true);
+			return shop;
+		}
+
+		/// <summary>
+		/// One power-up item as its prefab holds it, with the ids InstantiateNew gives it (the prefab
+		/// itself is not held, so Resources.Load cannot give it).
+		/// </summary>
+		static GameObject BuildPowerupItem(string progId, Transform grid)
+		{
+			GameObject item = new GameObject(progId);
+			item.SetActive(false);
+			item.transform.parent = grid;
+			Child(item, "PowerUpIcon").AddComponent<UISprite>();
+			Child(item, "CounterPowerUp").AddComponent<UILabel>();
+			Child(item, "Locker/Level").AddComponent<MultiLabel>();
+			Child(item, "CounterBackground").AddComponent<UISprite>();
+			item.AddComponent<UIButtonSound>();
+			item.AddComponent<UICheckbox>();
+			PowerupItemBehaviour behaviour = item.AddComponent<PowerupItemBehaviour>();
+			typeof(PowerupItemBehaviour).GetProperty("itemId").SetValue(behaviour, GameInfo.instance.GameObjects.GetId(progId));
+			typeof(PowerupItemBehaviour).GetProperty("progId").SetValue(behaviour, progId);
+			item.SetActive(true);
+			return item;
+		}
+
+		static GameObject BuildBuyTicketsMenu()
+		{
+			Under("GUIRoot", "LabelTime").AddComponent<UILabel>();
+			GameObject.Find("GUIRoot").transform.Find("LabelTime").gameObject.SetActive(true);
+			GameObject menu = Under("GUIRoot", "MenuBuyBoletos");
+			MenuBuyingController buying = menu.AddComponent<MenuBuyingController>();
+			buying.torosLabel = Child(menu, "Toros");
+			buying.torosLabel.AddComponent<UILabel>();
+			buying.ticketsAmountLabel = Child(menu, "Tickets");
+			buying.ticketsAmountLabel.AddComponent<MultiLabel>();
+			Child(menu, "playButton").AddComponent<UIButton>();
+			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("cardstoplay"))
+			{
+				GameObject card = Child(menu, progId);
+				Child(card, "Label").AddComponent<UILabel>();
+				SerializableDictionary values = card.AddComponent<SerializableDictionary>();
+				values.dictionaryConfig = new List<SerializableDictionary.KeyValuePair> { new SerializableDictionary.KeyValuePair("progid", progId) };
+			}
+			menu.SetActive(true);
+			EngineLoop.RunFrames(2);
+			return menu;
+		}
+
+		static GameObject BuildSlotMachine()
+		{
+			GameObject machine = Under("PopupsRoot", "PopupSlotMachine");
+			for (int i = 0; i < 3; i++)
+			{
+				Slot reel = Child(machine, "ClippingSlots/Slots/Slot" + i).AddComponent<Slot>();
+				reel.SlotItemsCount = 8;
+				reel.SlotItemsHeight = 100;
+			}
+			Child(machine, "Win/RewardSlotAnimation/Text").AddComponent<UILabel>();
+			Child(machine, "Win/RewardSlotAnimation/TextNum").AddComponent<UILabel>();
+			Child(machine, "Win").SetActive(false);
+			Child(machine, "Text/Subtitle").AddComponent<UILabel>();
+			GameObject play = Child(machine, "Buttons/PlayButton");
+			play.AddComponent<BoxCollider>();
+			Child(play, "Label").AddComponent<UILabel>();
+			Child(machine, "BackgroundPanel/ClippingBG").AddComponent<UITexture>();
+			Child(machine, "GlassSlotAndAvatar/Avatar").AddComponent<UITexture>();
+			for (int i = 0; i < 3; i++)
+			{
+				Child(machine, "Awards/Award" + i).AddComponent<UILabel>();
+				Child(machine, "Buttons/VIPInfo/Awards/Award" + i).AddComponent<UILabel>();
+			}
+			machine.AddComponent<SlotMachineBehaviour>();
+			machine.SetActive(true);
+			EngineLoop.RunFrames(2);
+			return machine;
+		}
+	}
+}
