@@ -638,8 +638,9 @@ namespace BackendStandIn
 					if (exact ? u.UserName == nick : u.UserName.IndexOf(nick, StringComparison.OrdinalIgnoreCase) >= 0)
 						list.Add(new Dictionary<string, object>() { { "id", u.Id }, { "username", u.UserName } });
 				}
-				int from = IntParam(p, "from", 0), to = IntParam(p, "to", list.Count);
-				r["users"] = Range(list, from, to);
+				// from and to are 1-based and inclusive, as the ranking's search pages them
+				int from = IntParam(p, "from", 1), to = IntParam(p, "to", list.Count);
+				r["users"] = Range(list, from - 1, to);
 				return r;
 			}
 			case "GetOpponents":

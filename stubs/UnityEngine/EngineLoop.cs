@@ -544,6 +544,11 @@ namespace UnityEngine
 					Object mapped;
 					if (!ReferenceEquals(uo, null) && map.TryGetValue(uo, out mapped))
 						value = mapped;
+					// Lists and arrays are serialized by value, so the copy gets its own.
+					else if (value is Array)
+						value = ((Array)value).Clone();
+					else if (value is IList && value.GetType().IsGenericType)
+						value = Activator.CreateInstance(value.GetType(), value);
 					f.SetValue(target, value);
 				}
 			}

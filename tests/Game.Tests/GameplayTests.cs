@@ -96,6 +96,48 @@ namespace Game.Tests
 			}
 		}
 
+		// J11: a player without tickets stays on the buying screen; with a ticket EnterToWait
+		// shows the waiting screen and asks the room extension for the countdown (readyRequest wait).
+		[Fact]
+		public void TicketEntersTheWaitingScreenAndAsksTheCountdown()
+		{
+			List<KeyValuePair<string, ISFSObject>> calls = new List<KeyValuePair<string, ISFSObject>>();
+			Action<string, string, ISFSObject, string> watch = delegate(string user, string cmd, ISFSObject p, string room) {
+				calls.Add(new KeyValuePair<string, ISFSObject>(cmd, p));
+			};
+			RoomExtension.onRequest += watch;
+			try
+			{
+				JoinQuickRoom("ticketplayer");
+				BuildQuickScene();
+				GameObject waiting = BuildWaitingScreen();
+				GameObject menu = BuildBuyTicketsMenu();
+				waiting.SetActive(false);
+				MenuBuyingController buying = menu.GetComponent<MenuBuyingController>();
+
+				// The signed-in reward's tickets, all used up first (as UseTicket leaves the account).
+				int tickets = buying.Tickets;
+				Assert.True(tickets > 0);
+				Account.instance.SetUserObjectAmount("trivial_tickets_TriviaFun", 0);
+				Assert.Equal(-1, buying.EnterToWait(null));
+				Assert.False(waiting.activeSelf);
+				Assert.DoesNotContain(calls, c => c.Key == "readyRequest");
+
+				Account.instance.SetUserObjectAmount("trivial_tickets_TriviaFun", tickets);
+				Assert.Equal(0, buying.EnterToWait(null));
+				Assert.True(waiting.activeSelf);
+				Assert.False(menu.activeSelf);
+				Assert.True(waiting.GetComponent<WaitingScreenController>().GetInWaitingScreen());
+				KeyValuePair<string, ISFSObject> ready = calls.Find(c => c.Key == "readyRequest");
+				Assert.NotNull(ready.Value);
+				Assert.True(((SFSObject)ready.Value).GetBool("wait"));
+			}
+			finally
+			{
+				RoomExtension.onRequest -= watch;
+			}
+		}
+
 		static int Sum(int[] values)
 		{
 			int total = 0;
@@ -221,6 +263,43 @@ namespace Game.Tests
 			guiRoot.SetActive(true);
 			EngineLoop.RunFrames(2);
 			return playing;
+		}
+
+		/// <summary>The waiting screen under GUIRoot, with what WaitingScreenController finds on Awake.</summary>
+		static GameObject BuildWaitingScreen()
+		{
+			GameObject guiRoot = GameObject.Find("GUIRoot");
+			Child(guiRoot, "PopUpDicingScreen");
+			GameObject waiting = Child(guiRoot, "MenuWaitingScreen");
+			waiting.SetActive(false);
+			Child(waiting, "tablePlayers").AddComponent<UITablePositioned>();
+			Child(waiting, "labelSelectColor");
+			WaitingScreenController controller = waiting.AddComponent<WaitingScreenController>();
+			controller.coundDownText = Child(waiting, "countDown");
+			controller.coundDownText.AddComponent<MultiLabel>();
+			waiting.SetActive(true);
+			return waiting;
+		}
+
+		/// <summary>The ticket buying screen under GUIRoot, as MenuBuyingController finds it.</summary>
+		static GameObject BuildBuyTicketsMenu()
+		{
+			GameObject guiRoot = GameObject.Find("GUIRoot");
+			Child(guiRoot, "LabelTime").AddComponent<UILabel>();
+			GameObject menu = Child(guiRoot, "MenuBuyBoletos");
+			menu.SetActive(false);
+			MenuBuyingController buying = menu.AddComponent<MenuBuyingController>();
+			buying.sfsController = GameObject.Find("SFSTrivialManager");
+			buying.torosLabel = Child(menu, "Toros");
+			buying.torosLabel.AddComponent<UILabel>();
+			buying.ticketsAmountLabel = Child(menu, "Tickets");
+			buying.ticketsAmountLabel.AddComponent<MultiLabel>();
+			Child(menu, "playButton").AddComponent<UIButton>();
+			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("cardstoplay"))
+				Child(menu, progId + "/Label").AddComponent<UILabel>();
+			menu.SetActive(true);
+			EngineLoop.RunFrames(2);
+			return menu;
 		}
 
 		/// <summary>Finds or makes the object at a slash path under parent.</summary>

@@ -50,10 +50,9 @@ namespace Game.Tests
 			List<MessagePopupActions> pressed = new List<MessagePopupActions>();
 
 			MessagePopupBehaviour.instance.Show("default", "quit_game", (MessagePopupActions action) => { pressed.Add(action); }, "button_accept", "button_cancel");
-			EngineLoop.Step();
+			GameRun.Until(() => popup.IsShown, 5f, "popup shown");
 
 			Transform front = popup.transform.FindChild("Popup/FrontPanel");
-			Assert.True(popup.IsShown);
 			Assert.Equal("Do you want to leave the game?\n", front.FindChild("Warning Label").GetComponent<UILabel>().text);
 			Assert.Equal("Accept", front.FindChild("Action Button/Label").GetComponent<UILabel>().text);
 			Assert.Equal("Cancel", front.FindChild("Cancel Button/Label").GetComponent<UILabel>().text);

@@ -147,6 +147,72 @@ namespace Game.Tests
 			Assert.True(string.IsNullOrEmpty(Account.instance.userid));
 		}
 
+		// ---- collections (J16)
+
+		[Fact]
+		public void BuyingTheLastStickerGrantsTheCollectionAndAsksForItsReward()
+		{
+			int userId = GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			new GameObject("AudioManager").AddComponent<AudioManager>();
+			GameObject book = BuildCollectionsBook();
+			GameObject page = book.transform.Find("Collection/01_Page").gameObject;
+			GameRun.Until(() => page.transform.childCount == 2, 5f, "sticker items");
+			EngineLoop.Step();
+			int credits = Account.instance.Credits;
+
+			page.transform.Find("01_CollectionItem").SendMessage("Buy");
+			GameRun.Until(() => Account.instance.GetUserObjectAmount(141) == 1, 10f, "first sticker");
+			Assert.True(Account.instance.GetUserObjectAmount(140) <= 0);
+			page.transform.Find("02_CollectionItem").SendMessage("Buy");
+			GameRun.Until(() => Account.instance.GetUserObjectAmount(140) == 1, 10f, "collection granted");
+			Assert.Equal(credits - 60, Account.instance.Credits);
+			Assert.True(book.transform.Find("Collection/00_Cover/CollectionTextureOn").gameObject.activeSelf);
+
+			int skin = -1;
+			GameRun.Until(() =>
+			{
+				BackendMethods3.GetEntityObjects(userId, (bool ok, BackendResponse response, List<BackendEntityObject> objects) =>
+				{
+					foreach (BackendEntityObject o in objects)
+						if (o.Id == 71)
+							skin = o.Amount;
+				});
+				EngineLoop.RunFrames(20);
+				return skin == 1;
+			}, 10f, "collection reward on the backend");
+		}
+
+		[Fact]
+		public void ChangingTheFlagInTheProfileIsSavedOnTheBackend()
+		{
+			int userId = GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject profile = BuildProfileMenu();
+			MenuControllerBehaviour.instance.AvanceToMenu("ProfileMenu");
+			GameRun.Until(() => profile.activeSelf, 5f, "profile menu");
+			GameObject openFlags = new GameObject("FlagOpener");
+			openFlags.AddComponent<SerializableDictionary>().dictionaryConfig = new List<SerializableDictionary.KeyValuePair> {
+				new SerializableDictionary.KeyValuePair("showFlagsMenu", "true") };
+			EngineLoop.Step();
+
+			profile.SendMessage("showFlagsMenu", openFlags);
+			EngineLoop.Step();
+			profile.SendMessage("UpdatedFlagAvatar", profile.transform.Find("Inner/BanderaRoot/BanderaPanel/BanderaGrid/Bandera3").gameObject);
+			Assert.False(profile.transform.Find("Inner/BanderaRoot").gameObject.activeSelf);
+			string saved = null;
+			GameRun.Until(() =>
+			{
+				BackendMethods3.GetUserInfo(userId, "", "", Config.instance.CONCRETE_GAME_NAME, "", (bool ok, BackendResponse response) =>
+				{
+					saved = response.Response["country"].ToString();
+				});
+				EngineLoop.RunFrames(20);
+				return saved == "GB";
+			}, 10f, "country saved");
+			Assert.Equal("GB", Account.instance.GetUserValue("country", string.Empty));
+		}
+
 		// ---- scene objects the code finds by name
 
 		static GameObject Child(string rootPath, string name)
@@ -201,13 +267,7 @@ namespace Game.Tests
 			}
 			Resources.RegisterPrefab("ShopAvatar/Item", item);
 
-			GameObject toroBar = new GameObject("ToroBarRoot");
-			toroBar.SetActive(false);
-			Node(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
-			Node(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
-			toroBar.AddComponent<ToroBarBehaviour>();
-			toroBar.SetActive(true);
-
+			BuildToroBar();
 			GameObject shop = Child("GUIRoot", "ShopAvatarMenu");
 			Node(shop, "Profile/atachLeft/Avatar/reference");
 			foreach (string label in new string[] { "Profile/Coins/Label", "Profile/Name/Label", "Profile/Level/Label", "PrecioTotal/Total" })
@@ -223,6 +283,91 @@ namespace Game.Tests
 			Node(shop, "Discount");
 			shop.AddComponent<shopAvatarBehaviour>();
 			return shop;
+		}
+
+		/// <summary>
+		/// The sticker book with one collection (cover and title labels), two pages a side, and the
+		/// page and sticker prefabs the scene's assets hold.
+		/// </summary>
+		static GameObject BuildCollectionsBook()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject page = Node(prefabs, "Page");
+			page.AddComponent<UITable>();
+			page.AddComponent<CollectionMenuPageBehaviour>();
+			Resources.RegisterPrefab("CollectionMenu/CollectionMenuPage", page);
+			GameObject item = Node(prefabs, "Item");
+			foreach (string label in new string[] { "Button/Label", "Button/Price", "Amount/Label" })
+				Node(item, label).AddComponent<UILabel>();
+			Node(item, "Sprite").AddComponent<UISprite>();
+			Node(item, "Outline").AddComponent<UISprite>();
+			item.AddComponent<CollectionMenuItemBehaviour>();
+			Resources.RegisterPrefab("CollectionMenu/CollectionMenuItem", item);
+
+			GameObject book = new GameObject("Book");
+			book.SetActive(false);
+			GameObject collection = Node(book, "Collection");
+			Node(collection, "00_Cover/FontBorder/Title").AddComponent<UILabel>();
+			Node(collection, "00_Cover/FontBorder/TitleOver").AddComponent<UILabel>();
+			Node(collection, "00_Cover/Button/Price").AddComponent<UILabel>();
+			Node(collection, "00_Cover/CollectionTextureOn");
+			CollectionMenuCollectionBehaviour collectionBehaviour = collection.AddComponent<CollectionMenuCollectionBehaviour>();
+			collectionBehaviour.ItemsPerPages = 2;
+			collectionBehaviour.collectionCompleteSound = new SoundConfig();
+			CollectionsBookBehaviour bookBehaviour = book.AddComponent<CollectionsBookBehaviour>();
+			bookBehaviour.PagesPerSide = 2;
+			bookBehaviour.gotCollectionAnimation = new GameObject("GotCollectionAnimation").AddComponent<Animation>();
+			bookBehaviour.gotCollectionAnimation.clip = new AnimationClip();
+			bookBehaviour.PagesOffset = new Vector2[] { Vector2.zero, Vector2.zero };
+			book.SetActive(true);
+			return book;
+		}
+
+		/// <summary>The toolbar the menus' OnEnable reaches, with the children its Start finds.</summary>
+		static void BuildToroBar()
+		{
+			GameObject toroBar = new GameObject("ToroBarRoot");
+			toroBar.SetActive(false);
+			Node(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
+			Node(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
+			toroBar.AddComponent<ToroBarBehaviour>();
+			toroBar.SetActive(true);
+			// Its Start finds the bar, as it has run before any menu opens in the scene.
+			EngineLoop.Step();
+		}
+
+		/// <summary>
+		/// The profile menu under GUIRoot with the labels, textures and flag panel its Awake finds,
+		/// and the flag button prefab the scene's assets hold.
+		/// </summary>
+		static GameObject BuildProfileMenu()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject flagButton = Node(prefabs, "FlagButton");
+			flagButton.AddComponent<SerializableDictionary>().dictionaryConfig = new List<SerializableDictionary.KeyValuePair>();
+			flagButton.AddComponent<UIDragPanelContents>();
+			Node(flagButton, "Texture").AddComponent<UITexture>();
+			Node(flagButton, "Texture").AddComponent<Texture2DCached>();
+			Resources.RegisterPrefab("FlagSelection/FlagButton", flagButton);
+
+			BuildToroBar();
+			GameObject profile = Child("GUIRoot", "ProfileMenu");
+			foreach (string label in new string[] { "Inner/Coins/Label", "Inner/Profile/Name/Label", "Inner/Profile/Level/Label",
+				"Inner/Achievements/lblNumLogros", "Inner/Ranking/lblPosition" })
+				Node(profile, label).AddComponent<UILabel>();
+			foreach (string texture in new string[] { "Inner/Profile/Avatar/Texture", "Inner/Profile/Bandera/Texture" })
+			{
+				Node(profile, texture).AddComponent<UITexture>();
+				Node(profile, texture).AddComponent<Texture2DCached>();
+			}
+			Node(profile, "Inner/BanderaRoot/BanderaPanel").AddComponent<UIDraggablePanel>();
+			Node(profile, "Inner/BanderaRoot/BanderaPanel/BanderaGrid");
+			Node(profile, "Inner/BanderaRoot/Background").AddComponent<UIGameObjectStrech>();
+			Node(profile, "Inner/buttonLanguage");
+			profile.AddComponent<ProfileMenuBehaviour>();
+			return profile;
 		}
 
 		/// <summary>

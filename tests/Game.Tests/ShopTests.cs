@@ -67,8 +67,13 @@ namespace Game.Tests
 			shop.SendMessage("Buy");
 
 			// The attempt is counted as unfinished on the backend, and no coins come without a paid answer.
-			EngineLoop.Run(1f);
-			Assert.Equal(unfinished + 1, BackendAmount("unfinished_gw_transactions"));
+			int counted = unfinished;
+			for (int i = 0; i < 20 && counted == unfinished; i++)
+			{
+				EngineLoop.Run(0.5f);
+				counted = BackendAmount("unfinished_gw_transactions");
+			}
+			Assert.Equal(unfinished + 1, counted);
 			Assert.Equal(credits, Account.instance.Credits);
 			Assert.Equal(credits, BackendAmount("credits"));
 		}

@@ -150,6 +150,237 @@ namespace Game.Tests
 			Assert.Equal(Localization.Localize("competition_current_desc"), module.transform.Find("ActualCompetition/DescriptionCompetition").GetComponent<UILabel>().text);
 		}
 
+		// J17: the ranking lists players by points a page at a time, finds my position and a searched nick.
+		[Fact]
+		public void RankingListsByPointsPagesAndFindsMeAndANick()
+		{
+			StartAs("bruno", "bruno123");
+			GameObject ranking = BuildRanking();
+			RankingBehaviour behaviour = ranking.GetComponent<RankingBehaviour>();
+			getRanking page = ranking.transform.Find("Clipped Panel/Users Grid").GetComponent<getRanking>();
+			GameRun.Until(() => !page.Loading && RowNicks(page.transform).Count == 1, 15f, "first page");
+			Assert.Equal("1", page.transform.GetChild(0).Find("Position").GetComponent<MultiLabel>().text);
+			int firstPoints = RowPoints(page.transform);
+
+			behaviour.NextPage();
+			GameRun.Until(() => !page.Loading && behaviour.InitialEntry == 2 && RowNicks(page.transform).Count == 1, 15f, "second page");
+			Assert.Equal("2", page.transform.GetChild(0).Find("Position").GetComponent<MultiLabel>().text);
+			Assert.True(RowPoints(page.transform) <= firstPoints, "ranked by points");
+
+			ranking.SendMessage("MyPosition");
+			GameRun.Until(() => !page.Loading && RowNicks(page.transform).Contains("bruno"), 15f, "my position");
+
+			ranking.transform.Find("Ranking Panel/Center Anchor/Look For").GetComponent<UIInput>().text = " ana ";
+			ranking.SendMessage("LookFor");
+			GameRun.Until(() => RowNicks(page.transform).Contains("ana"), 15f, "searched nick");
+			Assert.False(MessagePopupBehaviour.instance.IsShowing);
+		}
+
+		static int RowPoints(Transform rows)
+		{
+			string text = rows.GetChild(0).Find("Points").GetComponent<UILabel>().text.Split(' ')[0];
+			return int.Parse(text, System.Globalization.NumberStyles.AllowThousands, Localization.instance.CurrentCultureInfo);
+		}
+
+		/// <summary>The nicks the ranking rows show, in grid order; rows still loading are left out.</summary>
+		static List<string> RowNicks(Transform rows)
+		{
+			List<string> nicks = new List<string>();
+			for (int i = 0; i < rows.childCount; i++)
+			{
+				string nick = rows.GetChild(i).Find("Nick").GetComponent<UILabel>().text;
+				if (!string.IsNullOrEmpty(nick))
+					nicks.Add(nick);
+			}
+			return nicks;
+		}
+
+		/// <summary>The ranking screen with its period buttons, search input and grid of one row a page, and the row prefab.</summary>
+		static GameObject BuildRanking()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject user = Child(prefabs, "User");
+			Child(user, "Avatar/Icon").AddComponent<UITexture>();
+			Child(user, "Avatar/Bandera").AddComponent<UITexture>();
+			Child(user, "Position").AddComponent<MultiLabel>();
+			foreach (string label in new string[] { "Nick", "Points", "Avatar/Level/Label", "Achivements/Label" })
+				Child(user, label).AddComponent<UILabel>();
+			user.AddComponent<RankingUserBehaviour>();
+			Resources.RegisterPrefab("Ranking/User", user);
+
+			GameObject ranking = new GameObject("Ranking");
+			ranking.SetActive(false);
+			ranking.transform.parent = GameObject.Find("GUIRoot").transform;
+			Child(ranking, "Ranking Panel/Center Anchor/Week/Label").AddComponent<UILabel>();
+			Child(ranking, "Ranking Panel/Center Anchor/Global").AddComponent<MultiLabel>();
+			Child(ranking, "Ranking Panel/Center Anchor/Month/Label").AddComponent<UILabel>();
+			Child(ranking, "Ranking Panel/Center Anchor/Look For").AddComponent<UIInput>();
+			GameObject clipped = Child(ranking, "Clipped Panel");
+			clipped.AddComponent<UIPanel>();
+			clipped.AddComponent<UIDraggablePanel>();
+			GameObject grid = Child(clipped, "Users Grid");
+			grid.AddComponent<UIGrid>();
+			grid.AddComponent<getRanking>().numEntries = 1;
+			ranking.AddComponent<RankingBehaviour>();
+			ranking.SetActive(true);
+			return ranking;
+		}
+
+		// J20: the news feed polls the backend's last events into the public chat, and a bot of the
+		// chatter answers the news there.
+		[Fact]
+		public void NewsAndBotChatterReachThePublicChat()
+		{
+			GameRun.StartAsGuest("newcomer");
+			Transform table = BuildPublicChat().transform.Find("ChatGridPanel/ChatTable");
+			GameRun.Until(() => Entries<ChatEntryEventBehaviour>(table).Exists(e => e.transform.Find("Text").GetComponent<UILabel>().text == "newcomer"), 15f, "news of the new player");
+			// the first news came before the bot had joined; the next news it answers
+			GameRun.Until(() => Object.FindObjectOfType<ChatBotBehaviour>() != null && Object.FindObjectOfType<ChatBotBehaviour>().Id != 0, 15f, "a bot in the chat");
+			Assert.Empty(Entries<ChatEntryTheirsBehaviour>(table));
+			BackendMethods.CreateUserAnonymous("latecomer", Config.instance.ID_AFFILIATE, "ES", LanguageManager.instance.CurrentLanguage, "m",
+				MenuCreateAccountBehaviour.POSTPRO_CREATE_ANONYMOUS, (ok, r) => { });
+			GameRun.Until(() => Entries<ChatEntryTheirsBehaviour>(table).Count > 0, 15f, "a bot's answer");
+			ChatEntryTheirsBehaviour bot = Entries<ChatEntryTheirsBehaviour>(table)[0];
+			Assert.False(string.IsNullOrEmpty(bot.Name));
+			Assert.False(string.IsNullOrEmpty(bot.transform.Find("Text").GetComponent<UILabel>().text));
+		}
+
+		static List<T> Entries<T>(Transform table) where T : Component
+		{
+			List<T> entries = new List<T>();
+			for (int i = 0; i < table.childCount; i++)
+			{
+				T entry = table.GetChild(i).GetComponent<T>();
+				if (entry != null)
+					entries.Add(entry);
+			}
+			return entries;
+		}
+
+		/// <summary>The public chat with its news feed, and the event and their-message entry prefabs.</summary>
+		static GameObject BuildPublicChat()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject news = Child(prefabs, "chatItemEvent");
+			foreach (string label in new string[] { "Name", "Time", "Text", "Title" })
+				Child(news, label).AddComponent<UILabel>();
+			Child(news, "Icon").AddComponent<UITexture>();
+			Child(news, "buttonToGame").AddComponent<GameItem>();
+			news.AddComponent<ChatEntryEventBehaviour>();
+			Resources.RegisterPrefab("Online/chatItemEvent", news);
+			GameObject theirs = Child(prefabs, "chatItemTheirs");
+			foreach (string label in new string[] { "Time", "Level", "Text", "Title" })
+				Child(theirs, label).AddComponent<UILabel>();
+			Child(theirs, "Level").AddComponent<UILocalize>();
+			Child(theirs, "Avatar").AddComponent<UITexture>();
+			Child(theirs, "Flag").AddComponent<UITexture>();
+			Child(theirs, "SeeButton").AddComponent<UIButtonMessage>();
+			Child(theirs, "TextBody").AddComponent<UISprite>();
+			theirs.AddComponent<SerializableColorDictionary>();
+			theirs.AddComponent<ChatEntryTheirsBehaviour>();
+			Resources.RegisterPrefab("Online/chatItemTheirs", theirs);
+
+			GameObject online = new GameObject("Online");
+			online.SetActive(false);
+			online.transform.parent = GameObject.Find("GUIRoot").transform;
+			Child(online, "UsersComponent");
+			GameObject chat = Child(online, "PublicChat");
+			Child(chat, "ChatGridPanel").AddComponent<UIDraggablePanel>();
+			Child(chat, "ChatGridPanel/ChatTable").AddComponent<UITablePositioned>();
+			Child(chat, "UpperPanel/chatInput").AddComponent<UIInput>();
+			Child(chat, "MoreInfoPanel").AddComponent<MoreInfoBehaviour>();
+			chat.AddComponent<PublicChatBehaviour>();
+			chat.AddComponent<ChatEventsBehaviour>().LastEventsFrequency = 1f;
+			online.SetActive(true);
+			return chat;
+		}
+
+		// J21: a new player recommends the game to ana's mail, ana accepts the friendship, and her
+		// friends' achievements list the player with the achievement earned on the first login.
+		[Fact]
+		public void FriendsAndTheirAchievementsLoad()
+		{
+			string nick = "pal" + System.Environment.TickCount;
+			int palId = GameRun.StartAsGuest(nick);
+			Transform popup = GameObject.Find("PopupsRoot").transform.Find("PopupRecommendation");
+			UIInput input = popup.Find("Popup/FrontPanel/MailInput").gameObject.AddComponent<UIInput>();
+			UILabel condition = popup.Find("Popup/FrontPanel/ConditionLabel").GetComponent<UILabel>();
+			input.text = "ana@example.com";
+			PopupRecommendationBehaviour.instance.ActionMailSendButton();
+			GameRun.Until(() => !string.IsNullOrEmpty(condition.text), 15f, "recommendation sent");
+
+			StartAs("ana", "ana123");
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShowing && MessagePopupBehaviour.instance.MessageId == Localization.Localize("accept_friend_request", nick), 15f, "friend request");
+			MessagePopupBehaviour.instance.Accept();
+			GameRun.Until(() => Account.instance.IsFriend(palId), 15f, "a new friend");
+
+			GameObject screen = BuildAchievements();
+			screen.SendMessage("FriendsAchivements");
+			Transform friends = screen.transform.Find("FriendsRoot/FriendsClippingPanel/Grid");
+			Transform row = null;
+			GameRun.Until(() => {
+				foreach (FriendRootBehaviour f in friends.GetComponentsInChildren<FriendRootBehaviour>())
+					if (f.transform.Find("Friend/Nick/Label").GetComponent<UILabel>().text == nick)
+						row = f.transform;
+				return row != null;
+			}, 15f, "the friend's row");
+			Assert.False(screen.transform.Find("FriendsRoot/No Friends").gameObject.activeSelf);
+			Transform earned = row.Find("Friend Achivements/Achivements Clipping Panel/Achivements Grid");
+			Assert.Equal(Localization.Localize("achievement_firstgame"), earned.GetChild(0).Find("Title/Label").GetComponent<UILabel>().text);
+		}
+
+		/// <summary>The achievements screen with its two tabs, the friend profile popup, and the row prefabs.</summary>
+		static GameObject BuildAchievements()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject own = Child(prefabs, "Achivement");
+			Child(own, "Icon").AddComponent<UISprite>();
+			Child(own, "IconBackground").AddComponent<UISprite>();
+			Child(own, "Info/Background").AddComponent<UISprite>();
+			Child(own, "Info/Description").AddComponent<UILabel>();
+			Child(own, "Info/Title").AddComponent<UILabel>();
+			Resources.RegisterPrefab("Achieve/Achivement", own);
+			GameObject friend = Child(prefabs, "FriendRoot");
+			Textured(friend, "Friend/Avatar/Icon");
+			Child(friend, "Friend/Avatar/Bandera").AddComponent<UITexture>();
+			Child(friend, "Friend/Level/Label").AddComponent<UILabel>();
+			Child(friend, "Friend/Nick/Label").AddComponent<UILabel>();
+			Child(friend, "Friend Achivements/Achivements Clipping Panel/Achivements Grid").AddComponent<UIGrid>();
+			friend.AddComponent<FriendRootBehaviour>();
+			Resources.RegisterPrefab("Achieve/FriendRoot", friend);
+			GameObject earned = Child(prefabs, "FriendAchivement");
+			Child(earned, "Title/Label").AddComponent<UILabel>();
+			Child(earned, "Title/Foreground").AddComponent<UISprite>();
+			Child(earned, "Icon").AddComponent<UISprite>();
+			Resources.RegisterPrefab("Achieve/FriendAchivement", earned);
+
+			GameObject profile = new GameObject("FriendProfile");
+			profile.SetActive(false);
+			profile.transform.parent = GameObject.Find("PopupsRoot").transform;
+			Child(profile, "Nick").AddComponent<UILabel>();
+			profile.AddComponent<FriendProfileBehaviour>();
+
+			GameObject screen = new GameObject("Achivements");
+			screen.SetActive(false);
+			screen.transform.parent = GameObject.Find("GUIRoot").transform;
+			Child(screen, "Own Root/OwnClippingPanel/Grid").AddComponent<UIGrid>();
+			Child(screen, "FriendsRoot/FriendsClippingPanel/Grid").AddComponent<UIGrid>();
+			Child(screen, "FriendsRoot/No Friends");
+			foreach (string tab in new string[] { "My Achivements", "Friends Achivements" })
+			{
+				Child(screen, "FramePanel/Left Options/" + tab + "/BackgroundOn");
+				Child(screen, "FramePanel/Left Options/" + tab + "/BackgroundOff");
+			}
+			screen.AddComponent<AchivementsBehaviour>();
+			screen.SetActive(true);
+			profile.SetActive(true);
+			profile.SetActive(false);
+			return screen;
+		}
+
 		static int StartAs(string userName, string password)
 		{
 			GameRun.StartLoggedOut();
