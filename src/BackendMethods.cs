@@ -302,6 +302,16 @@ public static class BackendMethods
         }, callback);
     }
 
+    public static void FriendshipRemove(int userId, int friendId, string community, string game, Action<bool, BackendResponse> callback)
+    {
+        Invoke("FriendshipRemove", new Dictionary<string, string>() {
+            {"userId", userId.ToString()},
+            {"friendId", friendId.ToString()},
+            {"community", community},
+            {"game", game}
+        }, callback);
+    }
+
     public static void RecommendMail(string userId, string userName, string community, string email, string game, string language, Action<bool, BackendResponse> callback)
     {
         Invoke("RecommendMail", new Dictionary<string, string>() {

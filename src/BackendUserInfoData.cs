@@ -7,8 +7,7 @@ public class BackendUserInfoData
 {
     public enum UserInfoType
     {
-        STRING,
-        INTEGER
+        STRING
     }
 
     public BackendUserInfoData(string column, string value, UserInfoType type)

@@ -3,13 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// Profile popup of another player, with the nick in the "Nick" label when there is one.
-/// OnFriendRemoved tells the friend lists which user was removed.
+/// RemoveFriend is the remove button's action; OnFriendRemoved tells the friend lists which user was removed.
 /// </summary>
 public class FriendProfileBehaviour : MonoBehaviour {
 
 	public static FriendProfileBehaviour Instance { get; private set; }
 
 	public event Action<int> OnFriendRemoved;
+
+	private int userId;
 
 	void Awake() {
 		Instance = this;
@@ -29,8 +31,27 @@ public class FriendProfileBehaviour : MonoBehaviour {
 	}
 
 	public void Show(UserInfo userInfo) {
+		userId = userInfo.userId;
 		SetLabel("Nick", userInfo.GetValue("username"));
 		MenuControllerBehaviour.instance.ShowPopup(gameObject);
+	}
+
+	/// <summary>
+	/// The remove button's action: ends the friendship on the backend, then removes the friend
+	/// here, closes the popup and tells the friend lists.
+	/// </summary>
+	private void RemoveFriend() {
+		int removedId = userId;
+		BackendMethods.FriendshipRemove(Account.instance.useridInt, removedId, Config.instance.COMMUNITY, Config.instance.CONCRETE_GAME_NAME, (ok, response) =>
+		{
+			if(ok) {
+				Account.instance.RemoveFriend(removedId);
+				MenuControllerBehaviour.instance.HidePopup();
+				if(null != OnFriendRemoved) {
+					OnFriendRemoved(removedId);
+				}
+			}
+		});
 	}
 
 	private void SetLabel(string path, object value) {

@@ -88,6 +88,11 @@ public static class Program
 		manager.AddComponent<LanguageManager>();
 		manager.AddComponent<SFSConnection>();
 
+		GameObject audio = new GameObject("AudioManager");
+		audio.SetActive(false);
+		audio.AddComponent<AudioSource>();
+		audio.AddComponent<AudioManager>();
+
 		// The HUD and the recommendation popup, which the login reaches, with the children their
 		// Awake looks up by path.
 		GameObject hud = new GameObject("HUD");
@@ -117,6 +122,7 @@ public static class Program
 
 		perpetuous.SetActive(true);
 		manager.SetActive(true);
+		audio.SetActive(true);
 		hud.SetActive(true);
 		recommendation.SetActive(true);
 	}

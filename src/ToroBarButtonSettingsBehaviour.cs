@@ -27,11 +27,6 @@ public class ToroBarButtonSettingsBehaviour : MonoBehaviour
         initialPosition = table.transform.localPosition;
     }
 
-    public void Toggle()
-    {
-        SetDeployment((ToroBarSettingsDeployment.deployed == state) ? ToroBarSettingsDeployment.undeployed : ToroBarSettingsDeployment.deployed);
-    }
-
     public void SetDeployment(ToroBarSettingsDeployment value, bool force = false)
     {
         lock (this)

@@ -1,10 +1,9 @@
 /// <summary>
-/// Whether the toolbar is out. The capitalized names are the same values under the spelling some
+/// Whether the toolbar is out. The capitalized DEPLOYED is the same value under the spelling some
 /// callers use.
 /// </summary>
 public enum ToroBarDeployment {
 	undeployed,
 	deployed,
-	UNDEPLOYED = undeployed,
 	DEPLOYED = deployed
 }

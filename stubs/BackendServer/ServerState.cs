@@ -478,7 +478,58 @@ namespace BackendStandIn
 		public byte[] GetFile(string name)
 		{
 			byte[] data;
-			return files.TryGetValue(name, out data) ? data : null;
+			if (files.TryGetValue(name, out data))
+				return data;
+			// An image the catalogue names as "files/<name>" is drawn here: a square of one colour taken from its name.
+			if (!CatalogueNames("files/" + name, catalogue))
+				return null;
+			int colour = 0;
+			foreach (char c in name)
+				colour = colour * 31 + c;
+			return Png.Square(16, colour);
+		}
+
+		static bool CatalogueNames(string url, object value)
+		{
+			IDictionary map = value as IDictionary;
+			if (map != null)
+			{
+				foreach (object item in map.Values)
+					if (url.Equals(item) || CatalogueNames(url, item))
+						return true;
+				return false;
+			}
+			IList list = value as IList;
+			if (list != null)
+				foreach (object item in list)
+					if (CatalogueNames(url, item))
+						return true;
+			return false;
+		}
+
+		// The catalogue's urls relative to this server ("files/...") are answered on its own address.
+		static object WithAbsoluteUrls(object value, string baseUrl)
+		{
+			Dictionary<string, object> map = value as Dictionary<string, object>;
+			if (map != null)
+			{
+				var copy = new Dictionary<string, object>();
+				foreach (KeyValuePair<string, object> entry in map)
+				{
+					string text = entry.Value as string;
+					copy[entry.Key] = entry.Key == "url" && text != null && text.StartsWith("files/") ? baseUrl + "/" + text : WithAbsoluteUrls(entry.Value, baseUrl);
+				}
+				return copy;
+			}
+			IList list = value as IList;
+			if (list != null && !(value is string))
+			{
+				var copy = new List<object>();
+				foreach (object item in list)
+					copy.Add(WithAbsoluteUrls(item, baseUrl));
+				return copy;
+			}
+			return value;
 		}
 
 		public object Handle(string action, Dictionary<string, string> p, string baseUrl)
@@ -520,7 +571,7 @@ namespace BackendStandIn
 				var ids = new List<object>();
 				foreach (var obj in catalogue)
 					ids.Add(obj["id"]);
-				r["objects"] = catalogue;
+				r["objects"] = WithAbsoluteUrls(catalogue, baseUrl);
 				r["ids"] = ids;
 				return r;
 			}
@@ -531,7 +582,7 @@ namespace BackendStandIn
 				{
 					var obj = ObjectByKey(key.Trim());
 					if (obj != null)
-						list.Add(obj);
+						list.Add(WithAbsoluteUrls(obj, baseUrl));
 				}
 				r["objects"] = list;
 				return r;
@@ -541,7 +592,7 @@ namespace BackendStandIn
 				var obj = ObjectByKey(Param(p, "objectId"));
 				if (obj == null)
 					throw new ActionFailure(4, "UnknownObject", "Unknown object");
-				r["object"] = obj;
+				r["object"] = WithAbsoluteUrls(obj, baseUrl);
 				return r;
 			}
 			case "GetGameInfo":
@@ -755,7 +806,7 @@ namespace BackendStandIn
 				foreach (Transaction t in transactions)
 					if (t.Id == Param(p, "transactionId"))
 						throw new ActionFailure(7, "TransactionRepeated", "Transaction already registered");
-				transactions.Add(new Transaction() { Id = Param(p, "transactionId"), UserId = user.Id, Amount = IntParam(p, "amount"), Status = 1, Notified = true });
+				transactions.Add(new Transaction() { Id = Param(p, "transactionId"), UserId = user.Id, Amount = IntParam(p, "amount"), Status = 1, Notified = false });
 				r["credits"] = AddAmount(user.Id, CREDITS, IntParam(p, "amount"), false);
 				return r;
 			case "ConsultTransactions":
@@ -810,6 +861,19 @@ namespace BackendStandIn
 				return r;
 			case "InteractionUpdate":
 				return InteractionUpdate(p);
+			case "FriendshipRemove":
+			{
+				// Ends the friendship both ways and tells the friend with a removed friendship
+				// interaction whose user1 is the one who removed it
+				user = UserParam(p, "userId");
+				User friend = UserParam(p, "friendId");
+				user.Friends.Remove(friend.Id);
+				friend.Friends.Remove(user.Id);
+				Interaction removal = NewInteraction("friendship", "friendship", user, friend.Id, friend.UserName);
+				removal.State = "removed";
+				NotifyInteraction(friend.Id, removal);
+				return InteractionData(removal);
+			}
 			case "RecommendMail":
 			{
 				user = UserParam(p, "userId");

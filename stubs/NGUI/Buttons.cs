@@ -3,23 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Base of UIButton: the colours a button takes while hovered or pressed.
-/// </summary>
-public class UIButtonColor : MonoBehaviour
-{
-	public GameObject tweenTarget;
-	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
-	public Color pressed = new Color(0.5f, 0.5f, 0.5f, 1f);
-}
-
-/// <summary>
 /// A button that can be disabled. A disabled button gets no clicks: its collider, when it has one,
 /// is switched off.
 /// </summary>
-public class UIButton : UIButtonColor
+public class UIButton : MonoBehaviour
 {
-	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-
 	bool mEnabled = true;
 
 	public bool isEnabled

@@ -8,13 +8,6 @@ using UnityEngine;
 /// </summary>
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -79,9 +72,7 @@ public class UIGrid : MonoBehaviour
 			Transform t = list[i];
 			float depth = t.localPosition.z;
 
-			t.localPosition = (arrangement == Arrangement.Horizontal) ?
-				new Vector3(startX + cellWidth * x, startY - cellHeight * y, depth) :
-				new Vector3(startX + cellWidth * y, startY - cellHeight * x, depth);
+			t.localPosition = new Vector3(startX + cellWidth * x, startY - cellHeight * y, depth);
 
 			if (++x >= maxPerLine && maxPerLine > 0)
 			{
@@ -93,7 +84,7 @@ public class UIGrid : MonoBehaviour
 }
 
 /// <summary>
-/// Grid whose first cell starts margin away from the grid's origin, along the arrangement.
+/// Grid whose first cell starts margin away from the grid's origin, along the row.
 /// </summary>
 public class UIGridPositioned : UIGrid
 {
@@ -107,8 +98,7 @@ public class UIGridPositioned : UIGrid
 			return;
 		}
 
-		if (arrangement == Arrangement.Horizontal) PlaceChildren(margin, 0f);
-		else PlaceChildren(0f, -margin);
+		PlaceChildren(margin, 0f);
 	}
 }
 
@@ -121,14 +111,7 @@ public class UITable : MonoBehaviour
 {
 	public delegate void OnReposition ();
 
-	public enum Direction
-	{
-		Down,
-		Up,
-	}
-
 	public int columns = 0;
-	public Direction direction = Direction.Down;
 	public Vector2 padding;
 	public bool sorted = false;
 	public bool hideInactive = true;
@@ -228,8 +211,7 @@ public class UITable : MonoBehaviour
 				Vector3 pos = t.localPosition;
 				pos.x = xOffset + padding.x - mins[i].x;
 
-				if (direction == Direction.Down) pos.y = -yOffset - padding.y - maxs[i].y;
-				else pos.y = yOffset + padding.y - mins[i].y;
+				pos.y = -yOffset - padding.y - maxs[i].y;
 
 				t.localPosition = pos;
 				xOffset += colWidth[x] + padding.x * 2f;
@@ -306,18 +288,10 @@ public class UIGameObjectStrech : MonoBehaviour
 /// </summary>
 public class UIDraggablePanel : MonoBehaviour
 {
-	public enum DragEffect
-	{
-		None,
-		Momentum,
-		MomentumAndSpring,
-	}
-
 	public delegate void OnDragFinished ();
 	public delegate void OnDragFinishedWithSensitivity (Vector3 move);
 
 	public bool restrictWithinPanel = true;
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 	public Vector3 scale = new Vector3(0f, 1f, 0f);
 	public OnDragFinished onDragFinished;
 	public OnDragFinishedWithSensitivity onDragFinishedWithSensitivity;
@@ -462,7 +436,7 @@ public class UIDraggablePanel : MonoBehaviour
 		{
 			mPressed = false;
 
-			if (restrictWithinPanel && dragEffect == DragEffect.MomentumAndSpring)
+			if (restrictWithinPanel)
 				RestrictWithinBounds(false);
 
 			if (onDragFinished != null) onDragFinished();

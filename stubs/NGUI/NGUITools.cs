@@ -37,8 +37,6 @@ static public class NGUITools
 
 	static public AudioSource PlaySound (AudioClip clip) { return PlaySound(clip, 1f, 1f); }
 
-	static public AudioSource PlaySound (AudioClip clip, float volume) { return PlaySound(clip, volume, 1f); }
-
 	/// <summary>
 	/// Plays the clip once on the audio source of the main camera (or of a sound object made for it)
 	/// and returns that source; null when there is no clip or the volume is too low to hear.

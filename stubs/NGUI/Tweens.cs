@@ -10,27 +10,19 @@ public abstract class UITweener : MonoBehaviour
 	public enum Method
 	{
 		Linear,
-		EaseIn,
-		EaseOut,
 		EaseInOut,
-		BounceIn,
-		BounceOut,
 	}
 
 	public enum Style
 	{
 		Once,
-		Loop,
-		PingPong,
 	}
 
 	public delegate void OnFinished (UITweener tween);
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public float delay = 0f;
 	public float duration = 1f;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;

@@ -85,10 +85,6 @@ public class UISprite : UIWidget
 {
 	public enum FillDirection
 	{
-		Horizontal,
-		Vertical,
-		Radial90,
-		Radial180,
 		Radial360,
 	}
 
@@ -97,7 +93,6 @@ public class UISprite : UIWidget
 	[SerializeField] string mSpriteName;
 	[SerializeField] FillDirection mFillDirection = FillDirection.Radial360;
 	[SerializeField] float mFillAmount = 1.0f;
-	[SerializeField] bool mInvert = false;
 
 	public string spriteName
 	{
@@ -118,12 +113,6 @@ public class UISprite : UIWidget
 	{
 		get { return mFillAmount; }
 		set { mFillAmount = Mathf.Min(1f, Mathf.Max(0f, value)); }
-	}
-
-	public bool invert
-	{
-		get { return mInvert; }
-		set { mInvert = value; }
 	}
 
 	/// <summary>
@@ -173,16 +162,6 @@ public class UITexture : UIWidget
 /// </summary>
 public class UIPanel : MonoBehaviour
 {
-	public enum Clipping
-	{
-		None,
-		HardClip,
-		AlphaClip,
-		SoftClip,
-	}
-
-	public Clipping clipping = Clipping.None;
-
 	[SerializeField] Vector4 mClipRange;
 	[SerializeField] float mAlpha = 1f;
 
@@ -342,14 +321,6 @@ public class UILocalize : MonoBehaviour
 		if (mStarted) Localize();
 	}
 
-	/// <summary>
-	/// Sent by the localization when the language changes.
-	/// </summary>
-	void OnLocalize ()
-	{
-		Localize();
-	}
-
 	public void Localize ()
 	{
 		UILabel lbl = GetComponent<UILabel>();
@@ -393,20 +364,6 @@ static public class UISpriteUtil
 /// </summary>
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side
-	{
-		BottomLeft,
-		Left,
-		TopLeft,
-		Top,
-		TopRight,
-		Right,
-		BottomRight,
-		Bottom,
-		Center,
-	}
-
-	public Side side = Side.Center;
 	public Vector2 relativeOffset;
 }
 
@@ -415,8 +372,6 @@ public class UIAnchor : MonoBehaviour
 /// </summary>
 public class UIAnchorRelativeOffsetInPixels : MonoBehaviour
 {
-	public Vector2 relativeOffset;
-	public Vector2 pixelOffset;
 }
 
 /// <summary>

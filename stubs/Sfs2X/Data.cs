@@ -5,14 +5,10 @@ namespace Sfs2X.Entities.Data
 {
 	public interface ISFSObject
 	{
-		bool ContainsKey(string key);
-		string[] GetKeys();
-		int Size();
 	}
 
 	public interface ISFSArray
 	{
-		int Size();
 	}
 
 	public class SFSObject : ISFSObject
@@ -22,18 +18,6 @@ namespace Sfs2X.Entities.Data
 		public bool ContainsKey(string key)
 		{
 			return data.ContainsKey(key);
-		}
-
-		public string[] GetKeys()
-		{
-			string[] keys = new string[data.Count];
-			data.Keys.CopyTo(keys, 0);
-			return keys;
-		}
-
-		public int Size()
-		{
-			return data.Count;
 		}
 
 		private object GetValue(string key)
@@ -49,11 +33,6 @@ namespace Sfs2X.Entities.Data
 		}
 
 		public void PutInt(string key, int val)
-		{
-			data[key] = val;
-		}
-
-		public void PutLong(string key, long val)
 		{
 			data[key] = val;
 		}
@@ -74,11 +53,6 @@ namespace Sfs2X.Entities.Data
 		}
 
 		public void PutUtfStringArray(string key, string[] val)
-		{
-			data[key] = val;
-		}
-
-		public void PutSFSArray(string key, ISFSArray val)
 		{
 			data[key] = val;
 		}
@@ -137,16 +111,6 @@ namespace Sfs2X.Entities.Data
 	public class SFSArray : ISFSArray
 	{
 		private List<object> data = new List<object>();
-
-		public int Size()
-		{
-			return data.Count;
-		}
-
-		public void AddIntArray(int[] val)
-		{
-			data.Add(val);
-		}
 
 		public int[] GetIntArray(int index)
 		{

@@ -15,9 +15,7 @@ namespace Sfs2X.Entities
 
 	public interface Room
 	{
-		int Id { get; }
 		string Name { get; }
-		string GroupId { get; }
 		bool IsGame { get; }
 		int MaxUsers { get; }
 		int UserCount { get; }

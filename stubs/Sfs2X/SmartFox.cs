@@ -68,11 +68,6 @@ namespace Sfs2X
 			listeners[eventType] = current + listener;
 		}
 
-		public void RemoveAllEventListeners()
-		{
-			listeners.Clear();
-		}
-
 		/// Nothing listens on the network: any host and port reach the process's zone; only a missing host fails.
 		public void Connect(string host, int port)
 		{

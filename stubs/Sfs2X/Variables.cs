@@ -4,7 +4,6 @@ namespace Sfs2X.Entities.Variables
 	public interface UserVariable
 	{
 		string Name { get; }
-		object Value { get; }
 		bool IsNull();
 		int GetIntValue();
 		string GetStringValue();
@@ -28,11 +27,6 @@ namespace Sfs2X.Entities.Variables
 		public string Name
 		{
 			get { return name; }
-		}
-
-		public object Value
-		{
-			get { return val; }
 		}
 
 		public bool IsNull()

@@ -6,12 +6,10 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
 		OSXWebPlayer = 3,
 		WindowsWebPlayer = 5,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
@@ -35,11 +33,6 @@ namespace UnityEngine
 			get { return false; }
 		}
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
 		public static RuntimePlatform platform
 		{
 			get
@@ -55,11 +48,6 @@ namespace UnityEngine
 		public static string loadedLevelName
 		{
 			get { return m_LoadedLevelName; }
-		}
-
-		public static int loadedLevel
-		{
-			get { return levelNames.IndexOf(m_LoadedLevelName); }
 		}
 
 		public static bool isLoadingLevel

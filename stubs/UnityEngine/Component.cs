@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Component and Behaviour, forwarding to their GameObject.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -36,12 +35,6 @@ namespace UnityEngine
 			get { return m_GameObject.m_Transform; }
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return m_GameObject.CompareTag(tag);
@@ -64,17 +57,7 @@ namespace UnityEngine
 			get { return GetComponent<Collider>(); }
 		}
 
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
 		public Component GetComponent(Type type)
-		{
-			return m_GameObject.GetComponent(type);
-		}
-
-		public Component GetComponent(string type)
 		{
 			return m_GameObject.GetComponent(type);
 		}
@@ -89,19 +72,9 @@ namespace UnityEngine
 			return m_GameObject.GetComponents<T>();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return m_GameObject.GetComponents(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return m_GameObject.GetComponentInChildren<T>();
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return m_GameObject.GetComponentInChildren(type);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -114,11 +87,6 @@ namespace UnityEngine
 			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			return m_GameObject.GetComponentInParent<T>();
-		}
-
 		public void SendMessage(string methodName)
 		{
 			m_GameObject.SendMessage(methodName);
@@ -127,51 +95,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			m_GameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			m_GameObject.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_GameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			m_GameObject.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			m_GameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			m_GameObject.SendMessageUpwards(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			m_GameObject.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			m_GameObject.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			m_GameObject.BroadcastMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			m_GameObject.BroadcastMessage(methodName, parameter, options);
 		}
 	}
 
@@ -196,11 +119,6 @@ namespace UnityEngine
 						EngineScene.Disable(mb);
 				}
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return m_Enabled && !ReferenceEquals(m_GameObject, null) && m_GameObject.activeInHierarchy; }
 		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
 		Warning = 2,
 		Log = 3,
 		Exception = 4
@@ -26,19 +25,9 @@ namespace UnityEngine
 			Write(message, string.Empty, LogType.Log);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write(message, string.Empty, LogType.Warning);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
 		}
 
 		public static void LogError(object message)
@@ -46,19 +35,9 @@ namespace UnityEngine
 			Write(message, Environment.StackTrace, LogType.Error);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write(exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? string.Empty, LogType.Exception);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
 		}
 
 		static void Write(object message, string stackTrace, LogType type)

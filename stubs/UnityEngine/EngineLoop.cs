@@ -657,16 +657,6 @@ namespace UnityEngine
 					inv.cancelled = true;
 			}
 		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string methodName)
-		{
-			foreach (Invocation inv in invocations)
-			{
-				if (!inv.cancelled && ReferenceEquals(inv.target, target) && (methodName == null || inv.methodName == methodName))
-					return true;
-			}
-			return false;
-		}
 	}
 
 	// Unity messages found by name on the object's class hierarchy, private or public, with 0 or 1

@@ -23,12 +23,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		internal GameObject(string name, bool active)
 		{
 			m_Name = name;
@@ -100,15 +94,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-			{
-				RequireComponent req = (RequireComponent)attr;
-				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (t != null && ReferenceEquals(GetComponent(t), null))
-						AddComponent(t);
-				}
-			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			if (activeInHierarchy)
@@ -146,16 +131,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-			{
-				if (c.GetType().Name == type)
-					return c;
-			}
-			return null;
-		}
-
 		public T GetComponent<T>()
 		{
 			foreach (Component c in m_Components)
@@ -177,28 +152,10 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> result = new List<Component>();
-			foreach (Component c in m_Components)
-			{
-				if (type.IsInstanceOfType(c))
-					result.Add(c);
-			}
-			return result.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> result = new List<Component>();
-			CollectInChildren(type, false, result);
-			return result.Count > 0 ? result[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -229,20 +186,6 @@ namespace UnityEngine
 				child.m_GameObject.CollectInChildren(type, includeInactive, result);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-			{
-				if (t.m_GameObject.activeInHierarchy)
-				{
-					T c = t.m_GameObject.GetComponent<T>();
-					if (c != null)
-						return c;
-				}
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -253,60 +196,11 @@ namespace UnityEngine
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = EngineMessages.SendToObject(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-			{
-				if (EngineMessages.SendToObject(t.m_GameObject, methodName, value))
-					received = true;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = Broadcast(methodName, parameter, true);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		bool Broadcast(string methodName, object parameter, bool top)
@@ -325,11 +219,6 @@ namespace UnityEngine
 		public static GameObject Find(string name)
 		{
 			return EngineScene.Find(name);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

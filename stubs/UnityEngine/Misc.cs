@@ -17,7 +17,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool ignoreListenerVolume;
 		bool playing;
 		float playStart;
@@ -44,10 +43,6 @@ namespace UnityEngine
 			playing = false;
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
 		}
@@ -62,8 +57,6 @@ namespace UnityEngine
 			get { return m_Volume; }
 			set { m_Volume = value; }
 		}
-
-		public static bool pause;
 	}
 
 	public class Camera : Behaviour
@@ -88,7 +81,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 	}
 
 	public class BoxCollider : Collider
@@ -113,32 +105,18 @@ namespace UnityEngine
 		bool playing;
 		float playStart;
 
-		public bool isPlaying
-		{
-			get { return playing && clip != null && Time.time - playStart < clip.length; }
-		}
-
 		public bool Play()
 		{
 			playing = true;
 			playStart = Time.time;
 			return clip != null;
 		}
-
-		public void Stop()
-		{
-			playing = false;
-		}
 	}
 
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32
+		Escape = 27
 	}
 
 	// No keyboard: a key is down only when a program or a test presses it with PressKey, for the
@@ -158,18 +136,10 @@ namespace UnityEngine
 		{
 			return key == pressedKey && Time.frameCount == pressedFrame;
 		}
-
-		public static bool GetKey(KeyCode key)
-		{
-			return GetKeyDown(key);
-		}
 	}
 
 	public enum DeviceType
 	{
-		Unknown = 0,
-		Handheld = 1,
-		Console = 2,
 		Desktop = 3
 	}
 
@@ -230,7 +200,6 @@ namespace UnityEngine
 	{
 		readonly string m_Ip;
 		volatile bool m_IsDone;
-		int m_Time = -1;
 
 		public Ping(string address)
 		{
@@ -241,9 +210,7 @@ namespace UnityEngine
 				{
 					using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
 					{
-						System.Net.NetworkInformation.PingReply reply = ping.Send(address, 2000);
-						if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
-							m_Time = (int)reply.RoundtripTime;
+						ping.Send(address, 2000);
 					}
 				}
 				catch (Exception)
@@ -262,11 +229,6 @@ namespace UnityEngine
 		{
 			get { return m_IsDone; }
 		}
-
-		public int time
-		{
-			get { return m_Time; }
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -274,47 +236,8 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		internal Type m_Type0;
-		internal Type m_Type1;
-		internal Type m_Type2;
-
-		public RequireComponent(Type requiredComponent)
-		{
-			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
 	}
 }

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): MonoBehaviour with coroutines and Invoke, and the yield instructions; run by EngineLoop.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -16,78 +14,9 @@ namespace UnityEngine
 			return EngineScene.StartCoroutine(this, routine, null);
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = EngineMessages.Call(this, methodName, value, value != null) as IEnumerator;
-			if (routine == null)
-				return null;
-			return EngineScene.StartCoroutine(this, routine, methodName);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			EngineScene.StopCoroutines(this, methodName, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			EngineScene.StopCoroutines(this, null, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.m_Done = true;
-		}
-
-		public void StopAllCoroutines()
-		{
-			EngineScene.StopCoroutines(this, null, null);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			EngineScene.AddInvoke(this, methodName, time, 0f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineScene.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			EngineScene.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			EngineScene.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return EngineScene.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineScene.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the base Object, with Unity's "destroyed objects equal null" rule, Destroy, Instantiate and FindObjectOfType.
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -40,11 +38,6 @@ namespace UnityEngine
 			return !m_Destroyed;
 		}
 
-		public int GetInstanceID()
-		{
-			return m_InstanceId;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -78,11 +71,6 @@ namespace UnityEngine
 			return !(x == y);
 		}
 
-		public static implicit operator bool(Object exists)
-		{
-			return !ReferenceEquals(exists, null) && exists.IsAlive();
-		}
-
 		public static void Destroy(Object obj)
 		{
 			Destroy(obj, 0f);
@@ -107,11 +95,6 @@ namespace UnityEngine
 			Destroy(obj, 0f);
 		}
 
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -125,11 +108,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			return EngineScene.Clone(original, null, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return EngineScene.Clone(original, position, rotation);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -151,15 +129,6 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			return EngineScene.FindObjects(type, false);
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			Object[] found = FindObjectsOfType(typeof(T));
-			T[] result = new T[found.Length];
-			for (int i = 0; i < found.Length; i++)
-				result[i] = (T)found[i];
-			return result;
 		}
 	}
 

@@ -106,11 +106,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static int GetInt(string key, int defaultValue)
 		{
 			lock (sync)
@@ -118,11 +113,6 @@ namespace UnityEngine
 				int value;
 				return Current().ints.TryGetValue(key, out value) ? value : defaultValue;
 			}
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
 		}
 
 		public static float GetFloat(string key, float defaultValue)
@@ -145,15 +135,6 @@ namespace UnityEngine
 			{
 				string value;
 				return Current().strings.TryGetValue(key, out value) ? value : defaultValue;
-			}
-		}
-
-		public static bool HasKey(string key)
-		{
-			lock (sync)
-			{
-				Store s = Current();
-				return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
 			}
 		}
 

@@ -46,36 +46,6 @@ namespace UnityEngine
 			m_Pixels[y * m_Width + x] = color;
 		}
 
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] result = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++)
-					result[j * blockWidth + i] = GetPixel(x + i, y + j);
-			}
-			return result;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-			{
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-			}
-		}
-
 		public void Apply()
 		{
 		}

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Time, real time counted from EngineLoop.Reset and advanced once per frame.
-using System;
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -31,11 +30,6 @@ namespace UnityEngine
 		{
 			get { return m_TimeScale; }
 			set { m_TimeScale = value; }
-		}
-
-		public static float realtimeSinceStartup
-		{
-			get { return (float)sinceStartup.Elapsed.TotalSeconds; }
 		}
 
 		internal static double RealSeconds()

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Transform hierarchy (parent, children, Find by path) with local/world position, rotation and scale as plain state.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -21,11 +20,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
 		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -79,16 +73,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return m_Children[index];
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; !ReferenceEquals(t, null); t = t.m_Parent)
-			{
-				if (ReferenceEquals(t, parent))
-					return true;
-			}
-			return false;
 		}
 
 		public Transform Find(string name)
@@ -167,12 +151,6 @@ namespace UnityEngine
 			set { m_LocalRotation = ReferenceEquals(m_Parent, null) ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return ReferenceEquals(m_Parent, null) ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
@@ -200,16 +178,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			return worldToLocalMatrix.MultiplyPoint3x4(position);
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 	}
 }

@@ -28,10 +28,6 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, byte[] postData) : this(url, postData, null)
-		{
-		}
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
@@ -91,19 +87,9 @@ namespace UnityEngine
 			m_IsDone = true;
 		}
 
-		public string url
-		{
-			get { return m_Url; }
-		}
-
 		public bool isDone
 		{
 			get { return m_IsDone; }
-		}
-
-		public float progress
-		{
-			get { return m_IsDone ? 1f : 0f; }
 		}
 
 		public string error
@@ -124,11 +110,6 @@ namespace UnityEngine
 				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 			}
-		}
-
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
 		}
 
 		// A blank texture: of the image's size when the body is a PNG, else Unity's 8x8 "no image".
@@ -193,21 +174,6 @@ namespace UnityEngine
 			fieldData.Add(Encoding.UTF8.GetBytes(value ?? string.Empty));
 			fileNames.Add(null);
 			types.Add("text/plain; charset=\"utf-8\"");
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddBinaryData(fieldName, contents, null, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-		{
-			AddBinaryData(fieldName, contents, fileName, null);
 		}
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)

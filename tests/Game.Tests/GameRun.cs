@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -36,11 +37,26 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Fresh engine and prefs, then the program's first scene.</summary>
+		/// <summary>
+		/// Fresh engine and prefs, then the program's first scene. The game's static events are
+		/// emptied too, as a new process would have them: the objects of the previous test that
+		/// subscribed to them are gone.
+		/// </summary>
 		public static void Start()
 		{
 			int port = BackendPort;
 			EngineLoop.Reset();
+			foreach (Type type in typeof(Account).Assembly.GetTypes())
+			{
+				// the stand-ins' own hooks (engine, SmartFox) are the tests', not the game's
+				if (type.ContainsGenericParameters || (type.Namespace != null && (type.Namespace.StartsWith("UnityEngine") || type.Namespace.StartsWith("Sfs2X"))))
+					continue;
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+						field.SetValue(null, null);
+				}
+			}
 			PlayerPrefs.DeleteAll();
 			ConfigAsset.Instance.Items.Find(i => i.Id == "BackendPort").Value = port.ToString();
 			Program.LoadFirstScene();

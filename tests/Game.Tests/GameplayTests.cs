@@ -30,7 +30,7 @@ namespace Game.Tests
 			try
 			{
 				string room = JoinQuickRoom("quickplayer");
-				GameObject playing = BuildQuickScene();
+				GameObject playing = BuildGameplayScene(false);
 				ResponsesManager responses = playing.GetComponent<ResponsesManager>();
 				TrivialQuickRoundController quick = playing.GetComponent<TrivialQuickRoundController>();
 
@@ -74,13 +74,108 @@ namespace Game.Tests
 			}
 		}
 
+		// J12: in a classic room the player rolls (the question comes back through the room),
+		// two right answers each finish the turn (turn finishturn) and unlock the clue, the clue
+		// hides a wrong answer and is reported to the backend (NotifyObjectUse3), a wrong answer
+		// passes the turn (turn turnpass), the server's endRound reaches FinalRound's results and
+		// rewards, and leaving the game goes back to the lobby.
+		[Fact]
+		public void ClassicTurnWithClueEndsInTheRewardsAndLeavesToTheLobby()
+		{
+			List<KeyValuePair<string, ISFSObject>> calls = new List<KeyValuePair<string, ISFSObject>>();
+			Action<string, string, ISFSObject, string> watch = delegate(string user, string cmd, ISFSObject p, string room) {
+				calls.Add(new KeyValuePair<string, ISFSObject>(cmd, p));
+			};
+			RoomExtension.onRequest += watch;
+			try
+			{
+				string room = JoinRoom("classicplayer", "Mesa clasica de ", "TrivialClassicOnline", 4, "Skin2_TriviaFun");
+				int clues = 0;
+				BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(50), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, 3, ObjectAction3.add, (bool ok, BackendResponse r) => { clues = (int)r.Response["total"]; });
+				GameRun.Until(() => clues == 3, 10f, "clues bought");
+				Account.instance.SetUserObjectAmount(50, clues);
+				GameObject playing = BuildGameplayScene(true);
+				ResponsesManager responses = playing.GetComponent<ResponsesManager>();
+				ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
+
+				SFSObject init = new SFSObject();
+				init.PutInt("user_turn", 0);
+				init.PutInt("maxPlayers", 2);
+				RoomExtension.Send("init", init, room);
+				SFSObject participants = new SFSObject();
+				participants.PutIntArray("turns", new int[] { 0, 1 });
+				participants.PutUtfStringArray("nicks", new string[] { "classicplayer", "rival" });
+				participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty });
+				RoomExtension.Send("participants", participants, room);
+				GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll");
+				EngineLoop.RunFrames(2);
+
+				for (int i = 0; i < 3; i++)
+				{
+					Question before = responses.GetActualQuestion();
+					playing.SendMessage("TiraDado");
+					GameRun.Until(() => responses.GetActualQuestion() != before, 5f, "rolled question back from the room");
+					Assert.Equal(1, responses.GetActualQuestion().GetBitLevel());
+					if (i < 2)
+					{
+						Answer(playing, responses.GetActualQuestion().GetCorrectPos());
+						Assert.Equal(responses.GetActualQuestion().GetCorrectPos(), ((SFSObject)calls.FindLast(c => c.Key == "turn").Value).GetInt("finishturn"));
+						Assert.Equal(ClassicTrivial.status.dicing, classic.state);
+					}
+				}
+				playing.SendMessage("Clue");
+				int correct = responses.GetActualQuestion().GetCorrectPos();
+				int hidden = 0;
+				for (int slot = 1; slot <= 4; slot++)
+				{
+					if (GameObject.Find("response" + slot) == null)
+						hidden = slot;
+				}
+				Assert.NotEqual(0, hidden);
+				Assert.NotEqual(correct, hidden);
+				GameRun.Until(() => Account.instance.GetUserObjectAmount(50) == 2, 10f, "clue use reported");
+				int wrong = 1;
+				while (wrong == correct || wrong == hidden)
+					wrong++;
+				Answer(playing, wrong);
+				Assert.True(((SFSObject)calls.FindLast(c => c.Key == "turn").Value).ContainsKey("turnpass"));
+				Assert.Equal(ClassicTrivial.status.waitingTurn, classic.state);
+
+				SFSObject end = new SFSObject();
+				end.PutUtfStringArray("nicks", new string[] { "classicplayer", "rival" });
+				end.PutIntArray("rights", new int[] { 2, 1 });
+				end.PutIntArray("fails", new int[] { 1, 2 });
+				end.PutIntArray("statues", new int[] { 0, 0 });
+				RoomExtension.Send("endRound", end, room);
+				GameRun.Until(() => GameObject.Find("labelFigure1") != null, 5f, "classic results shown");
+				Assert.Equal("1 - classicplayer", GameObject.Find("labelPlayer1").GetComponent<UILabel>().text);
+				Assert.Equal("2", GameObject.Find("labelSuceed1").GetComponent<UILabel>().text);
+				// 5 for each easy right answer, 150 for first place in an easy classic room.
+				PointReward reward = GameObject.Find("SFSTrivialManager").GetComponent<PointReward>();
+				Assert.Equal(160, reward.GetXP());
+				// The endgame rewards add the speed bonus of the right answers (1 each under 5 s).
+				GameRun.Until(() => Account.instance.GetUserObjectAmount("experience_TriviaFun", 0) == 160 + reward.GetBonusA(), 10f, "endgame XP dealt");
+				GameRun.Until(() => GameObject.Find("MenuEndGameClassic/ForegroundPanel/Rewards").transform.childCount > 0, 5f, "rewards shown");
+
+				AccountTests.BuildMessagePopup();
+				new GameObject("HUDGameplay").AddComponent<HUDGameplayBehaviour>().GoBack();
+				MessagePopupBehaviour.instance.Cancel();
+				SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
+				GameRun.Until(() => sfs.State == SFS.SFSState.JOINED && sfs.room.Name == sfs.lobbyName, 10f, "back in the lobby");
+			}
+			finally
+			{
+				RoomExtension.onRequest -= watch;
+			}
+		}
+
 		// [12] Decode changed the stored question in place: the same question sent again by the
 		// server was permuted twice and showed the wrong answer in the right slot.
 		[Fact]
 		public void SameQuestionFromTheServerTwiceKeepsTheRightAnswer()
 		{
 			string room = JoinQuickRoom("decodeplayer");
-			GameObject playing = BuildQuickScene();
+			GameObject playing = BuildGameplayScene(false);
 			Dictionary<string, object> texts = ResponseTexts();
 			SFSObject set = new SFSObject();
 			set.PutUtfString("question", "{\"name\":\"q_geo_easy_1\",\"answers\":\"1|0|2|3\",\"valid_response\":\"2\",\"category\":\"questioncategory_geography_TriviaFun\",\"level\":\"" + EASY + "\"}");
@@ -109,8 +204,8 @@ namespace Game.Tests
 			try
 			{
 				JoinQuickRoom("ticketplayer");
-				BuildQuickScene();
-				GameObject waiting = BuildWaitingScreen();
+				BuildGameplayScene(false);
+				GameObject waiting = BuildWaitingScreen(GameObject.Find("GUIRoot"));
 				GameObject menu = BuildBuyTicketsMenu();
 				waiting.SetActive(false);
 				MenuBuyingController buying = menu.GetComponent<MenuBuyingController>();
@@ -172,18 +267,26 @@ namespace Game.Tests
 		/// <summary>A guest logged in to SmartFox creates a quick room as QuickRoundPopup.Create does.</summary>
 		static string JoinQuickRoom(string userName)
 		{
+			return JoinRoom(userName, "Mesa rapida de ", "TrivialQuickRoundOnline", 16, null);
+		}
+
+		/// <summary>A guest creates a game room of the mode (a classic one also names its skin); MaxUsers is 2 x players.</summary>
+		static string JoinRoom(string userName, string prefix, string mode, int maxUsers, string skin)
+		{
 			GameRun.StartAsGuest(userName);
 			SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
 			GameRun.Until(() => sfs.State == SFS.SFSState.JOINED, 15f, "SmartFox lobby");
-			string name = "Mesa rapida de " + userName;
+			string name = prefix + userName;
 			Dictionary<string, object> vars = new Dictionary<string, object>();
 			vars.Add("level", EASY);
-			vars.Add("tipo_trivial", "TrivialQuickRoundOnline");
+			vars.Add("tipo_trivial", mode);
+			if (skin != null)
+				vars.Add("skin", skin);
 			vars.Add("owner", Account.instance.userid);
 			vars.Add("isActive", true);
 			vars.Add("guid", string.Empty);
 			vars.Add("disconnectedPlayers", string.Empty);
-			sfs.maxPlayers = 16;
+			sfs.maxPlayers = maxUsers;
 			bool joined = false;
 			sfs.CreateGame(name, vars, ok => { joined = ok; });
 			GameRun.Until(() => joined && sfs.room.Name == name, 10f, "quick room joined");
@@ -191,10 +294,11 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The quick-round part of the gameplay scene, under GUIRoot; it is switched on at once so
-		/// the manager wakes first and the others find it, as in the scene.
+		/// The gameplay scene under GUIRoot (the quick-round part, plus the classic panels, dice,
+		/// skin, waiting screen and end screen when classic); it is switched on at once so the
+		/// manager wakes first and the others find it, as in the scene.
 		/// </summary>
-		static GameObject BuildQuickScene()
+		static GameObject BuildGameplayScene(bool classicMode)
 		{
 			GameObject guiRoot = GameObject.Find("GUIRoot");
 			guiRoot.SetActive(false);
@@ -259,16 +363,113 @@ namespace Game.Tests
 			FinalRound final = endQuick.AddComponent<FinalRound>();
 			final.gameplayController = playing;
 			final.endSound = new SoundConfig();
+			if (classicMode)
+				BuildClassicParts(guiRoot, playing, endClassic);
 
 			guiRoot.SetActive(true);
 			EngineLoop.RunFrames(2);
 			return playing;
 		}
 
-		/// <summary>The waiting screen under GUIRoot, with what WaitingScreenController finds on Awake.</summary>
-		static GameObject BuildWaitingScreen()
+		/// <summary>
+		/// What ClassicTrivial, SkinLoader and SFSController find in a classic scene: the four player
+		/// panels, the dice popup, spy and rainbow popups, the skin and its prefab, the end-game
+		/// animations and the classic results screen, the music holder and ad root the first scene
+		/// lacks; the prefabs the code loads (figures, rainbow tiles, skin, reward row) are registered.
+		/// </summary>
+		static void BuildClassicParts(GameObject guiRoot, GameObject playing, GameObject endClassic)
 		{
-			GameObject guiRoot = GameObject.Find("GUIRoot");
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			GameObject picture = Child(prefabs, "SpriteOrTexture");
+			Child(picture, "sprite").AddComponent<UISprite>();
+			Child(picture, "texture").AddComponent<UITexture>().gameObject.AddComponent<Texture2DCached>();
+			picture.AddComponent<SpriteOrTexture>();
+			Resources.RegisterPrefab("SpriteOrTexture", picture);
+			GameObject rainbow = Child(prefabs, "RainwbowCategory");
+			Child(rainbow, "spriteCat").AddComponent<UISprite>();
+			Child(rainbow, "textureCat").AddComponent<UITexture>().gameObject.AddComponent<Texture2DCached>();
+			Child(rainbow, "labelCat").AddComponent<UILabel>();
+			Child(rainbow, "backgroundCat").AddComponent<UISprite>();
+			rainbow.AddComponent<SerializableDictionary>();
+			rainbow.AddComponent<UIButtonMessage>();
+			rainbow.AddComponent<RainbowCategory>();
+			Resources.RegisterPrefab("RainwbowCategory", rainbow);
+			Resources.RegisterPrefab("GamePlay/Skin2", Child(prefabs, "Skin2"));
+			GameObject row = Child(prefabs, "Reward");
+			Child(row, "Amount").AddComponent<UILabel>();
+			Child(row, "Text").AddComponent<UILabel>();
+			Child(row, "Icon").AddComponent<UISprite>();
+			row.AddComponent<RewardBehaviour>();
+			Resources.RegisterPrefab("Reward", row);
+			GameObject ads = new GameObject("MenuRootAd");
+			ads.SetActive(false);
+			Child(ads, "Interstitial").AddComponent<AdInterstitial>();
+			ads.AddComponent<MenuRootAdBehaviour>();
+			ads.SetActive(true);
+
+			Child(guiRoot, "SkinLoader").AddComponent<SkinLoader>();
+			Child(guiRoot, "Skin2").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair>();
+			Child(playing, "backgroundTexture");
+			string[] clocks = { "clockTurn", "clockTurnTwo", "clockTurnThree", "clockTurnFour" };
+			for (int i = 1; i <= 4; i++)
+			{
+				GameObject panel = Child(playing, "panelPlayer" + i);
+				Child(panel, "labelBonus" + i).AddComponent<UILabel>();
+				Child(panel, clocks[i - 1] + "/textClock").AddComponent<UILabel>();
+				Child(panel, clocks[i - 1] + "/SpriteTimer").AddComponent<UISprite>();
+				Child(panel, "figures").AddComponent<UITablePositioned>();
+				Child(panel, "lastAction" + i + "/lastActionLabel").AddComponent<UILabel>();
+				Child(panel, "Avatar/AvatarImg" + i).AddComponent<UITexture>().gameObject.AddComponent<Texture2DCached>();
+				Child(panel, "Avatar/AvatarFlag").AddComponent<Texture2DCached>();
+				Child(panel, "Avatar/AvatarLevel").AddComponent<UILabel>();
+				Child(panel, "nicknameLabel" + i).AddComponent<UILabel>();
+				Child(panel, "backGroundClassicTexture").AddComponent<UITexture>();
+				Child(panel, "borderColorPanel").AddComponent<UITexture>();
+			}
+			Child(playing, "panelPlayer1/quickMode");
+			Child(playing, "messageInGame/messageText").AddComponent<UILabel>();
+			Child(playing, "clockRound/textClock").AddComponent<UILabel>();
+			Child(guiRoot, "PopUpSpy");
+			Child(guiRoot, "PopUpRainbow");
+			GameObject dice = Child(guiRoot, "PopUpDicingScreen");
+			dice.AddComponent<popupDicingBehaviour>();
+			Child(dice, "SubTitle").AddComponent<UILabel>();
+			GameObject dado = Child(dice, "dado");
+			Child(dado, "Background");
+			dado.AddComponent<BoxCollider>();
+			dado.AddComponent<UIButton>();
+			dado.AddComponent<SlotAnimation>();
+
+			ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
+			classic.popupDice = dice;
+			classic.gameEndScreen = endClassic;
+			classic.gameoverAnim = Child(playing, "gameoverAnim");
+			classic.gameoverAnim.AddComponent<Animation>().clip = new AnimationClip { length = 0.1f };
+			classic.gameoverAnim.SetActive(false);
+			classic.winnerAnim = Child(playing, "winnerAnim");
+			classic.winnerAnim.SetActive(false);
+			classic.endingSound = new SoundConfig();
+
+			for (int i = 1; i <= 4; i++)
+			{
+				Child(endClassic, "labelsFail/labelFail" + i).AddComponent<UILabel>();
+				Child(endClassic, "labelsNames/labelPlayer" + i).AddComponent<UILabel>();
+				Child(endClassic, "labelsSuceed/labelSuceed" + i).AddComponent<UILabel>();
+				Child(endClassic, "labelsFigures/labelFigure" + i).AddComponent<UILabel>();
+			}
+			foreach (string label in new string[] { "labelTimeRemain", "labelTextTimeRemain" })
+				Child(endClassic, "labelsOthers/" + label).AddComponent<UILabel>();
+			Child(endClassic, "ForegroundPanel/Rewards").AddComponent<UITablePositioned>();
+			FinalRound final = endClassic.AddComponent<FinalRound>();
+			final.gameplayController = playing;
+			final.endSound = new SoundConfig();
+			BuildWaitingScreen(guiRoot);
+		}
+
+		/// <summary>The waiting screen under GUIRoot, with what WaitingScreenController finds on Awake.</summary>
+		static GameObject BuildWaitingScreen(GameObject guiRoot)
+		{
 			Child(guiRoot, "PopUpDicingScreen");
 			GameObject waiting = Child(guiRoot, "MenuWaitingScreen");
 			waiting.SetActive(false);

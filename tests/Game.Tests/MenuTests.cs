@@ -56,7 +56,6 @@ namespace Game.Tests
 			BuildPopupSingletons();
 			Child("GUIRoot", "MenuPrelogin");
 			GameObject createAccount = Child("GUIRoot", "MenuCreateAccount");
-			new GameObject("AudioManager").AddComponent<AudioManager>();
 			GameObject music = new GameObject("Music");
 			music.AddComponent<UICheckbox>();
 			music.AddComponent<MusicCheckBox>();
@@ -110,9 +109,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AvatarShopBuyUploadsTheCombinedImageAndSavesTheAvatarConfig()
+		public void AvatarShopWearingAndBuyingAComplementChargesItsPriceAndSavesTheAvatarConfig()
 		{
-			GameRun.StartAsGuest();
+			int userId = GameRun.StartAsGuest();
 			BuildPopupSingletons();
 			GameObject shop = BuildShopAvatarMenu();
 			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
@@ -120,12 +119,47 @@ namespace Game.Tests
 			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
 			EngineLoop.Step();
 			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
+			int credits = Account.instance.Credits;
+
+			// The hair tab lists hair_long (133, 60 coins) once its images have loaded; a click wears it.
+			bool ready = false;
+			shop.GetComponent<shopAvatarBehaviour>().RegisterOnReady((object sender, System.EventArgs e) => { ready = true; });
+			shop.SendMessage("pelo");
+			Transform grid = shop.transform.Find("Grid/Root/ClippingPanel/Grid");
+			Transform hair = null;
+			GameRun.Until(() =>
+			{
+				if (!ready)
+					return false;
+				foreach (Transform item in grid)
+					if (item.name.EndsWith("_ItemId_133") && item.Find("Checkbox/texture").GetComponent<UITexture>().mainTexture != null)
+						hair = item;
+				return hair != null;
+			}, 10f, "hair_long shown");
+			Assert.Equal("60≠", hair.Find("Checkbox/Precio").GetComponent<UILabel>().text);
+			hair.Find("Checkbox").SendMessage("OnClick");
+			Assert.Equal("60", shop.transform.Find("PrecioTotal/Total").GetComponent<UILabel>().text);
 
 			shop.SendMessage("comprar");
 			GameRun.Until(() => !string.IsNullOrEmpty(Account.instance.AvatarConfig), 10f, "avatar config saved");
-			Assert.StartsWith("130:", Account.instance.AvatarConfig);
+			Assert.Equal(credits - 60, Account.instance.Credits);
+			Assert.True(Account.instance.HasObject(133));
+			Assert.Contains("133:", Account.instance.AvatarConfig);
+			Assert.Contains("130:", Account.instance.AvatarConfig);
 			Assert.Contains("/files/", Account.instance.AvatarURL);
 			Assert.Contains("avatar_guest_", Account.instance.AvatarURL);
+			int backendCredits = -1;
+			GameRun.Until(() =>
+			{
+				BackendMethods3.GetEntityObjects(userId, (bool ok, BackendResponse response, List<BackendEntityObject> objects) =>
+				{
+					foreach (BackendEntityObject o in objects)
+						if (o.ProgId == "credits")
+							backendCredits = o.Amount;
+				});
+				EngineLoop.RunFrames(20);
+				return backendCredits == credits - 60;
+			}, 10f, "price taken on the backend");
 		}
 
 		// ---- rest (J23)
@@ -154,7 +188,6 @@ namespace Game.Tests
 		{
 			int userId = GameRun.StartAsGuest();
 			BuildPopupSingletons();
-			new GameObject("AudioManager").AddComponent<AudioManager>();
 			GameObject book = BuildCollectionsBook();
 			GameObject page = book.transform.Find("Collection/01_Page").gameObject;
 			GameRun.Until(() => page.transform.childCount == 2, 5f, "sticker items");

@@ -18,9 +18,12 @@ namespace Game.Tests
 		public void PointsCrossingALevelBringTheLevelUpRewards()
 		{
 			GameRun.StartAsGuest();
-			BuildRewards();
+			BuildMessagePopup();
+			GameObject popup = BuildRewards();
 			EngineLoop.RunFrames(3);
 			int credits = Account.instance.Credits;
+			List<string> levelUps = new List<string>();
+			Account.instance.AddObjectListener("key_listener_level", (string progId, int before, int after) => { levelUps.Add(before + ">" + after); });
 			// A player who has reached level 1 (a new account holds no lastlevel object yet).
 			Account.instance.SetUserObjectAmount("lastlevel_TriviaFun", 1);
 
@@ -32,37 +35,60 @@ namespace Game.Tests
 			GameRun.Until(() => rewards != null, 10f, "endgame rewards");
 			Account.instance.DealWithRewards(rewards);
 
+			Assert.Equal(new List<string> { "1>2" }, levelUps);
 			Assert.Equal(2, Account.instance.GetUserObjectAmount("lastlevel_TriviaFun", 0));
-			// The level-up reward of the catalogue: 20 coins.
-			GameRun.Until(() => Account.instance.Credits == credits + 20, 10f, "level-up rewards");
+			// The level-up reward of the catalogue: 20 coins, shown in the popup for level 2.
+			GameRun.Until(() => Account.instance.Credits == credits + 20 && RewardsBehaviour.instance.IsShown, 10f, "level-up rewards");
+			Assert.True(popup.transform.Find("Popup/LevelUp").gameObject.activeSelf);
+			Assert.Equal("2", popup.transform.Find("Popup/LevelUp/Level/LevelLabel").GetComponent<MultiLabel>().text);
+			UILabel amount = popup.transform.Find("Popup/Rewards/Grid/00_credits/Amount").GetComponent<UILabel>();
+			GameRun.Until(() => amount.text == "+20", 2f, "reward row shown");
+			// The level reached is reported to the backend, and a guest is asked to join.
+			GameRun.Until(() => BackendAmount("lastlevel_TriviaFun") == 2, 10f, "lastlevel reported");
+			Assert.True(MessagePopupBehaviour.instance.IsShown);
 		}
 
 		[Fact]
 		public void VipGrantBringsTheVipRewards()
 		{
 			GameRun.StartAsGuest();
-			BuildRewards();
+			GameObject popup = BuildRewards();
 			EngineLoop.RunFrames(3);
 			int credits = Account.instance.Credits;
 
 			GrantVip();
 
-			// The VIP reward of the catalogue: 100 coins.
-			GameRun.Until(() => Account.instance.Credits == credits + 100, 10f, "VIP rewards");
+			// The VIP reward of the catalogue: 100 coins, shown in the VIP popup.
+			GameRun.Until(() => Account.instance.Credits == credits + 100 && RewardsBehaviour.instance.IsShown, 10f, "VIP rewards");
+			Assert.True(popup.transform.Find("Popup/Vip").gameObject.activeSelf);
+			Assert.False(popup.transform.Find("Popup/LevelUp").gameObject.activeSelf);
+			UILabel amount = popup.transform.Find("Popup/Rewards/Grid/00_credits/Amount").GetComponent<UILabel>();
+			GameRun.Until(() => amount.text == "+100", 2f, "reward row shown");
 		}
 
 		// ---- J9 coins ----
 
 		[Fact]
-		public void CoinsShopUnpaidPurchaseCreditsNothing()
+		public void CoinsShopListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
 		{
 			StartAsUser("bruno", "bruno123");
+			BuildMessagePopup();
 			int credits = Account.instance.Credits;
 			int unfinished = BackendAmount("unfinished_gw_transactions");
 			GameObject shop = BuildCoinsShop();
 			GameObject.Find("GUIRoot/ShopMenu").SendMessage("OpenCoinsShop");
 			GameRun.Until(() => shop.activeSelf, 5f, "coins shop shown");
-			EngineLoop.RunFrames(5);
+
+			// One option per product of the store, the first one chosen, the one on sale marked.
+			Transform grid = shop.transform.Find("FrontPanel/OptionsGrid");
+			GameRun.Until(() => grid.childCount == 3, 5f, "store products listed");
+			Assert.Equal("1,000 ≠", grid.GetChild(0).Find("LabelToros").GetComponent<UILabel>().text);
+			Assert.Equal("15,000 ≠", grid.GetChild(2).Find("LabelToros").GetComponent<UILabel>().text);
+			Assert.Equal("4.99 €", grid.GetChild(1).Find("LabelEuros").GetComponent<UILabel>().text);
+			Assert.True(grid.GetChild(0).GetComponent<UICheckbox>().isChecked);
+			Assert.False(grid.GetChild(1).Find("PromoLabel").gameObject.activeSelf);
+			Assert.True(grid.GetChild(2).Find("PromoLabel").gameObject.activeSelf);
+			Assert.Equal(1000, shop.GetComponent<CoinsShopBehaviour>().amount);
 
 			shop.SendMessage("Buy");
 
@@ -82,33 +108,44 @@ namespace Game.Tests
 		public void TransactionCheckerCreditsOnlyWhatTheBackendReportsPaid()
 		{
 			StartAsUser("bruno", "bruno123");
+			BuildMessagePopup();
 			int credits = Account.instance.Credits;
+			int backendCredits = BackendAmount("credits");
 
 			// A transaction the backend never got stays unpaid: nothing is credited.
 			TransactionChecker.Instance.AddTransaction("never-paid");
 			EngineLoop.Run(2.5f);
 			Assert.Equal(credits, Account.instance.Credits);
 
-			// A paid purchase, registered on the backend by the game's own call.
-			PaymentWaySkuItem sku = null;
-			PaymentWay.Instance.GetSkus(null, (List<PaymentWaySkuItem> skus) => { sku = skus[0]; });
-			GameRun.Until(() => sku != null, 5f, "skus");
+			// A paid purchase of the second product, through the shop.
+			GameObject shop = BuildCoinsShop();
+			GameObject.Find("GUIRoot/ShopMenu").SendMessage("OpenCoinsShop");
+			Transform grid = shop.transform.Find("FrontPanel/OptionsGrid");
+			GameRun.Until(() => grid.childCount == 3, 5f, "store products listed");
+			grid.GetChild(1).GetComponent<UICheckbox>().isChecked = true;
+			Assert.Equal(6000, shop.GetComponent<CoinsShopBehaviour>().amount);
 			PaymentWay.SetNextPurchasePaid(true);
-			PaymentWayTransaction paid = null;
-			PaymentWay.Instance.Buy(sku, null, (PaymentWayTransaction transaction) => { paid = transaction; });
-			GameRun.Until(() => paid != null, 5f, "purchase");
-			Assert.True(paid.Success);
-			bool registered = false;
-			BackendMethods.RegisterTransactionCompleted(Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, paid.Id, (int)sku.Amount, sku.Price,
-				string.Empty, string.Empty, sku.Currency, (bool ok, BackendResponse response) => { registered = ok; });
-			GameRun.Until(() => registered, 5f, "transaction registered");
+			shop.SendMessage("Buy");
 
-			TransactionChecker.Instance.AddTransaction(paid.Id);
-			GameRun.Until(() => Account.instance.Credits == credits + (int)sku.Amount, 10f, "paid transaction credited");
-			// Checked again as already paid (status 1): not credited twice.
-			TransactionChecker.Instance.AddTransaction(paid.Id, 1);
+			// Registered on the backend and credited; the checker then finds it already paid (status 1),
+			// shows the success popup and does not credit it twice.
+			GameRun.Until(() => Account.instance.Credits == credits + 6000, 10f, "paid purchase credited");
+			Assert.Equal(backendCredits + 6000, BackendAmount("credits"));
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShown
+				&& MessagePopupBehaviour.instance.MessageId == CyteTec.Localization.Localization.Localize("buy_toros_ok"), 10f, "checker's success popup");
 			EngineLoop.Run(2.5f);
-			Assert.Equal(credits + (int)sku.Amount, Account.instance.Credits);
+			Assert.Equal(credits + 6000, Account.instance.Credits);
+			// Accepting the popup tells the backend the purchase was notified: it is not reported again.
+			MessagePopupBehaviour.instance.Accept();
+			bool notified = false;
+			GameRun.Until(() =>
+			{
+				BackendMethods.ConsultTransactions(Account.instance.useridInt, (bool ok, BackendResponse response) => {
+					notified = ((List<object>)response.Response["transactions"]).Count == 0;
+				});
+				EngineLoop.RunFrames(20);
+				return notified;
+			}, 10f, "transaction notified");
 		}
 
 		// ---- J10 power-up packs ----
@@ -277,8 +314,18 @@ namespace Game.Tests
 			return go;
 		}
 
-		static void BuildRewards()
+		/// <summary>The rewards popup under PopupsRoot, and the reward row prefab the scene's assets hold.</summary>
+		static GameObject BuildRewards()
 		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject row = Child(prefabs, "Reward");
+			Child(row, "Amount").AddComponent<UILabel>();
+			Child(row, "Text").AddComponent<UILabel>();
+			Child(row, "Icon").AddComponent<UISprite>();
+			row.AddComponent<RewardBehaviour>();
+			Resources.RegisterPrefab("Reward", row);
+
 			GameObject rewards = Under("PopupsRoot", "Rewards");
 			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
 			Child(rewards, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
@@ -286,6 +333,7 @@ namespace Game.Tests
 			Child(rewards, "Popup").SetActive(false);
 			rewards.AddComponent<RewardsBehaviour>();
 			rewards.SetActive(true);
+			return rewards;
 		}
 
 		static void BuildMessagePopup()
@@ -300,6 +348,8 @@ namespace Game.Tests
 			Child(root, "Popup/FrontPanel/Quit Button");
 			Child(root, "Popup/FrontPanel/UnlockedIconBackground");
 			Child(root, "Popup/BackPanel/Popup Background");
+			// The spinner component the popup holds, which Hide expects.
+			Child(root, "Popup").AddComponent<WaitingPopupPopupBehaviour>();
 			Child(root, "Popup").SetActive(false);
 			MessagePopupBehaviour popup = root.AddComponent<MessagePopupBehaviour>();
 			MessagePopup crying = new MessagePopup();
@@ -309,8 +359,18 @@ namespace Game.Tests
 			root.SetActive(true);
 		}
 
+		/// <summary>The coins shop under GUIRoot, the menu that opens it, and the option prefab the scene's assets hold.</summary>
 		static GameObject BuildCoinsShop()
 		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject option = Child(prefabs, "CoinsItem");
+			option.AddComponent<UICheckbox>();
+			Child(option, "LabelEuros").AddComponent<UILabel>();
+			Child(option, "LabelToros").AddComponent<UILabel>();
+			Child(option, "PromoLabel");
+			Resources.RegisterPrefab("ShopCoins/CoinsItem", option);
+
 			GameObject shop = Under("GUIRoot", "ShopCoinsMenu");
 			Child(shop, "FrontPanel/OptionsGrid").AddComponent<UIGrid>();
 			shop.AddComponent<CoinsShopBehaviour>();

@@ -299,6 +299,8 @@ namespace Game.Tests
 
 		// J21: a new player recommends the game to ana's mail, ana accepts the friendship, and her
 		// friends' achievements list the player with the achievement earned on the first login.
+		// Then ana removes the friend from the profile popup, and the player's next session deals
+		// the removal and lists no friends.
 		[Fact]
 		public void FriendsAndTheirAchievementsLoad()
 		{
@@ -319,16 +321,53 @@ namespace Game.Tests
 			GameObject screen = BuildAchievements();
 			screen.SendMessage("FriendsAchivements");
 			Transform friends = screen.transform.Find("FriendsRoot/FriendsClippingPanel/Grid");
-			Transform row = null;
-			GameRun.Until(() => {
-				foreach (FriendRootBehaviour f in friends.GetComponentsInChildren<FriendRootBehaviour>())
-					if (f.transform.Find("Friend/Nick/Label").GetComponent<UILabel>().text == nick)
-						row = f.transform;
-				return row != null;
-			}, 15f, "the friend's row");
+			GameRun.Until(() => FriendRow(friends, nick) != null, 15f, "the friend's row");
+			Transform row = FriendRow(friends, nick);
 			Assert.False(screen.transform.Find("FriendsRoot/No Friends").gameObject.activeSelf);
 			Transform earned = row.Find("Friend Achivements/Achivements Clipping Panel/Achivements Grid");
 			Assert.Equal(Localization.Localize("achievement_firstgame"), earned.GetChild(0).Find("Title/Label").GetComponent<UILabel>().text);
+
+			int anaId = Account.instance.useridInt;
+			GameObject profile = GameObject.Find("PopupsRoot").transform.Find("FriendProfile").gameObject;
+			row.gameObject.SendMessage("ShowFriendProfile");
+			GameRun.Until(() => profile.activeSelf, 15f, "the friend's profile");
+			profile.SendMessage("RemoveFriend");
+			GameRun.Until(() => FriendRow(friends, nick) == null, 15f, "the friend's row gone");
+			// and gone from the list the backend keeps
+			bool reloaded = false;
+			Account.instance.GetFriends((ids, ok) => { reloaded = ok; });
+			GameRun.Until(() => reloaded, 15f, "friends reloaded");
+			Assert.False(Account.instance.IsFriend(palId));
+			Assert.Equal(1, RemovalsPending(palId));
+
+			ResumeAs(palId);
+			GameRun.Until(() => RemovalsPending(palId) == 0, 15f, "the removal dealt");
+			screen = BuildAchievements();
+			GameObject noFriends = screen.transform.Find("FriendsRoot/No Friends").gameObject;
+			// hidden until the friend list answers
+			noFriends.SetActive(false);
+			screen.SendMessage("FriendsAchivements");
+			GameRun.Until(() => noFriends.activeSelf, 15f, "no friends");
+			Assert.False(Account.instance.IsFriend(anaId));
+		}
+
+		static Transform FriendRow(Transform friends, string nick)
+		{
+			foreach (FriendRootBehaviour f in friends.GetComponentsInChildren<FriendRootBehaviour>())
+				if (f.transform.Find("Friend/Nick/Label").GetComponent<UILabel>().text == nick)
+					return f.transform;
+			return null;
+		}
+
+		/// <summary>The removed-friendship notifications the user has not been dealt yet.</summary>
+		static int RemovalsPending(int userId)
+		{
+			int pending = -1;
+			BackendMethods.NotificationsGet(userId, Config.instance.COMMUNITY, 0, "", (ok, r, notifications) => {
+				pending = notifications.FindAll(n => n.Config.Contains("\"removed\"")).Count;
+			});
+			GameRun.Until(() => pending != -1, 15f, "notifications");
+			return pending;
 		}
 
 		/// <summary>The achievements screen with its two tabs, the friend profile popup, and the row prefabs.</summary>
@@ -383,6 +422,31 @@ namespace Game.Tests
 
 		static int StartAs(string userName, string password)
 		{
+			StartLoginScene();
+			bool answered = false;
+			BackendMethods.DoLoginInn(userName, password, (bool result, BackendResponse response) => {
+				Assert.True(result);
+				Account.instance.userid = ((int)response.Response["userId"]).ToString();
+				StartGameManagerBehaviour.instance.LoginSuccessful();
+				answered = true;
+			});
+			GameRun.Until(() => answered, 15f, "login of " + userName);
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+			return Account.instance.useridInt;
+		}
+
+		/// <summary>A later session of a player the game has kept, as a guest's is.</summary>
+		static void ResumeAs(int userId)
+		{
+			StartLoginScene();
+			Account.instance.userid = userId.ToString();
+			StartGameManagerBehaviour.instance.LoginSuccessful();
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+		}
+
+		/// <summary>Logged out, with the popups and bars a login reaches.</summary>
+		static void StartLoginScene()
+		{
 			GameRun.StartLoggedOut();
 			BuildMessagePopup();
 			GameObject rewards = new GameObject("RewardsPopup");
@@ -397,16 +461,6 @@ namespace Game.Tests
 			toroBar.AddComponent<ToroBarBehaviour>();
 			// the scene holds the word list on the perpetuous object
 			PerpetuousObjectBehaviour.Instance.gameObject.AddComponent<BlackListBehaviour>();
-			bool answered = false;
-			BackendMethods.DoLoginInn(userName, password, (bool result, BackendResponse response) => {
-				Assert.True(result);
-				Account.instance.userid = ((int)response.Response["userId"]).ToString();
-				StartGameManagerBehaviour.instance.LoginSuccessful();
-				answered = true;
-			});
-			GameRun.Until(() => answered, 15f, "login of " + userName);
-			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
-			return Account.instance.useridInt;
 		}
 
 		/// <summary>The members of the team as the backend holds them, or null once it is gone.</summary>
