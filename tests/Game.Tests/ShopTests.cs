@@ -235,20 +235,35 @@ namespace Game.Tests
 			GameObject machine = BuildSlotMachine();
 			Transform reels = machine.transform.Find("ClippingSlots/Slots");
 
-			// Reels stopped on items 2, 5, 2: two match, the second prize of slot_machine's config.
-			int[] stops = new int[] { 2, 5, 2 };
-			for (int i = 0; i < stops.Length; i++)
-			{
-				Slot reel = reels.GetChild(i).GetComponent<Slot>();
-				reel.transform.localPosition = new Vector3(0, stops[i] * reel.SlotItemsHeight, 0);
-			}
-			machine.GetComponent<SlotMachineBehaviour>().onFinishSlot(reels.GetChild(2).GetComponent<Slot>(), EventArgs.Empty);
+			// Opened as on the first login of the day; the play button's handler spins the reels,
+			// which stop one after another on their own.
+			MenuControllerBehaviour.instance.ShowPopupByName("PopupSlotMachine");
+			Assert.True(machine.activeSelf);
+			machine.SendMessage("init");
+			Collider button = machine.transform.Find("Buttons/PlayButton").GetComponent<Collider>();
+			Assert.False(button.enabled);
+			GameObject win = machine.transform.Find("Win").gameObject;
+			GameRun.Until(() => win.activeSelf, 30f, "reels stopped and award shown");
+			Assert.True(button.enabled);
 
+			// The largest number of reels on the same item picks the prize of slot_machine's config.
+			Dictionary<int, int> same = new Dictionary<int, int>();
+			int matching = 0;
+			for (int i = 0; i < reels.childCount; i++)
+			{
+				int item = reels.GetChild(i).GetComponent<Slot>().GetItemSelected();
+				same[item] = same.ContainsKey(item) ? same[item] + 1 : 1;
+				matching = Math.Max(matching, same[item]);
+			}
 			string[] prizes = GameInfo.instance.GetValue("slot_machine", "config", null).ToString().Split(',');
-			int prize = int.Parse(prizes[1]);
+			int prize = int.Parse(prizes[matching - 1]);
 			Assert.Equal("+" + prize, machine.transform.Find("Win/RewardSlotAnimation/TextNum").GetComponent<UILabel>().text);
-			Assert.Equal(credits + prize, Account.instance.Credits);
+			GameRun.Until(() => Account.instance.Credits == credits + prize, 10f, "prize credited");
 			Assert.Equal(credits + prize, BackendAmount("credits"));
+
+			// The same button then closes the machine.
+			machine.SendMessage("init");
+			Assert.False(machine.activeSelf);
 		}
 
 		// ---- helpers ----
@@ -449,14 +464,25 @@ namespace Game.Tests
 			return menu;
 		}
 
+		/// <summary>
+		/// The slot machine popup under PopupsRoot (closed), its reels as the scene sets them (the first
+		/// one rolls for a while, the others stop after the previous one; few items, so that reels often
+		/// match), and the blank art it loads.
+		/// </summary>
 		static GameObject BuildSlotMachine()
 		{
+			foreach (string art in new string[] { "SlotBackgroundVip", "avatar_slot_VIP", "SlotBackgroundNormal", "avatar_slot_normal" })
+				Resources.RegisterPrefab("Slotmachine/" + art, new Texture2D(4, 4));
 			GameObject machine = Under("PopupsRoot", "PopupSlotMachine");
 			for (int i = 0; i < 3; i++)
 			{
 				Slot reel = Child(machine, "ClippingSlots/Slots/Slot" + i).AddComponent<Slot>();
-				reel.SlotItemsCount = 8;
+				reel.SlotItemsCount = 3;
 				reel.SlotItemsHeight = 100;
+				reel.ConfigSpeed = 1000;
+				reel.ConfigRollingTime = (i == 0) ? 1f : 0f;
+				reel.RandomStoppingRange = 0.5f;
+				reel.ConfigStoppingTime = 0.5f;
 			}
 			Child(machine, "Win/RewardSlotAnimation/Text").AddComponent<UILabel>();
 			Child(machine, "Win/RewardSlotAnimation/TextNum").AddComponent<UILabel>();
@@ -473,8 +499,6 @@ namespace Game.Tests
 				Child(machine, "Buttons/VIPInfo/Awards/Award" + i).AddComponent<UILabel>();
 			}
 			machine.AddComponent<SlotMachineBehaviour>();
-			machine.SetActive(true);
-			EngineLoop.RunFrames(2);
 			return machine;
 		}
 	}
