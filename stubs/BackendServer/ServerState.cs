@@ -34,7 +34,7 @@ namespace BackendStandIn
 	internal class Team
 	{
 		public int Id;
-		public string Name, Description, Community;
+		public string Name, Description;
 		public List<string> Properties = new List<string>();
 		public int OwnerId;
 		public List<int> Members = new List<int>();
@@ -563,8 +563,6 @@ namespace BackendStandIn
 			// ---- catalogue ----
 			case "GetLocalInfo":
 				r["deviceId"] = "device" + (nextDevice++);
-				r["ip"] = "127.0.0.1";
-				r["country"] = "";
 				return r;
 			case "GetGameObjects":
 			{
@@ -919,7 +917,7 @@ namespace BackendStandIn
 				foreach (Team t in teams.Values)
 					if (string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))
 						throw new ActionFailure(5, "TeamNameTaken", "Team name already in use");
-				team = new Team() { Id = nextEntityId++, Name = name, Description = Param(p, "description", ""), Community = Param(p, "community", ""), OwnerId = user.Id };
+				team = new Team() { Id = nextEntityId++, Name = name, Description = Param(p, "description", ""), OwnerId = user.Id };
 				foreach (object o in (List<object>)Json.Decode(Param(p, "properties", "[]")))
 					team.Properties.Add(o as string);
 				team.Members.Add(user.Id);
@@ -1008,7 +1006,6 @@ namespace BackendStandIn
 					teams.Remove(team.Id);
 				else if (team.OwnerId == user.Id)
 					team.OwnerId = team.Members[0];
-				r["message"] = "Ok";
 				return r;
 			case "TeamDelete":
 				team = TeamParam(p);
@@ -1016,24 +1013,17 @@ namespace BackendStandIn
 				r["message"] = "Ok";
 				return r;
 			case "TeamUpdate":
+			{
+				// The client only hands the team to another member ("owner")
 				team = TeamParam(p);
-				switch (Param(p, "field", ""))
-				{
-				case "owner":
-					int owner = IntParam(p, "value", int.MinValue);
-					if (!team.Members.Contains(owner))
-						throw new ActionFailure(4, "NotMember", "Not a member of the team");
-					team.OwnerId = owner;
-					break;
-				case "name":
-					team.Name = Param(p, "value", "");
-					break;
-				case "description":
-					team.Description = Param(p, "value", "");
-					break;
-				}
-				r["message"] = "Ok";
+				if (Param(p, "field", "") != "owner")
+					throw new ActionFailure(4, "UnknownField", "Unknown team field");
+				int owner = IntParam(p, "value", int.MinValue);
+				if (!team.Members.Contains(owner))
+					throw new ActionFailure(4, "NotMember", "Not a member of the team");
+				team.OwnerId = owner;
 				return r;
+			}
 
 			// ---- rankings and competitions ----
 			case "GetRanking":
@@ -1161,10 +1151,8 @@ namespace BackendStandIn
 				r["userId"] = user.Id;
 				return r;
 			}
-			default:
-				r["status"] = 0;
-				return r;
 			}
+			throw new ActionFailure(4, "UnknownAction", "Unknown Facebook action");
 		}
 
 		Dictionary<string, object> InteractionUpdate(Dictionary<string, string> p)
