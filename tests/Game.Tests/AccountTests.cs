@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -173,24 +174,6 @@ namespace Game.Tests
 			});
 			GameRun.Until(() => answered, 10f, "GetEntityObjects");
 			return amount;
-		}
-
-		/// <summary>Finds or makes the objects along a path under a root.</summary>
-		internal static GameObject Child(GameObject root, string path)
-		{
-			GameObject current = root;
-			foreach (string name in path.Split('/'))
-			{
-				Transform found = current.transform.Find(name);
-				if (found == null)
-				{
-					GameObject made = new GameObject(name);
-					made.transform.parent = current.transform;
-					found = made.transform;
-				}
-				current = found.gameObject;
-			}
-			return current;
 		}
 
 		/// <summary>The scene's pre-login menu under GUIRoot: the gender check box and the play button's label.</summary>

@@ -62,6 +62,23 @@ namespace Game.Tests
 			Program.LoadFirstScene();
 		}
 
+		/// <summary>Finds or makes the objects along a slash path under root, as the scene holds them.</summary>
+		public static GameObject Child(GameObject root, string path)
+		{
+			Transform current = root.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = current.Find(name);
+				if (next == null)
+				{
+					next = new GameObject(name).transform;
+					next.parent = current;
+				}
+				current = next;
+			}
+			return current.gameObject;
+		}
+
 		/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
 		public static void Until(Func<bool> condition, float seconds = 15f, string what = "condition")
 		{

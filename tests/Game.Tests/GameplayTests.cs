@@ -4,6 +4,7 @@ using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -503,22 +504,5 @@ namespace Game.Tests
 			return menu;
 		}
 
-		/// <summary>Finds or makes the object at a slash path under parent.</summary>
-		static GameObject Child(GameObject parent, string path)
-		{
-			Transform current = parent.transform;
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = current.Find(name);
-				if (next == null)
-				{
-					GameObject go = new GameObject(name);
-					go.transform.parent = current;
-					next = go.transform;
-				}
-				current = next;
-			}
-			return current.gameObject;
-		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.valravo.CyteTec.Payment;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -303,22 +304,6 @@ namespace Game.Tests
 			});
 			GameRun.Until(() => amount != int.MinValue, 10f, "backend amount of " + progId);
 			return amount;
-		}
-
-		static GameObject Child(GameObject root, string path)
-		{
-			Transform current = root.transform;
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = current.Find(name);
-				if (next == null)
-				{
-					next = new GameObject(name).transform;
-					next.parent = current;
-				}
-				current = next;
-			}
-			return current.gameObject;
 		}
 
 		static GameObject Under(string root, string name)

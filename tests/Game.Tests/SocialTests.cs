@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CyteTec.Localization;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -501,22 +502,6 @@ namespace Game.Tests
 		{
 			if (MessagePopupBehaviour.instance.IsShowing)
 				MessagePopupBehaviour.instance.Hide(MessagePopupActions.None);
-		}
-
-		static GameObject Child(GameObject root, string path)
-		{
-			Transform current = root.transform;
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = current.Find(name);
-				if (next == null)
-				{
-					next = new GameObject(name).transform;
-					next.parent = current;
-				}
-				current = next;
-			}
-			return current.gameObject;
 		}
 
 		static GameObject Textured(GameObject root, string path)
