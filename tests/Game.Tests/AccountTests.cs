@@ -207,31 +207,5 @@ namespace Game.Tests
 			return login;
 		}
 
-		/// <summary>The scene's message popup under PopupsRoot, with the children it looks up and a "default" entry.</summary>
-		internal static MessagePopupBehaviour BuildMessagePopup()
-		{
-			GameObject host = new GameObject("MessagePopup");
-			host.SetActive(false);
-			host.transform.parent = GameObject.Find("PopupsRoot").transform;
-			GameObject popup = Child(host, "Popup");
-			popup.AddComponent<WaitingPopupPopupBehaviour>();
-			Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
-			Child(host, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
-			Child(host, "Popup/FrontPanel/Quit Button");
-			Child(host, "Popup/FrontPanel/UnlockedIconBackground");
-			Child(host, "Popup/BackPanel/Popup Background");
-			popup.SetActive(false);
-			MessagePopupBehaviour behaviour = host.AddComponent<MessagePopupBehaviour>();
-			MessagePopup entry = new MessagePopup();
-			entry.id = "default";
-			entry.sound = new SoundConfig();
-			behaviour.popups = new List<MessagePopup> { entry };
-			host.SetActive(true);
-			return behaviour;
-		}
 	}
 }

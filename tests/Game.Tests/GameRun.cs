@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -79,6 +80,32 @@ namespace Game.Tests
 			return current.gameObject;
 		}
 
+		/// <summary>The scene's message popup under PopupsRoot, with the children it looks up and a "default" entry.</summary>
+		public static MessagePopupBehaviour BuildMessagePopup()
+		{
+			GameObject host = new GameObject("MessagePopup");
+			host.SetActive(false);
+			host.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject popup = Child(host, "Popup");
+			popup.AddComponent<WaitingPopupPopupBehaviour>();
+			Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Child(host, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
+			Child(host, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
+			Child(host, "Popup/FrontPanel/Quit Button");
+			Child(host, "Popup/FrontPanel/UnlockedIconBackground");
+			Child(host, "Popup/BackPanel/Popup Background");
+			popup.SetActive(false);
+			MessagePopupBehaviour behaviour = host.AddComponent<MessagePopupBehaviour>();
+			MessagePopup entry = new MessagePopup();
+			entry.id = "default";
+			entry.sound = new SoundConfig();
+			behaviour.popups = new List<MessagePopup> { entry };
+			host.SetActive(true);
+			return behaviour;
+		}
 		/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
 		public static void Until(Func<bool> condition, float seconds = 15f, string what = "condition")
 		{

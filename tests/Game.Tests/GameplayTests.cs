@@ -158,7 +158,7 @@ namespace Game.Tests
 				GameRun.Until(() => Account.instance.GetUserObjectAmount("experience_TriviaFun", 0) == 160 + reward.GetBonusA(), 10f, "endgame XP dealt");
 				GameRun.Until(() => GameObject.Find("MenuEndGameClassic/ForegroundPanel/Rewards").transform.childCount > 0, 5f, "rewards shown");
 
-				AccountTests.BuildMessagePopup();
+				BuildMessagePopup();
 				new GameObject("HUDGameplay").AddComponent<HUDGameplayBehaviour>().GoBack();
 				MessagePopupBehaviour.instance.Cancel();
 				SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();

@@ -46,7 +46,7 @@ namespace Game.Tests
 		public void MessagePopupShowsItsLocalizedTextAndCallsBackOnceWithTheButton()
 		{
 			GameRun.Start();
-			MessagePopupBehaviour popup = BuildMessagePopup();
+			MessagePopupBehaviour popup = GameRun.BuildMessagePopup();
 			List<MessagePopupActions> pressed = new List<MessagePopupActions>();
 
 			MessagePopupBehaviour.instance.Show("default", "quit_game", (MessagePopupActions action) => { pressed.Add(action); }, "button_accept", "button_cancel");
@@ -96,32 +96,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>The popup host as the scene holds it, under PopupsRoot, with the "default" popup.</summary>
-		private static MessagePopupBehaviour BuildMessagePopup()
-		{
-			GameObject root = new GameObject("MessagePopup");
-			root.transform.parent = GameObject.Find("PopupsRoot").transform;
-			root.SetActive(false);
-			GameObject popup = Child(root, "Popup");
-			GameObject front = Child(popup, "FrontPanel");
-			Child(Child(front, "Action Button"), "Label").AddComponent<UILabel>();
-			Child(Child(front, "Cancel Button"), "Label").AddComponent<UILabel>();
-			Child(front, "Warning Label").AddComponent<UILabel>();
-			Child(front, "Stacktrace Label").AddComponent<UILabel>();
-			Child(front, "Icon").AddComponent<UITexture>();
-			Child(front, "UnlockedIcon").AddComponent<UISprite>();
-			Child(front, "Quit Button");
-			Child(front, "UnlockedIconBackground");
-			Child(Child(popup, "BackPanel"), "Popup Background").transform.localScale = new Vector3(400f, 300f, 1f);
-			popup.SetActive(false);
-			MessagePopupBehaviour behaviour = root.AddComponent<MessagePopupBehaviour>();
-			MessagePopup entry = new MessagePopup();
-			entry.id = "default";
-			entry.sound = new SoundConfig();
-			behaviour.popups = new List<MessagePopup> { entry };
-			root.SetActive(true);
-			return behaviour;
-		}
-
 		/// <summary>The public chat view as the chat root holds it, beside its "UsersComponent".</summary>
 		private static GameObject BuildPublicChat()
 		{

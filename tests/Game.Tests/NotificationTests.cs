@@ -21,7 +21,7 @@ namespace Game.Tests
 				Config.instance.CONCRETE_GAME_NAME, LanguageManager.instance.CurrentLanguage, delegate(bool ok, BackendResponse response) { sent = ok; });
 			GameRun.Until(() => sent, 10f, "recommendation sent");
 			StartGameManagerBehaviour.instance.Logout();
-			AccountTests.BuildMessagePopup();
+			GameRun.BuildMessagePopup();
 
 			bool logged = false;
 			BackendMethods.DoLoginInn("ana", "ana123", delegate(bool ok, BackendResponse response) {

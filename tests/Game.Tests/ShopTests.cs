@@ -336,29 +336,6 @@ namespace Game.Tests
 			return rewards;
 		}
 
-		static void BuildMessagePopup()
-		{
-			GameObject root = Under("PopupsRoot", "MessagePopup");
-			foreach (string button in new string[] { "Action Button", "Cancel Button" })
-				Child(root, "Popup/FrontPanel/" + button + "/Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
-			Child(root, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
-			Child(root, "Popup/FrontPanel/Quit Button");
-			Child(root, "Popup/FrontPanel/UnlockedIconBackground");
-			Child(root, "Popup/BackPanel/Popup Background");
-			// The spinner component the popup holds, which Hide expects.
-			Child(root, "Popup").AddComponent<WaitingPopupPopupBehaviour>();
-			Child(root, "Popup").SetActive(false);
-			MessagePopupBehaviour popup = root.AddComponent<MessagePopupBehaviour>();
-			MessagePopup crying = new MessagePopup();
-			crying.id = "default";
-			crying.sound = new SoundConfig();
-			popup.popups = new List<MessagePopup> { crying };
-			root.SetActive(true);
-		}
-
 		/// <summary>The coins shop under GUIRoot, the menu that opens it, and the option prefab the scene's assets hold.</summary>
 		static GameObject BuildCoinsShop()
 		{

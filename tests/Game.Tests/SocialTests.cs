@@ -512,28 +512,6 @@ namespace Game.Tests
 			return o;
 		}
 
-		static void BuildMessagePopup()
-		{
-			GameObject root = new GameObject("MessagePopup");
-			root.SetActive(false);
-			root.transform.parent = GameObject.Find("PopupsRoot").transform;
-			Child(root, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Child(root, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
-			Child(root, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
-			Child(root, "Popup/FrontPanel/Quit Button");
-			Child(root, "Popup/FrontPanel/UnlockedIconBackground");
-			Child(root, "Popup/BackPanel/Popup Background");
-			MessagePopupBehaviour popup = root.AddComponent<MessagePopupBehaviour>();
-			MessagePopup message = new MessagePopup();
-			message.id = "default";
-			message.sound = new SoundConfig();
-			popup.popups = new List<MessagePopup>() { message };
-			root.SetActive(true);
-		}
-
 		/// <summary>The competitions menu with its team list buttons, create popup and my-team content.</summary>
 		static GameObject BuildCompetitionsMenu()
 		{
