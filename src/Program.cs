@@ -130,7 +130,7 @@ public static class Program
 	/// <summary>
 	/// The object at a path below root, made (empty) where the path does not exist yet.
 	/// </summary>
-	static GameObject Child(GameObject root, string path)
+	public static GameObject Child(GameObject root, string path)
 	{
 		Transform current = root.transform;
 		foreach (string name in path.Split('/'))

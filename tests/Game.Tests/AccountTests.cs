@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
+using static Program;
 
 namespace Game.Tests
 {

@@ -63,40 +63,23 @@ namespace Game.Tests
 			Program.LoadFirstScene();
 		}
 
-		/// <summary>Finds or makes the objects along a slash path under root, as the scene holds them.</summary>
-		public static GameObject Child(GameObject root, string path)
-		{
-			Transform current = root.transform;
-			foreach (string name in path.Split('/'))
-			{
-				Transform next = current.Find(name);
-				if (next == null)
-				{
-					next = new GameObject(name).transform;
-					next.parent = current;
-				}
-				current = next;
-			}
-			return current.gameObject;
-		}
-
 		/// <summary>The scene's message popup under PopupsRoot, with the children it looks up and a "default" entry.</summary>
 		public static MessagePopupBehaviour BuildMessagePopup()
 		{
 			GameObject host = new GameObject("MessagePopup");
 			host.SetActive(false);
 			host.transform.parent = GameObject.Find("PopupsRoot").transform;
-			GameObject popup = Child(host, "Popup");
+			GameObject popup = Program.Child(host, "Popup");
 			popup.AddComponent<WaitingPopupPopupBehaviour>();
-			Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Child(host, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
-			Child(host, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
-			Child(host, "Popup/FrontPanel/Quit Button");
-			Child(host, "Popup/FrontPanel/UnlockedIconBackground");
-			Child(host, "Popup/BackPanel/Popup Background");
+			Program.Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
+			Program.Child(host, "Popup/FrontPanel/Cancel Button/Label").AddComponent<UILabel>();
+			Program.Child(host, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Program.Child(host, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Program.Child(host, "Popup/FrontPanel/Icon").AddComponent<UITexture>();
+			Program.Child(host, "Popup/FrontPanel/UnlockedIcon").AddComponent<UISprite>();
+			Program.Child(host, "Popup/FrontPanel/Quit Button");
+			Program.Child(host, "Popup/FrontPanel/UnlockedIconBackground");
+			Program.Child(host, "Popup/BackPanel/Popup Background");
 			popup.SetActive(false);
 			MessagePopupBehaviour behaviour = host.AddComponent<MessagePopupBehaviour>();
 			MessagePopup entry = new MessagePopup();

@@ -5,6 +5,7 @@ using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
+using static Program;
 
 namespace Game.Tests
 {

@@ -4,6 +4,7 @@ using com.valravo.CyteTec.Payment;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
+using static Program;
 
 namespace Game.Tests
 {

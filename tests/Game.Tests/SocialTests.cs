@@ -3,6 +3,7 @@ using CyteTec.Localization;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
+using static Program;
 
 namespace Game.Tests
 {
