@@ -10,7 +10,6 @@ public class BackendResponse
 
     public BackendResponse(Dictionary<string, object> raw, BackendError error)
     {
-        Raw = raw;
         Error = error;
         Dictionary<string, object> payload = null;
         if (raw != null && raw.ContainsKey(KEY_RESPONSE))
@@ -24,8 +23,6 @@ public class BackendResponse
     }
 
     public Dictionary<string, object> Response { get; private set; }
-
-    public Dictionary<string, object> Raw { get; private set; }
 
     public BackendError Error { get; private set; }
 }

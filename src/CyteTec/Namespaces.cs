@@ -4,4 +4,3 @@ namespace CyteTec.Data.Json { }
 namespace CyteTec.Log { }
 namespace CyteTec.Principal { }
 namespace CyteTec.Containers { }
-namespace com.valravo.threadHelp { }

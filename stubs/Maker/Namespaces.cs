@@ -4,6 +4,8 @@ namespace BackendEnumV3 { }
 
 namespace com.obrevo.bellxata { }
 
+namespace com.valravo.threadHelp { }
+
 namespace CyteTecGUI.Localization { }
 
 namespace CyteTecPlatform { }

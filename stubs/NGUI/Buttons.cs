@@ -33,77 +33,17 @@ public class UIButton : MonoBehaviour
 /// </summary>
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger
-	{
-		OnClick,
-		OnMouseOver,
-		OnMouseOut,
-		OnPress,
-		OnRelease,
-		OnDoubleClick,
-	}
-
 	public GameObject target;
 	public string objectPath;
 	public string functionName;
-	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren = false;
-
-	void OnHover (bool isOver)
-	{
-		if (enabled)
-		{
-			if (( isOver && trigger == Trigger.OnMouseOver) ||
-				(!isOver && trigger == Trigger.OnMouseOut)) Send();
-		}
-	}
-
-	void OnPress (bool isPressed)
-	{
-		if (enabled)
-		{
-			if (( isPressed && trigger == Trigger.OnPress) ||
-				(!isPressed && trigger == Trigger.OnRelease)) Send();
-		}
-	}
 
 	void OnClick ()
 	{
-		if (enabled && trigger == Trigger.OnClick) Send();
-	}
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
 
-	void OnDoubleClick ()
-	{
-		if (enabled && trigger == Trigger.OnDoubleClick) Send();
-	}
-
-	void Send ()
-	{
-		if (string.IsNullOrEmpty(functionName)) return;
-
-		GameObject receiver = null;
-		if (!string.IsNullOrEmpty(objectPath)) receiver = GameObject.Find(objectPath);
-		if (receiver == null) receiver = target;
-		if (receiver == null) receiver = gameObject;
-
-		if (includeChildren)
-		{
-			List<Transform> all = new List<Transform>();
-			Collect(receiver.transform, all);
-
-			for (int i = 0; i < all.Count; ++i)
-				all[i].gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
-		else
-		{
-			receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
-	}
-
-	static void Collect (Transform t, List<Transform> list)
-	{
-		list.Add(t);
-		for (int i = 0; i < t.childCount; ++i) Collect(t.GetChild(i), list);
+		GameObject receiver = string.IsNullOrEmpty(objectPath) ? null : GameObject.Find(objectPath);
+		if (receiver == null) receiver = target != null ? target : gameObject;
+		receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -112,36 +52,13 @@ public class UIButtonMessage : MonoBehaviour
 /// </summary>
 public class UIButtonSound : MonoBehaviour
 {
-	public enum Trigger
-	{
-		OnClick,
-		OnMouseOver,
-		OnMouseOut,
-		OnPress,
-		OnRelease,
-	}
-
 	public AudioClip audioClip;
-	public Trigger trigger = Trigger.OnClick;
 	public float volume = 1f;
 	public float pitch = 1f;
 
-	void OnHover (bool isOver)
-	{
-		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut)))
-			NGUITools.PlaySound(audioClip, volume, pitch);
-	}
-
-	void OnPress (bool isPressed)
-	{
-		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease)))
-			NGUITools.PlaySound(audioClip, volume, pitch);
-	}
-
 	void OnClick ()
 	{
-		if (enabled && trigger == Trigger.OnClick)
-			NGUITools.PlaySound(audioClip, volume, pitch);
+		if (enabled) NGUITools.PlaySound(audioClip, volume, pitch);
 	}
 }
 
@@ -160,7 +77,6 @@ public class UICheckbox : MonoBehaviour
 	public UISprite checkSprite;
 	public bool startsChecked = true;
 	public Transform radioButtonRoot;
-	public bool optionCanBeNone = false;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
 	public OnStateChange onStateChange;
@@ -178,7 +94,12 @@ public class UICheckbox : MonoBehaviour
 	public bool isChecked
 	{
 		get { return mChecked; }
-		set { if (radioButtonRoot == null || value || optionCanBeNone || !mStarted) Set(value); }
+		set
+		{
+			// Once started, a checkbox of a group goes off only when another of the group is checked.
+			bool heldOn = mStarted && radioButtonRoot != null;
+			if (value || !heldOn) Set(value, true);
+		}
 	}
 
 	void Awake ()
@@ -197,11 +118,6 @@ public class UICheckbox : MonoBehaviour
 	void OnClick ()
 	{
 		if (enabled) isChecked = !isChecked;
-	}
-
-	void Set (bool state)
-	{
-		Set(state, true);
 	}
 
 	void Set (bool state, bool playSound)

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Places its children in cells of a fixed size, in child order. repositionNow asks for it on the
-/// next frame.
+/// Places its children in one row, cellWidth apart, in child order. repositionNow asks for it on
+/// the next frame.
 /// </summary>
 public class UIGrid : MonoBehaviour
 {
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool repositionNow = false;
@@ -58,27 +57,17 @@ public class UIGrid : MonoBehaviour
 			return;
 		}
 
-		PlaceChildren(0f, 0f);
+		PlaceChildren(0f);
 	}
 
-	protected void PlaceChildren (float startX, float startY)
+	protected void PlaceChildren (float startX)
 	{
-		int x = 0;
-		int y = 0;
 		List<Transform> list = ActiveChildren();
 
 		for (int i = 0; i < list.Count; ++i)
 		{
 			Transform t = list[i];
-			float depth = t.localPosition.z;
-
-			t.localPosition = new Vector3(startX + cellWidth * x, startY - cellHeight * y, depth);
-
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			t.localPosition = new Vector3(startX + cellWidth * i, 0f, t.localPosition.z);
 		}
 	}
 }
@@ -98,7 +87,7 @@ public class UIGridPositioned : UIGrid
 			return;
 		}
 
-		PlaceChildren(margin, 0f);
+		PlaceChildren(margin);
 	}
 }
 
@@ -283,22 +272,19 @@ public class UIGameObjectStrech : MonoBehaviour
 
 /// <summary>
 /// Scrolls the contents of its UIPanel: moving the panel's transform moves the clip window the
-/// other way, so the contents scroll under it. Drags come from UIDragPanelContents (Press and
-/// Drag); on release the contents spring back within the panel and the drag-finished callbacks run.
+/// other way, so the contents scroll under it. The drag-finished callbacks belong to the player's
+/// drags, which do not happen here.
 /// </summary>
 public class UIDraggablePanel : MonoBehaviour
 {
 	public delegate void OnDragFinished ();
 	public delegate void OnDragFinishedWithSensitivity (Vector3 move);
 
-	public bool restrictWithinPanel = true;
 	public Vector3 scale = new Vector3(0f, 1f, 0f);
 	public OnDragFinished onDragFinished;
 	public OnDragFinishedWithSensitivity onDragFinishedWithSensitivity;
 
 	UIPanel mPanel;
-	bool mPressed = false;
-	Vector3 mDragMove;
 
 	public UIPanel panel
 	{
@@ -378,164 +364,21 @@ public class UIDraggablePanel : MonoBehaviour
 		SetDragAmount(0f, 0f, false);
 		SetDragAmount(0f, 0f, true);
 	}
-
-	/// <summary>
-	/// Brings the contents back within the clip window, at once or with a SpringPanel.
-	/// </summary>
-	public bool RestrictWithinBounds (bool instant)
-	{
-		if (panel == null) return false;
-
-		Vector3 min;
-		Vector3 max;
-		if (!GetBounds(out min, out max)) return false;
-
-		Vector4 cr = panel.clipRange;
-		float hx = cr.z * 0.5f;
-		float hy = cr.w * 0.5f;
-		Vector2 constraint = NGUIMath.ConstrainRect(
-			new Vector2(min.x, min.y), new Vector2(max.x, max.y),
-			new Vector2(cr.x - hx, cr.y - hy), new Vector2(cr.x + hx, cr.y + hy));
-
-		if (scale.x == 0f) constraint.x = 0f;
-		if (scale.y == 0f) constraint.y = 0f;
-
-		if (Mathf.Abs(constraint.x) > 0.001f || Mathf.Abs(constraint.y) > 0.001f)
-		{
-			Vector3 move = new Vector3(-constraint.x, -constraint.y, 0f);
-
-			if (instant)
-			{
-				MoveRelative(move);
-			}
-			else
-			{
-				Vector3 pos = transform.localPosition;
-				SpringPanel.Begin(gameObject, new Vector3(pos.x + move.x, pos.y + move.y, pos.z), 13f);
-			}
-			return true;
-		}
-		return false;
-	}
-
-	/// <summary>
-	/// Start (true) or end (false) of a drag.
-	/// </summary>
-	public void Press (bool pressed)
-	{
-		if (!enabled || !gameObject.activeInHierarchy) return;
-
-		if (pressed)
-		{
-			mPressed = true;
-			mDragMove = new Vector3(0f, 0f, 0f);
-			SpringPanel sp = GetComponent<SpringPanel>();
-			if (sp != null) sp.enabled = false;
-		}
-		else if (mPressed)
-		{
-			mPressed = false;
-
-			if (restrictWithinPanel)
-				RestrictWithinBounds(false);
-
-			if (onDragFinished != null) onDragFinished();
-			if (onDragFinishedWithSensitivity != null) onDragFinishedWithSensitivity(mDragMove);
-		}
-	}
-
-	/// <summary>
-	/// Drag by delta, in UI units, along the axes that scale lets move.
-	/// </summary>
-	public void Drag (Vector2 delta)
-	{
-		if (!enabled || !gameObject.activeInHierarchy || !mPressed) return;
-
-		Vector3 offset = new Vector3(delta.x * scale.x, delta.y * scale.y, 0f);
-		mDragMove = new Vector3(mDragMove.x + offset.x, mDragMove.y + offset.y, 0f);
-		MoveRelative(offset);
-	}
 }
 
 /// <summary>
-/// Passes the presses and drags on its object to draggablePanel (found in the parents when not
-/// set).
+/// Marks an object whose drags scroll draggablePanel; no drag reaches it here.
 /// </summary>
 public class UIDragPanelContents : MonoBehaviour
 {
 	public UIDraggablePanel draggablePanel;
-
-	void Start ()
-	{
-		if (draggablePanel == null) draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
-	}
-
-	void OnPress (bool pressed)
-	{
-		if (enabled && gameObject.activeInHierarchy && draggablePanel != null)
-			draggablePanel.Press(pressed);
-	}
-
-	void OnDrag (Vector2 delta)
-	{
-		if (enabled && gameObject.activeInHierarchy && draggablePanel != null)
-			draggablePanel.Drag(delta);
-	}
 }
 
 /// <summary>
-/// Moves a panel towards target over the next frames, keeping its clip window in place on
-/// screen; it disables itself on arrival.
+/// Springs a released panel back within its clip window; target is where it heads, and it is
+/// enabled while it moves. Only a released drag starts one, and no drag happens here.
 /// </summary>
 public class SpringPanel : MonoBehaviour
 {
-	public delegate void OnFinished ();
-
 	public Vector3 target;
-	public float strength = 10f;
-	public OnFinished onFinished;
-
-	void Update ()
-	{
-		float delta = Time.deltaTime;
-		Vector3 before = transform.localPosition;
-		float factor = 1f - (float)System.Math.Exp(-strength * delta);
-
-		Vector3 after = new Vector3(
-			before.x + (target.x - before.x) * factor,
-			before.y + (target.y - before.y) * factor,
-			before.z + (target.z - before.z) * factor);
-
-		bool arrived = Mathf.Abs(target.x - after.x) < 0.5f && Mathf.Abs(target.y - after.y) < 0.5f && Mathf.Abs(target.z - after.z) < 0.5f;
-		if (arrived) after = target;
-
-		transform.localPosition = after;
-
-		UIPanel panel = GetComponent<UIPanel>();
-
-		if (panel != null)
-		{
-			Vector4 cr = panel.clipRange;
-			cr.x -= after.x - before.x;
-			cr.y -= after.y - before.y;
-			panel.clipRange = cr;
-		}
-
-		if (arrived)
-		{
-			enabled = false;
-			if (onFinished != null) onFinished();
-		}
-	}
-
-	static public SpringPanel Begin (GameObject go, Vector3 pos, float strength)
-	{
-		SpringPanel sp = go.GetComponent<SpringPanel>();
-		if (sp == null) sp = go.AddComponent<SpringPanel>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.onFinished = null;
-		sp.enabled = true;
-		return sp;
-	}
 }

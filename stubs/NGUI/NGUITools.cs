@@ -200,40 +200,4 @@ static public class NGUIMath
 			AddBounds(child, childPos, childScale, ref min, ref max, ref found);
 		}
 	}
-
-	/// <summary>
-	/// Offset that moves the content rectangle inside the area; content larger than the area is
-	/// allowed to move by the difference.
-	/// </summary>
-	static public Vector2 ConstrainRect (Vector2 minRect, Vector2 maxRect, Vector2 minArea, Vector2 maxArea)
-	{
-		Vector2 offset = new Vector2(0f, 0f);
-
-		float contentX = maxRect.x - minRect.x;
-		float contentY = maxRect.y - minRect.y;
-
-		float areaX = maxArea.x - minArea.x;
-		float areaY = maxArea.y - minArea.y;
-
-		if (contentX > areaX)
-		{
-			float diff = contentX - areaX;
-			minArea.x -= diff;
-			maxArea.x += diff;
-		}
-
-		if (contentY > areaY)
-		{
-			float diff = contentY - areaY;
-			minArea.y -= diff;
-			maxArea.y += diff;
-		}
-
-		if (minRect.x < minArea.x) offset.x += minArea.x - minRect.x;
-		if (maxRect.x > maxArea.x) offset.x -= maxRect.x - maxArea.x;
-		if (minRect.y < minArea.y) offset.y += minArea.y - minRect.y;
-		if (maxRect.y > maxArea.y) offset.y -= maxRect.y - maxArea.y;
-
-		return offset;
-	}
 }

@@ -23,8 +23,6 @@ public abstract class UITweener : MonoBehaviour
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public float duration = 1f;
-	public GameObject eventReceiver;
-	public string callWhenFinished;
 	public OnFinished onFinished;
 
 	void Update ()
@@ -33,9 +31,6 @@ public abstract class UITweener : MonoBehaviour
 		enabled = false;
 
 		if (onFinished != null) onFinished(this);
-
-		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-			eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 	}
 
 	/// <summary>
@@ -54,8 +49,6 @@ public abstract class UITweener : MonoBehaviour
 		if (comp == null) comp = go.AddComponent<T>();
 		comp.duration = duration;
 		comp.style = Style.Once;
-		comp.eventReceiver = null;
-		comp.callWhenFinished = null;
 		comp.onFinished = null;
 		comp.enabled = true;
 		return comp;

@@ -54,30 +54,24 @@ public class UILabel : UIWidget
 }
 
 /// <summary>
-/// The sprite sheet a UISprite takes its sprites from.
+/// The sprite sheet a UISprite takes its sprites from: each entry names a picture of the sheet and
+/// its rectangle there, as the atlas asset holds them.
 /// </summary>
 public class UIAtlas : MonoBehaviour
 {
 	[System.Serializable]
 	public class Sprite
 	{
-		public string name = "Unity Bug";
+		public string name;
 		public Rect outer;
 	}
 
-	public List<Sprite> spriteList = new List<Sprite>();
+	[SerializeField] List<Sprite> mEntries = new List<Sprite>();
 
 	public Sprite GetSprite (string name)
 	{
-		if (!string.IsNullOrEmpty(name))
-		{
-			for (int i = 0; i < spriteList.Count; ++i)
-			{
-				Sprite s = spriteList[i];
-				if (!string.IsNullOrEmpty(s.name) && name == s.name) return s;
-			}
-		}
-		return null;
+		if (string.IsNullOrEmpty(name)) return null;
+		return mEntries.Find(delegate(Sprite entry) { return entry.name == name; });
 	}
 }
 
@@ -212,7 +206,6 @@ public class UIRoot : MonoBehaviour
 public class UIInput : MonoBehaviour
 {
 	public UILabel label;
-	public int maxChars = 0;
 
 	string mText = "";
 	string mDefaultText = "";
@@ -229,7 +222,6 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			mText = value == null ? "" : value;
-			if (maxChars > 0 && mText.Length > maxChars) mText = mText.Substring(0, maxChars);
 			UpdateLabel();
 		}
 	}
@@ -255,12 +247,9 @@ public class UIInput : MonoBehaviour
 /// </summary>
 public class UISlider : MonoBehaviour
 {
-	public delegate void OnValueChange (float val);
-
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
 	public int numberOfSteps = 0;
-	public OnValueChange onValueChange;
 
 	[SerializeField] float rawValue = 1f;
 
@@ -280,7 +269,6 @@ public class UISlider : MonoBehaviour
 
 			if (before != after)
 			{
-				if (onValueChange != null) onValueChange(after);
 				GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
 				if (!string.IsNullOrEmpty(functionName))
 					receiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
