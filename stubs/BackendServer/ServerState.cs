@@ -25,6 +25,7 @@ namespace BackendStandIn
 		public string UserName, Password, Email, Gender, Country, Language, Avatar, AvatarConfig, FbId, FbAccessToken;
 		public bool Intern;
 		public int Logins;
+		public List<DateTime> LoginDates = new List<DateTime>();
 		public int GamesPlayed;
 		public int Wins;
 		public List<int> Friends = new List<int>();
@@ -627,6 +628,7 @@ namespace BackendStandIn
 			case "NotifyLogin":
 				user = UserParam(p, "userId");
 				user.Logins++;
+				user.LoginDates.Add(DateTime.Now);
 				return r;
 			case "NotifyLogout":
 				UserParam(p, "userId");
@@ -672,6 +674,11 @@ namespace BackendStandIn
 			case "GetUserStats":
 				user = UserParam(p, "userId");
 				r["logins"] = user.Logins;
+				int todayLogins = 0;
+				foreach (DateTime date in user.LoginDates)
+					if (date.Date == DateTime.Today)
+						todayLogins++;
+				r["todayLogins"] = todayLogins;
 				r["gamesPlayed"] = user.GamesPlayed;
 				r["classicWins"] = user.Wins;
 				r["friends"] = user.Friends.Count;
@@ -1160,6 +1167,8 @@ namespace BackendStandIn
 			Interaction i;
 			if (!interactions.TryGetValue(IntParam(p, "interactionId", int.MinValue), out i))
 				throw new ActionFailure(4, "UnknownInteraction", "Unknown interaction");
+			if (i.State != "requested")
+				throw new ActionFailure(7, "InteractionAnswered", "Interaction already answered");
 			i.State = Param(p, "state", i.State);
 			User user1, user2;
 			users.TryGetValue(i.User1Id, out user1);

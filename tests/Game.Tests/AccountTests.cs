@@ -52,6 +52,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SecondLoadOfTheDayIsNotOfferedTheSlotMachine()
+		{
+			GameRun.StartAsGuest("daily");
+			GameRun.Until(() => GameStats.Instance.Get("logins") == 1, 10f, "the login notified");
+
+			// The game starts again the same day with its saved prefs.
+			EngineLoop.Reset();
+			Program.LoadFirstScene();
+			GameObject machine = new GameObject("PopupSlotMachine");
+			machine.SetActive(false);
+			machine.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "resumed");
+
+			Assert.False(machine.activeSelf);
+		}
+
+		[Fact]
 		public void WrongPasswordIsRefused()
 		{
 			GameRun.StartLoggedOut();

@@ -340,10 +340,10 @@ namespace Game.Tests
 			Account.instance.GetFriends((ids, ok) => { reloaded = ok; });
 			GameRun.Until(() => reloaded, 15f, "friends reloaded");
 			Assert.False(Account.instance.IsFriend(palId));
-			Assert.Equal(1, RemovalsPending(palId));
+			Assert.Equal(1, Pending(palId, "removed"));
 
 			ResumeAs(palId);
-			GameRun.Until(() => RemovalsPending(palId) == 0, 15f, "the removal dealt");
+			GameRun.Until(() => Pending(palId, "removed") == 0, 15f, "the removal dealt");
 			screen = BuildAchievements();
 			GameObject noFriends = screen.transform.Find("FriendsRoot/No Friends").gameObject;
 			// hidden until the friend list answers
@@ -351,6 +351,39 @@ namespace Game.Tests
 			screen.SendMessage("FriendsAchivements");
 			GameRun.Until(() => noFriends.activeSelf, 15f, "no friends");
 			Assert.False(Account.instance.IsFriend(anaId));
+		}
+
+		// A friend request dealt a second time, as another session of ana would show it, and accepted
+		// again: the player who asked is told once and counts one friend.
+		[Fact]
+		public void FriendRequestAcceptedTwiceMakesOneFriendship()
+		{
+			string nick = "twice" + System.Environment.TickCount;
+			int palId = GameRun.StartAsGuest(nick);
+			bool sent = false;
+			BackendMethods.RecommendMail(Account.instance.userid, nick, Config.instance.COMMUNITY, "ana@example.com",
+				Config.instance.CONCRETE_GAME_NAME, LanguageManager.instance.CurrentLanguage, (ok, r) => { sent = ok; });
+			GameRun.Until(() => sent, 15f, "recommendation sent");
+
+			int anaId = StartAs("ana", "ana123");
+			string asked = Localization.Localize("accept_friend_request", nick);
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShowing && MessagePopupBehaviour.instance.MessageId == asked, 15f, "friend request");
+			BackendNotification request = null;
+			BackendMethods.NotificationsGet(anaId, Config.instance.COMMUNITY, 0, "", (ok, r, notifications) => {
+				request = notifications.Find(n => n.Config.Contains("\"" + nick + "\""));
+			});
+			GameRun.Until(() => request != null, 15f, "the request");
+			MessagePopupBehaviour.instance.Accept();
+			new NotificationDealer().DealWithNotification(request);
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShowing && MessagePopupBehaviour.instance.MessageId == asked, 15f, "the request again");
+			MessagePopupBehaviour.instance.Accept();
+
+			ResumeAs(palId);
+			GameRun.Until(() => MessagePopupBehaviour.instance.IsShowing, 15f, "request accepted");
+			Assert.Equal(Localization.Localize("recommendation_union_succesful", "ana"), MessagePopupBehaviour.instance.MessageId);
+			MessagePopupBehaviour.instance.Accept();
+			GameRun.Until(() => Pending(palId, "accepted") == 0, 15f, "the acceptance dealt");
+			Assert.Equal(1, AccountTests.ServerAmount(palId, "friends"));
 		}
 
 		static Transform FriendRow(Transform friends, string nick)
@@ -361,12 +394,12 @@ namespace Game.Tests
 			return null;
 		}
 
-		/// <summary>The removed-friendship notifications the user has not been dealt yet.</summary>
-		static int RemovalsPending(int userId)
+		/// <summary>The notifications of interactions in that state the user has not been dealt yet.</summary>
+		static int Pending(int userId, string state)
 		{
 			int pending = -1;
 			BackendMethods.NotificationsGet(userId, Config.instance.COMMUNITY, 0, "", (ok, r, notifications) => {
-				pending = notifications.FindAll(n => n.Config.Contains("\"removed\"")).Count;
+				pending = notifications.FindAll(n => n.Config.Contains("\"" + state + "\"")).Count;
 			});
 			GameRun.Until(() => pending != -1, 15f, "notifications");
 			return pending;
