@@ -65,6 +65,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LegalScreenShowsTheTermsOfTheCurrentLanguage()
+		{
+			GameRun.Start();
+			GameObject legal = new GameObject("LegalMenu");
+			legal.SetActive(false);
+			UILabel terms = Program.Child(legal, "PanelLegal/ClippingLegal/Label").AddComponent<UILabel>();
+			legal.AddComponent<LegalMenuBehaviour>();
+
+			legal.SetActive(true);
+			GameRun.Until(() => terms.text.StartsWith("Terms of use"), 5f, "English terms");
+			legal.SetActive(false);
+			LanguageManager.instance.SetLanguage("Spanish");
+			legal.SetActive(true);
+			GameRun.Until(() => terms.text.StartsWith("Condiciones de uso"), 5f, "Spanish terms");
+		}
+
+		[Fact]
 		public void ChatMasksABlacklistedWordOnSend()
 		{
 			GameRun.StartAsGuest();

@@ -112,37 +112,21 @@ namespace Game.Tests
 		public void AvatarShopWearingAndBuyingAComplementChargesItsPriceAndSavesTheAvatarConfig()
 		{
 			int userId = GameRun.StartAsGuest();
+			// hair_long (133, 60 coins) is for VIPs: a VIP pays it with vip_user's 20% off.
+			Account.instance.SetUserObjectAmount("vip_user", 1);
 			BuildPopupSingletons();
 			GameObject shop = BuildShopAvatarMenu();
-			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
-			UICheckbox facialTab = shop.transform.Find("Tabs/Facial").GetComponent<UICheckbox>();
-			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
-			EngineLoop.Step();
-			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
+			Transform hair = OpenHairLong(shop);
 			int credits = Account.instance.Credits;
 
-			// The hair tab lists hair_long (133, 60 coins) once its images have loaded; a click wears it.
-			bool ready = false;
-			shop.GetComponent<shopAvatarBehaviour>().RegisterOnReady((object sender, System.EventArgs e) => { ready = true; });
-			shop.SendMessage("pelo");
-			Transform grid = shop.transform.Find("Grid/Root/ClippingPanel/Grid");
-			Transform hair = null;
-			GameRun.Until(() =>
-			{
-				if (!ready)
-					return false;
-				foreach (Transform item in grid)
-					if (item.name.EndsWith("_ItemId_133") && item.Find("Checkbox/texture").GetComponent<UITexture>().mainTexture != null)
-						hair = item;
-				return hair != null;
-			}, 10f, "hair_long shown");
-			Assert.Equal("60≠", hair.Find("Checkbox/Precio").GetComponent<UILabel>().text);
+			// A click wears it.
+			Assert.Equal("48≠", hair.Find("Checkbox/Precio").GetComponent<UILabel>().text);
 			hair.Find("Checkbox").SendMessage("OnClick");
-			Assert.Equal("60", shop.transform.Find("PrecioTotal/Total").GetComponent<UILabel>().text);
+			Assert.Equal("48", shop.transform.Find("PrecioTotal/Total").GetComponent<UILabel>().text);
 
 			shop.SendMessage("comprar");
 			GameRun.Until(() => !string.IsNullOrEmpty(Account.instance.AvatarConfig), 10f, "avatar config saved");
-			Assert.Equal(credits - 60, Account.instance.Credits);
+			Assert.Equal(credits - 48, Account.instance.Credits);
 			Assert.True(Account.instance.HasObject(133));
 			Assert.Contains("133:", Account.instance.AvatarConfig);
 			Assert.Contains("130:", Account.instance.AvatarConfig);
@@ -158,8 +142,25 @@ namespace Game.Tests
 							backendCredits = o.Amount;
 				});
 				EngineLoop.RunFrames(20);
-				return backendCredits == credits - 60;
+				return backendCredits == credits - 48;
 			}, 10f, "price taken on the backend");
+		}
+
+		[Fact]
+		public void AvatarShopKeepsAVipComplementFromAGuest()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject createAccount = Child("GUIRoot", "MenuCreateAccount");
+			GameObject shop = BuildShopAvatarMenu();
+			Transform hair = OpenHairLong(shop);
+
+			// hair_long is for VIPs: a guest's click leaves it off and unpaid, and leads to account creation.
+			Assert.Equal("VIP", hair.Find("Checkbox/Precio").GetComponent<UILabel>().text);
+			hair.Find("Checkbox").SendMessage("OnClick");
+			Assert.False(hair.Find("Checkbox").GetComponent<UICheckbox>().isChecked);
+			Assert.Equal("0", shop.transform.Find("PrecioTotal/Total").GetComponent<UILabel>().text);
+			GameRun.Until(() => createAccount.activeSelf, 5f, "account creation");
 		}
 
 		// ---- rest (J23)
@@ -271,6 +272,31 @@ namespace Game.Tests
 				current = found.gameObject;
 			}
 			return current;
+		}
+
+		/// <summary>Opens the avatar shop and its hair tab; gives hair_long's item once its image has loaded.</summary>
+		static Transform OpenHairLong(GameObject shop)
+		{
+			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
+			UICheckbox facialTab = shop.transform.Find("Tabs/Facial").GetComponent<UICheckbox>();
+			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
+			EngineLoop.Step();
+			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
+			bool ready = false;
+			shop.GetComponent<shopAvatarBehaviour>().RegisterOnReady((object sender, System.EventArgs e) => { ready = true; });
+			shop.SendMessage("pelo");
+			Transform grid = shop.transform.Find("Grid/Root/ClippingPanel/Grid");
+			Transform hair = null;
+			GameRun.Until(() =>
+			{
+				if (!ready)
+					return false;
+				foreach (Transform item in grid)
+					if (item.name.EndsWith("_ItemId_133") && item.Find("Checkbox/texture").GetComponent<UITexture>().mainTexture != null)
+						hair = item;
+				return hair != null;
+			}, 10f, "hair_long shown");
+			return hair;
 		}
 
 		/// <summary>

@@ -317,6 +317,7 @@ namespace Game.Tests
 
 			StartAs("ana", "ana123");
 			GameRun.Until(() => MessagePopupBehaviour.instance.IsShowing && MessagePopupBehaviour.instance.MessageId == Localization.Localize("accept_friend_request", nick), 15f, "friend request");
+			Assert.Contains(nick, MessagePopupBehaviour.instance.transform.Find("Popup/FrontPanel/Warning Label").GetComponent<UILabel>().text);
 			MessagePopupBehaviour.instance.Accept();
 			GameRun.Until(() => Account.instance.IsFriend(palId), 15f, "a new friend");
 
