@@ -137,7 +137,7 @@ public class RandomQuestion : MonoBehaviour
         {
             if(lQuestions[i].GetCategory () == category)
             {
-                removedQuestions.Remove(lQuestions[i].GetName());
+                removedQuestions.RemoveAll(name => name == lQuestions[i].GetName());
             }
         }
     }
@@ -277,7 +277,7 @@ public class RandomQuestion : MonoBehaviour
         if(randomLQuestions.Count == 0)
         {
             //aqui borro las preguntas eliminadas pr esa categoria
-            LoadCategory(catProgId);
+            LoadCategory(cat.ToString());
             //y vuelvo a preguntar
             randomLQuestions = lQuestions.FindAll(qt => {
                 bool match = false;

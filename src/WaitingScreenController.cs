@@ -261,6 +261,7 @@ public class WaitingScreenController : MonoBehaviour
                         if (timeRemaining > 0)
                         {
                             sfsController.GetComponent<SFSController>().CreateBot(userID, data);
+                            currentOpponents += userID + ",";
                         }
                         inCreation -= 1;
                     }

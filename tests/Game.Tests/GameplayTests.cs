@@ -76,7 +76,8 @@ namespace Game.Tests
 			}
 		}
 
-		// J12: in a classic room the player rolls (the question comes back through the room),
+		// J12: the classic game's menu makes a classic room (level, skin, 4 players) that a second
+		// player's menu joins; in it the player rolls (the question comes back through the room),
 		// two right answers each finish the turn (turn finishturn) and unlock the clue, the clue
 		// hides a wrong answer and is reported to the backend (NotifyObjectUse3), a wrong answer
 		// passes the turn (turn turnpass), the server's endRound reaches FinalRound's results and
@@ -91,7 +92,15 @@ namespace Game.Tests
 			RoomExtension.onRequest += watch;
 			try
 			{
-				string room = JoinRoom("classicplayer", "Mesa clasica de ", "TrivialClassicOnline", 4, "Skin2_TriviaFun");
+				string room = ClassicRoomFromTheMenu("classicplayer");
+				SFS rival = SmartFoxTests.SecondPlayer(SmartFoxTests.CreateUser("rival"), "rival");
+				BuildOnlineMenu(rival.gameObject, rival).CreateOrJoin();
+				GameRun.Until(() => rival.room != null && rival.room.Name == room, 10f, "rival in the room the menu made");
+				Assert.Equal(2, rival.room.UserCount);
+				Assert.Equal(8, rival.room.MaxUsers);
+				Assert.Equal("Skin1_TriviaFun", ((Sfs2X.Entities.Variables.UserVariable)rival.room.GetVariable("skin")).GetStringValue());
+				Assert.Contains(calls, c => c.Key == "setVaraiblesToGlobalRequest");
+				UntilInTheGameScene();
 				int clues = 0;
 				BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(50), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, 3, ObjectAction3.add, (bool ok, BackendResponse r) => { clues = (int)r.Response["total"]; });
 				GameRun.Until(() => clues == 3, 10f, "clues bought");
@@ -397,7 +406,7 @@ namespace Game.Tests
 			rainbow.AddComponent<UIButtonMessage>();
 			rainbow.AddComponent<RainbowCategory>();
 			Resources.RegisterPrefab("RainwbowCategory", rainbow);
-			Resources.RegisterPrefab("GamePlay/Skin2", Child(prefabs, "Skin2"));
+			Resources.RegisterPrefab("GamePlay/Skin1", Child(prefabs, "Skin1"));
 			GameObject row = Child(prefabs, "Reward");
 			Child(row, "Amount").AddComponent<UILabel>();
 			Child(row, "Text").AddComponent<UILabel>();
@@ -411,7 +420,7 @@ namespace Game.Tests
 			ads.SetActive(true);
 
 			Child(guiRoot, "SkinLoader").AddComponent<SkinLoader>();
-			Child(guiRoot, "Skin2").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair>();
+			Child(guiRoot, "Skin1").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair>();
 			Child(playing, "backgroundTexture");
 			string[] clocks = { "clockTurn", "clockTurnTwo", "clockTurnThree", "clockTurnFour" };
 			for (int i = 1; i <= 4; i++)
@@ -505,5 +514,139 @@ namespace Game.Tests
 			return menu;
 		}
 
+		// A classic game asks more questions than its level holds: once a category's questions at
+		// the level have all been asked they are asked again, so every roll still gets a question.
+		[Fact]
+		public void ClassicGameAsksMoreQuestionsThanItsLevelHolds()
+		{
+			string room = ClassicRoomFromTheMenu("longplayer");
+			UntilInTheGameScene();
+			GameObject playing = BuildGameplayScene(true);
+			ResponsesManager responses = playing.GetComponent<ResponsesManager>();
+			ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
+			SFSObject init = new SFSObject();
+			init.PutInt("user_turn", 0);
+			init.PutInt("maxPlayers", 2);
+			RoomExtension.Send("init", init, room);
+			SFSObject participants = new SFSObject();
+			participants.PutIntArray("turns", new int[] { 0, 1 });
+			participants.PutUtfStringArray("nicks", new string[] { "longplayer", "rival" });
+			participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty });
+			RoomExtension.Send("participants", participants, room);
+			GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll");
+			SFSObject myTurn = new SFSObject();
+			myTurn.PutInt("turn", 0);
+
+			// A wrong answer passes the turn, and the server gives it back.
+			int rolls = 2 * playing.GetComponent<RandomQuestion>().GetRemainingQuestions();
+			for (int i = 1; i <= rolls; i++)
+			{
+				Question before = responses.GetActualQuestion();
+				playing.SendMessage("TiraDado");
+				GameRun.Until(() => responses.GetActualQuestion() != before, 2f, "the question of roll " + i);
+				Answer(playing, responses.GetActualQuestion().GetCorrectPos() % 4 + 1);
+				RoomExtension.Send("newTurn", myTurn, room);
+				GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll again");
+			}
+		}
+
+		// The host fills the classic waiting room's three free seats with bots, each one a
+		// different opponent from the backend.
+		[Fact]
+		public void ThreeBotsGetThreeDifferentOpponents()
+		{
+			ClassicRoomFromTheMenu("bothost");
+			UntilInTheGameScene();
+			BuildGameplayScene(true);
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			Child(prefabs, "TrivialBot").AddComponent<IABot>();
+			Resources.RegisterPrefab("GamePlay/TrivialBot", prefabs.transform.Find("TrivialBot").gameObject);
+			Assert.Equal(0, BuildBuyTicketsMenu().GetComponent<MenuBuyingController>().EnterToWait(null));
+
+			Sfs2X.Entities.Room room = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
+			HashSet<string> opponents = new HashSet<string>();
+			GameRun.Until(() => {
+				opponents.Clear();
+				foreach (Sfs2X.Entities.User user in room.UserList)
+				{
+					if (user.Name.EndsWith("_BOT") && user.ContainsVariable("id"))
+						opponents.Add(user.GetVariable("id").GetStringValue());
+				}
+				return room.UserCount == 4 && opponents.Count == 3;
+			}, 30f, "three bots with three different opponents");
+		}
+
+		/// <summary>
+		/// A guest who owns the skin Skin1 opens the classic game's menu as the team screen does and
+		/// plays at the easy level: the menu makes a classic room and goes to the game scene.
+		/// Returns the room's name.
+		/// </summary>
+		static string ClassicRoomFromTheMenu(string userName)
+		{
+			GameRun.StartAsGuest(userName);
+			SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
+			GameRun.Until(() => sfs.State == SFS.SFSState.JOINED, 15f, "SmartFox lobby");
+			int skins = 0;
+			BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(GameInfo.instance.GameObjects.GetId("Skin1_TriviaFun")), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, 1, ObjectAction3.add, (bool ok, BackendResponse r) => { skins = (int)r.Response["total"]; });
+			GameRun.Until(() => skins == 1, 10f, "skin bought");
+			Account.instance.SetUserObjectAmount("Skin1_TriviaFun", skins);
+			// The popups the scene change closes through their own Hide, as the first scene holds them.
+			BuildMessagePopup();
+			GameObject rewards = Child(GameObject.Find("PopupsRoot"), "RewardsPopup");
+			rewards.SetActive(false);
+			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
+			Child(rewards, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
+			Child(rewards, "Popup/Vip");
+			Child(rewards, "Popup").SetActive(false);
+			rewards.AddComponent<RewardsBehaviour>();
+			rewards.SetActive(true);
+			OnlineMenuBehaviour menu = BuildOnlineMenu(GameObject.Find("GUIRoot"), null);
+			MenuControllerBehaviour.instance.AvanceToMenu("OnlineMenu");
+			EngineLoop.RunFrames(2);
+			menu.CreateOrJoin();
+			GameRun.Until(() => sfs.room != null && sfs.room.IsGame, 10f, "classic room made");
+			return sfs.room.Name;
+		}
+
+		/// <summary>
+		/// "OnlineMenu" below root as the scene holds it: the level tiles (easy checked) and the skins
+		/// grid, which lists the "Online/SkinItem" prefab. A second player's menu is switched on and
+		/// bound to that player's SFS, as its own PerpetuousObject would give.
+		/// </summary>
+		static OnlineMenuBehaviour BuildOnlineMenu(GameObject root, SFS client)
+		{
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			GameObject item = Child(prefabs, "SkinItem");
+			Child(item, "Background").AddComponent<UISprite>();
+			Child(item, "Checkmark").AddComponent<UISprite>();
+			Child(item, "Locked/FontBorder/Label").AddComponent<UILabel>();
+			item.AddComponent<UICheckbox>().isChecked = false;
+			item.AddComponent<BoxCollider>();
+			item.AddComponent<SkinItemBehaviour>();
+			Resources.RegisterPrefab("Online/SkinItem", item);
+
+			GameObject menu = Child(root, "OnlineMenu");
+			menu.SetActive(false);
+			foreach (string level in GameInfo.instance.GameObjects.GetProgIdsByType("questionlevel"))
+				Child(menu, "DifficultGridPanel/DifficultGrid/" + level).AddComponent<UICheckbox>().isChecked = level == EASY;
+			GameObject skins = Child(menu, "SkinsGridPanel/SkinsGrid");
+			skins.AddComponent<UITablePositioned>();
+			skins.AddComponent<SkinsGridBehaviour>();
+			OnlineMenuBehaviour behaviour = menu.AddComponent<OnlineMenuBehaviour>();
+			if (client != null)
+			{
+				menu.SetActive(true);
+				typeof(OnlineMenuBehaviour).GetField("sfsClient", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(behaviour, client);
+			}
+			return behaviour;
+		}
+
+		/// <summary>The menu's room made or joined, the game scene is loaded and its loading message gone.</summary>
+		static void UntilInTheGameScene()
+		{
+			GameRun.Until(() => Application.loadedLevelName == "TrivialGamePlay" && !Application.isLoadingLevel && !ProgressHUD.instance.IsVisible, 10f, "game scene loaded");
+		}
 	}
 }

@@ -123,7 +123,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A backend user made as the pre-login menu makes a guest.</summary>
-		private static int CreateUser(string name)
+		internal static int CreateUser(string name)
 		{
 			int id = 0;
 			BackendMethods.CreateUserAnonymous(name, Config.instance.ID_AFFILIATE, "ES", "English", "m",
@@ -147,7 +147,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Another player's client in the lobby, as a bot's SFS is: its own component, the game's settings.</summary>
-		private static SFS SecondPlayer(int id, string name, string login = null)
+		internal static SFS SecondPlayer(int id, string name, string login = null)
 		{
 			GameObject go = new GameObject("Player" + id);
 			GameObject.DontDestroyOnLoad(go);
