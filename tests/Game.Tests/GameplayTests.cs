@@ -550,10 +550,11 @@ namespace Game.Tests
 			}
 		}
 
-		// The host fills the classic waiting room's three free seats with bots, each one a
-		// different opponent from the backend.
+		// The host fills the classic waiting room's free seats with bots, each one a different
+		// opponent from the backend. The backend stand-in has two (ana and bruno), so the third seat
+		// waits for another rather than repeat one.
 		[Fact]
-		public void ThreeBotsGetThreeDifferentOpponents()
+		public void BotsNeverRepeatAnOpponent()
 		{
 			ClassicRoomFromTheMenu("bothost");
 			UntilInTheGameScene();
@@ -566,15 +567,16 @@ namespace Game.Tests
 
 			Sfs2X.Entities.Room room = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
 			HashSet<string> opponents = new HashSet<string>();
-			GameRun.Until(() => {
-				opponents.Clear();
-				foreach (Sfs2X.Entities.User user in room.UserList)
-				{
-					if (user.Name.EndsWith("_BOT") && user.ContainsVariable("id"))
-						opponents.Add(user.GetVariable("id").GetStringValue());
-				}
-				return room.UserCount == 4 && opponents.Count == 3;
-			}, 30f, "three bots with three different opponents");
+			GameRun.Until(() => room.UserCount == 3, 30f, "two bots");
+			// the waiting room asks for a bot at most every 5 seconds
+			EngineLoop.RunUntil(() => room.UserCount > 3, 8f);
+			foreach (Sfs2X.Entities.User user in room.UserList)
+			{
+				if (user.Name.EndsWith("_BOT"))
+					opponents.Add(user.GetVariable("id").GetStringValue());
+			}
+			Assert.Equal(3, room.UserCount);
+			Assert.Equal(2, opponents.Count);
 		}
 
 		/// <summary>
