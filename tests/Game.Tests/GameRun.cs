@@ -59,6 +59,8 @@ namespace Game.Tests
 				}
 			}
 			PlayerPrefs.DeleteAll();
+			// a paid purchase a test set up and never made does not reach the next test
+			com.valravo.CyteTec.Payment.PaymentWay.SetNextPurchasePaid(false);
 			ConfigAsset.Instance.Items.Find(i => i.Id == "BackendPort").Value = port.ToString();
 			Program.LoadFirstScene();
 		}

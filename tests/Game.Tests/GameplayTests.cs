@@ -18,7 +18,7 @@ namespace Game.Tests
 	{
 		const string EASY = "questionlevel_easy_TriviaFun";
 
-		// J11/J13: StartGame draws a question of the room's level, each answer is counted and
+		// StartGame draws a question of the room's level, each answer is counted and
 		// reported with game_status (time of right answers summed), and the server's endRound
 		// reaches FinalRound with the results and the XP.
 		[Fact]
@@ -76,7 +76,7 @@ namespace Game.Tests
 			}
 		}
 
-		// J12: in a classic room the player rolls (the question comes back through the room),
+		// In a classic room the player rolls (the question comes back through the room),
 		// two right answers each finish the turn (turn finishturn) and unlock the clue, the clue
 		// hides a wrong answer and is reported to the backend (NotifyObjectUse3), a wrong answer
 		// passes the turn (turn turnpass), the server's endRound reaches FinalRound's results and
@@ -171,7 +171,7 @@ namespace Game.Tests
 			}
 		}
 
-		// [12] Decode changed the stored question in place: the same question sent again by the
+		// Decode changed the stored question in place: the same question sent again by the
 		// server was permuted twice and showed the wrong answer in the right slot.
 		[Fact]
 		public void SameQuestionFromTheServerTwiceKeepsTheRightAnswer()
@@ -193,7 +193,7 @@ namespace Game.Tests
 			}
 		}
 
-		// J11: a player without tickets stays on the buying screen; with a ticket EnterToWait
+		// A player without tickets stays on the buying screen; with a ticket EnterToWait
 		// shows the waiting screen and asks the room extension for the countdown (readyRequest wait).
 		[Fact]
 		public void TicketEntersTheWaitingScreenAndAsksTheCountdown()

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Program;
 using Localization = CyteTec.Localization.Localization;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// Languages (J23), the message popup (J24) and the chat's blacklist (J20).
+	/// Languages, the message popup and the chat's blacklist.
 	/// </summary>
 	public class LanguageAndPopupTests
 	{
@@ -109,13 +110,6 @@ namespace Game.Tests
 			chat.AddComponent<PublicChatBehaviour>();
 			EngineLoop.Step();
 			return chat;
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			return child;
 		}
 	}
 }

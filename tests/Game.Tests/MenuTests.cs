@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// Menus and popups (issue [13], J24): the menu controller's stacks and the back key, over the
+	/// Menus and popups: the menu controller's stacks and the back key, over the
 	/// few scene objects the controller finds by name.
 	/// </summary>
 	public class MenuTests
@@ -15,10 +16,10 @@ namespace Game.Tests
 		{
 			GameRun.Start();
 			BuildPopupSingletons();
-			GameObject prelogin = Child("GUIRoot", "MenuPrelogin");
-			GameObject credits = Child("GUIRoot", "CreditsMenu");
-			GameObject help = Child("PopupsRoot", "HelpPopup");
-			GameObject vip = Child("PopupsRoot", "VipPopup");
+			GameObject prelogin = Under("GUIRoot", "MenuPrelogin");
+			GameObject credits = Under("GUIRoot", "CreditsMenu");
+			GameObject help = Under("PopupsRoot", "HelpPopup");
+			GameObject vip = Under("PopupsRoot", "VipPopup");
 			MenuControllerBehaviour menus = MenuControllerBehaviour.instance;
 			GameRun.UntilConnected();
 			GameRun.Until(() => menus.IsThisMenuActual("MenuPrelogin") && prelogin.activeSelf, 15f, "pre-login menu");
@@ -54,8 +55,8 @@ namespace Game.Tests
 		{
 			GameRun.Start();
 			BuildPopupSingletons();
-			Child("GUIRoot", "MenuPrelogin");
-			GameObject createAccount = Child("GUIRoot", "MenuCreateAccount");
+			Under("GUIRoot", "MenuPrelogin");
+			GameObject createAccount = Under("GUIRoot", "MenuCreateAccount");
 			GameObject music = new GameObject("Music");
 			music.AddComponent<UICheckbox>();
 			music.AddComponent<MusicCheckBox>();
@@ -88,7 +89,7 @@ namespace Game.Tests
 			Assert.True(menus.IsThisMenuActual("MenuCreateAccount"));
 		}
 
-		// ---- avatar shop (J15, issue [12])
+		// ---- avatar shop
 
 		[Fact]
 		public void AvatarShopOpensOnTheFacialTabTheCatalogueLacks()
@@ -103,7 +104,7 @@ namespace Game.Tests
 			Assert.False(facialTab.isChecked);
 
 			// The catalogue has no "facial" tab, so GameInfo gives a HashSet and the shop's load
-			// stopped on the List cast before it reached the facial tab (issue [12]).
+			// stopped on the List cast before it reached the facial tab.
 			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
 			Assert.Equal(0, shop.transform.Find("Grid/Root/ClippingPanel/Grid").childCount);
 		}
@@ -162,14 +163,14 @@ namespace Game.Tests
 			}, 10f, "price taken on the backend");
 		}
 
-		// ---- rest (J23)
+		// ---- rest
 
 		[Fact]
 		public void GuestLogoutAfterTheWarningReturnsToLoggedOutAndThePreloginMenu()
 		{
 			GameRun.StartAsGuest();
 			BuildPopupSingletons();
-			GameObject prelogin = Child("GUIRoot", "MenuPrelogin");
+			GameObject prelogin = Under("GUIRoot", "MenuPrelogin");
 			GameObject logout = new GameObject("Logout");
 			logout.AddComponent<SettingLoggoutBehaviour>();
 
@@ -181,7 +182,7 @@ namespace Game.Tests
 			Assert.True(string.IsNullOrEmpty(Account.instance.userid));
 		}
 
-		// ---- collections (J16)
+		// ---- collections
 
 		[Fact]
 		public void BuyingTheLastStickerGrantsTheCollectionAndAsksForItsReward()
@@ -248,29 +249,12 @@ namespace Game.Tests
 
 		// ---- scene objects the code finds by name
 
-		static GameObject Child(string rootPath, string name)
+		static GameObject Under(string rootPath, string name)
 		{
 			GameObject go = new GameObject(name);
 			go.transform.parent = GameObject.Find(rootPath).transform;
 			go.SetActive(false);
 			return go;
-		}
-
-		static GameObject Node(GameObject parent, string path)
-		{
-			GameObject current = parent;
-			foreach (string name in path.Split('/'))
-			{
-				Transform found = current.transform.Find(name);
-				if (found == null)
-				{
-					GameObject go = new GameObject(name);
-					go.transform.parent = current.transform;
-					found = go.transform;
-				}
-				current = found.gameObject;
-			}
-			return current;
 		}
 
 		/// <summary>
@@ -281,39 +265,39 @@ namespace Game.Tests
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
-			GameObject slot = Node(prefabs, "Slot");
+			GameObject slot = Child(prefabs, "Slot");
 			slot.AddComponent<SlotBehaviour>();
-			Node(slot, "Texture").AddComponent<UITexture>();
-			Node(slot, "Texture").AddComponent<Texture2DCached>();
+			Child(slot, "Texture").AddComponent<UITexture>();
+			Child(slot, "Texture").AddComponent<Texture2DCached>();
 			Resources.RegisterPrefab("ShopAvatar/Slot", slot);
-			GameObject item = Node(prefabs, "Item");
-			Node(item, "Checkbox").AddComponent<UICheckbox>().startsChecked = false;
-			Node(item, "Checkbox").AddComponent<UIDragPanelContents>();
-			Node(item, "Checkbox/Wardrobe");
-			Node(item, "Checkbox/Cross");
-			Node(item, "Checkbox/bigBg").AddComponent<UISprite>();
-			Node(item, "Checkbox/Precio").AddComponent<UILabel>();
+			GameObject item = Child(prefabs, "Item");
+			Child(item, "Checkbox").AddComponent<UICheckbox>().startsChecked = false;
+			Child(item, "Checkbox").AddComponent<UIDragPanelContents>();
+			Child(item, "Checkbox/Wardrobe");
+			Child(item, "Checkbox/Cross");
+			Child(item, "Checkbox/bigBg").AddComponent<UISprite>();
+			Child(item, "Checkbox/Precio").AddComponent<UILabel>();
 			foreach (string texture in new string[] { "Checkbox/Maniqui", "Checkbox/texture" })
 			{
-				Node(item, texture).AddComponent<UITexture>();
-				Node(item, texture).AddComponent<Texture2DCached>();
+				Child(item, texture).AddComponent<UITexture>();
+				Child(item, texture).AddComponent<Texture2DCached>();
 			}
 			Resources.RegisterPrefab("ShopAvatar/Item", item);
 
 			BuildToroBar();
-			GameObject shop = Child("GUIRoot", "ShopAvatarMenu");
-			Node(shop, "Profile/atachLeft/Avatar/reference");
+			GameObject shop = Under("GUIRoot", "ShopAvatarMenu");
+			Child(shop, "Profile/atachLeft/Avatar/reference");
 			foreach (string label in new string[] { "Profile/Coins/Label", "Profile/Name/Label", "Profile/Level/Label", "PrecioTotal/Total" })
-				Node(shop, label).AddComponent<UILabel>();
-			Node(shop, "Profile/Bandera/Texture").AddComponent<UITexture>();
-			Node(shop, "Profile/Bandera/Texture").AddComponent<Texture2DCached>();
-			Node(shop, "Tabs/Facial").AddComponent<UICheckbox>().startsChecked = false;
-			Node(shop, "Grid/Root/ClippingPanel").AddComponent<UIDraggablePanel>();
-			Node(shop, "Grid/Root/ClippingPanel/Grid").AddComponent<UITable>();
-			Node(shop, "Grid/Root/colliderClipping");
-			Node(shop, "VipSkin");
-			Node(shop, "NormalSkin");
-			Node(shop, "Discount");
+				Child(shop, label).AddComponent<UILabel>();
+			Child(shop, "Profile/Bandera/Texture").AddComponent<UITexture>();
+			Child(shop, "Profile/Bandera/Texture").AddComponent<Texture2DCached>();
+			Child(shop, "Tabs/Facial").AddComponent<UICheckbox>().startsChecked = false;
+			Child(shop, "Grid/Root/ClippingPanel").AddComponent<UIDraggablePanel>();
+			Child(shop, "Grid/Root/ClippingPanel/Grid").AddComponent<UITable>();
+			Child(shop, "Grid/Root/colliderClipping");
+			Child(shop, "VipSkin");
+			Child(shop, "NormalSkin");
+			Child(shop, "Discount");
 			shop.AddComponent<shopAvatarBehaviour>();
 			return shop;
 		}
@@ -326,25 +310,25 @@ namespace Game.Tests
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
-			GameObject page = Node(prefabs, "Page");
+			GameObject page = Child(prefabs, "Page");
 			page.AddComponent<UITable>();
 			page.AddComponent<CollectionMenuPageBehaviour>();
 			Resources.RegisterPrefab("CollectionMenu/CollectionMenuPage", page);
-			GameObject item = Node(prefabs, "Item");
+			GameObject item = Child(prefabs, "Item");
 			foreach (string label in new string[] { "Button/Label", "Button/Price", "Amount/Label" })
-				Node(item, label).AddComponent<UILabel>();
-			Node(item, "Sprite").AddComponent<UISprite>();
-			Node(item, "Outline").AddComponent<UISprite>();
+				Child(item, label).AddComponent<UILabel>();
+			Child(item, "Sprite").AddComponent<UISprite>();
+			Child(item, "Outline").AddComponent<UISprite>();
 			item.AddComponent<CollectionMenuItemBehaviour>();
 			Resources.RegisterPrefab("CollectionMenu/CollectionMenuItem", item);
 
 			GameObject book = new GameObject("Book");
 			book.SetActive(false);
-			GameObject collection = Node(book, "Collection");
-			Node(collection, "00_Cover/FontBorder/Title").AddComponent<UILabel>();
-			Node(collection, "00_Cover/FontBorder/TitleOver").AddComponent<UILabel>();
-			Node(collection, "00_Cover/Button/Price").AddComponent<UILabel>();
-			Node(collection, "00_Cover/CollectionTextureOn");
+			GameObject collection = Child(book, "Collection");
+			Child(collection, "00_Cover/FontBorder/Title").AddComponent<UILabel>();
+			Child(collection, "00_Cover/FontBorder/TitleOver").AddComponent<UILabel>();
+			Child(collection, "00_Cover/Button/Price").AddComponent<UILabel>();
+			Child(collection, "00_Cover/CollectionTextureOn");
 			CollectionMenuCollectionBehaviour collectionBehaviour = collection.AddComponent<CollectionMenuCollectionBehaviour>();
 			collectionBehaviour.ItemsPerPages = 2;
 			collectionBehaviour.collectionCompleteSound = new SoundConfig();
@@ -362,8 +346,8 @@ namespace Game.Tests
 		{
 			GameObject toroBar = new GameObject("ToroBarRoot");
 			toroBar.SetActive(false);
-			Node(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
-			Node(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
+			Child(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
+			Child(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
 			toroBar.AddComponent<ToroBarBehaviour>();
 			toroBar.SetActive(true);
 			// Its Start finds the bar, as it has run before any menu opens in the scene.
@@ -378,27 +362,27 @@ namespace Game.Tests
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
-			GameObject flagButton = Node(prefabs, "FlagButton");
+			GameObject flagButton = Child(prefabs, "FlagButton");
 			flagButton.AddComponent<SerializableDictionary>().dictionaryConfig = new List<SerializableDictionary.KeyValuePair>();
 			flagButton.AddComponent<UIDragPanelContents>();
-			Node(flagButton, "Texture").AddComponent<UITexture>();
-			Node(flagButton, "Texture").AddComponent<Texture2DCached>();
+			Child(flagButton, "Texture").AddComponent<UITexture>();
+			Child(flagButton, "Texture").AddComponent<Texture2DCached>();
 			Resources.RegisterPrefab("FlagSelection/FlagButton", flagButton);
 
 			BuildToroBar();
-			GameObject profile = Child("GUIRoot", "ProfileMenu");
+			GameObject profile = Under("GUIRoot", "ProfileMenu");
 			foreach (string label in new string[] { "Inner/Coins/Label", "Inner/Profile/Name/Label", "Inner/Profile/Level/Label",
 				"Inner/Achievements/lblNumLogros", "Inner/Ranking/lblPosition" })
-				Node(profile, label).AddComponent<UILabel>();
+				Child(profile, label).AddComponent<UILabel>();
 			foreach (string texture in new string[] { "Inner/Profile/Avatar/Texture", "Inner/Profile/Bandera/Texture" })
 			{
-				Node(profile, texture).AddComponent<UITexture>();
-				Node(profile, texture).AddComponent<Texture2DCached>();
+				Child(profile, texture).AddComponent<UITexture>();
+				Child(profile, texture).AddComponent<Texture2DCached>();
 			}
-			Node(profile, "Inner/BanderaRoot/BanderaPanel").AddComponent<UIDraggablePanel>();
-			Node(profile, "Inner/BanderaRoot/BanderaPanel/BanderaGrid");
-			Node(profile, "Inner/BanderaRoot/Background").AddComponent<UIGameObjectStrech>();
-			Node(profile, "Inner/buttonLanguage");
+			Child(profile, "Inner/BanderaRoot/BanderaPanel").AddComponent<UIDraggablePanel>();
+			Child(profile, "Inner/BanderaRoot/BanderaPanel/BanderaGrid");
+			Child(profile, "Inner/BanderaRoot/Background").AddComponent<UIGameObjectStrech>();
+			Child(profile, "Inner/buttonLanguage");
 			profile.AddComponent<ProfileMenuBehaviour>();
 			return profile;
 		}
@@ -411,10 +395,10 @@ namespace Game.Tests
 		{
 			GameObject rewards = new GameObject("RewardsPopup");
 			rewards.SetActive(false);
-			Node(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
-			Node(rewards, "Popup/LevelUp");
-			Node(rewards, "Popup/Vip");
-			Node(rewards, "Popup").SetActive(false);
+			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
+			Child(rewards, "Popup/LevelUp");
+			Child(rewards, "Popup/Vip");
+			Child(rewards, "Popup").SetActive(false);
 			rewards.AddComponent<RewardsBehaviour>();
 			rewards.SetActive(true);
 
@@ -423,10 +407,10 @@ namespace Game.Tests
 			foreach (string path in new string[] { "Popup/FrontPanel/Action Button", "Popup/FrontPanel/Cancel Button",
 				"Popup/FrontPanel/Icon", "Popup/FrontPanel/UnlockedIcon", "Popup/FrontPanel/Quit Button",
 				"Popup/FrontPanel/UnlockedIconBackground", "Popup/BackPanel/Popup Background" })
-				Node(message, path);
-			Node(message, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Node(message, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Node(message, "Popup").SetActive(false);
+				Child(message, path);
+			Child(message, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
+			Child(message, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
+			Child(message, "Popup").SetActive(false);
 			MessagePopupBehaviour messagePopup = message.AddComponent<MessagePopupBehaviour>();
 			MessagePopup defaultPopup = new MessagePopup();
 			defaultPopup.id = "default";
@@ -436,7 +420,7 @@ namespace Game.Tests
 
 			GameObject ads = new GameObject("MenuRootAd");
 			ads.SetActive(false);
-			Node(ads, "Interstitial").AddComponent<AdInterstitial>();
+			Child(ads, "Interstitial").AddComponent<AdInterstitial>();
 			ads.AddComponent<MenuRootAdBehaviour>();
 			ads.SetActive(true);
 		}

@@ -14,7 +14,7 @@ namespace Game.Tests
 	/// </summary>
 	public class ShopTests
 	{
-		// ---- J7 levels and rewards ----
+		// ---- levels and rewards ----
 
 		[Fact]
 		public void PointsCrossingALevelBringTheLevelUpRewards()
@@ -68,7 +68,7 @@ namespace Game.Tests
 			GameRun.Until(() => amount.text == "+100", 2f, "reward row shown");
 		}
 
-		// ---- J9 coins ----
+		// ---- coins ----
 
 		[Fact]
 		public void CoinsShopListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
@@ -95,13 +95,8 @@ namespace Game.Tests
 			shop.SendMessage("Buy");
 
 			// The attempt is counted as unfinished on the backend, and no coins come without a paid answer.
-			int counted = unfinished;
-			for (int i = 0; i < 20 && counted == unfinished; i++)
-			{
-				EngineLoop.Run(0.5f);
-				counted = BackendAmount("unfinished_gw_transactions");
-			}
-			Assert.Equal(unfinished + 1, counted);
+			GameRun.Until(() => BackendAmount("unfinished_gw_transactions") != unfinished, 10f, "attempt counted");
+			Assert.Equal(unfinished + 1, BackendAmount("unfinished_gw_transactions"));
 			Assert.Equal(credits, Account.instance.Credits);
 			Assert.Equal(credits, BackendAmount("credits"));
 		}
@@ -116,7 +111,7 @@ namespace Game.Tests
 
 			// A transaction the backend never got stays unpaid: nothing is credited.
 			TransactionChecker.Instance.AddTransaction("never-paid");
-			EngineLoop.Run(2.5f);
+			EngineLoop.RunUntil(() => Account.instance.Credits != credits, 2.5f);
 			Assert.Equal(credits, Account.instance.Credits);
 
 			// A paid purchase of the second product, through the shop.
@@ -135,7 +130,7 @@ namespace Game.Tests
 			Assert.Equal(backendCredits + 6000, BackendAmount("credits"));
 			GameRun.Until(() => MessagePopupBehaviour.instance.IsShown
 				&& MessagePopupBehaviour.instance.MessageId == CyteTec.Localization.Localization.Localize("buy_toros_ok"), 10f, "checker's success popup");
-			EngineLoop.Run(2.5f);
+			EngineLoop.RunUntil(() => Account.instance.Credits != credits + 6000, 2.5f);
 			Assert.Equal(credits + 6000, Account.instance.Credits);
 			// Accepting the popup tells the backend the purchase was notified: it is not reported again.
 			MessagePopupBehaviour.instance.Accept();
@@ -150,7 +145,7 @@ namespace Game.Tests
 			}, 10f, "transaction notified");
 		}
 
-		// ---- J10 power-up packs ----
+		// ---- power-up packs ----
 
 		[Fact]
 		public void BuyPowerupsTakesThePriceAndAddsThePacksPowerups()
@@ -206,7 +201,7 @@ namespace Game.Tests
 			Assert.False(item.transform.Find("Locker").gameObject.activeSelf);
 		}
 
-		// ---- J11 tickets ----
+		// ---- tickets ----
 
 		[Fact]
 		public void TicketsAreBoughtWithCoins()
@@ -227,7 +222,7 @@ namespace Game.Tests
 			Assert.True(menu.transform.Find("playButton").GetComponent<UIButton>().isEnabled);
 		}
 
-		// ---- J14 daily slot machine ----
+		// ---- daily slot machine ----
 
 		[Fact]
 		public void SlotMachineAwardFollowsTheMatchingReels()

@@ -5,11 +5,12 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// SmartFox: connection and lobby (J5), chat between players (J20), quick rooms (J13), host
+	/// SmartFox: connection and lobby, chat between players, quick rooms, host
 	/// election. A second player is a second SFS component in the same process.
 	/// </summary>
 	public class SmartFoxTests
@@ -36,19 +37,13 @@ namespace Game.Tests
 			int mateId = CreateUser("mate");
 			SFS mate = SecondPlayer(mateId, "mate");
 
-			// Chat entries are prefabs (not held): a line that passes the chat's rules stops at
-			// the entry's Instantiate, so the logged failure tells which view took the line.
-			List<string> entries = new List<string>();
-			Application.RegisterLogCallback((string condition, string stackTrace, LogType type) => {
-				if (type == LogType.Exception && stackTrace.Contains("ChatEntryTheirsBehaviour.InstantiateNew"))
-					entries.Add(stackTrace.Contains("TeamChatBehaviour") ? "team" : "public");
-			});
-			BuildChat<PublicChatBehaviour>("PublicChatComponent", "ChatGridPanel");
-			BuildChat<TeamChatBehaviour>("TeamChatComponent", "TeamChatGridPanel");
+			RegisterTheirsEntry();
+			Transform publicTable = BuildChat<PublicChatBehaviour>("PublicChatComponent", "ChatGridPanel");
+			Transform teamTable = BuildChat<TeamChatBehaviour>("TeamChatComponent", "TeamChatGridPanel");
 			EngineLoop.RunFrames(20);
 
 			mate.SendPublicMessage("hello");
-			GameRun.Until(() => entries.Contains("public"), 10f, "public line shown");
+			GameRun.Until(() => publicTable.childCount > 0, 10f, "public line shown");
 			SFSObject other = new SFSObject();
 			other.PutUtfString("message", "not ours");
 			other.PutInt("teamId", teamId + 1000);
@@ -57,9 +52,19 @@ namespace Game.Tests
 			line.PutUtfString("message", "team hello");
 			line.PutInt("teamId", teamId);
 			mate.Send(line);
-			GameRun.Until(() => entries.Contains("team"), 10f, "team line shown");
+			GameRun.Until(() => teamTable.childCount > 0, 10f, "team line shown");
 			EngineLoop.RunFrames(20);
-			Assert.Equal(new List<string> { "public", "team" }, entries);
+			Assert.Equal(new List<string> { "mate: hello" }, Lines(publicTable));
+			Assert.Equal(new List<string> { "mate: team hello" }, Lines(teamTable));
+		}
+
+		/// <summary>The lines a chat table shows, as "name: message".</summary>
+		private static List<string> Lines(Transform table)
+		{
+			List<string> lines = new List<string>();
+			foreach (Transform entry in table)
+				lines.Add(entry.Find("Title").GetComponent<UILabel>().text + ": " + entry.Find("Text").GetComponent<UILabel>().text);
+			return lines;
 		}
 
 		[Fact]
@@ -160,8 +165,26 @@ namespace Game.Tests
 			return sfs;
 		}
 
-		/// <summary>A chat view as the chat root holds it, beside its "UsersComponent".</summary>
-		private static void BuildChat<T>(string name, string panel) where T : ChatBehaviour
+		/// <summary>The entry prefab of another player's line, as the scene's assets hold it.</summary>
+		private static void RegisterTheirsEntry()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject theirs = Child(prefabs, "chatItemTheirs");
+			foreach (string label in new string[] { "Time", "Level", "Text", "Title" })
+				Child(theirs, label).AddComponent<UILabel>();
+			Child(theirs, "Level").AddComponent<UILocalize>();
+			Child(theirs, "Avatar").AddComponent<UITexture>();
+			Child(theirs, "Flag").AddComponent<UITexture>();
+			Child(theirs, "SeeButton").AddComponent<UIButtonMessage>();
+			Child(theirs, "TextBody").AddComponent<UISprite>();
+			theirs.AddComponent<SerializableColorDictionary>();
+			theirs.AddComponent<ChatEntryTheirsBehaviour>();
+			Resources.RegisterPrefab("Online/chatItemTheirs", theirs);
+		}
+
+		/// <summary>A chat view as the chat root holds it, beside its "UsersComponent", and its table of lines.</summary>
+		private static Transform BuildChat<T>(string name, string panel) where T : ChatBehaviour
 		{
 			GameObject root = GameObject.Find("ChatRoot");
 			if (root == null)
@@ -180,6 +203,7 @@ namespace Game.Tests
 			Child(chat, "TeamJoin");
 			Child(chat, "MoreInfoPanel").AddComponent<MoreInfoBehaviour>();
 			chat.AddComponent<T>();
+			return chat.transform.Find(panel + "/ChatTable");
 		}
 
 		/// <summary>
@@ -203,13 +227,6 @@ namespace Game.Tests
 			}
 			popup.SetActive(true);
 			return behaviour;
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			return child;
 		}
 	}
 }

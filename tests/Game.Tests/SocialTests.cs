@@ -8,12 +8,12 @@ using static Program;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Teams, competitions, rankings, chat feed, friends and recommendations (issue [09]), through the
+	/// Teams, competitions, rankings, chat feed, friends and recommendations, through the
 	/// menus' own methods, with the few scene objects they look up built here.
 	/// </summary>
 	public class SocialTests
 	{
-		// J18: bruno creates a team paying its price, ana asks to join, bruno accepts the request that
+		// Bruno creates a team paying its price, ana asks to join, bruno accepts the request that
 		// reaches him as a notification, promotes ana, ana expels bruno and deletes the team.
 		[Fact]
 		public void TeamIsCreatedJoinedPromotedExpelledAndDeleted()
@@ -59,7 +59,7 @@ namespace Game.Tests
 			Assert.Equal(Localization.Localize("accept_team_request", "ana"), MessagePopupBehaviour.instance.MessageId);
 			MessagePopupBehaviour.instance.Accept();
 			GameRun.Until(() => Members(teamId).Count == 2, 15f, "ana joined");
-			// J19: my team's screen loads the competition in progress and the team
+			// My team's screen loads the competition in progress and the team
 			UILabel competitionName = menu.transform.Find("MyTeamContent/CompetitionInfo/InfoContainer/CompetitionName").GetComponent<UILabel>();
 			GameRun.Until(() => competitionName.text == Localization.Localize("competition_current"), 15f, "my team's competition");
 			UILabel shownTeam = menu.transform.Find("MyTeamContent/TeamInfo/nameTeam").GetComponent<UILabel>();
@@ -85,14 +85,15 @@ namespace Game.Tests
 			Assert.Null(Members(teamId));
 		}
 
-		// [12] The team list ranked on "ToroFunCompetition"+id while the game awards and reads team points
+		// The team list ranked on "ToroFunCompetition"+id while the game awards and reads team points
 		// under "AlbeRixCompetition"+id (PointReward, MyTeamBehaviour): a team with points had no position.
 		[Fact]
 		public void TeamListFindsMyTeamWithTheCompetitionPointsItWasGiven()
 		{
 			int userId = StartAs("bruno", "bruno123");
 			int teamId = 0;
-			BackendMethods3.TeamCreate(userId, "Scorers" + System.Environment.TickCount, "", Config.instance.COMMUNITY, new List<string>() { "" }, (ok, r) => {
+			string teamName = "Scorers" + System.Environment.TickCount;
+			BackendMethods3.TeamCreate(userId, teamName, "", Config.instance.COMMUNITY, new List<string>() { "" }, (ok, r) => {
 				teamId = (int)r.Response["teamId"];
 			});
 			GameRun.Until(() => teamId != 0, 15f, "team created");
@@ -101,23 +102,56 @@ namespace Game.Tests
 			BackendMethods3.NotifyObjectConsecution3("AlbeRixCompetition1", Config.instance.COMMUNITY, ConsecutionMotiveV3.got, teamId,
 				Config.instance.CONCRETE_GAME_NAME, 30, 1, Config.instance.COMMUNITY, (ok, r) => { given = ok; });
 			GameRun.Until(() => given, 15f, "points given");
+			// another player's team with more points, above mine
+			int leaderId = 0;
+			string leaderName = "Leaders" + System.Environment.TickCount;
+			BackendMethods.CreateUserAnonymous("leader", Config.instance.ID_AFFILIATE, "ES", LanguageManager.instance.CurrentLanguage, "m",
+				MenuCreateAccountBehaviour.POSTPRO_CREATE_ANONYMOUS, (ok, r) => {
+					BackendMethods3.TeamCreate((int)r.Response["userId"], leaderName, "", Config.instance.COMMUNITY, new List<string>() { "" }, (ok2, r2) => {
+						leaderId = (int)r2.Response["teamId"];
+					});
+				});
+			GameRun.Until(() => leaderId != 0, 15f, "leading team created");
+			given = false;
+			BackendMethods3.NotifyObjectConsecution3("AlbeRixCompetition1", Config.instance.COMMUNITY, ConsecutionMotiveV3.got, leaderId,
+				Config.instance.CONCRETE_GAME_NAME, 60, 1, Config.instance.COMMUNITY, (ok, r) => { given = ok; });
+			GameRun.Until(() => given, 15f, "leader's points given");
 
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			Child(prefabs, "TeamsContent");
+			Resources.RegisterPrefab("CompetitionMenu/Team", BuildTeamRow(prefabs).gameObject);
 			GameObject list = new GameObject("TeamList");
 			list.SetActive(false);
 			list.transform.parent = GameObject.Find("GUIRoot").transform;
-			Child(list, "TeamsTable").AddComponent<UIGrid>();
+			Transform table = Child(list, "TeamsTable").transform;
+			table.gameObject.AddComponent<UIGrid>();
 			list.AddComponent<UIDraggablePanel>();
 			TeamListBehaviour teams = list.AddComponent<TeamListBehaviour>();
 			list.SetActive(true);
-			EngineLoop.Run(1f);
+			// the list opens on the top of the ranking, the leading team above mine
+			GameRun.Until(() => ShownTeams(table).Contains(leaderName) && ShownTeams(table).Contains(teamName), 15f, "ranking shown");
+			Assert.True(ShownTeams(table).IndexOf(leaderName) < ShownTeams(table).IndexOf(teamName));
+			// then from my team's position on
 			teams.GoToMyPosition();
-			EngineLoop.Run(1.5f);
-			Assert.NotEqual(Localization.Localize("teams_has_no_points"), MessagePopupBehaviour.instance.MessageId);
-			BackendMethods.TeamDelete(teamId, (ok, r) => { given = false; });
-			GameRun.Until(() => !given, 15f, "team deleted");
+			GameRun.Until(() => ShownTeams(table).Count > 0 && ShownTeams(table)[0] == teamName, 15f, "ranking from my team's position");
+			int deleted = 0;
+			BackendMethods.TeamDelete(teamId, (ok, r) => { deleted++; });
+			BackendMethods.TeamDelete(leaderId, (ok, r) => { deleted++; });
+			GameRun.Until(() => deleted == 2, 15f, "teams deleted");
 		}
 
-		// J22: a recommendation mail is sent and its status shown; the same address again is pending.
+		/// <summary>The names on the team rows the list shows, by ranking position.</summary>
+		static List<string> ShownTeams(Transform table)
+		{
+			List<Transform> rows = new List<Transform>();
+			for (int i = 0; i < table.childCount; i++)
+				rows.Add(table.GetChild(i));
+			rows.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+			return rows.ConvertAll(row => row.Find("TeamName").GetComponent<UILabel>().text);
+		}
+
+		// A recommendation mail is sent and its status shown; the same address again is pending.
 		[Fact]
 		public void RecommendationMailShowsItsStatus()
 		{
@@ -135,7 +169,7 @@ namespace Game.Tests
 			GameRun.Until(() => condition.text == Localization.Localize("recommendation_pending"), 15f, "pending status");
 		}
 
-		// J19: the competition teaser shows the competition in progress.
+		// The competition teaser shows the competition in progress.
 		[Fact]
 		public void CompetitionTeaserShowsTheCompetitionInProgress()
 		{
@@ -152,7 +186,7 @@ namespace Game.Tests
 			Assert.Equal(Localization.Localize("competition_current_desc"), module.transform.Find("ActualCompetition/DescriptionCompetition").GetComponent<UILabel>().text);
 		}
 
-		// J17: the ranking lists players by points a page at a time, finds my position and a searched nick.
+		// The ranking lists players by points a page at a time, finds my position and a searched nick.
 		[Fact]
 		public void RankingListsByPointsPagesAndFindsMeAndANick()
 		{
@@ -229,7 +263,7 @@ namespace Game.Tests
 			return ranking;
 		}
 
-		// J20: the news feed polls the backend's last events into the public chat, and a bot of the
+		// The news feed polls the backend's last events into the public chat, and a bot of the
 		// chatter answers the news there.
 		[Fact]
 		public void NewsAndBotChatterReachThePublicChat()
@@ -299,7 +333,7 @@ namespace Game.Tests
 			return chat;
 		}
 
-		// J21: a new player recommends the game to ana's mail, ana accepts the friendship, and her
+		// A new player recommends the game to ana's mail, ana accepts the friendship, and her
 		// friends' achievements list the player with the achievement earned on the first login.
 		// Then ana removes the friend from the profile popup, and the player's next session deals
 		// the removal and lists no friends.

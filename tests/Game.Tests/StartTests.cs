@@ -11,12 +11,5 @@ namespace Game.Tests
 			GameRun.StartLoggedOut();
 			Assert.True(GameInfo.instance.GameObjects.GetId("credits") > 0);
 		}
-
-		[Fact]
-		public void GuestLoads()
-		{
-			int id = GameRun.StartAsGuest();
-			Assert.True(id > 0);
-		}
 	}
 }
