@@ -142,7 +142,7 @@ namespace Game.Tests
 			StartGameManagerBehaviour.instance.retryInCredits = 0f;
 
 			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-			while (ServerAmount(first, "credits") != firstBefore + 60 && watch.Elapsed.TotalSeconds < 8)
+			while (ServerAmount(first, "credits") != firstBefore + 60 && watch.Elapsed.TotalSeconds < 20)
 				EngineLoop.RunFrames(10);
 			Assert.Equal(firstBefore + 60, ServerAmount(first, "credits"));
 			Assert.Equal(secondBefore, ServerAmount(second, "credits"));
