@@ -91,6 +91,30 @@ namespace Game.Tests
 			host.SetActive(true);
 			return behaviour;
 		}
+
+		/// <summary>The scene's rewards popup under PopupsRoot, with the children it looks up, and the reward row prefab the scene's assets hold.</summary>
+		public static RewardsBehaviour BuildRewardsPopup()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject row = Program.Child(prefabs, "Reward");
+			Program.Child(row, "Amount").AddComponent<UILabel>();
+			Program.Child(row, "Text").AddComponent<UILabel>();
+			Program.Child(row, "Icon").AddComponent<UISprite>();
+			row.AddComponent<RewardBehaviour>();
+			Resources.RegisterPrefab("Reward", row);
+
+			GameObject host = new GameObject("RewardsPopup");
+			host.SetActive(false);
+			host.transform.parent = GameObject.Find("PopupsRoot").transform;
+			Program.Child(host, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
+			Program.Child(host, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
+			Program.Child(host, "Popup/Vip");
+			Program.Child(host, "Popup").SetActive(false);
+			RewardsBehaviour behaviour = host.AddComponent<RewardsBehaviour>();
+			host.SetActive(true);
+			return behaviour;
+		}
 		/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
 		public static void Until(Func<bool> condition, float seconds = 15f, string what = "condition")
 		{

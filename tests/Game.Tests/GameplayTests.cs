@@ -109,16 +109,7 @@ namespace Game.Tests
 				ResponsesManager responses = playing.GetComponent<ResponsesManager>();
 				ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
 
-				SFSObject init = new SFSObject();
-				init.PutInt("user_turn", 0);
-				init.PutInt("maxPlayers", 2);
-				RoomExtension.Send("init", init, room);
-				SFSObject participants = new SFSObject();
-				participants.PutIntArray("turns", new int[] { 0, 1 });
-				participants.PutUtfStringArray("nicks", new string[] { "classicplayer", "rival" });
-				participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty });
-				RoomExtension.Send("participants", participants, room);
-				GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll");
+				UntilMyFirstRoll(classic, room, "classicplayer");
 				EngineLoop.RunFrames(2);
 
 				for (int i = 0; i < 3; i++)
@@ -524,16 +515,7 @@ namespace Game.Tests
 			GameObject playing = BuildGameplayScene(true);
 			ResponsesManager responses = playing.GetComponent<ResponsesManager>();
 			ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
-			SFSObject init = new SFSObject();
-			init.PutInt("user_turn", 0);
-			init.PutInt("maxPlayers", 2);
-			RoomExtension.Send("init", init, room);
-			SFSObject participants = new SFSObject();
-			participants.PutIntArray("turns", new int[] { 0, 1 });
-			participants.PutUtfStringArray("nicks", new string[] { "longplayer", "rival" });
-			participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty });
-			RoomExtension.Send("participants", participants, room);
-			GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll");
+			UntilMyFirstRoll(classic, room, "longplayer");
 			SFSObject myTurn = new SFSObject();
 			myTurn.PutInt("turn", 0);
 
@@ -580,6 +562,24 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The room's server starts a two-player game: "init" with the first turn, then "participants"
+		/// with the player first and "rival" second. Waits until it is the player's roll.
+		/// </summary>
+		static void UntilMyFirstRoll(ClassicTrivial classic, string room, string userName)
+		{
+			SFSObject init = new SFSObject();
+			init.PutInt("user_turn", 0);
+			init.PutInt("maxPlayers", 2);
+			RoomExtension.Send("init", init, room);
+			SFSObject participants = new SFSObject();
+			participants.PutIntArray("turns", new int[] { 0, 1 });
+			participants.PutUtfStringArray("nicks", new string[] { userName, "rival" });
+			participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty });
+			RoomExtension.Send("participants", participants, room);
+			GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my roll");
+		}
+
+		/// <summary>
 		/// A guest who owns the skin Skin1 opens the classic game's menu as the team screen does and
 		/// plays at the easy level: the menu makes a classic room and goes to the game scene.
 		/// Returns the room's name.
@@ -595,14 +595,7 @@ namespace Game.Tests
 			Account.instance.SetUserObjectAmount("Skin1_TriviaFun", skins);
 			// The popups the scene change closes through their own Hide, as the first scene holds them.
 			BuildMessagePopup();
-			GameObject rewards = Child(GameObject.Find("PopupsRoot"), "RewardsPopup");
-			rewards.SetActive(false);
-			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
-			Child(rewards, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
-			Child(rewards, "Popup/Vip");
-			Child(rewards, "Popup").SetActive(false);
-			rewards.AddComponent<RewardsBehaviour>();
-			rewards.SetActive(true);
+			BuildRewardsPopup();
 			OnlineMenuBehaviour menu = BuildOnlineMenu(GameObject.Find("GUIRoot"), null);
 			MenuControllerBehaviour.instance.AvanceToMenu("OnlineMenu");
 			EngineLoop.RunFrames(2);

@@ -419,14 +419,7 @@ namespace Game.Tests
 		/// </summary>
 		static void BuildPopupSingletons()
 		{
-			GameObject rewards = new GameObject("RewardsPopup");
-			rewards.SetActive(false);
-			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
-			Child(rewards, "Popup/LevelUp");
-			Child(rewards, "Popup/Vip");
-			Child(rewards, "Popup").SetActive(false);
-			rewards.AddComponent<RewardsBehaviour>();
-			rewards.SetActive(true);
+			GameRun.BuildRewardsPopup();
 
 			GameObject message = new GameObject("MessagePopup");
 			message.SetActive(false);

@@ -21,7 +21,7 @@ namespace Game.Tests
 		{
 			GameRun.StartAsGuest();
 			BuildMessagePopup();
-			GameObject popup = BuildRewards();
+			RewardsBehaviour popup = BuildRewardsPopup();
 			EngineLoop.RunFrames(3);
 			int credits = Account.instance.Credits;
 			List<string> levelUps = new List<string>();
@@ -54,7 +54,7 @@ namespace Game.Tests
 		public void VipGrantBringsTheVipRewards()
 		{
 			GameRun.StartAsGuest();
-			GameObject popup = BuildRewards();
+			RewardsBehaviour popup = BuildRewardsPopup();
 			EngineLoop.RunFrames(3);
 			int credits = Account.instance.Credits;
 
@@ -308,28 +308,6 @@ namespace Game.Tests
 			go.SetActive(false);
 			go.transform.parent = GameObject.Find(root).transform;
 			return go;
-		}
-
-		/// <summary>The rewards popup under PopupsRoot, and the reward row prefab the scene's assets hold.</summary>
-		static GameObject BuildRewards()
-		{
-			GameObject prefabs = new GameObject("Prefabs");
-			prefabs.SetActive(false);
-			GameObject row = Child(prefabs, "Reward");
-			Child(row, "Amount").AddComponent<UILabel>();
-			Child(row, "Text").AddComponent<UILabel>();
-			Child(row, "Icon").AddComponent<UISprite>();
-			row.AddComponent<RewardBehaviour>();
-			Resources.RegisterPrefab("Reward", row);
-
-			GameObject rewards = Under("PopupsRoot", "Rewards");
-			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
-			Child(rewards, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
-			Child(rewards, "Popup/Vip");
-			Child(rewards, "Popup").SetActive(false);
-			rewards.AddComponent<RewardsBehaviour>();
-			rewards.SetActive(true);
-			return rewards;
 		}
 
 		/// <summary>The coins shop under GUIRoot, the menu that opens it, and the option prefab the scene's assets hold.</summary>

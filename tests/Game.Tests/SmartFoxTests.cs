@@ -166,7 +166,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The entry prefab of another player's line, as the scene's assets hold it.</summary>
-		private static void RegisterTheirsEntry()
+		internal static void RegisterTheirsEntry()
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);

@@ -306,17 +306,7 @@ namespace Game.Tests
 			Child(news, "buttonToGame").AddComponent<GameItem>();
 			news.AddComponent<ChatEntryEventBehaviour>();
 			Resources.RegisterPrefab("Online/chatItemEvent", news);
-			GameObject theirs = Child(prefabs, "chatItemTheirs");
-			foreach (string label in new string[] { "Time", "Level", "Text", "Title" })
-				Child(theirs, label).AddComponent<UILabel>();
-			Child(theirs, "Level").AddComponent<UILocalize>();
-			Child(theirs, "Avatar").AddComponent<UITexture>();
-			Child(theirs, "Flag").AddComponent<UITexture>();
-			Child(theirs, "SeeButton").AddComponent<UIButtonMessage>();
-			Child(theirs, "TextBody").AddComponent<UISprite>();
-			theirs.AddComponent<SerializableColorDictionary>();
-			theirs.AddComponent<ChatEntryTheirsBehaviour>();
-			Resources.RegisterPrefab("Online/chatItemTheirs", theirs);
+			SmartFoxTests.RegisterTheirsEntry();
 
 			GameObject online = new GameObject("Online");
 			online.SetActive(false);
@@ -519,12 +509,7 @@ namespace Game.Tests
 		{
 			GameRun.StartLoggedOut();
 			BuildMessagePopup();
-			GameObject rewards = new GameObject("RewardsPopup");
-			rewards.transform.parent = GameObject.Find("PopupsRoot").transform;
-			Child(rewards, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
-			Child(rewards, "Popup/LevelUp");
-			Child(rewards, "Popup/Vip");
-			rewards.AddComponent<RewardsBehaviour>();
+			BuildRewardsPopup();
 			GameObject toroBar = new GameObject("ToroBarRoot");
 			Child(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
 			Child(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton");
