@@ -76,7 +76,6 @@ public class AccountMethods
     private void SendFacebookAction(FacebookActions action, Action<bool, BackendResponse> callback)
     {
         Dictionary<string, string> parameters = new Dictionary<string, string>() {
-            {"action", "FacebookAction"},
             {"facebookAction", action.ToString()},
             {"fbId", FB.UserId},
             {"accessToken", FB.AccessToken},
@@ -85,9 +84,7 @@ public class AccountMethods
         };
         if (action == FacebookActions.convert_user)
             parameters["userId"] = Account.instance.userid;
-        Backend.instance.InvokeBackend(parameters, delegate(BackendResponse response) {
-            callback(response.Result, response);
-        });
+        BackendMethods.Invoke("FacebookAction", parameters, callback);
     }
 
     /// <summary>

@@ -24,10 +24,7 @@ public class BackendEntityObject
 
     private static int IntOf(IDictionary data, string key)
     {
-        int value = 0;
-        if (data.Contains(key) && data[key] != null)
-            int.TryParse(data[key].ToString(), out value);
-        return value;
+        return SecurestringConverter.toInt(TextOf(data, key), 0);
     }
 
     private static string TextOf(IDictionary data, string key)

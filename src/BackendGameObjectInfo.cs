@@ -16,9 +16,7 @@ public class BackendGameObjectInfo
     public BackendGameObjectInfo(IDictionary data)
     {
         this.data = (data != null) ? data : new Hashtable();
-        int id;
-        object rawId = this.data.Contains(KEY_ID) ? this.data[KEY_ID] : null;
-        Id = (rawId != null && int.TryParse(rawId.ToString(), out id)) ? id : int.MinValue;
+        Id = SecurestringConverter.toInt(System.Convert.ToString(this.data[KEY_ID]), int.MinValue);
         ProgId = this.data.Contains(KEY_PROGID) && this.data[KEY_PROGID] != null ? this.data[KEY_PROGID].ToString() : null;
         Type = this.data.Contains(KEY_TYPE) && this.data[KEY_TYPE] != null ? this.data[KEY_TYPE].ToString() : null;
     }

@@ -13,10 +13,6 @@ public class BackendGameObjects
     private Dictionary<int, BackendGameObjectInfo> byId = new Dictionary<int, BackendGameObjectInfo>();
     private Dictionary<string, BackendGameObjectInfo> byProgId = new Dictionary<string, BackendGameObjectInfo>();
 
-    public BackendGameObjects()
-    {
-    }
-
     /// <summary>
     /// An object with an id already present replaces it.
     /// </summary>
@@ -123,9 +119,7 @@ public class BackendGameObjects
 
     private static int PriceOf(BackendGameObjectInfo info)
     {
-        object price = info[KEY_PRICE];
-        int value;
-        return (price != null && int.TryParse(price.ToString(), out value)) ? value : 0;
+        return SecurestringConverter.toInt(System.Convert.ToString(info[KEY_PRICE]), 0);
     }
 
     public BackendGameObjectInfo this[int id]

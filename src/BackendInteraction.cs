@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 
 /// <summary>
@@ -11,17 +12,10 @@ public class BackendInteraction
     private BackendInteraction(IDictionary data)
     {
         this.data = data;
-        long id = 0;
-        if (this["id"] != null)
-            long.TryParse(this["id"].ToString(), out id);
-        Id = id;
-        int user1Id = int.MinValue;
-        if (this["user1Id"] != null)
-            int.TryParse(this["user1Id"].ToString(), out user1Id);
-        User1Id = user1Id;
+        Id = SecurestringConverter.toLong(Convert.ToString(this["id"]), 0);
+        User1Id = SecurestringConverter.toInt(Convert.ToString(this["user1Id"]), int.MinValue);
         User1Name = (this["user1Name"] != null) ? this["user1Name"].ToString() : null;
-        string type = (this["type"] != null) ? this["type"].ToString() : string.Empty;
-        Type = SecureEnum.Parse<BackendInteractionType>(typeof(BackendInteractionType), type, BackendInteractionType.friendship);
+        Type = SecureEnum.Parse<BackendInteractionType>(typeof(BackendInteractionType), Convert.ToString(this["type"]), BackendInteractionType.friendship);
     }
 
     /// <summary>

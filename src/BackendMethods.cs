@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -7,13 +8,32 @@ using System.Collections.Generic;
 /// </summary>
 public static class BackendMethods
 {
-    private static void Invoke(string action, Dictionary<string, string> parameters, Action<bool, BackendResponse> callback)
+    internal static void Invoke(string action, Dictionary<string, string> parameters, Action<bool, BackendResponse> callback)
     {
         parameters["action"] = action;
         Backend.instance.InvokeBackend(parameters, delegate(BackendResponse response) {
             if (callback != null)
                 callback(response.Result, response);
         });
+    }
+
+    /// <summary>
+    /// The dictionaries of the list under key in the reply; none when the call failed.
+    /// </summary>
+    internal static List<IDictionary> Entries(bool ok, BackendResponse response, string key)
+    {
+        List<IDictionary> entries = new List<IDictionary>();
+        IList list = (ok && response.Response.ContainsKey(key)) ? response.Response[key] as IList : null;
+        if (list != null)
+        {
+            foreach (object item in list)
+            {
+                IDictionary data = item as IDictionary;
+                if (data != null)
+                    entries.Add(data);
+            }
+        }
+        return entries;
     }
 
     #region USER
@@ -266,19 +286,8 @@ public static class BackendMethods
             {"types", types}
         }, delegate(bool ok, BackendResponse response) {
             List<BackendNotification> notifications = new List<BackendNotification>();
-            if (ok && response.Response != null && response.Response.ContainsKey("notifications"))
-            {
-                System.Collections.IList list = response.Response["notifications"] as System.Collections.IList;
-                if (list != null)
-                {
-                    foreach (object item in list)
-                    {
-                        System.Collections.IDictionary data = item as System.Collections.IDictionary;
-                        if (data != null)
-                            notifications.Add(new BackendNotification(data));
-                    }
-                }
-            }
+            foreach (IDictionary data in Entries(ok, response, "notifications"))
+                notifications.Add(new BackendNotification(data));
             if (callback != null)
                 callback(ok, response, notifications);
         });

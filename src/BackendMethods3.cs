@@ -2,42 +2,36 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+using CyteTec.Text;
+
 /// <summary>
 /// Version 3 of the backend calls: game objects, entity objects, rewards, rankings, competitions
 /// and teams. Same transport as BackendMethods.
 /// </summary>
 public static class BackendMethods3
 {
-    private static void Invoke(string action, Dictionary<string, string> parameters, Action<bool, BackendResponse> callback)
-    {
-        parameters["action"] = action;
-        Backend.instance.InvokeBackend(parameters, delegate(BackendResponse response) {
-            if (callback != null)
-                callback(response.Result, response);
-        });
-    }
-
     private static string JoinInts(List<int> values)
     {
-        if (values == null)
-            return string.Empty;
-        string[] asText = new string[values.Count];
-        for (int i = 0; i < values.Count; i++)
-            asText[i] = values[i].ToString();
-        return string.Join(",", asText);
+        return new ReusableStringTokenizer(null, ",").toString(values);
+    }
+
+    private static Dictionary<string, string> ObjectParameters(int objectId, string motive, int userId, string game, string rankTo, int amount)
+    {
+        return new Dictionary<string, string>() {
+            {"objectId", objectId.ToString()},
+            {"motive", motive},
+            {"entityId", userId.ToString()},
+            {"game", game},
+            {"rankTo", rankTo},
+            {"amount", amount.ToString()}
+        };
     }
 
     #region USER
 
     public static void GetUserInfo(int userId, string objectIds, string types, string game, string appId, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetUserInfo", new Dictionary<string, string>() {
-            {"userId", userId.ToString()},
-            {"objectIds", objectIds},
-            {"types", types},
-            {"game", game},
-            {"appId", appId}
-        }, callback);
+        GetUserInfo(userId, 0, objectIds, types, game, appId, callback);
     }
 
     public static void GetUserInfo(int userId, int ranking, string objectIds, string types, string game, Action<bool, BackendResponse> callback)
@@ -50,7 +44,7 @@ public static class BackendMethods3
     /// </summary>
     public static void GetUserInfo(int userId, int ranking, string objectIds, string types, string game, string appId, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetUserInfo", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetUserInfo", new Dictionary<string, string>() {
             {"userId", userId.ToString()},
             {"ranking", ranking.ToString()},
             {"objectIds", objectIds},
@@ -66,26 +60,15 @@ public static class BackendMethods3
 
     public static void GetGameObjects(string game, bool force, bool withIds, string version, Action<bool, BackendResponse, BackendGameObjects> callback)
     {
-        Invoke("GetGameObjects", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetGameObjects", new Dictionary<string, string>() {
             {"game", game},
             {"force", force.ToString()},
             {"withIds", withIds.ToString()},
             {"version", version}
         }, delegate(bool ok, BackendResponse response) {
             BackendGameObjects gameObjects = new BackendGameObjects();
-            if (ok && response.Response != null && response.Response.ContainsKey("objects"))
-            {
-                IList objects = response.Response["objects"] as IList;
-                if (objects != null)
-                {
-                    foreach (object item in objects)
-                    {
-                        IDictionary data = item as IDictionary;
-                        if (data != null)
-                            gameObjects.AddGameObject(new BackendGameObjectInfo(data));
-                    }
-                }
-            }
+            foreach (IDictionary data in BackendMethods.Entries(ok, response, "objects"))
+                gameObjects.AddGameObject(new BackendGameObjectInfo(data));
             if (callback != null)
                 callback(ok, response, gameObjects);
         });
@@ -96,23 +79,12 @@ public static class BackendMethods3
     /// </summary>
     public static void GetEntityObjects(int entityId, Action<bool, BackendResponse, List<BackendEntityObject>> callback)
     {
-        Invoke("GetEntityObjects", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetEntityObjects", new Dictionary<string, string>() {
             {"entityId", entityId.ToString()}
         }, delegate(bool ok, BackendResponse response) {
             List<BackendEntityObject> entityObjects = new List<BackendEntityObject>();
-            if (ok && response.Response != null && response.Response.ContainsKey("objects"))
-            {
-                IList objects = response.Response["objects"] as IList;
-                if (objects != null)
-                {
-                    foreach (object item in objects)
-                    {
-                        IDictionary data = item as IDictionary;
-                        if (data != null)
-                            entityObjects.Add(BackendEntityObject.NewInstance(data));
-                    }
-                }
-            }
+            foreach (IDictionary data in BackendMethods.Entries(ok, response, "objects"))
+                entityObjects.Add(BackendEntityObject.NewInstance(data));
             if (callback != null)
                 callback(ok, response, entityObjects);
         });
@@ -120,7 +92,7 @@ public static class BackendMethods3
 
     public static void GetEntityObjects(int entityId, string progId, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetEntityObjects", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetEntityObjects", new Dictionary<string, string>() {
             {"entityId", entityId.ToString()},
             {"progId", progId}
         }, callback);
@@ -128,14 +100,7 @@ public static class BackendMethods3
 
     public static void NotifyObjectConsecution3(int objectId, ConsecutionMotiveV3 motive, int userId, string game, string rankTo, int amount, Action<bool, BackendResponse> callback)
     {
-        Invoke("NotifyObjectConsecution3", new Dictionary<string, string>() {
-            {"objectId", objectId.ToString()},
-            {"motive", motive.ToString()},
-            {"entityId", userId.ToString()},
-            {"game", game},
-            {"rankTo", rankTo},
-            {"amount", amount.ToString()}
-        }, callback);
+        BackendMethods.Invoke("NotifyObjectConsecution3", ObjectParameters(objectId, motive.ToString(), userId, game, rankTo, amount), callback);
     }
 
     /// <summary>
@@ -143,20 +108,14 @@ public static class BackendMethods3
     /// </summary>
     public static void NotifyObjectConsecution3(int objectId, ConsecutionMotiveV3 motive, int userId, string game, int amount, Action<bool, BackendResponse> callback, int price = 0)
     {
-        Invoke("NotifyObjectConsecution3", new Dictionary<string, string>() {
-            {"objectId", objectId.ToString()},
-            {"motive", motive.ToString()},
-            {"entityId", userId.ToString()},
-            {"game", game},
-            {"rankTo", game},
-            {"amount", amount.ToString()},
-            {"price", price.ToString()}
-        }, callback);
+        Dictionary<string, string> parameters = ObjectParameters(objectId, motive.ToString(), userId, game, game, amount);
+        parameters["price"] = price.ToString();
+        BackendMethods.Invoke("NotifyObjectConsecution3", parameters, callback);
     }
 
     public static void NotifyObjectConsecution3(string progId, string community, ConsecutionMotiveV3 motive, int entityId, string game, int amount, int rankeable, string rankTo, Action<bool, BackendResponse> callback)
     {
-        Invoke("NotifyObjectConsecution3", new Dictionary<string, string>() {
+        BackendMethods.Invoke("NotifyObjectConsecution3", new Dictionary<string, string>() {
             {"progId", progId},
             {"community", community},
             {"motive", motive.ToString()},
@@ -173,7 +132,7 @@ public static class BackendMethods3
     /// </summary>
     public static void NotifyObjectsConsecution3(int userId, ConsecutionMotiveV3 motive, string game, List<int> objectIds, List<int> amounts, List<int> prices, Action<bool, BackendResponse> callback)
     {
-        Invoke("NotifyObjectsConsecution3", new Dictionary<string, string>() {
+        BackendMethods.Invoke("NotifyObjectsConsecution3", new Dictionary<string, string>() {
             {"entityId", userId.ToString()},
             {"motive", motive.ToString()},
             {"game", game},
@@ -185,14 +144,7 @@ public static class BackendMethods3
 
     public static void NotifyObjectUse3(int objectId, ConsecutionMotiveNegativeV3 motive, int userId, string game, string rankTo, int amount, Action<bool, BackendResponse> callback)
     {
-        Invoke("NotifyObjectUse3", new Dictionary<string, string>() {
-            {"objectId", objectId.ToString()},
-            {"motive", motive.ToString()},
-            {"entityId", userId.ToString()},
-            {"game", game},
-            {"rankTo", rankTo},
-            {"amount", amount.ToString()}
-        }, callback);
+        BackendMethods.Invoke("NotifyObjectUse3", ObjectParameters(objectId, motive.ToString(), userId, game, rankTo, amount), callback);
     }
 
     public static void NotifyObjectAction(BackendObjectDefinition objectDefinition, ConsecutionMotiveV3 motive, int userId, string game, string rankTo, int amount, ObjectAction3 objectAction, BackendRankingDefinition ranking, Action<bool, BackendResponse> callback)
@@ -209,7 +161,7 @@ public static class BackendMethods3
             parameters["rankingGame"] = ranking.Game;
             parameters["rankingPeriods"] = ranking.Mask.ToString();
         }
-        Invoke("NotifyObjectAction", parameters, callback);
+        BackendMethods.Invoke("NotifyObjectAction", parameters, callback);
     }
 
     public static void NotifyObjectAction(BackendObjectDefinition objectDefinition, ConsecutionMotiveV3 motive, int userId, string game, int amount, ObjectAction3 objectAction, Action<bool, BackendResponse> callback)
@@ -226,16 +178,7 @@ public static class BackendMethods3
     /// </summary>
     public static void GetRewards(string game, RewardSituation situation, int userId, ConsecutionMotiveV3 motive, string engine, string community, string rankTo, Dictionary<string, string> context, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRewards", new Dictionary<string, string>() {
-            {"game", game},
-            {"situation", situation.ToString()},
-            {"userId", userId.ToString()},
-            {"motive", motive.ToString()},
-            {"engine", engine},
-            {"community", community},
-            {"rankTo", rankTo},
-            {"context", MiniJSON.JsonEncode(context != null ? context : new Dictionary<string, string>())}
-        }, callback);
+        GetRewards(game, situation, userId, motive, 0, engine, community, rankTo, context, callback);
     }
 
     /// <summary>
@@ -243,7 +186,7 @@ public static class BackendMethods3
     /// </summary>
     public static void GetRewards(string game, RewardSituation situation, int userId, ConsecutionMotiveV3 motive, int price, string engine, string community, string rankTo, Dictionary<string, string> context, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRewards", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetRewards", new Dictionary<string, string>() {
             {"game", game},
             {"situation", situation.ToString()},
             {"userId", userId.ToString()},
@@ -262,7 +205,7 @@ public static class BackendMethods3
 
     public static void GetRanking(string progId, string community, string rankTo, int entityId, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRanking", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetRanking", new Dictionary<string, string>() {
             {"progId", progId},
             {"community", community},
             {"rankTo", rankTo},
@@ -272,7 +215,7 @@ public static class BackendMethods3
 
     public static void GetRanking(string progId, string community, string rankTo, int entityId, int from, int to, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRanking", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetRanking", new Dictionary<string, string>() {
             {"progId", progId},
             {"community", community},
             {"rankTo", rankTo},
@@ -288,7 +231,7 @@ public static class BackendMethods3
     /// </summary>
     public static void GetRanking(string progId, string community, string rankTo, int to, int from, string periods, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRanking", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetRanking", new Dictionary<string, string>() {
             {"progId", progId},
             {"community", community},
             {"rankTo", rankTo},
@@ -300,17 +243,12 @@ public static class BackendMethods3
 
     public static void GetRankingPosition(string progId, string community, string rankTo, int entityId, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRankingPosition", new Dictionary<string, string>() {
-            {"progId", progId},
-            {"community", community},
-            {"rankTo", rankTo},
-            {"entityId", entityId.ToString()}
-        }, callback);
+        GetRankingPosition(progId, community, rankTo, entityId, (int)BackendRankingPeriodType.global, callback);
     }
 
     public static void GetRankingPosition(string progId, string community, string rankTo, int entityId, int periods, Action<bool, BackendResponse> callback)
     {
-        Invoke("GetRankingPosition", new Dictionary<string, string>() {
+        BackendMethods.Invoke("GetRankingPosition", new Dictionary<string, string>() {
             {"progId", progId},
             {"community", community},
             {"rankTo", rankTo},
@@ -325,7 +263,7 @@ public static class BackendMethods3
 
     public static void EventGetCompetitions(CompetitionSituation situation, string community, int page, int rows, Action<bool, BackendResponse> callback)
     {
-        Invoke("EventGetCompetitions", new Dictionary<string, string>() {
+        BackendMethods.Invoke("EventGetCompetitions", new Dictionary<string, string>() {
             {"situation", situation.ToString()},
             {"community", community},
             {"page", page.ToString()},
@@ -335,7 +273,7 @@ public static class BackendMethods3
 
     public static void FindTeams(string name, string community, Action<bool, BackendResponse> callback)
     {
-        Invoke("FindTeams", new Dictionary<string, string>() {
+        BackendMethods.Invoke("FindTeams", new Dictionary<string, string>() {
             {"name", name},
             {"community", community}
         }, callback);
@@ -346,7 +284,7 @@ public static class BackendMethods3
     /// </summary>
     public static void TeamCreate(int userId, string name, string description, string community, List<string> properties, Action<bool, BackendResponse> callback)
     {
-        Invoke("TeamCreate", new Dictionary<string, string>() {
+        BackendMethods.Invoke("TeamCreate", new Dictionary<string, string>() {
             {"userId", userId.ToString()},
             {"name", name},
             {"description", description},

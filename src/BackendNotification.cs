@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 
 /// <summary>
@@ -7,12 +8,8 @@ public class BackendNotification
 {
     public BackendNotification(IDictionary data)
     {
-        long id = 0;
-        if (data.Contains("id") && data["id"] != null)
-            long.TryParse(data["id"].ToString(), out id);
-        Id = id;
-        string type = (data.Contains("type") && data["type"] != null) ? data["type"].ToString() : string.Empty;
-        Type = SecureEnum.Parse<BackendNotificationType>(typeof(BackendNotificationType), type, BackendNotificationType.message);
+        Id = SecurestringConverter.toLong(Convert.ToString(data["id"]), 0);
+        Type = SecureEnum.Parse<BackendNotificationType>(typeof(BackendNotificationType), Convert.ToString(data["type"]), BackendNotificationType.message);
         object config = data.Contains("config") ? data["config"] : null;
         if (config == null)
             Config = "{}";

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -14,24 +13,18 @@ public class ColourSerializer
 		HEX_ARGB
 	}
 
-	private static Dictionary<ColourFormat, ColourSerializer> instances = new Dictionary<ColourFormat, ColourSerializer>();
+	private static ColourSerializer INSTANCE = new ColourSerializer();
 
-	private ColourFormat format;
-
-	private ColourSerializer(ColourFormat format)
+	private ColourSerializer()
 	{
-		this.format = format;
 	}
 
+	/// <summary>
+	/// HEX_ARGB is the only format, so every format gives the one serializer.
+	/// </summary>
 	public static ColourSerializer Instance(ColourFormat format)
 	{
-		ColourSerializer serializer;
-		if (!instances.TryGetValue(format, out serializer))
-		{
-			serializer = new ColourSerializer(format);
-			instances[format] = serializer;
-		}
-		return serializer;
+		return INSTANCE;
 	}
 
 	public string Serialize(Color colour)

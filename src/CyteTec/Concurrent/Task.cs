@@ -8,14 +8,12 @@ namespace CyteTec.Concurrent
 	/// </summary>
 	public class Task
 	{
-		public object owner { get; private set; }
 		public TaskAction action { get; private set; }
 
 		private EventHandler<TaskQueueEventArgs> onFinished;
 
 		public Task(object owner, TaskAction action, EventHandler<TaskQueueEventArgs> onFinished)
 		{
-			this.owner = owner;
 			this.action = action;
 			this.onFinished = onFinished;
 		}

@@ -9,14 +9,12 @@ namespace CyteTec.Error {
 		public int Code { get; private set; }
 		public string Name { get; private set; }
 		public string Message { get; private set; }
-		private string stackTrace;
 		private bool lastDecodeOk;
 
 		public Error(int code, string name, string message, string stackTrace) {
 			this.Code = code;
 			this.Name = name;
 			this.Message = message;
-			this.stackTrace = stackTrace;
 		}
 
 		/// <summary>
