@@ -60,9 +60,7 @@ namespace Game.Tests
 			// The game starts again the same day with its saved prefs.
 			EngineLoop.Reset();
 			Program.LoadFirstScene();
-			GameObject machine = new GameObject("PopupSlotMachine");
-			machine.SetActive(false);
-			machine.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject machine = Under("PopupsRoot", "PopupSlotMachine");
 			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "resumed");
 
 			Assert.False(machine.activeSelf);
@@ -118,7 +116,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A change still in progress when the game stops is retried on the next run; the retry goes to
-		/// the user it was made for, not to whoever is logged in then (Account.cs:491, :498).
+		/// the user it was made for, not to whoever is logged in then.
 		/// </summary>
 		[Fact]
 		public void CreditChangeCutOffIsRetriedForItsOwnUser()
@@ -197,9 +195,7 @@ namespace Game.Tests
 		/// <summary>The scene's pre-login menu under GUIRoot: the gender check box and the play button's label.</summary>
 		static GameObject BuildPreLoginMenu()
 		{
-			GameObject menu = new GameObject("MenuPrelogin");
-			menu.SetActive(false);
-			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject menu = Under("GUIRoot", "MenuPrelogin");
 			Child(menu, "Gender/CheckMale").AddComponent<UICheckbox>();
 			Child(menu, "bPlay/Label").AddComponent<UILabel>();
 			menu.AddComponent<MenuPreLoginBehaviour>();
@@ -210,9 +206,7 @@ namespace Game.Tests
 		/// <summary>The scene's login menu under GUIRoot, shown, with the fields filled in.</summary>
 		static MenuLoginBehaviour BuildLoginMenu(string userName, string password)
 		{
-			GameObject menu = new GameObject("MenuLogin");
-			menu.SetActive(false);
-			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject menu = Under("GUIRoot", "MenuLogin");
 			Child(menu, "Username/dataIncorrect");
 			Child(menu, "Password/dataIncorrect");
 			Child(menu, "bFacebook/fbError/Label").AddComponent<UILabel>();
@@ -224,6 +218,5 @@ namespace Game.Tests
 			pass.text = password;
 			return login;
 		}
-
 	}
 }

@@ -68,9 +68,7 @@ namespace Game.Tests
 		/// <summary>The scene's message popup under PopupsRoot, with the children it looks up and a "default" entry.</summary>
 		public static MessagePopupBehaviour BuildMessagePopup()
 		{
-			GameObject host = new GameObject("MessagePopup");
-			host.SetActive(false);
-			host.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject host = Under("PopupsRoot", "MessagePopup");
 			GameObject popup = Program.Child(host, "Popup");
 			popup.AddComponent<WaitingPopupPopupBehaviour>();
 			Program.Child(host, "Popup/FrontPanel/Action Button/Label").AddComponent<UILabel>();
@@ -95,18 +93,8 @@ namespace Game.Tests
 		/// <summary>The scene's rewards popup under PopupsRoot, with the children it looks up, and the reward row prefab the scene's assets hold.</summary>
 		public static RewardsBehaviour BuildRewardsPopup()
 		{
-			GameObject prefabs = new GameObject("Prefabs");
-			prefabs.SetActive(false);
-			GameObject row = Program.Child(prefabs, "Reward");
-			Program.Child(row, "Amount").AddComponent<UILabel>();
-			Program.Child(row, "Text").AddComponent<UILabel>();
-			Program.Child(row, "Icon").AddComponent<UISprite>();
-			row.AddComponent<RewardBehaviour>();
-			Resources.RegisterPrefab("Reward", row);
-
-			GameObject host = new GameObject("RewardsPopup");
-			host.SetActive(false);
-			host.transform.parent = GameObject.Find("PopupsRoot").transform;
+			RegisterRewardRow();
+			GameObject host = Under("PopupsRoot", "RewardsPopup");
 			Program.Child(host, "Popup/Rewards/Grid").AddComponent<UITablePositioned>();
 			Program.Child(host, "Popup/LevelUp/Level/LevelLabel").AddComponent<MultiLabel>();
 			Program.Child(host, "Popup/Vip");
@@ -115,6 +103,76 @@ namespace Game.Tests
 			host.SetActive(true);
 			return behaviour;
 		}
+
+		/// <summary>The reward row prefab the scene's assets hold, as the rewards lists load it.</summary>
+		public static void RegisterRewardRow()
+		{
+			GameObject prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			GameObject row = Program.Child(prefabs, "Reward");
+			Program.Child(row, "Amount").AddComponent<UILabel>();
+			Program.Child(row, "Text").AddComponent<UILabel>();
+			Program.Child(row, "Icon").AddComponent<UISprite>();
+			row.AddComponent<RewardBehaviour>();
+			Resources.RegisterPrefab("Reward", row);
+		}
+
+		/// <summary>The ad root the menus ask for an interstitial, as the scene holds it.</summary>
+		public static void BuildAdRoot()
+		{
+			GameObject ads = new GameObject("MenuRootAd");
+			ads.SetActive(false);
+			Program.Child(ads, "Interstitial").AddComponent<AdInterstitial>();
+			ads.AddComponent<MenuRootAdBehaviour>();
+			ads.SetActive(true);
+		}
+
+		/// <summary>The toolbar the menus' OnEnable reaches, with the children its Start finds.</summary>
+		public static void BuildToroBar()
+		{
+			GameObject toroBar = new GameObject("ToroBarRoot");
+			toroBar.SetActive(false);
+			Program.Child(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
+			Program.Child(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
+			toroBar.AddComponent<ToroBarBehaviour>();
+			toroBar.SetActive(true);
+			// Its Start finds the bar, as it has run before any menu opens in the scene.
+			EngineLoop.Step();
+		}
+
+		/// <summary>The ticket buying screen under GUIRoot, as MenuBuyingController finds it, each pack's button holding its progid.</summary>
+		public static GameObject BuildBuyTicketsMenu()
+		{
+			Program.Child(GameObject.Find("GUIRoot"), "LabelTime").AddComponent<UILabel>();
+			GameObject menu = Under("GUIRoot", "MenuBuyBoletos");
+			MenuBuyingController buying = menu.AddComponent<MenuBuyingController>();
+			buying.sfsController = GameObject.Find("SFSTrivialManager");
+			buying.torosLabel = Program.Child(menu, "Toros");
+			buying.torosLabel.AddComponent<UILabel>();
+			buying.ticketsAmountLabel = Program.Child(menu, "Tickets");
+			buying.ticketsAmountLabel.AddComponent<MultiLabel>();
+			Program.Child(menu, "playButton").AddComponent<UIButton>();
+			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("cardstoplay"))
+			{
+				GameObject card = Program.Child(menu, progId);
+				Program.Child(card, "Label").AddComponent<UILabel>();
+				SerializableDictionary values = card.AddComponent<SerializableDictionary>();
+				values.dictionaryConfig = new List<SerializableDictionary.KeyValuePair> { new SerializableDictionary.KeyValuePair("progid", progId) };
+			}
+			menu.SetActive(true);
+			EngineLoop.RunFrames(2);
+			return menu;
+		}
+
+		/// <summary>An empty scene object under the root at that path, switched off until the test has built it.</summary>
+		public static GameObject Under(string rootPath, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.parent = GameObject.Find(rootPath).transform;
+			return go;
+		}
+
 		/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
 		public static void Until(Func<bool> condition, float seconds = 15f, string what = "condition")
 		{
@@ -143,6 +201,24 @@ namespace Game.Tests
 					answered = true;
 				});
 			Until(() => answered, 15f, "guest created");
+			Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
+			return Account.instance.useridInt;
+		}
+
+		/// <summary>
+		/// Logs in a registered user as the login menu does, and waits until the player has loaded.
+		/// Returns the user id.
+		/// </summary>
+		public static int LogIn(string userName, string password)
+		{
+			bool answered = false;
+			BackendMethods.DoLoginInn(userName, password, (bool ok, BackendResponse response) => {
+				Assert.True(ok);
+				Account.instance.userid = ((int)response.Response["userId"]).ToString();
+				StartGameManagerBehaviour.instance.LoginSuccessful();
+				answered = true;
+			});
+			Until(() => answered, 15f, "login of " + userName);
 			Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
 			return Account.instance.useridInt;
 		}

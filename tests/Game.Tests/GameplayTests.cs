@@ -171,8 +171,8 @@ namespace Game.Tests
 			}
 		}
 
-		// Decode changed the stored question in place: the same question sent again by the
-		// server was permuted twice and showed the wrong answer in the right slot.
+		// The same question sent twice by the server shows its right answer in the right slot
+		// both times: decoding leaves the stored question as it was.
 		[Fact]
 		public void SameQuestionFromTheServerTwiceKeepsTheRightAnswer()
 		{
@@ -269,26 +269,18 @@ namespace Game.Tests
 		/// <summary>A guest logged in to SmartFox creates a quick room as QuickRoundPopup.Create does.</summary>
 		static string JoinQuickRoom(string userName)
 		{
-			return JoinRoom(userName, "Mesa rapida de ", "TrivialQuickRoundOnline", 16, null);
-		}
-
-		/// <summary>A guest creates a game room of the mode (a classic one also names its skin); MaxUsers is 2 x players.</summary>
-		static string JoinRoom(string userName, string prefix, string mode, int maxUsers, string skin)
-		{
 			GameRun.StartAsGuest(userName);
 			SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
 			GameRun.Until(() => sfs.State == SFS.SFSState.JOINED, 15f, "SmartFox lobby");
-			string name = prefix + userName;
+			string name = "Mesa rapida de " + userName;
 			Dictionary<string, object> vars = new Dictionary<string, object>();
 			vars.Add("level", EASY);
-			vars.Add("tipo_trivial", mode);
-			if (skin != null)
-				vars.Add("skin", skin);
+			vars.Add("tipo_trivial", "TrivialQuickRoundOnline");
 			vars.Add("owner", Account.instance.userid);
 			vars.Add("isActive", true);
 			vars.Add("guid", string.Empty);
 			vars.Add("disconnectedPlayers", string.Empty);
-			sfs.maxPlayers = maxUsers;
+			sfs.maxPlayers = 16;
 			bool joined = false;
 			sfs.CreateGame(name, vars, ok => { joined = ok; });
 			GameRun.Until(() => joined && sfs.room.Name == name, 10f, "quick room joined");
@@ -376,7 +368,7 @@ namespace Game.Tests
 		/// <summary>
 		/// What ClassicTrivial, SkinLoader and SFSController find in a classic scene: the four player
 		/// panels, the dice popup, spy and rainbow popups, the skin and its prefab, the end-game
-		/// animations and the classic results screen, the music holder and ad root the first scene
+		/// animations and the classic results screen, and the ad root the first scene
 		/// lacks; the prefabs the code loads (figures, rainbow tiles, skin, reward row) are registered.
 		/// </summary>
 		static void BuildClassicParts(GameObject guiRoot, GameObject playing, GameObject endClassic)
@@ -398,17 +390,8 @@ namespace Game.Tests
 			rainbow.AddComponent<RainbowCategory>();
 			Resources.RegisterPrefab("RainwbowCategory", rainbow);
 			Resources.RegisterPrefab("GamePlay/Skin1", Child(prefabs, "Skin1"));
-			GameObject row = Child(prefabs, "Reward");
-			Child(row, "Amount").AddComponent<UILabel>();
-			Child(row, "Text").AddComponent<UILabel>();
-			Child(row, "Icon").AddComponent<UISprite>();
-			row.AddComponent<RewardBehaviour>();
-			Resources.RegisterPrefab("Reward", row);
-			GameObject ads = new GameObject("MenuRootAd");
-			ads.SetActive(false);
-			Child(ads, "Interstitial").AddComponent<AdInterstitial>();
-			ads.AddComponent<MenuRootAdBehaviour>();
-			ads.SetActive(true);
+			RegisterRewardRow();
+			BuildAdRoot();
 
 			Child(guiRoot, "SkinLoader").AddComponent<SkinLoader>();
 			Child(guiRoot, "Skin1").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair>();
@@ -482,27 +465,6 @@ namespace Game.Tests
 			controller.coundDownText.AddComponent<MultiLabel>();
 			waiting.SetActive(true);
 			return waiting;
-		}
-
-		/// <summary>The ticket buying screen under GUIRoot, as MenuBuyingController finds it.</summary>
-		static GameObject BuildBuyTicketsMenu()
-		{
-			GameObject guiRoot = GameObject.Find("GUIRoot");
-			Child(guiRoot, "LabelTime").AddComponent<UILabel>();
-			GameObject menu = Child(guiRoot, "MenuBuyBoletos");
-			menu.SetActive(false);
-			MenuBuyingController buying = menu.AddComponent<MenuBuyingController>();
-			buying.sfsController = GameObject.Find("SFSTrivialManager");
-			buying.torosLabel = Child(menu, "Toros");
-			buying.torosLabel.AddComponent<UILabel>();
-			buying.ticketsAmountLabel = Child(menu, "Tickets");
-			buying.ticketsAmountLabel.AddComponent<MultiLabel>();
-			Child(menu, "playButton").AddComponent<UIButton>();
-			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("cardstoplay"))
-				Child(menu, progId + "/Label").AddComponent<UILabel>();
-			menu.SetActive(true);
-			EngineLoop.RunFrames(2);
-			return menu;
 		}
 
 		// A classic game asks more questions than its level holds: once a category's questions at

@@ -91,7 +91,9 @@ namespace Game.Tests
 			List<string> echoed = new List<string>();
 			sfs.onPublicMessage += (object sender, SFSArgs e) => { echoed.Add(e.args["obj"] as string); };
 
-			GameObject chat = BuildPublicChat();
+			SmartFoxTests.BuildChat<PublicChatBehaviour>("PublicChatComponent", "ChatGridPanel");
+			GameObject chat = GameObject.Find("ChatRoot/PublicChatComponent");
+			EngineLoop.Step();
 			chat.transform.FindChild("UpperPanel/chatInput").GetComponent<UIInput>().text = "you Idiot, hi";
 			chat.SendMessage("Send");
 
@@ -102,31 +104,13 @@ namespace Game.Tests
 		/// <summary>"LanguageSelectionMenu" under GUIRoot with its grid and the "Block" overlay.</summary>
 		private static LanguageSelectionMenuBehaviour BuildLanguageMenu()
 		{
-			GameObject menu = new GameObject("LanguageSelectionMenu");
-			menu.transform.parent = GameObject.Find("GUIRoot").transform;
-			menu.SetActive(false);
+			GameObject menu = GameRun.Under("GUIRoot", "LanguageSelectionMenu");
 			Child(Child(Child(menu, "FrontPanel"), "LanguagePanel"), "Grid").AddComponent<UIGrid>();
 			Child(menu, "Block");
 			LanguageSelectionMenuBehaviour behaviour = menu.AddComponent<LanguageSelectionMenuBehaviour>();
 			behaviour.delay = 0.2f;
 			menu.SetActive(true);
 			return behaviour;
-		}
-
-		/// <summary>The popup host as the scene holds it, under PopupsRoot, with the "default" popup.</summary>
-		/// <summary>The public chat view as the chat root holds it, beside its "UsersComponent".</summary>
-		private static GameObject BuildPublicChat()
-		{
-			GameObject root = new GameObject("ChatRoot");
-			Child(root, "UsersComponent");
-			GameObject chat = Child(root, "PublicChatComponent");
-			Child(chat, "ChatGridPanel").AddComponent<UIDraggablePanel>();
-			Child(chat.transform.FindChild("ChatGridPanel").gameObject, "ChatTable").AddComponent<UITablePositioned>();
-			Child(Child(chat, "UpperPanel"), "chatInput").AddComponent<UIInput>();
-			Child(chat, "MoreInfoPanel").AddComponent<MoreInfoBehaviour>();
-			chat.AddComponent<PublicChatBehaviour>();
-			EngineLoop.Step();
-			return chat;
 		}
 	}
 }

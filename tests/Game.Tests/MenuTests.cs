@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRun;
 using static Program;
 
 namespace Game.Tests
@@ -103,8 +104,7 @@ namespace Game.Tests
 			EngineLoop.Step();
 			Assert.False(facialTab.isChecked);
 
-			// The catalogue has no "facial" tab, so GameInfo gives a HashSet and the shop's load
-			// stopped on the List cast before it reached the facial tab.
+			// The catalogue has no "facial" tab: the shop still opens on it, with nothing to show.
 			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
 			Assert.Equal(0, shop.transform.Find("Grid/Root/ClippingPanel/Grid").childCount);
 		}
@@ -133,18 +133,7 @@ namespace Game.Tests
 			Assert.Contains("130:", Account.instance.AvatarConfig);
 			Assert.Contains("/files/", Account.instance.AvatarURL);
 			Assert.Contains("avatar_guest_", Account.instance.AvatarURL);
-			int backendCredits = -1;
-			GameRun.Until(() =>
-			{
-				BackendMethods3.GetEntityObjects(userId, (bool ok, BackendResponse response, List<BackendEntityObject> objects) =>
-				{
-					foreach (BackendEntityObject o in objects)
-						if (o.ProgId == "credits")
-							backendCredits = o.Amount;
-				});
-				EngineLoop.RunFrames(20);
-				return backendCredits == credits - 48;
-			}, 10f, "price taken on the backend");
+			GameRun.Until(() => AccountTests.ServerAmount(userId, "credits") == credits - 48, 10f, "price taken on the backend");
 		}
 
 		[Fact]
@@ -204,18 +193,8 @@ namespace Game.Tests
 			Assert.Equal(credits - 60, Account.instance.Credits);
 			Assert.True(book.transform.Find("Collection/00_Cover/CollectionTextureOn").gameObject.activeSelf);
 
-			int skin = -1;
-			GameRun.Until(() =>
-			{
-				BackendMethods3.GetEntityObjects(userId, (bool ok, BackendResponse response, List<BackendEntityObject> objects) =>
-				{
-					foreach (BackendEntityObject o in objects)
-						if (o.Id == 71)
-							skin = o.Amount;
-				});
-				EngineLoop.RunFrames(20);
-				return skin == 1;
-			}, 10f, "collection reward on the backend");
+			// The collection's reward of the catalogue: the skin Skin7.
+			GameRun.Until(() => AccountTests.ServerAmount(userId, "Skin7_TriviaFun") == 1, 10f, "collection reward on the backend");
 		}
 
 		[Fact]
@@ -249,14 +228,6 @@ namespace Game.Tests
 		}
 
 		// ---- scene objects the code finds by name
-
-		static GameObject Under(string rootPath, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = GameObject.Find(rootPath).transform;
-			go.SetActive(false);
-			return go;
-		}
 
 		/// <summary>Opens the avatar shop and its hair tab; gives hair_long's item once its image has loaded.</summary>
 		static Transform OpenHairLong(GameObject shop)
@@ -367,19 +338,6 @@ namespace Game.Tests
 			return book;
 		}
 
-		/// <summary>The toolbar the menus' OnEnable reaches, with the children its Start finds.</summary>
-		static void BuildToroBar()
-		{
-			GameObject toroBar = new GameObject("ToroBarRoot");
-			toroBar.SetActive(false);
-			Child(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
-			Child(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton").AddComponent<UIButtonMessage>();
-			toroBar.AddComponent<ToroBarBehaviour>();
-			toroBar.SetActive(true);
-			// Its Start finds the bar, as it has run before any menu opens in the scene.
-			EngineLoop.Step();
-		}
-
 		/// <summary>
 		/// The profile menu under GUIRoot with the labels, textures and flag panel its Awake finds,
 		/// and the flag button prefab the scene's assets hold.
@@ -419,29 +377,9 @@ namespace Game.Tests
 		/// </summary>
 		static void BuildPopupSingletons()
 		{
-			GameRun.BuildRewardsPopup();
-
-			GameObject message = new GameObject("MessagePopup");
-			message.SetActive(false);
-			foreach (string path in new string[] { "Popup/FrontPanel/Action Button", "Popup/FrontPanel/Cancel Button",
-				"Popup/FrontPanel/Icon", "Popup/FrontPanel/UnlockedIcon", "Popup/FrontPanel/Quit Button",
-				"Popup/FrontPanel/UnlockedIconBackground", "Popup/BackPanel/Popup Background" })
-				Child(message, path);
-			Child(message, "Popup/FrontPanel/Warning Label").AddComponent<UILabel>();
-			Child(message, "Popup/FrontPanel/Stacktrace Label").AddComponent<UILabel>();
-			Child(message, "Popup").SetActive(false);
-			MessagePopupBehaviour messagePopup = message.AddComponent<MessagePopupBehaviour>();
-			MessagePopup defaultPopup = new MessagePopup();
-			defaultPopup.id = "default";
-			defaultPopup.sound = new SoundConfig();
-			messagePopup.popups = new List<MessagePopup> { defaultPopup };
-			message.SetActive(true);
-
-			GameObject ads = new GameObject("MenuRootAd");
-			ads.SetActive(false);
-			Child(ads, "Interstitial").AddComponent<AdInterstitial>();
-			ads.AddComponent<MenuRootAdBehaviour>();
-			ads.SetActive(true);
+			BuildRewardsPopup();
+			BuildMessagePopup();
+			BuildAdRoot();
 		}
 	}
 }

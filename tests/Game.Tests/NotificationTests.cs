@@ -22,15 +22,7 @@ namespace Game.Tests
 			GameRun.Until(() => sent, 10f, "recommendation sent");
 			StartGameManagerBehaviour.instance.Logout();
 			GameRun.BuildMessagePopup();
-
-			bool logged = false;
-			BackendMethods.DoLoginInn("ana", "ana123", delegate(bool ok, BackendResponse response) {
-				Account.instance.userid = ((int)response.Response["userId"]).ToString();
-				StartGameManagerBehaviour.instance.LoginSuccessful();
-				logged = true;
-			});
-			GameRun.Until(() => logged, 10f, "ana logged in");
-			int ana = Account.instance.useridInt;
+			int ana = GameRun.LogIn("ana", "ana123");
 
 			// Every request shown is accepted, as the player would, until the guest is ana's friend.
 			Stopwatch watch = Stopwatch.StartNew();

@@ -73,7 +73,8 @@ namespace Game.Tests
 		[Fact]
 		public void CoinsShopListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
 		{
-			StartAsUser("bruno", "bruno123");
+			GameRun.StartLoggedOut();
+			LogIn("bruno", "bruno123");
 			BuildMessagePopup();
 			int credits = Account.instance.Credits;
 			int unfinished = BackendAmount("unfinished_gw_transactions");
@@ -104,7 +105,8 @@ namespace Game.Tests
 		[Fact]
 		public void TransactionCheckerCreditsOnlyWhatTheBackendReportsPaid()
 		{
-			StartAsUser("bruno", "bruno123");
+			GameRun.StartLoggedOut();
+			LogIn("bruno", "bruno123");
 			BuildMessagePopup();
 			int credits = Account.instance.Credits;
 			int backendCredits = BackendAmount("credits");
@@ -265,21 +267,6 @@ namespace Game.Tests
 
 		// ---- helpers ----
 
-		/// <summary>Starts logged out and logs in a registered user as the login menu does.</summary>
-		static void StartAsUser(string userName, string password)
-		{
-			GameRun.StartLoggedOut();
-			bool answered = false;
-			BackendMethods.DoLoginInn(userName, password, (bool ok, BackendResponse response) => {
-				Assert.True(ok);
-				Account.instance.userid = ((int)response.Response["userId"]).ToString();
-				StartGameManagerBehaviour.instance.LoginSuccessful();
-				answered = true;
-			});
-			GameRun.Until(() => answered, 15f, "login");
-			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
-		}
-
 		/// <summary>VIP granted on the backend, then set on the account as the game sets a granted object.</summary>
 		static void GrantVip()
 		{
@@ -293,21 +280,7 @@ namespace Game.Tests
 
 		static int BackendAmount(string progId)
 		{
-			int amount = int.MinValue;
-			BackendMethods3.GetEntityObjects(Account.instance.useridInt, progId, (bool ok, BackendResponse response) => {
-				List<object> objects = (List<object>)response.Response["objects"];
-				amount = (int)((Dictionary<string, object>)objects[0])["amount"];
-			});
-			GameRun.Until(() => amount != int.MinValue, 10f, "backend amount of " + progId);
-			return amount;
-		}
-
-		static GameObject Under(string root, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.parent = GameObject.Find(root).transform;
-			return go;
+			return AccountTests.ServerAmount(Account.instance.useridInt, progId);
 		}
 
 		/// <summary>The coins shop under GUIRoot, the menu that opens it, and the option prefab the scene's assets hold.</summary>
@@ -375,29 +348,6 @@ namespace Game.Tests
 			typeof(PowerupItemBehaviour).GetProperty("progId").SetValue(behaviour, progId);
 			item.SetActive(true);
 			return item;
-		}
-
-		static GameObject BuildBuyTicketsMenu()
-		{
-			Under("GUIRoot", "LabelTime").AddComponent<UILabel>();
-			GameObject.Find("GUIRoot").transform.Find("LabelTime").gameObject.SetActive(true);
-			GameObject menu = Under("GUIRoot", "MenuBuyBoletos");
-			MenuBuyingController buying = menu.AddComponent<MenuBuyingController>();
-			buying.torosLabel = Child(menu, "Toros");
-			buying.torosLabel.AddComponent<UILabel>();
-			buying.ticketsAmountLabel = Child(menu, "Tickets");
-			buying.ticketsAmountLabel.AddComponent<MultiLabel>();
-			Child(menu, "playButton").AddComponent<UIButton>();
-			foreach (string progId in GameInfo.instance.GameObjects.GetProgIdsByType("cardstoplay"))
-			{
-				GameObject card = Child(menu, progId);
-				Child(card, "Label").AddComponent<UILabel>();
-				SerializableDictionary values = card.AddComponent<SerializableDictionary>();
-				values.dictionaryConfig = new List<SerializableDictionary.KeyValuePair> { new SerializableDictionary.KeyValuePair("progid", progId) };
-			}
-			menu.SetActive(true);
-			EngineLoop.RunFrames(2);
-			return menu;
 		}
 
 		/// <summary>

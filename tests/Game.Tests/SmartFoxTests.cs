@@ -184,7 +184,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A chat view as the chat root holds it, beside its "UsersComponent", and its table of lines.</summary>
-		private static Transform BuildChat<T>(string name, string panel) where T : ChatBehaviour
+		internal static Transform BuildChat<T>(string name, string panel) where T : ChatBehaviour
 		{
 			GameObject root = GameObject.Find("ChatRoot");
 			if (root == null)
@@ -212,9 +212,7 @@ namespace Game.Tests
 		/// </summary>
 		private static QuickRoundPopup BuildQuickRoundPopup(SFS client)
 		{
-			GameObject popup = new GameObject("QuickRoundPopup");
-			popup.transform.parent = GameObject.Find("GUIRoot").transform;
-			popup.SetActive(false);
+			GameObject popup = GameRun.Under("GUIRoot", "QuickRoundPopup");
 			GameObject grid = Child(Child(popup, "DifficultGridPanel"), "DifficultGrid");
 			foreach (string level in new string[] { "questionlevel_easy_TriviaFun", "questionlevel_medium_TriviaFun", "questionlevel_hard_TriviaFun" })
 			{

@@ -85,8 +85,8 @@ namespace Game.Tests
 			Assert.Null(Members(teamId));
 		}
 
-		// The team list ranked on "ToroFunCompetition"+id while the game awards and reads team points
-		// under "AlbeRixCompetition"+id (PointReward, MyTeamBehaviour): a team with points had no position.
+		// The team list ranks teams on the competition points the game gives them ("AlbeRixCompetition"+id,
+		// as PointReward sends them and MyTeamBehaviour reads them), and finds my team's position.
 		[Fact]
 		public void TeamListFindsMyTeamWithTheCompetitionPointsItWasGiven()
 		{
@@ -121,9 +121,7 @@ namespace Game.Tests
 			prefabs.SetActive(false);
 			Child(prefabs, "TeamsContent");
 			Resources.RegisterPrefab("CompetitionMenu/Team", BuildTeamRow(prefabs).gameObject);
-			GameObject list = new GameObject("TeamList");
-			list.SetActive(false);
-			list.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject list = Under("GUIRoot", "TeamList");
 			Transform table = Child(list, "TeamsTable").transform;
 			table.gameObject.AddComponent<UIGrid>();
 			list.AddComponent<UIDraggablePanel>();
@@ -245,9 +243,7 @@ namespace Game.Tests
 			user.AddComponent<RankingUserBehaviour>();
 			Resources.RegisterPrefab("Ranking/User", user);
 
-			GameObject ranking = new GameObject("Ranking");
-			ranking.SetActive(false);
-			ranking.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject ranking = Under("GUIRoot", "Ranking");
 			Child(ranking, "Ranking Panel/Center Anchor/Week/Label").AddComponent<UILabel>();
 			Child(ranking, "Ranking Panel/Center Anchor/Global").AddComponent<MultiLabel>();
 			Child(ranking, "Ranking Panel/Center Anchor/Month/Label").AddComponent<UILabel>();
@@ -456,15 +452,11 @@ namespace Game.Tests
 			Child(earned, "Icon").AddComponent<UISprite>();
 			Resources.RegisterPrefab("Achieve/FriendAchivement", earned);
 
-			GameObject profile = new GameObject("FriendProfile");
-			profile.SetActive(false);
-			profile.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject profile = Under("PopupsRoot", "FriendProfile");
 			Child(profile, "Nick").AddComponent<UILabel>();
 			profile.AddComponent<FriendProfileBehaviour>();
 
-			GameObject screen = new GameObject("Achivements");
-			screen.SetActive(false);
-			screen.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject screen = Under("GUIRoot", "Achivements");
 			Child(screen, "Own Root/OwnClippingPanel/Grid").AddComponent<UIGrid>();
 			Child(screen, "FriendsRoot/FriendsClippingPanel/Grid").AddComponent<UIGrid>();
 			Child(screen, "FriendsRoot/No Friends");
@@ -483,16 +475,7 @@ namespace Game.Tests
 		static int StartAs(string userName, string password)
 		{
 			StartLoginScene();
-			bool answered = false;
-			BackendMethods.DoLoginInn(userName, password, (bool result, BackendResponse response) => {
-				Assert.True(result);
-				Account.instance.userid = ((int)response.Response["userId"]).ToString();
-				StartGameManagerBehaviour.instance.LoginSuccessful();
-				answered = true;
-			});
-			GameRun.Until(() => answered, 15f, "login of " + userName);
-			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "LOGGED_IN");
-			return Account.instance.useridInt;
+			return LogIn(userName, password);
 		}
 
 		/// <summary>A later session of a player the game has kept, as a guest's is.</summary>
@@ -510,12 +493,7 @@ namespace Game.Tests
 			GameRun.StartLoggedOut();
 			BuildMessagePopup();
 			BuildRewardsPopup();
-			GameObject toroBar = new GameObject("ToroBarRoot");
-			Child(toroBar, "ToroBar/ToroBarLeft/MiniProfile/AvatarImg").AddComponent<BoxCollider>();
-			Child(toroBar, "ToroBar/ToroBarRight/ToroBarRight070/ToroBarButton");
-			toroBar.AddComponent<ToroBarBehaviour>();
-			// the scene holds the word list on the perpetuous object
-			PerpetuousObjectBehaviour.Instance.gameObject.AddComponent<BlackListBehaviour>();
+			BuildToroBar();
 		}
 
 		/// <summary>The members of the team as the backend holds them, or null once it is gone.</summary>
@@ -569,9 +547,7 @@ namespace Game.Tests
 		/// <summary>The competitions menu with its team list buttons, create popup and my-team content.</summary>
 		static GameObject BuildCompetitionsMenu()
 		{
-			GameObject menu = new GameObject("CompetitionsMenu");
-			menu.SetActive(false);
-			menu.transform.parent = GameObject.Find("GUIRoot").transform;
+			GameObject menu = Under("GUIRoot", "CompetitionsMenu");
 			Child(menu, "BackPanel/Folder/Tabs/MyTeamButton").AddComponent<UICheckbox>();
 			Child(menu, "BackPanel/Folder/Tabs/Teams").AddComponent<UICheckbox>();
 			Child(menu, "InvitatePopup");
@@ -638,9 +614,7 @@ namespace Game.Tests
 		/// <summary>The member detail popup, pointed at the competitions menu as in the inspector.</summary>
 		static MyTeamPlayerInfo BuildPlayerInfo(GameObject menu)
 		{
-			GameObject popup = new GameObject("PlayerInfoDetail");
-			popup.SetActive(false);
-			popup.transform.parent = GameObject.Find("PopupsRoot").transform;
+			GameObject popup = Under("PopupsRoot", "PlayerInfoDetail");
 			foreach (string label in new string[] { "playerName", "playerRounds", "playerPoints" })
 				Child(popup, "infoFolder/" + label + "/Label").AddComponent<UILabel>();
 			Textured(popup, "infoFolder/playerAvatar");
