@@ -21,12 +21,7 @@ public static class DictionaryExtensions
 	/// </summary>
 	public static T GetValue<T>(this Dictionary<string, object> dictionary, string key, T defaultValue = default(T))
 	{
-		object value = GetValueRaw(dictionary, key);
-		if (value is T)
-		{
-			return (T)value;
-		}
-		return defaultValue;
+		return SecureDictionaryAccesor.GetValue<T>(dictionary, key, defaultValue);
 	}
 
 	public static T Get<T>(this Dictionary<string, object> dictionary, string key, T defaultValue)

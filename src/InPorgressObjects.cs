@@ -23,10 +23,6 @@ public class InPorgressObjects
 	public void AddAnonymous(int count = 1)
 	{
 		totalCount += count;
-		if (totalCount < 0)
-		{
-			totalCount = 0;
-		}
 		RaiseChange();
 	}
 

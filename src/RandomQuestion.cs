@@ -395,7 +395,7 @@ public class RandomQuestion : MonoBehaviour
 
 
 		// The stored question is copied (answers too) before decoding, so the stored one keeps its
-		// data order and category bit when it is asked again.
+		// data order and category when it is asked again.
 		Question q = new Question();
 		q.SetQuestion(lQuestions.Find(qt => {
 			bool match = false;

@@ -43,7 +43,7 @@ public class Web
 		string host = ConfigAsset.Instance.GetValue<string>("BackendURL");
 		int port = ConfigAsset.Instance.GetValue<int>("BackendPort");
 		string domain = ConfigAsset.Instance.GetValue<string>("BackendDomain");
-		string url = host != null && host.StartsWith("http") ? host : "http://" + host;
+		string url = "http://" + host;
 		if (0 < port)
 		{
 			url = url + ":" + port;
