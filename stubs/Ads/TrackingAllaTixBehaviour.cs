@@ -20,14 +20,6 @@ public class TrackingAllaTixBehaviour : MonoBehaviour
 		}
 	}
 
-	private void Awake()
-	{
-		if (_instance == null)
-		{
-			_instance = this;
-		}
-	}
-
 	private void OnDestroy()
 	{
 		if (_instance == this)

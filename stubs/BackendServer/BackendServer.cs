@@ -17,7 +17,6 @@ namespace BackendStandIn
 	public class BackendServer
 	{
 		HttpListener listener;
-		Thread thread;
 		ServerState state;
 
 		public int Port { get; private set; }
@@ -26,22 +25,15 @@ namespace BackendStandIn
 		{
 			var server = new BackendServer();
 			server.Port = port;
-			server.state = new ServerState(FindFile(gameObjectsPath, "Resources/GameObjects.json", "src/Resources/GameObjects.json", "Resources/GameObjects.txt", "src/Resources/GameObjects.txt"),
+			server.state = new ServerState(FindFile(gameObjectsPath, "Resources/GameObjects.json", "src/Resources/GameObjects.json"),
 				FindFile(null, "users.json", "stubs/BackendServer/users.json"));
 			server.listener = new HttpListener();
 			server.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			server.listener.Start();
-			server.thread = new Thread(server.Serve);
-			server.thread.IsBackground = true;
-			server.thread.Start();
+			var thread = new Thread(server.Serve);
+			thread.IsBackground = true;
+			thread.Start();
 			return server;
-		}
-
-		public void Stop()
-		{
-			listener.Stop();
-			listener.Close();
-			thread.Join(2000);
 		}
 
 		public static void Main(string[] args)

@@ -29,7 +29,6 @@ namespace BackendStandIn
 		public int GamesPlayed;
 		public int Wins;
 		public List<int> Friends = new List<int>();
-		public Dictionary<string, string> Fields = new Dictionary<string, string>();
 	}
 
 	internal class Team
@@ -54,7 +53,7 @@ namespace BackendStandIn
 		public int Id;
 		public string Type, State;
 		public int User1Id, User2Id, TeamId;
-		public string User1Name, User2Name, TeamName, Keys;
+		public string User1Name, User2Name, Keys;
 		public string NotificationType;
 	}
 
@@ -106,7 +105,6 @@ namespace BackendStandIn
 		int nextEventId = 1;
 		List<Dictionary<string, object>> competitions = new List<Dictionary<string, object>>();
 		Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-		List<Dictionary<string, object>> reports = new List<Dictionary<string, object>>();
 		int nextDevice = 1;
 		Random random = new Random();
 
@@ -165,7 +163,7 @@ namespace BackendStandIn
 		static bool BoolParam(Dictionary<string, string> p, string name)
 		{
 			string text = Param(p, name, "");
-			return text.Equals("true", StringComparison.OrdinalIgnoreCase) || text == "1";
+			return text.Equals("true", StringComparison.OrdinalIgnoreCase);
 		}
 
 		User UserParam(Dictionary<string, string> p, string name)
@@ -185,23 +183,21 @@ namespace BackendStandIn
 		}
 
 		/// <summary>
-		/// A period parameter: a name, or a mask of 1 global, 2 monthly, 4 weekly, 8 daily. None gives global.
+		/// A period parameter: a mask of 1 global, 2 monthly, 4 weekly, 8 daily. None gives global.
 		/// </summary>
 		static List<string> PeriodsParam(Dictionary<string, string> p, string name)
 		{
 			var result = new List<string>();
 			string text = Param(p, name);
-			int mask;
 			if (string.IsNullOrEmpty(text))
 				result.Add("global");
-			else if (int.TryParse(text, out mask))
+			else
 			{
+				int mask = int.Parse(text);
 				for (int i = 0; i < PERIODS.Length; i++)
 					if ((mask & (1 << i)) != 0)
 						result.Add(PERIODS[i]);
 			}
-			else
-				result.Add(text);
 			return result;
 		}
 
@@ -213,9 +209,7 @@ namespace BackendStandIn
 		{
 			int id;
 			Dictionary<string, object> obj;
-			if (int.TryParse(key, out id))
-				return objectsById.TryGetValue(id, out obj) ? obj : null;
-			return key != null && objectsByProgId.TryGetValue(key, out obj) ? obj : null;
+			return int.TryParse(key, out id) && objectsById.TryGetValue(id, out obj) ? obj : null;
 		}
 
 		string ProgIdOf(int id)
@@ -404,9 +398,6 @@ namespace BackendStandIn
 				{"fbAccessToken", user.FbAccessToken},
 				{"friends", new List<object>(user.Friends.ConvertAll(delegate (int f) { return (object)f; }))}
 			};
-			foreach (var field in user.Fields)
-				if (!profile.ContainsKey(field.Key))
-					profile[field.Key] = field.Value;
 			return profile;
 		}
 
@@ -441,8 +432,6 @@ namespace BackendStandIn
 				{"user1Name", i.User1Name},
 				{"user2Id", i.User2Id},
 				{"user2Name", i.User2Name},
-				{"teamId", i.TeamId},
-				{"teamName", i.TeamName},
 				{"recommendationKeys", i.Keys}
 			};
 		}
@@ -456,7 +445,7 @@ namespace BackendStandIn
 		{
 			var i = new Interaction() {
 				Id = nextInteractionId++, Type = type, NotificationType = notificationType, State = "requested",
-				User1Id = user1.Id, User1Name = user1.UserName, User2Id = user2Id, User2Name = user2Name ?? "", TeamName = "", Keys = ""
+				User1Id = user1.Id, User1Name = user1.UserName, User2Id = user2Id, User2Name = user2Name ?? "", Keys = ""
 			};
 			interactions[i.Id] = i;
 			return i;
@@ -595,7 +584,6 @@ namespace BackendStandIn
 				return r;
 			}
 			case "GetGameInfo":
-				r["game"] = Param(p, "game", "");
 				r["redirectURLStore"] = baseUrl + "/store/" + Uri.EscapeDataString(Param(p, "game", "")) + "/" + Uri.EscapeDataString(Param(p, "store", ""));
 				return r;
 
@@ -655,16 +643,14 @@ namespace BackendStandIn
 					var value = (Dictionary<string, object>)o;
 					string column = Text(value, "column");
 					string text = Text(value, "value");
-					if (column == "Idioma" || column == "language")
+					if (column == "Idioma")
 						user.Language = text;
-					else if (column == "pais" || column == "country")
+					else if (column == "pais")
 						user.Country = text;
-					else if (column == "gender" || column == "sexo")
-						user.Gender = text;
 					else
-						user.Fields[column] = text;
+						throw new ActionFailure(4, "UnknownColumn", "Unknown user column");
 				}
-				return Profile(user);
+				return r;
 			case "SetAvatarConfig":
 				user = UserParam(p, "userId");
 				user.AvatarConfig = Param(p, "avatarConfig", "");
@@ -711,19 +697,16 @@ namespace BackendStandIn
 			}
 			case "OpponentQuit":
 			case "Report":
-				reports.Add(new Dictionary<string, object>() { { "action", action }, { "params", new Dictionary<string, string>(p) } });
 				return r;
 
 			// ---- credits and objects ----
 			case "AddCredits":
 				user = UserParam(p, "userId");
 				r["credits"] = AddAmount(user.Id, CREDITS, IntParam(p, "amount"), false);
-				r["total"] = r["credits"];
 				return r;
 			case "SubCredits":
 				user = UserParam(p, "userId");
 				r["credits"] = Take(user.Id, CREDITS, IntParam(p, "amount"));
-				r["total"] = r["credits"];
 				return r;
 			case "GetEntityObjects":
 			{
@@ -931,7 +914,6 @@ namespace BackendStandIn
 				teams[team.Id] = team;
 				AddEvent("new_team", team.Name, user.UserName);
 				r["teamId"] = team.Id;
-				r["id"] = team.Id;
 				return r;
 			}
 			case "TeamGetMyTeams":
@@ -981,7 +963,6 @@ namespace BackendStandIn
 				}
 				Interaction request = NewInteraction("teamrequest", "teamrequest", user, team.OwnerId, EntityName(team.OwnerId));
 				request.TeamId = team.Id;
-				request.TeamName = team.Name;
 				NotifyInteraction(team.OwnerId, request);
 				return r;
 			}
@@ -1001,7 +982,6 @@ namespace BackendStandIn
 				}
 				Interaction invitation = NewInteraction("teaminvitation", "teaminvitation", user, target.Id, target.UserName);
 				invitation.TeamId = team.Id;
-				invitation.TeamName = team.Name;
 				NotifyInteraction(target.Id, invitation);
 				return r;
 			}
@@ -1040,12 +1020,6 @@ namespace BackendStandIn
 				{
 					List<KeyValuePair<int, int>> ranking = Ranking(progId, period);
 					int from = IntParam(p, "from", 1), to = IntParam(p, "to", 50);
-					if (from > to)
-					{
-						int swap = from;
-						from = to;
-						to = swap;
-					}
 					var rows = new List<object>();
 					for (int i = Math.Max(from, 1); i <= to && i <= ranking.Count; i++)
 					{
@@ -1090,8 +1064,7 @@ namespace BackendStandIn
 			Dictionary<string, object> r = Profile(user);
 			foreach (string key in Param(p, "objectIds", "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				int id;
-				string progId = int.TryParse(key, out id) ? ProgIdOf(id) : key;
+				string progId = ProgIdOf(int.Parse(key));
 				var info = new Dictionary<string, object>() { { "id", IdOf(progId) }, { "progId", progId }, { "amount", Amount(user.Id, progId) } };
 				foreach (string period in PERIODS)
 					info[period] = Position(progId, period, user.Id);
@@ -1137,7 +1110,7 @@ namespace BackendStandIn
 					r["userId"] = linked.Id;
 					return r;
 				}
-				linked = NewUser(Param(p, "userName", "fb" + fbId), Param(p, "gender"), Param(p, "country"), Param(p, "language"));
+				linked = NewUser("fb" + fbId, null, null, null);
 				linked.FbId = fbId;
 				linked.FbAccessToken = Param(p, "accessToken", "");
 				r["status"] = 0;

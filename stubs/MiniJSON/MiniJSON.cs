@@ -163,14 +163,6 @@ public static class MiniJSON
 		{
 			writer.WriteNumberValue((double)value);
 		}
-		else if (value is decimal)
-		{
-			writer.WriteNumberValue((decimal)value);
-		}
-		else if (value is ulong)
-		{
-			writer.WriteNumberValue((ulong)value);
-		}
 		else if (value is int || value is long || value is short || value is sbyte || value is byte || value is ushort || value is uint)
 		{
 			writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));

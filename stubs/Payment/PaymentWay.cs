@@ -10,7 +10,7 @@ namespace com.valravo.CyteTec.Payment
 {
 	public class PaymentWay
 	{
-		public const string SKUS_FILE = "PaymentWaySkus.json";
+		private const string SKUS_FILE = "PaymentWaySkus.json";
 
 		private static PaymentWay instance;
 		private static bool nextPurchasePaid;

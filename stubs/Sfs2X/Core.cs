@@ -33,8 +33,6 @@ namespace Sfs2X.Core
 		public static readonly string CONNECTION_LOST = "connectionLost";
 		public static readonly string LOGIN = "login";
 		public static readonly string LOGIN_ERROR = "loginError";
-		public static readonly string ROOM_ADD = "roomAdd";
-		public static readonly string ROOM_REMOVE = "roomRemove";
 		public static readonly string ROOM_CREATION_ERROR = "roomCreationError";
 		public static readonly string ROOM_JOIN = "roomJoin";
 		public static readonly string ROOM_JOIN_ERROR = "roomJoinError";
@@ -43,7 +41,6 @@ namespace Sfs2X.Core
 		public static readonly string PUBLIC_MESSAGE = "publicMessage";
 		public static readonly string OBJECT_MESSAGE = "objectMessage";
 		public static readonly string EXTENSION_RESPONSE = "extensionResponse";
-		public static readonly string ROOM_VARIABLES_UPDATE = "roomVariablesUpdate";
 		public static readonly string USER_VARIABLES_UPDATE = "userVariablesUpdate";
 
 		public SFSEvent(string type, Dictionary<string, object> args) : base(type, args)

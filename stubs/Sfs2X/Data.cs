@@ -7,10 +7,6 @@ namespace Sfs2X.Entities.Data
 	{
 	}
 
-	public interface ISFSArray
-	{
-	}
-
 	public class SFSObject : ISFSObject
 	{
 		private Dictionary<string, object> data = new Dictionary<string, object>();
@@ -97,9 +93,9 @@ namespace Sfs2X.Entities.Data
 			return (string[])GetValue(key);
 		}
 
-		public ISFSArray GetSFSArray(string key)
+		public SFSArray GetSFSArray(string key)
 		{
-			return (ISFSArray)GetValue(key);
+			return (SFSArray)GetValue(key);
 		}
 
 		public object GetClass(string key)
@@ -108,7 +104,7 @@ namespace Sfs2X.Entities.Data
 		}
 	}
 
-	public class SFSArray : ISFSArray
+	public class SFSArray
 	{
 		private List<object> data = new List<object>();
 

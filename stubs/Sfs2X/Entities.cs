@@ -47,7 +47,7 @@ namespace Sfs2X.Entities
 
 		public bool IsItMe
 		{
-			get { return client.MySelf != null && client.MySelf.Id == zoneUser.id; }
+			get { return client.zoneUser == zoneUser; }
 		}
 
 		public UserVariable GetVariable(string name)
@@ -67,11 +67,6 @@ namespace Sfs2X.Entities
 				return zoneUser.variables.ContainsKey(name);
 			}
 		}
-
-		public override string ToString()
-		{
-			return "[User: " + Name + ", Id: " + Id + "]";
-		}
 	}
 
 	public class SFSRoom : Room
@@ -85,19 +80,9 @@ namespace Sfs2X.Entities
 			this.client = client;
 		}
 
-		public int Id
-		{
-			get { return zoneRoom.id; }
-		}
-
 		public string Name
 		{
 			get { return zoneRoom.name; }
-		}
-
-		public string GroupId
-		{
-			get { return zoneRoom.groupId; }
 		}
 
 		public bool IsGame
@@ -153,11 +138,6 @@ namespace Sfs2X.Entities
 			{
 				return zoneRoom.variables.ContainsKey(name);
 			}
-		}
-
-		public override string ToString()
-		{
-			return "[Room: " + Name + ", Id: " + Id + ", GroupId: " + GroupId + "]";
 		}
 	}
 }

@@ -18,13 +18,12 @@ namespace Sfs2X.Requests
 	public class LoginRequest : BaseRequest
 	{
 		private string userName;
-		private string password;
 		private string zoneName;
 
-		public LoginRequest(string userName, string password = "", string zoneName = null)
+		// No password is checked here.
+		public LoginRequest(string userName, string password, string zoneName)
 		{
 			this.userName = userName;
-			this.password = password;
 			this.zoneName = zoneName;
 		}
 
@@ -37,7 +36,6 @@ namespace Sfs2X.Requests
 	public class RoomSettings
 	{
 		public string Name;
-		public string GroupId = "default";
 		public bool IsGame;
 		public int MaxUsers = 10;
 		public List<RoomVariable> Variables = new List<RoomVariable>();
@@ -48,21 +46,20 @@ namespace Sfs2X.Requests
 		}
 	}
 
-	/// roomIdToLeave: null leaves the last joined room, a negative id leaves none.
+	/// The last joined room is left once the new one is joined.
 	public class JoinRoomRequest : BaseRequest
 	{
-		private object id;
-		private int? roomIdToLeave;
+		private string name;
 
-		public JoinRoomRequest(object id, string pass = null, int? roomIdToLeave = null)
+		public JoinRoomRequest(string name)
 		{
-			this.id = id;
-			this.roomIdToLeave = roomIdToLeave;
+			this.name = name;
 		}
 
 		internal override void Execute(SmartFox sfs)
 		{
-			ZoneServer.JoinRoom(sfs.zoneUser, id, ZoneServer.RoomToLeave(sfs, roomIdToLeave));
+			Room last = sfs.LastJoinedRoom;
+			ZoneServer.JoinRoom(sfs.zoneUser, name, last != null ? ((SFSRoom)last).zoneRoom : null);
 		}
 	}
 
@@ -72,7 +69,7 @@ namespace Sfs2X.Requests
 		private bool autoJoin;
 		private Room roomToLeave;
 
-		public CreateRoomRequest(RoomSettings settings, bool autoJoin = false, Room roomToLeave = null)
+		public CreateRoomRequest(RoomSettings settings, bool autoJoin, Room roomToLeave)
 		{
 			this.settings = settings;
 			this.autoJoin = autoJoin;
@@ -90,16 +87,14 @@ namespace Sfs2X.Requests
 	{
 		private Room room;
 
-		public LeaveRoomRequest(Room room = null)
+		public LeaveRoomRequest(Room room)
 		{
 			this.room = room;
 		}
 
 		internal override void Execute(SmartFox sfs)
 		{
-			Room target = room != null ? room : sfs.LastJoinedRoom;
-			if (target != null)
-				ZoneServer.LeaveRoom(sfs.zoneUser, ((SFSRoom)target).zoneRoom);
+			ZoneServer.LeaveRoom(sfs.zoneUser, ((SFSRoom)room).zoneRoom);
 		}
 	}
 
@@ -109,7 +104,7 @@ namespace Sfs2X.Requests
 		private ISFSObject parameters;
 		private Room targetRoom;
 
-		public PublicMessageRequest(string message, ISFSObject parameters = null, Room targetRoom = null)
+		public PublicMessageRequest(string message, ISFSObject parameters, Room targetRoom)
 		{
 			this.message = message;
 			this.parameters = parameters;
@@ -118,20 +113,18 @@ namespace Sfs2X.Requests
 
 		internal override void Execute(SmartFox sfs)
 		{
-			Room target = targetRoom != null ? targetRoom : sfs.LastJoinedRoom;
-			if (target != null)
-				ZoneServer.PublicMessage(sfs.zoneUser, ((SFSRoom)target).zoneRoom, message, parameters);
+			ZoneServer.PublicMessage(sfs.zoneUser, ((SFSRoom)targetRoom).zoneRoom, message, parameters);
 		}
 	}
 
-	/// With no recipients the object goes to everyone else in the room; otherwise to the listed users in the room.
+	/// The object goes to the listed users that are in the room.
 	public class ObjectMessageRequest : BaseRequest
 	{
 		private ISFSObject obj;
 		private Room targetRoom;
 		private ICollection<User> recipients;
 
-		public ObjectMessageRequest(ISFSObject obj, Room targetRoom = null, ICollection<User> recipients = null)
+		public ObjectMessageRequest(ISFSObject obj, Room targetRoom, ICollection<User> recipients)
 		{
 			this.obj = obj;
 			this.targetRoom = targetRoom;
@@ -140,21 +133,13 @@ namespace Sfs2X.Requests
 
 		internal override void Execute(SmartFox sfs)
 		{
-			Room target = targetRoom != null ? targetRoom : sfs.LastJoinedRoom;
-			if (target == null)
-				return;
-
-			List<int> ids = null;
-			if (recipients != null)
+			List<int> ids = new List<int>();
+			foreach (User u in recipients)
 			{
-				ids = new List<int>();
-				foreach (User u in recipients)
-				{
-					if (u != null)
-						ids.Add(u.Id);
-				}
+				if (u != null)
+					ids.Add(u.Id);
 			}
-			ZoneServer.ObjectMessage(sfs.zoneUser, ((SFSRoom)target).zoneRoom, obj, ids);
+			ZoneServer.ObjectMessage(sfs.zoneUser, ((SFSRoom)targetRoom).zoneRoom, obj, ids);
 		}
 	}
 
@@ -165,7 +150,7 @@ namespace Sfs2X.Requests
 		private ISFSObject parameters;
 		private Room room;
 
-		public ExtensionRequest(string extCmd, ISFSObject parameters, Room room = null)
+		public ExtensionRequest(string extCmd, ISFSObject parameters, Room room)
 		{
 			this.extCmd = extCmd;
 			this.parameters = parameters;
@@ -183,7 +168,7 @@ namespace Sfs2X.Requests
 		private ICollection<RoomVariable> roomVariables;
 		private Room room;
 
-		public SetRoomVariablesRequest(ICollection<RoomVariable> roomVariables, Room room = null)
+		public SetRoomVariablesRequest(ICollection<RoomVariable> roomVariables, Room room)
 		{
 			this.roomVariables = roomVariables;
 			this.room = room;
@@ -191,9 +176,7 @@ namespace Sfs2X.Requests
 
 		internal override void Execute(SmartFox sfs)
 		{
-			Room target = room != null ? room : sfs.LastJoinedRoom;
-			if (target != null)
-				ZoneServer.SetRoomVariables(sfs.zoneUser, ((SFSRoom)target).zoneRoom, roomVariables);
+			ZoneServer.SetRoomVariables(sfs.zoneUser, ((SFSRoom)room).zoneRoom, roomVariables);
 		}
 	}
 

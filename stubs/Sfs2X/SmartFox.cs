@@ -27,11 +27,6 @@ namespace Sfs2X
 			get { return connected; }
 		}
 
-		public User MySelf
-		{
-			get { return zoneUser != null ? UserView(zoneUser) : null; }
-		}
-
 		public Room LastJoinedRoom
 		{
 			get { return lastJoinedRoom; }

@@ -1,7 +1,6 @@
 // Stand-in for the SmartFox 2X server's platform part: one zone for the whole process (users, a lobby, game rooms, variables, messages); no network, no room extension.
 using System.Collections.Generic;
 using Sfs2X.Core;
-using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
@@ -21,7 +20,6 @@ namespace Sfs2X
 	{
 		public int id;
 		public string name;
-		public string groupId;
 		public bool isGame;
 		public int maxUsers;
 		// Rooms made by users go away when the last user leaves; the lobby stays.
@@ -57,7 +55,6 @@ namespace Sfs2X
 			ZoneRoom lobby = new ZoneRoom();
 			lobby.id = nextRoomId++;
 			lobby.name = LOBBY_NAME;
-			lobby.groupId = "default";
 			lobby.isGame = false;
 			lobby.maxUsers = LOBBY_MAX_USERS;
 			lobby.removeWhenEmpty = false;
@@ -72,30 +69,17 @@ namespace Sfs2X
 			}
 		}
 
-		public static ZoneRoom FindRoom(object id)
+		public static ZoneRoom FindRoom(string name)
 		{
 			lock (sync)
 			{
 				foreach (ZoneRoom r in rooms)
 				{
-					if ((id is string && r.name == (string)id) || (id is int && r.id == (int)id))
+					if (r.name == name)
 						return r;
 				}
 				return null;
 			}
-		}
-
-		/// null: leave the client's last joined room; negative: leave none; otherwise the room with that id.
-		public static ZoneRoom RoomToLeave(SmartFox sfs, int? roomIdToLeave)
-		{
-			if (roomIdToLeave == null)
-			{
-				Room last = sfs.LastJoinedRoom;
-				return last != null ? ((SFSRoom)last).zoneRoom : null;
-			}
-			if (roomIdToLeave.Value < 0)
-				return null;
-			return FindRoom(roomIdToLeave.Value);
 		}
 
 		static Dictionary<string, object> Args(params object[] pairs)
@@ -140,7 +124,7 @@ namespace Sfs2X
 				user.client = client;
 				users.Add(user);
 				client.zoneUser = user;
-				client.Enqueue(SFSEvent.LOGIN, Args("user", user, "zone", zoneName, "data", new SFSObject()));
+				client.Enqueue(SFSEvent.LOGIN, Args("user", user, "zone", zoneName));
 			}
 		}
 
@@ -158,14 +142,14 @@ namespace Sfs2X
 		}
 
 		/// The new room is joined first and the old one left afterwards, so a failed join keeps the user where it was.
-		public static void JoinRoom(ZoneUser user, object id, ZoneRoom leave)
+		public static void JoinRoom(ZoneUser user, string name, ZoneRoom leave)
 		{
 			lock (sync)
 			{
-				ZoneRoom room = FindRoom(id);
+				ZoneRoom room = FindRoom(name);
 				if (room == null)
 				{
-					Post(user, SFSEvent.ROOM_JOIN_ERROR, Args("errorCode", JOIN_ROOM_NOT_FOUND, "errorMessage", "Room not found: " + id));
+					Post(user, SFSEvent.ROOM_JOIN_ERROR, Args("errorCode", JOIN_ROOM_NOT_FOUND, "errorMessage", "Room not found: " + name));
 					return;
 				}
 				Join(user, room, leave);
@@ -219,7 +203,6 @@ namespace Sfs2X
 				ZoneRoom room = new ZoneRoom();
 				room.id = nextRoomId++;
 				room.name = settings.Name;
-				room.groupId = settings.GroupId;
 				room.isGame = settings.IsGame;
 				room.maxUsers = settings.MaxUsers;
 				room.removeWhenEmpty = true;
@@ -232,11 +215,6 @@ namespace Sfs2X
 					}
 				}
 				rooms.Add(room);
-
-				foreach (ZoneUser u in users)
-				{
-					Post(u, SFSEvent.ROOM_ADD, Args("room", room));
-				}
 
 				if (autoJoin)
 					Join(user, room, leave);
@@ -259,13 +237,7 @@ namespace Sfs2X
 				user.rooms.Remove(room);
 
 				if (room.removeWhenEmpty && room.users.Count == 0)
-				{
 					rooms.Remove(room);
-					foreach (ZoneUser u in users)
-					{
-						Post(u, SFSEvent.ROOM_REMOVE, Args("room", room));
-					}
-				}
 			}
 		}
 
@@ -293,8 +265,7 @@ namespace Sfs2X
 
 				foreach (ZoneUser u in room.users)
 				{
-					bool send = recipientIds == null ? u != sender : recipientIds.Contains(u.id);
-					if (send)
+					if (recipientIds.Contains(u.id))
 						Post(u, SFSEvent.OBJECT_MESSAGE, Args("room", room, "sender", sender, "message", obj));
 				}
 			}
@@ -308,18 +279,12 @@ namespace Sfs2X
 				if (!room.users.Contains(user))
 					return;
 
-				List<string> changed = new List<string>();
 				foreach (RoomVariable v in vars)
 				{
 					if (v.IsNull())
 						room.variables.Remove(v.Name);
 					else
 						room.variables[v.Name] = v;
-					changed.Add(v.Name);
-				}
-				foreach (ZoneUser u in room.users)
-				{
-					Post(u, SFSEvent.ROOM_VARIABLES_UPDATE, Args("room", room, "changedVars", new List<string>(changed)));
 				}
 			}
 		}
