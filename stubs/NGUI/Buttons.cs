@@ -1,5 +1,4 @@
 // Stand-in for the NGUI UI toolkit (buttons and checkboxes: UIButton, UIButtonMessage, UIButtonSound, UICheckbox): they react to the OnClick message as the toolkit's input does; nothing is drawn.
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -74,7 +73,6 @@ public class UICheckbox : MonoBehaviour
 
 	public delegate void OnStateChange (bool state);
 
-	public UISprite checkSprite;
 	public bool startsChecked = true;
 	public Transform radioButtonRoot;
 	public GameObject eventReceiver;
@@ -88,31 +86,29 @@ public class UICheckbox : MonoBehaviour
 	public float uncheckedVolume = 1f;
 	public float uncheckedPitch = 1f;
 
-	bool mChecked = true;
-	bool mStarted = false;
+	bool mState = false;
+	bool mRunning = false;
 
+	/// <summary>
+	/// Before Start this is the starting state, and setting it raises nothing.
+	/// </summary>
 	public bool isChecked
 	{
-		get { return mChecked; }
+		get { return mRunning ? mState : startsChecked; }
 		set
 		{
-			// Once started, a checkbox of a group goes off only when another of the group is checked.
-			bool heldOn = mStarted && radioButtonRoot != null;
-			if (value || !heldOn) Set(value, true);
+			// Once running, a checkbox of a group goes off only when another of the group comes on.
+			if (!mRunning || value || radioButtonRoot == null) Change(value, true);
 		}
 	}
 
-	void Awake ()
-	{
-		if (checkSprite != null) checkSprite.alpha = startsChecked ? 1f : 0f;
-	}
-
+	// The starting state is announced as a change, without a sound.
 	void Start ()
 	{
 		if (eventReceiver == null) eventReceiver = gameObject;
-		mChecked = !startsChecked;
-		mStarted = true;
-		Set(startsChecked, false);
+		mRunning = true;
+		mState = !startsChecked;
+		Change(startsChecked, false);
 	}
 
 	void OnClick ()
@@ -120,55 +116,35 @@ public class UICheckbox : MonoBehaviour
 		if (enabled) isChecked = !isChecked;
 	}
 
-	void Set (bool state, bool playSound)
+	void Change (bool state, bool withSound)
 	{
-		if (!mStarted)
+		if (!mRunning)
 		{
-			mChecked = state;
 			startsChecked = state;
-			if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
+			return;
 		}
-		else if (mChecked != state)
+		if (state == mState) return;
+
+		if (state && radioButtonRoot != null)
 		{
-			if (radioButtonRoot != null && state)
+			foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
 			{
-				List<UICheckbox> group = new List<UICheckbox>();
-				CollectCheckboxes(radioButtonRoot, group);
-
-				for (int i = 0; i < group.Count; ++i)
-				{
-					UICheckbox cb = group[i];
-					if (cb != this && cb.radioButtonRoot == radioButtonRoot) cb.Set(false, false);
-				}
+				if (other != this && other.radioButtonRoot == radioButtonRoot) other.Change(false, false);
 			}
-
-			mChecked = state;
-			if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
-
-			if (playSound)
-			{
-				if (state) NGUITools.PlaySound(checkedClip, checkedVolume, checkedPitch);
-				else NGUITools.PlaySound(uncheckedClip, uncheckedVolume, uncheckedPitch);
-			}
-
-			UICheckbox previous = current;
-			current = this;
-
-			if (onStateChange != null) onStateChange(mChecked);
-
-			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-				eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
-
-			current = previous;
 		}
-	}
+		mState = state;
 
-	static void CollectCheckboxes (Transform root, List<UICheckbox> list)
-	{
-		UICheckbox cb = root.gameObject.GetComponent<UICheckbox>();
-		if (cb != null) list.Add(cb);
+		if (withSound)
+		{
+			if (state) NGUITools.PlaySound(checkedClip, checkedVolume, checkedPitch);
+			else NGUITools.PlaySound(uncheckedClip, uncheckedVolume, uncheckedPitch);
+		}
 
-		for (int i = 0; i < root.childCount; ++i)
-			CollectCheckboxes(root.GetChild(i), list);
+		UICheckbox outer = current;
+		current = this;
+		if (onStateChange != null) onStateChange(state);
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+			eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
+		current = outer;
 	}
 }

@@ -3,18 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Places its children in one row, cellWidth apart, in child order. repositionNow asks for it on
-/// the next frame.
+/// Places its active children in one row, cellWidth apart, in child order. repositionNow asks for
+/// it on the next frame.
 /// </summary>
 public class UIGrid : MonoBehaviour
 {
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool repositionNow = false;
-	public bool sorted = false;
-	public bool hideInactive = true;
 
-	protected bool mStarted = false;
+	bool mStarted = false;
 
 	void Start ()
 	{
@@ -31,43 +29,24 @@ public class UIGrid : MonoBehaviour
 		}
 	}
 
-	protected List<Transform> ActiveChildren ()
-	{
-		List<Transform> list = new List<Transform>();
-		Transform myTrans = transform;
-
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (t != null && (!hideInactive || NGUITools.GetActive(t.gameObject))) list.Add(t);
-		}
-
-		if (sorted) list.Sort(delegate(Transform a, Transform b) { return string.Compare(a.name, b.name); });
-		return list;
-	}
-
 	/// <summary>
-	/// Places the children at once (before Start it waits for Start).
+	/// Places the children at once (before Start, Start does it).
 	/// </summary>
 	public virtual void Reposition ()
 	{
-		if (!mStarted)
-		{
-			repositionNow = true;
-			return;
-		}
-
 		PlaceChildren(0f);
 	}
 
-	protected void PlaceChildren (float startX)
+	protected void PlaceChildren (float firstX)
 	{
-		List<Transform> list = ActiveChildren();
+		if (!mStarted) return;
 
-		for (int i = 0; i < list.Count; ++i)
+		float x = firstX;
+		foreach (Transform child in transform)
 		{
-			Transform t = list[i];
-			t.localPosition = new Vector3(startX + cellWidth * i, 0f, t.localPosition.z);
+			if (!child.gameObject.activeInHierarchy) continue;
+			child.localPosition = new Vector3(x, 0f, child.localPosition.z);
+			x += cellWidth;
 		}
 	}
 }
@@ -81,52 +60,38 @@ public class UIGridPositioned : UIGrid
 
 	public override void Reposition ()
 	{
-		if (!mStarted)
-		{
-			repositionNow = true;
-			return;
-		}
-
 		PlaceChildren(margin);
 	}
 }
 
 /// <summary>
-/// Places its children in rows of columns cells (one row when columns is 0), each column as wide
-/// and each row as tall as its largest child, measured from the children's widgets. repositionNow
-/// asks for it on the next frame; onReposition is raised after each placing.
+/// Places its active children in rows of columns cells (one row when columns is 0), each column as
+/// wide and each row as tall as its largest child, measured from the children's widgets; a child's
+/// widgets start at the left and top edges of its cell. repositionNow asks for it on the next
+/// frame; onReposition is raised after each placing.
 /// </summary>
 public class UITable : MonoBehaviour
 {
 	public delegate void OnReposition ();
 
 	public int columns = 0;
-	public Vector2 padding;
-	public bool sorted = false;
-	public bool hideInactive = true;
 	public bool repositionNow = false;
 	public OnReposition onReposition;
 
-	protected bool mStarted = false;
+	bool mStarted = false;
 
 	/// <summary>
-	/// The children that take part in the layout, in order.
+	/// The children that take part in the layout (the active ones), in order.
 	/// </summary>
 	public List<Transform> children
 	{
 		get
 		{
 			List<Transform> list = new List<Transform>();
-			Transform myTrans = transform;
-
-			for (int i = 0; i < myTrans.childCount; ++i)
+			foreach (Transform child in transform)
 			{
-				Transform child = myTrans.GetChild(i);
-				if (child != null && child.gameObject != null && (!hideInactive || NGUITools.GetActive(child.gameObject)))
-					list.Add(child);
+				if (child.gameObject.activeInHierarchy) list.Add(child);
 			}
-
-			if (sorted) list.Sort(delegate(Transform a, Transform b) { return string.Compare(a.name, b.name); });
 			return list;
 		}
 	}
@@ -146,67 +111,48 @@ public class UITable : MonoBehaviour
 		}
 	}
 
-	public virtual void Reposition ()
+	/// <summary>
+	/// Places the children at once (before Start, Start does it).
+	/// </summary>
+	public void Reposition ()
 	{
-		if (!mStarted)
+		if (!mStarted) return;
+
+		List<Transform> list = children;
+		int perRow = columns > 0 ? columns : Mathf.Max(list.Count, 1);
+		int rowCount = (list.Count + perRow - 1) / perRow;
+		float[] left = new float[list.Count];
+		float[] top = new float[list.Count];
+		float[] colWidth = new float[perRow];
+		float[] rowHeight = new float[rowCount];
+
+		for (int i = 0; i < list.Count; ++i)
 		{
-			repositionNow = true;
-			return;
-		}
-
-		List<Transform> ch = children;
-		if (ch.Count > 0) RepositionVariableSize(ch);
-		if (onReposition != null) onReposition();
-	}
-
-	void RepositionVariableSize (List<Transform> ch)
-	{
-		int cols = columns > 0 ? columns : ch.Count;
-		int rows = (ch.Count + cols - 1) / cols;
-
-		Vector3[] mins = new Vector3[ch.Count];
-		Vector3[] maxs = new Vector3[ch.Count];
-		float[] colWidth = new float[cols];
-		float[] rowHeight = new float[rows];
-
-		for (int i = 0; i < ch.Count; ++i)
-		{
-			Transform t = ch[i];
 			Vector3 min;
 			Vector3 max;
-			NGUIMath.CalculateRelativeWidgetBounds(t, out min, out max);
-			Vector3 scale = t.localScale;
-			mins[i] = new Vector3(min.x * scale.x, min.y * scale.y, 0f);
-			maxs[i] = new Vector3(max.x * scale.x, max.y * scale.y, 0f);
-
-			int x = i % cols;
-			int y = i / cols;
-			colWidth[x] = Mathf.Max(colWidth[x], maxs[i].x - mins[i].x);
-			rowHeight[y] = Mathf.Max(rowHeight[y], maxs[i].y - mins[i].y);
+			NGUIMath.CalculateRelativeWidgetBounds(list[i], out min, out max);
+			Vector3 scale = list[i].localScale;
+			left[i] = min.x * scale.x;
+			top[i] = max.y * scale.y;
+			colWidth[i % perRow] = Mathf.Max(colWidth[i % perRow], (max.x - min.x) * scale.x);
+			rowHeight[i / perRow] = Mathf.Max(rowHeight[i / perRow], (max.y - min.y) * scale.y);
 		}
 
-		float yOffset = 0f;
-
-		for (int y = 0; y < rows; ++y)
+		float cellTop = 0f;
+		for (int row = 0; row < rowCount; ++row)
 		{
-			float xOffset = 0f;
-
-			for (int x = 0; x < cols; ++x)
+			float cellLeft = 0f;
+			for (int col = 0; col < perRow && row * perRow + col < list.Count; ++col)
 			{
-				int i = y * cols + x;
-				if (i >= ch.Count) break;
-
-				Transform t = ch[i];
-				Vector3 pos = t.localPosition;
-				pos.x = xOffset + padding.x - mins[i].x;
-
-				pos.y = -yOffset - padding.y - maxs[i].y;
-
-				t.localPosition = pos;
-				xOffset += colWidth[x] + padding.x * 2f;
+				int i = row * perRow + col;
+				float z = list[i].localPosition.z;
+				list[i].localPosition = new Vector3(cellLeft - left[i], cellTop - top[i], z);
+				cellLeft += colWidth[col];
 			}
-			yOffset += rowHeight[y] + padding.y * 2f;
+			cellTop -= rowHeight[row];
 		}
+
+		if (onReposition != null) onReposition();
 	}
 }
 
@@ -218,16 +164,14 @@ public class UITablePositioned : UITable
 }
 
 /// <summary>
-/// Stretches its object around the widgets of target, plus padding on each side, and centres it on
-/// them. repositionNow asks for it on the next frame, repositionAuto every frame; onReposition is
-/// raised after each stretch.
+/// Stretches its object around the widgets of target and centres it on them. repositionNow asks
+/// for it on the next frame, repositionAuto every frame; onReposition is raised after each stretch.
 /// </summary>
 public class UIGameObjectStrech : MonoBehaviour
 {
 	public delegate void OnReposition ();
 
 	public GameObject target;
-	public Vector2 padding;
 	public bool repositionNow = false;
 	public bool repositionAuto = false;
 	public OnReposition onReposition;
@@ -254,7 +198,7 @@ public class UIGameObjectStrech : MonoBehaviour
 				Vector3 ts = tt.localScale;
 				Vector3 tp = tt.localPosition;
 				Vector3 scale = transform.localScale;
-				transform.localScale = new Vector3((max.x - min.x) * ts.x + padding.x * 2f, (max.y - min.y) * ts.y + padding.y * 2f, scale.z);
+				transform.localScale = new Vector3((max.x - min.x) * ts.x, (max.y - min.y) * ts.y, scale.z);
 
 				if (tt.parent == transform.parent)
 				{
@@ -271,89 +215,53 @@ public class UIGameObjectStrech : MonoBehaviour
 }
 
 /// <summary>
-/// Scrolls the contents of its UIPanel: moving the panel's transform moves the clip window the
-/// other way, so the contents scroll under it. The drag-finished callbacks belong to the player's
-/// drags, which do not happen here.
+/// Scrolls the contents of its UIPanel: the contents and the panel's clip window move opposite
+/// ways, so the window stays where it is on screen while the contents slide under it. The
+/// drag-finished callbacks belong to the player's drags, which do not happen here.
 /// </summary>
 public class UIDraggablePanel : MonoBehaviour
 {
 	public delegate void OnDragFinished ();
 	public delegate void OnDragFinishedWithSensitivity (Vector3 move);
 
-	public Vector3 scale = new Vector3(0f, 1f, 0f);
 	public OnDragFinished onDragFinished;
 	public OnDragFinishedWithSensitivity onDragFinishedWithSensitivity;
 
-	UIPanel mPanel;
-
-	public UIPanel panel
-	{
-		get
-		{
-			if (mPanel == null) mPanel = GetComponent<UIPanel>();
-			return mPanel;
-		}
-	}
-
 	/// <summary>
-	/// Bounds of the contents, in the panel's space.
-	/// </summary>
-	bool GetBounds (out Vector3 min, out Vector3 max)
-	{
-		return NGUIMath.CalculateRelativeWidgetBounds(transform, out min, out max);
-	}
-
-	/// <summary>
-	/// Moves the contents by relative, keeping the clip window where it is on screen.
+	/// Moves the contents by relative, and the clip window back by as much.
 	/// </summary>
 	public void MoveRelative (Vector3 relative)
 	{
-		Vector3 pos = transform.localPosition;
-		transform.localPosition = new Vector3(pos.x + relative.x, pos.y + relative.y, pos.z + relative.z);
+		transform.localPosition = transform.localPosition + relative;
 
-		if (panel != null)
-		{
-			Vector4 cr = panel.clipRange;
-			cr.x -= relative.x;
-			cr.y -= relative.y;
-			panel.clipRange = cr;
-		}
+		UIPanel panel = GetComponent<UIPanel>();
+		if (panel == null) return;
+		Vector4 window = panel.clipRange;
+		panel.clipRange = new Vector4(window.x - relative.x, window.y - relative.y, window.z, window.w);
 	}
 
 	/// <summary>
-	/// Scrolls to a relative place in the contents: 0 shows the left/top edge, 1 the right/bottom.
+	/// Shows a place in the contents: x and y run from 0 (left, top edge in view) to 1 (right,
+	/// bottom edge in view), along each axis on which the contents are larger than the window.
+	/// With updateScrollbars the call is only for the scrollbars, and there are none here.
 	/// </summary>
 	public void SetDragAmount (float x, float y, bool updateScrollbars)
 	{
-		if (panel == null) return;
-
+		UIPanel panel = GetComponent<UIPanel>();
 		Vector3 min;
 		Vector3 max;
-		if (!GetBounds(out min, out max)) return;
-		if (min.x == max.x || min.y == max.y) return;
+		if (updateScrollbars || panel == null || !NGUIMath.CalculateRelativeWidgetBounds(transform, out min, out max)) return;
 
-		Vector4 cr = panel.clipRange;
-		float hx = cr.z * 0.5f;
-		float hy = cr.w * 0.5f;
-		float left = min.x + hx;
-		float right = max.x - hx;
-		float bottom = min.y + hy;
-		float top = max.y - hy;
+		// Where the window's centre would be with each edge of the contents in view.
+		Vector4 window = panel.clipRange;
+		float leftmost = min.x + window.z * 0.5f;
+		float rightmost = max.x - window.z * 0.5f;
+		float topmost = max.y - window.w * 0.5f;
+		float bottommost = min.y + window.w * 0.5f;
 
-		float ox = left + (right - left) * x;
-		float oy = top + (bottom - top) * y;
-
-		if (!updateScrollbars)
-		{
-			Vector3 pos = transform.localPosition;
-			if (scale.x != 0f) pos.x += cr.x - ox;
-			if (scale.y != 0f) pos.y += cr.y - oy;
-			transform.localPosition = pos;
-		}
-
-		cr.x = ox;
-		cr.y = oy;
-		panel.clipRange = cr;
+		float centreX = rightmost > leftmost ? leftmost + (rightmost - leftmost) * x : window.x;
+		float centreY = topmost > bottommost ? topmost - (topmost - bottommost) * y : window.y;
+		MoveRelative(new Vector3(window.x - centreX, window.y - centreY, 0f));
 	}
 
 	/// <summary>
@@ -362,7 +270,6 @@ public class UIDraggablePanel : MonoBehaviour
 	public void ResetPosition ()
 	{
 		SetDragAmount(0f, 0f, false);
-		SetDragAmount(0f, 0f, true);
 	}
 }
 

@@ -1,4 +1,5 @@
 // Stand-in for the NGUI UI toolkit (NGUITools, NGUIMath): helpers over the engine stand-in; no rendering, sounds only as AudioSource state.
+using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -7,58 +8,29 @@ using UnityEngine;
 static public class NGUITools
 {
 	static AudioSource mSource;
-	static bool mLoaded = false;
-	static float mGlobalVolume = 1f;
-
-	/// <summary>
-	/// Volume used by the toolkit's sounds, kept in PlayerPrefs under "Sound" as the toolkit does.
-	/// </summary>
-	static public float soundVolume
-	{
-		get
-		{
-			if (!mLoaded)
-			{
-				mLoaded = true;
-				mGlobalVolume = PlayerPrefs.GetFloat("Sound", 1f);
-			}
-			return mGlobalVolume;
-		}
-		set
-		{
-			if (mGlobalVolume != value)
-			{
-				mLoaded = true;
-				mGlobalVolume = value;
-				PlayerPrefs.SetFloat("Sound", value);
-			}
-		}
-	}
 
 	static public AudioSource PlaySound (AudioClip clip) { return PlaySound(clip, 1f, 1f); }
 
 	/// <summary>
-	/// Plays the clip once on the audio source of the main camera (or of a sound object made for it)
-	/// and returns that source; null when there is no clip or the volume is too low to hear.
+	/// Plays the clip once, at volume times the "Sound" volume kept in PlayerPrefs, on the audio
+	/// source of the main camera (or of a sound object made for it) and returns that source; null
+	/// when there is no clip or the volume is too low to hear.
 	/// </summary>
 	static public AudioSource PlaySound (AudioClip clip, float volume, float pitch)
 	{
-		volume *= soundVolume;
+		float heard = volume * PlayerPrefs.GetFloat("Sound", 1f);
+		if (clip == null || heard <= 0.01f) return null;
 
-		if (clip != null && volume > 0.01f)
+		if (mSource == null)
 		{
-			if (mSource == null)
-			{
-				Camera cam = Camera.main;
-				GameObject go = cam != null ? cam.gameObject : new GameObject("NGUI Sound");
-				mSource = go.GetComponent<AudioSource>();
-				if (mSource == null) mSource = go.AddComponent<AudioSource>();
-			}
-			mSource.pitch = pitch;
-			mSource.PlayOneShot(clip, volume);
-			return mSource;
+			Camera cam = Camera.main;
+			GameObject holder = cam != null ? cam.gameObject : new GameObject("NGUI Sound");
+			mSource = holder.GetComponent<AudioSource>();
+			if (mSource == null) mSource = holder.AddComponent<AudioSource>();
 		}
-		return null;
+		mSource.pitch = pitch;
+		mSource.PlayOneShot(clip, heard);
+		return mSource;
 	}
 
 	/// <summary>
@@ -76,74 +48,43 @@ static public class NGUITools
 	/// </summary>
 	static public T FindInParents<T> (GameObject go) where T : Component
 	{
-		if (go == null) return null;
-		T comp = go.GetComponent<T>();
-
-		if (comp == null)
+		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
 		{
-			Transform t = go.transform.parent;
-
-			while (t != null && comp == null)
-			{
-				comp = t.gameObject.GetComponent<T>();
-				t = t.parent;
-			}
+			T found = t.gameObject.GetComponent<T>();
+			if (found != null) return found;
 		}
-		return comp;
+		return null;
 	}
 
 	/// <summary>
-	/// Removes the colour codes ([rrggbb] and [-]) from the text.
+	/// The text without its colour codes ([rrggbb] and [-]).
 	/// </summary>
 	static public string StripSymbols (string text)
 	{
-		if (text != null)
+		if (text == null) return null;
+
+		StringBuilder plain = new StringBuilder(text.Length);
+		int i = 0;
+		while (i < text.Length)
 		{
-			for (int i = 0, imax = text.Length; i < imax; )
-			{
-				char c = text[i];
-
-				if (c == '[')
-				{
-					int retVal = ParseSymbol(text, i);
-
-					if (retVal > 0)
-					{
-						text = text.Remove(i, retVal);
-						imax = text.Length;
-						continue;
-					}
-				}
-				++i;
-			}
+			int code = ColourCodeLength(text, i);
+			if (code > 0) i += code;
+			else plain.Append(text[i++]);
 		}
-		return text;
+		return plain.ToString();
 	}
 
-	/// <summary>
-	/// Length of the colour code starting at index, or 0 when there is none.
-	/// </summary>
-	static int ParseSymbol (string text, int index)
+	static int ColourCodeLength (string text, int at)
 	{
-		int length = text.Length;
+		if (text[at] != '[') return 0;
+		if (at + 3 <= text.Length && text.Substring(at, 3) == "[-]") return 3;
+		if (at + 8 > text.Length || text[at + 7] != ']') return 0;
 
-		if (index + 2 < length && text[index + 1] == '-' && text[index + 2] == ']')
-			return 3;
-
-		if (index + 7 < length && text[index + 7] == ']')
+		for (int k = at + 1; k < at + 7; ++k)
 		{
-			for (int i = index + 1; i < index + 7; ++i)
-			{
-				if (System.Uri.IsHexDigit(text[i]) == false) return 0;
-			}
-			return 8;
+			if (!System.Uri.IsHexDigit(text[k])) return 0;
 		}
-		return 0;
-	}
-
-	static public bool GetActive (GameObject go)
-	{
-		return go != null && go.activeInHierarchy;
+		return 8;
 	}
 }
 

@@ -2,7 +2,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the tweens. The value is set to its end at once; on the tween's next Update the finished
+/// Base of the tweens. A tween puts its value at the end at once; on its next Update the finished
 /// callbacks run (so that callers can still add them after Begin) and the tween disables itself.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
@@ -13,45 +13,34 @@ public abstract class UITweener : MonoBehaviour
 		EaseInOut,
 	}
 
-	public enum Style
-	{
-		Once,
-	}
-
 	public delegate void OnFinished (UITweener tween);
 
 	public Method method = Method.Linear;
-	public Style style = Style.Once;
-	public float duration = 1f;
 	public OnFinished onFinished;
 
 	void Update ()
 	{
-		Sample(1f, true);
+		SetToEnd();
 		enabled = false;
 
 		if (onFinished != null) onFinished(this);
 	}
 
 	/// <summary>
-	/// Sets the value at factor (0 start, 1 end).
+	/// Puts the tweened value at its end.
 	/// </summary>
-	public void Sample (float factor, bool isFinished)
-	{
-		OnUpdate(factor, isFinished);
-	}
+	abstract protected void SetToEnd ();
 
-	abstract protected void OnUpdate (float factor, bool isFinished);
-
-	static public T Begin<T> (GameObject go, float duration) where T : UITweener
+	/// <summary>
+	/// The tween of type T on go (added when missing), enabled again with no finished callbacks.
+	/// </summary>
+	static protected T Restart<T> (GameObject go) where T : UITweener
 	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.duration = duration;
-		comp.style = Style.Once;
-		comp.onFinished = null;
-		comp.enabled = true;
-		return comp;
+		T tween = go.GetComponent<T>();
+		if (tween == null) tween = go.AddComponent<T>();
+		tween.onFinished = null;
+		tween.enabled = true;
+		return tween;
 	}
 }
 
@@ -60,30 +49,19 @@ public abstract class UITweener : MonoBehaviour
 /// </summary>
 public class TweenPosition : UITweener
 {
-	public Vector3 from;
 	public Vector3 to;
 
-	public Vector3 position
+	override protected void SetToEnd ()
 	{
-		get { return transform.localPosition; }
-		set { transform.localPosition = value; }
-	}
-
-	override protected void OnUpdate (float factor, bool isFinished)
-	{
-		position = new Vector3(
-			from.x + (to.x - from.x) * factor,
-			from.y + (to.y - from.y) * factor,
-			from.z + (to.z - from.z) * factor);
+		transform.localPosition = to;
 	}
 
 	static public TweenPosition Begin (GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition comp = UITweener.Begin<TweenPosition>(go, duration);
-		comp.from = comp.position;
-		comp.to = pos;
-		comp.Sample(1f, true);
-		return comp;
+		TweenPosition tween = Restart<TweenPosition>(go);
+		tween.to = pos;
+		tween.SetToEnd();
+		return tween;
 	}
 }
 
@@ -94,16 +72,16 @@ public class TweenRotation : UITweener
 {
 	public Quaternion to = Quaternion.identity;
 
-	override protected void OnUpdate (float factor, bool isFinished)
+	override protected void SetToEnd ()
 	{
-		if (factor >= 1f) transform.localRotation = to;
+		transform.localRotation = to;
 	}
 
 	static public TweenRotation Begin (GameObject go, float duration, Quaternion rot)
 	{
-		TweenRotation comp = UITweener.Begin<TweenRotation>(go, duration);
-		comp.to = rot;
-		comp.Sample(1f, true);
-		return comp;
+		TweenRotation tween = Restart<TweenRotation>(go);
+		tween.to = rot;
+		tween.SetToEnd();
+		return tween;
 	}
 }

@@ -243,38 +243,11 @@ public class UIInput : MonoBehaviour
 }
 
 /// <summary>
-/// Slider from 0 to 1, optionally in steps; a change is sent to eventReceiver as functionName.
+/// Slider, in numberOfSteps steps; no player moves it here.
 /// </summary>
 public class UISlider : MonoBehaviour
 {
-	public GameObject eventReceiver;
-	public string functionName = "OnSliderChange";
 	public int numberOfSteps = 0;
-
-	[SerializeField] float rawValue = 1f;
-
-	public float sliderValue
-	{
-		get
-		{
-			float val = rawValue;
-			if (numberOfSteps > 1) val = (float)System.Math.Round(val * (numberOfSteps - 1)) / (numberOfSteps - 1);
-			return val;
-		}
-		set
-		{
-			float before = sliderValue;
-			rawValue = Mathf.Min(1f, Mathf.Max(0f, value));
-			float after = sliderValue;
-
-			if (before != after)
-			{
-				GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
-				if (!string.IsNullOrEmpty(functionName))
-					receiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-	}
 }
 
 /// <summary>
@@ -309,18 +282,26 @@ public class UILocalize : MonoBehaviour
 		if (mStarted) Localize();
 	}
 
+	/// <summary>
+	/// With no key set, the label's own text is taken as the key.
+	/// </summary>
 	public void Localize ()
 	{
-		UILabel lbl = GetComponent<UILabel>();
-		if (lbl == null) return;
-		if (string.IsNullOrEmpty(key)) key = lbl.text;
+		UILabel shown = GetComponent<UILabel>();
+		if (shown == null) return;
+		if (string.IsNullOrEmpty(key)) key = shown.text;
 
-		string val = string.IsNullOrEmpty(key) ? "" :
-			(mParameters != null ? CyteTec.Localization.Localization.Localize(key, mParameters) : CyteTec.Localization.Localization.Localize(key));
+		string localized = "";
+		if (!string.IsNullOrEmpty(key))
+		{
+			if (mParameters == null) localized = CyteTec.Localization.Localization.Localize(key);
+			else localized = CyteTec.Localization.Localization.Localize(key, mParameters);
+		}
 
-		UIInput input = NGUITools.FindInParents<UIInput>(lbl.gameObject);
-		if (input != null && input.label == lbl) input.defaultText = val;
-		else lbl.text = val;
+		UIInput field = NGUITools.FindInParents<UIInput>(gameObject);
+		bool isFieldLabel = field != null && field.label == shown;
+		if (isFieldLabel) field.defaultText = localized;
+		else shown.text = localized;
 	}
 }
 
@@ -363,20 +344,17 @@ public class UIAnchorRelativeOffsetInPixels : MonoBehaviour
 }
 
 /// <summary>
-/// Stretches its object to the size of widgetContainer less the padding on each side, every frame
-/// while enabled.
+/// Stretches its object to the size of widgetContainer, every frame while enabled.
 /// </summary>
 public class UIStretchWithPadding : MonoBehaviour
 {
 	public UIWidget widgetContainer;
-	public Vector2 padding;
 
 	void Update ()
 	{
 		if (widgetContainer == null) return;
 
 		Vector3 size = widgetContainer.transform.localScale;
-		Vector3 scale = transform.localScale;
-		transform.localScale = new Vector3(size.x - padding.x * 2f, size.y - padding.y * 2f, scale.z);
+		transform.localScale = new Vector3(size.x, size.y, transform.localScale.z);
 	}
 }

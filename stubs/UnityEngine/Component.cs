@@ -35,11 +35,6 @@ namespace UnityEngine
 			get { return m_GameObject.m_Transform; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_GameObject.CompareTag(tag);
-		}
-
 		// Unity 3's obsolete per-component shortcut for the GameObject's active state.
 		public bool active
 		{

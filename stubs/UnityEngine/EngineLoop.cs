@@ -32,7 +32,7 @@ namespace UnityEngine
 		{
 			loopThreadId = Thread.CurrentThread.ManagedThreadId;
 			double now = Time.RealSeconds();
-			Time.m_DeltaTime = (float)(now - lastFrame) * Time.timeScale;
+			Time.m_DeltaTime = (float)(now - lastFrame);
 			Time.m_Time += Time.m_DeltaTime;
 			Time.m_FrameCount++;
 			lastFrame = now;
@@ -113,21 +113,14 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string methodName;
 			public float time;
-			public float repeatRate;
 			public bool cancelled;
-		}
-
-		class PendingDestroy
-		{
-			public Object target;
-			public float time;
 		}
 
 		static List<GameObject> objects = new List<GameObject>();
 		static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static List<Coroutine> coroutines = new List<Coroutine>();
 		static List<Invocation> invocations = new List<Invocation>();
-		static List<PendingDestroy> destroys = new List<PendingDestroy>();
+		static List<Object> destroys = new List<Object>();
 
 		internal static void Register(GameObject go)
 		{
@@ -155,7 +148,7 @@ namespace UnityEngine
 					mb.m_Started = true;
 					IEnumerator routine = EngineMessages.Call(mb, "Start") as IEnumerator;
 					if (routine != null)
-						StartCoroutine(mb, routine, "Start");
+						StartCoroutine(mb, routine);
 				}
 			}
 			foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -179,12 +172,9 @@ namespace UnityEngine
 				}
 				if (Time.time >= inv.time)
 				{
-					if (inv.repeatRate > 0f)
-						inv.time += inv.repeatRate;
-					else
-						inv.cancelled = true;
+					inv.cancelled = true;
 					if (EngineMessages.Find(inv.target.GetType(), inv.methodName, false) == null)
-						Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.methodName + " couldn't be called.");
+						Debug.LogError("Invoke: " + inv.target.GetType().Name + " has no method " + inv.methodName);
 					else
 						EngineMessages.Call(inv.target, inv.methodName);
 				}
@@ -204,14 +194,12 @@ namespace UnityEngine
 				}
 			}
 			coroutines.RemoveAll(delegate(Coroutine co) { return co.m_Done; });
-			for (int pass = 0; pass < 10; pass++)
+			for (int pass = 0; pass < 10 && destroys.Count > 0; pass++)
 			{
-				List<PendingDestroy> due = destroys.FindAll(delegate(PendingDestroy d) { return d.time <= Time.time; });
-				if (due.Count == 0)
-					break;
-				destroys.RemoveAll(delegate(PendingDestroy d) { return d.time <= Time.time; });
-				foreach (PendingDestroy d in due)
-					DestroyNow(d.target);
+				List<Object> due = destroys;
+				destroys = new List<Object>();
+				foreach (Object obj in due)
+					DestroyNow(obj);
 			}
 			Application.FinishLoadLevel();
 		}
@@ -270,7 +258,7 @@ namespace UnityEngine
 				else
 				{
 					Disable(mb);
-					StopCoroutines(mb, null, null);
+					StopCoroutines(mb);
 				}
 			}
 			foreach (Transform child in go.m_Transform.m_Children.ToArray())
@@ -282,12 +270,9 @@ namespace UnityEngine
 
 		// ---- destroy
 
-		internal static void DestroyLater(Object obj, float t)
+		internal static void DestroyLater(Object obj)
 		{
-			PendingDestroy d = new PendingDestroy();
-			d.target = obj;
-			d.time = Time.time + t;
-			destroys.Add(d);
+			destroys.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -305,7 +290,7 @@ namespace UnityEngine
 			{
 				if (c is Transform)
 				{
-					Debug.LogError("Can't destroy Transform component of '" + c.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+					Debug.LogError("Destroy: the Transform of '" + c.name + "' goes only with its GameObject");
 					return;
 				}
 				KillComponent(c);
@@ -347,8 +332,7 @@ namespace UnityEngine
 				Disable(mb);
 				if (mb.m_Awoken)
 					EngineMessages.Call(mb, "OnDestroy");
-				StopCoroutines(mb, null, null);
-				CancelInvoke(mb, null);
+				StopCoroutines(mb);
 				behaviours.Remove(mb);
 			}
 			c.m_Destroyed = true;
@@ -462,10 +446,10 @@ namespace UnityEngine
 
 		// ---- instantiate
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original)
 		{
 			if (ReferenceEquals(original, null) || !original.IsAlive())
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate: the original is null or destroyed");
 			GameObject sourceGo = original as GameObject;
 			Component sourceComponent = original as Component;
 			if (!ReferenceEquals(sourceComponent, null))
@@ -485,10 +469,6 @@ namespace UnityEngine
 				if (pair.Key is Component)
 					CopyFields((Component)pair.Key, (Component)pair.Value, map);
 			}
-			if (position.HasValue)
-				root.m_Transform.position = position.Value;
-			if (rotation.HasValue)
-				root.m_Transform.rotation = rotation.Value;
 			if (root.activeInHierarchy)
 				Propagate(root, true);
 			return ReferenceEquals(sourceComponent, null) ? (Object)root : map[sourceComponent];
@@ -556,19 +536,18 @@ namespace UnityEngine
 
 		// ---- coroutines
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 				return null;
 			if (ReferenceEquals(owner.m_GameObject, null) || owner.m_Destroyed || !owner.m_GameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine: '" + owner.name + "' is inactive or destroyed");
 				return null;
 			}
 			Coroutine co = new Coroutine();
 			co.m_Owner = owner;
 			co.m_Routine = routine;
-			co.m_MethodName = methodName;
 			coroutines.Add(co);
 			Advance(co);
 			return co;
@@ -604,7 +583,7 @@ namespace UnityEngine
 				co.m_Child = (Coroutine)wait;
 			else if (wait is IEnumerator)
 			{
-				co.m_Child = StartCoroutine(co.m_Owner, (IEnumerator)wait, null);
+				co.m_Child = StartCoroutine(co.m_Owner, (IEnumerator)wait);
 				if (co.m_Child == null)
 					co.m_Done = true;
 			}
@@ -628,34 +607,24 @@ namespace UnityEngine
 			return Time.frameCount >= co.m_ResumeFrame;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in coroutines)
 			{
-				if (ReferenceEquals(co.m_Owner, owner) && (methodName == null || co.m_MethodName == methodName) && (routine == null || co.m_Routine == routine))
+				if (ReferenceEquals(co.m_Owner, owner))
 					co.m_Done = true;
 			}
 		}
 
 		// ---- invoke
 
-		internal static void AddInvoke(MonoBehaviour target, string methodName, float time, float repeatRate)
+		internal static void AddInvoke(MonoBehaviour target, string methodName, float time)
 		{
 			Invocation inv = new Invocation();
 			inv.target = target;
 			inv.methodName = methodName;
 			inv.time = Time.time + time;
-			inv.repeatRate = repeatRate;
 			invocations.Add(inv);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour target, string methodName)
-		{
-			foreach (Invocation inv in invocations)
-			{
-				if (ReferenceEquals(inv.target, target) && (methodName == null || inv.methodName == methodName))
-					inv.cancelled = true;
-			}
 		}
 	}
 

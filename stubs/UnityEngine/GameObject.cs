@@ -49,11 +49,6 @@ namespace UnityEngine
 			set { m_Tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_Tag == tag;
-		}
-
 		public bool activeSelf
 		{
 			get { return m_ActiveSelf; }
@@ -200,20 +195,7 @@ namespace UnityEngine
 		{
 			bool received = EngineMessages.SendToObject(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		bool Broadcast(string methodName, object parameter, bool top)
-		{
-			if (!top && !activeInHierarchy)
-				return false;
-			bool received = EngineMessages.SendToObject(this, methodName, parameter);
-			foreach (Transform child in m_Transform.m_Children.ToArray())
-			{
-				if (child.m_GameObject.Broadcast(methodName, parameter, false))
-					received = true;
-			}
-			return received;
+				Debug.LogError("SendMessage: nothing on '" + m_Name + "' receives " + methodName);
 		}
 
 		public static GameObject Find(string name)
@@ -223,19 +205,12 @@ namespace UnityEngine
 
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> result = new List<GameObject>();
 			foreach (GameObject go in EngineScene.AllObjects())
 			{
 				if (go.m_Tag == tag && go.activeInHierarchy)
-					result.Add(go);
+					return go;
 			}
-			return result.ToArray();
+			return null;
 		}
 	}
 

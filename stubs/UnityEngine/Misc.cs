@@ -16,15 +16,14 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool loop;
 		public bool ignoreListenerVolume;
 		bool playing;
 		float playStart;
 
-		// Plays for the clip's length (or forever when looping); nothing is heard.
+		// Plays for the clip's length; nothing is heard.
 		public bool isPlaying
 		{
-			get { return playing && clip != null && (loop || Time.time - playStart < clip.length); }
+			get { return playing && clip != null && Time.time - playStart < clip.length; }
 		}
 
 		public void Play()
@@ -70,7 +69,7 @@ namespace UnityEngine
 				foreach (Object o in FindObjectsOfType(typeof(Camera)))
 				{
 					Camera c = (Camera)o;
-					if (c.enabled && c.CompareTag("MainCamera"))
+					if (c.enabled && c.gameObject.tag == "MainCamera")
 						return c;
 				}
 				return null;
@@ -85,12 +84,11 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
 		public Bounds bounds
 		{
-			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); }
+			get { return new Bounds(Vector3.Scale(size, transform.lossyScale)); }
 		}
 	}
 
@@ -102,13 +100,9 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
-		bool playing;
-		float playStart;
 
 		public bool Play()
 		{
-			playing = true;
-			playStart = Time.time;
 			return clip != null;
 		}
 	}

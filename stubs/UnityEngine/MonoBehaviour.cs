@@ -11,12 +11,12 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return EngineScene.StartCoroutine(this, routine, null);
+			return EngineScene.StartCoroutine(this, routine);
 		}
 
 		public void Invoke(string methodName, float time)
 		{
-			EngineScene.AddInvoke(this, methodName, time, 0f);
+			EngineScene.AddInvoke(this, methodName, time);
 		}
 	}
 
@@ -42,7 +42,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal bool m_Done;
 		internal object m_Wait;
 		internal float m_WaitUntil;

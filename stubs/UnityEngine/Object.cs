@@ -5,16 +5,8 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int nextInstanceId = 0;
-
 		internal string m_Name = string.Empty;
 		internal bool m_Destroyed;
-		int m_InstanceId;
-
-		public Object()
-		{
-			m_InstanceId = System.Threading.Interlocked.Increment(ref nextInstanceId);
-		}
 
 		public string name
 		{
@@ -38,21 +30,6 @@ namespace UnityEngine
 			return !m_Destroyed;
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().FullName + ")";
-		}
-
-		public override bool Equals(object other)
-		{
-			return base.Equals(other);
-		}
-
-		public override int GetHashCode()
-		{
-			return m_InstanceId;
-		}
-
 		public static bool operator ==(Object x, Object y)
 		{
 			bool xNull = ReferenceEquals(x, null);
@@ -73,14 +50,9 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
-		{
 			if (ReferenceEquals(obj, null))
 				return;
-			EngineScene.DestroyLater(obj, t);
+			EngineScene.DestroyLater(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -92,7 +64,7 @@ namespace UnityEngine
 
 		public static void DestroyObject(Object obj)
 		{
-			Destroy(obj, 0f);
+			Destroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -107,12 +79,12 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return EngineScene.Clone(original, null, null);
+			return EngineScene.Clone(original);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)EngineScene.Clone(original, null, null);
+			return (T)EngineScene.Clone(original);
 		}
 
 		public static Object FindObjectOfType(Type type)

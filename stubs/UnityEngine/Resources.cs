@@ -15,11 +15,6 @@ namespace UnityEngine
 			m_Bytes = bytes;
 		}
 
-		public byte[] bytes
-		{
-			get { return m_Bytes; }
-		}
-
 		public string text
 		{
 			get
@@ -27,11 +22,6 @@ namespace UnityEngine
 				int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
 				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
 			}
-		}
-
-		public override string ToString()
-		{
-			return text;
 		}
 	}
 
@@ -54,11 +44,6 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
 		}
 
 		public static Object Load(string path, Type systemTypeInstance)

@@ -9,7 +9,6 @@ namespace UnityEngine
 		internal static float m_Time;
 		internal static float m_DeltaTime;
 		internal static int m_FrameCount;
-		static float m_TimeScale = 1f;
 
 		public static float time
 		{
@@ -26,12 +25,6 @@ namespace UnityEngine
 			get { return m_FrameCount; }
 		}
 
-		public static float timeScale
-		{
-			get { return m_TimeScale; }
-			set { m_TimeScale = value; }
-		}
-
 		internal static double RealSeconds()
 		{
 			return sinceStartup.Elapsed.TotalSeconds;
@@ -42,7 +35,6 @@ namespace UnityEngine
 			m_Time = 0f;
 			m_DeltaTime = 0f;
 			m_FrameCount = 0;
-			m_TimeScale = 1f;
 		}
 	}
 }

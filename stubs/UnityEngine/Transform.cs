@@ -19,10 +19,11 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return m_Parent; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		// The world position, rotation and scale stay as they were.
+		void SetParent(Transform newParent)
 		{
 			if (ReferenceEquals(newParent, m_Parent))
 				return;
@@ -35,15 +36,12 @@ namespace UnityEngine
 			m_Parent = newParent;
 			if (!ReferenceEquals(newParent, null))
 				newParent.m_Children.Add(this);
-			if (worldPositionStays)
-			{
-				position = worldPosition;
-				rotation = worldRotation;
-				Vector3 ps = ReferenceEquals(m_Parent, null) ? Vector3.one : m_Parent.lossyScale;
-				m_LocalScale = new Vector3(ps.x != 0f ? worldScale.x / ps.x : m_LocalScale.x,
-					ps.y != 0f ? worldScale.y / ps.y : m_LocalScale.y,
-					ps.z != 0f ? worldScale.z / ps.z : m_LocalScale.z);
-			}
+			position = worldPosition;
+			rotation = worldRotation;
+			Vector3 ps = ReferenceEquals(m_Parent, null) ? Vector3.one : m_Parent.lossyScale;
+			m_LocalScale = new Vector3(ps.x != 0f ? worldScale.x / ps.x : m_LocalScale.x,
+				ps.y != 0f ? worldScale.y / ps.y : m_LocalScale.y,
+				ps.z != 0f ? worldScale.z / ps.z : m_LocalScale.z);
 			bool isActive = m_GameObject.activeInHierarchy;
 			if (wasActive != isActive)
 				EngineScene.Propagate(m_GameObject, isActive);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW makes a real HTTP request (GET, or POST with WWWForm/bytes) on a background task; WWWForm builds url-encoded or multipart bodies.
+// Stand-in for the Unity engine (UnityEngine): WWW makes a real HTTP request (GET, or POST with a WWWForm) on a background task; WWWForm builds multipart bodies.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,24 +17,23 @@ namespace UnityEngine
 		volatile bool m_IsDone;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
-		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 		Texture2D m_Texture;
 
-		public WWW(string url) : this(url, null, null)
-		{
-		}
-
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			m_Url = url;
-			Task.Run(delegate() { Send(postData, headers); });
+			Task.Run(delegate() { Send(null, null); });
 		}
 
-		void Send(byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url, WWWForm form)
+		{
+			m_Url = url;
+			byte[] postData = form.data;
+			string contentType = form.contentType;
+			Task.Run(delegate() { Send(postData, contentType); });
+		}
+
+		void Send(byte[] postData, string contentType)
 		{
 			try
 			{
@@ -42,22 +41,7 @@ namespace UnityEngine
 				if (postData != null)
 				{
 					request.Content = new ByteArrayContent(postData);
-					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-				}
-				if (headers != null)
-				{
-					foreach (KeyValuePair<string, string> h in headers)
-					{
-						if (request.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-						{
-							request.Content.Headers.Remove(h.Key);
-							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						}
-						else
-						{
-							request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						}
-					}
+					request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
 				}
 				using (HttpResponseMessage response = client.Send(request))
 				{
@@ -66,13 +50,6 @@ namespace UnityEngine
 						response.Content.ReadAsStream().CopyTo(body);
 						m_Bytes = body.ToArray();
 					}
-					Dictionary<string, string> received = new Dictionary<string, string>();
-					received["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-						received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-						received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					m_ResponseHeaders = received;
 					if (!response.IsSuccessStatusCode)
 						m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
@@ -159,80 +136,66 @@ namespace UnityEngine
 		}
 	}
 
+	// The fields go as multipart/form-data.
 	public sealed class WWWForm
 	{
-		List<string> fieldNames = new List<string>();
-		List<byte[]> fieldData = new List<byte[]>();
-		List<string> fileNames = new List<string>();
-		List<string> types = new List<string>();
-		bool containsFiles;
-		string boundary = "--" + Guid.NewGuid().ToString("N").Substring(0, 20);
+		class Field
+		{
+			public string name;
+			public byte[] content;
+			public string fileName;
+			public string mimeType;
+		}
+
+		List<Field> fields = new List<Field>();
+		string boundary = "form-" + Guid.NewGuid().ToString("N");
 
 		public void AddField(string fieldName, string value)
 		{
-			fieldNames.Add(fieldName);
-			fieldData.Add(Encoding.UTF8.GetBytes(value ?? string.Empty));
-			fileNames.Add(null);
-			types.Add("text/plain; charset=\"utf-8\"");
+			Field f = new Field();
+			f.name = fieldName;
+			f.content = Encoding.UTF8.GetBytes(value ?? string.Empty);
+			fields.Add(f);
 		}
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
 		{
-			containsFiles = true;
-			fieldNames.Add(fieldName);
-			fieldData.Add(contents);
-			fileNames.Add(fileName ?? fieldName + ".dat");
-			types.Add(mimeType ?? "application/octet-stream");
+			Field f = new Field();
+			f.name = fieldName;
+			f.content = contents;
+			f.fileName = fileName ?? fieldName;
+			f.mimeType = mimeType ?? "application/octet-stream";
+			fields.Add(f);
 		}
 
-		public Dictionary<string, string> headers
+		internal string contentType
+		{
+			get { return "multipart/form-data; boundary=" + boundary; }
+		}
+
+		internal byte[] data
 		{
 			get
 			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				if (containsFiles)
-					h["Content-Type"] = "multipart/form-data; boundary=\"" + boundary + "\"";
-				else
-					h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
+				MemoryStream body = new MemoryStream();
+				foreach (Field f in fields)
+				{
+					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"";
+					if (f.fileName != null)
+						head += "; filename=\"" + f.fileName + "\"\r\nContent-Type: " + f.mimeType;
+					Put(body, head + "\r\n\r\n");
+					body.Write(f.content, 0, f.content.Length);
+					Put(body, "\r\n");
+				}
+				Put(body, "--" + boundary + "--\r\n");
+				return body.ToArray();
 			}
 		}
 
-		public byte[] data
+		static void Put(MemoryStream stream, string text)
 		{
-			get
-			{
-				MemoryStream stream = new MemoryStream();
-				if (containsFiles)
-				{
-					for (int i = 0; i < fieldNames.Count; i++)
-					{
-						StringBuilder part = new StringBuilder();
-						part.Append("--").Append(boundary).Append("\r\n");
-						part.Append("Content-Type: ").Append(types[i]).Append("\r\n");
-						part.Append("Content-disposition: form-data; name=\"").Append(fieldNames[i]).Append("\"");
-						if (fileNames[i] != null)
-							part.Append("; filename=\"").Append(fileNames[i]).Append("\"");
-						part.Append("\r\n\r\n");
-						byte[] head = Encoding.UTF8.GetBytes(part.ToString());
-						stream.Write(head, 0, head.Length);
-						stream.Write(fieldData[i], 0, fieldData[i].Length);
-						stream.Write(new byte[] { 13, 10 }, 0, 2);
-					}
-					byte[] end = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
-					stream.Write(end, 0, end.Length);
-				}
-				else
-				{
-					for (int i = 0; i < fieldNames.Count; i++)
-					{
-						string pair = (i > 0 ? "&" : string.Empty) + WWW.EscapeURL(fieldNames[i]) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(fieldData[i]));
-						byte[] b = Encoding.UTF8.GetBytes(pair);
-						stream.Write(b, 0, b.Length);
-					}
-				}
-				return stream.ToArray();
-			}
+			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			stream.Write(bytes, 0, bytes.Length);
 		}
 	}
 }
