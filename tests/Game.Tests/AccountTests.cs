@@ -137,6 +137,8 @@ namespace Game.Tests
 			Assert.NotEqual(first, second);
 			int secondBefore = ServerAmount(second, "credits");
 
+			// retried now, and again each second while the backend is not connected
+			StartGameManagerBehaviour.instance.retrySecondsCredits = 1f;
 			StartGameManagerBehaviour.instance.retryInCredits = 0f;
 
 			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
