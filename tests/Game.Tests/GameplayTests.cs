@@ -494,33 +494,44 @@ namespace Game.Tests
 			}
 		}
 
-		// The host fills the classic waiting room's free seats with bots, each one a different
-		// opponent from the backend. The backend stand-in has two (ana and bruno), so the third seat
-		// waits for another rather than repeat one.
+		// A lone player's classic room: the host fills the three free seats with bots, each one a
+		// different opponent from the backend, and once the room is full the countdown runs out and
+		// the game start is notified to the room's server.
 		[Fact]
-		public void BotsNeverRepeatAnOpponent()
+		public void LonePlayersClassicRoomFillsWithThreeBotsAndStarts()
 		{
-			ClassicRoomFromTheMenu("bothost");
-			UntilInTheGameScene();
-			BuildGameplayScene(true);
-			GameObject prefabs = new GameObject("prefabs");
-			prefabs.SetActive(false);
-			Child(prefabs, "TrivialBot").AddComponent<IABot>();
-			Resources.RegisterPrefab("GamePlay/TrivialBot", prefabs.transform.Find("TrivialBot").gameObject);
-			Assert.Equal(0, BuildBuyTicketsMenu().GetComponent<MenuBuyingController>().EnterToWait(null));
-
-			Sfs2X.Entities.Room room = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
-			HashSet<string> opponents = new HashSet<string>();
-			GameRun.Until(() => room.UserCount == 3, 30f, "two bots");
-			// the waiting room asks for a bot at most every 5 seconds
-			EngineLoop.RunUntil(() => room.UserCount > 3, 8f);
-			foreach (Sfs2X.Entities.User user in room.UserList)
+			bool started = false;
+			Action<string, string, ISFSObject, string> watch = delegate(string user, string cmd, ISFSObject p, string room) {
+				started |= cmd == "notifyGameStart";
+			};
+			RoomExtension.onRequest += watch;
+			try
 			{
-				if (user.Name.EndsWith("_BOT"))
-					opponents.Add(user.GetVariable("id").GetStringValue());
+				ClassicRoomFromTheMenu("lonehost");
+				UntilInTheGameScene();
+				BuildGameplayScene(true);
+				GameObject prefabs = new GameObject("prefabs");
+				prefabs.SetActive(false);
+				Child(prefabs, "TrivialBot").AddComponent<IABot>();
+				Resources.RegisterPrefab("GamePlay/TrivialBot", prefabs.transform.Find("TrivialBot").gameObject);
+				Assert.Equal(0, BuildBuyTicketsMenu().GetComponent<MenuBuyingController>().EnterToWait(null));
+
+				Sfs2X.Entities.Room room = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
+				// the waiting room asks for a bot at most every 5 seconds
+				GameRun.Until(() => room.UserCount == 4, 30f, "three bots");
+				HashSet<string> opponents = new HashSet<string>();
+				foreach (Sfs2X.Entities.User user in room.UserList)
+				{
+					if (user.Name.EndsWith("_BOT"))
+						opponents.Add(user.GetVariable("id").GetStringValue());
+				}
+				Assert.Equal(3, opponents.Count);
+				GameRun.Until(() => started, 10f, "game start notified");
 			}
-			Assert.Equal(3, room.UserCount);
-			Assert.Equal(2, opponents.Count);
+			finally
+			{
+				RoomExtension.onRequest -= watch;
+			}
 		}
 
 		/// <summary>
