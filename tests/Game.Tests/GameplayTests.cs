@@ -553,8 +553,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A guest who owns the skin Skin1 opens the classic game's menu as the team screen does and
-		/// plays at the easy level: the menu makes a classic room and goes to the game scene.
+		/// A new guest, who owns only the skin Skin1 its sign-in gave it, opens the classic game's menu
+		/// as the team screen does and plays at the easy level: the menu makes a classic room and goes
+		/// to the game scene.
 		/// Returns the room's name.
 		/// </summary>
 		static string ClassicRoomFromTheMenu(string userName)
@@ -562,10 +563,6 @@ namespace Game.Tests
 			GameRun.StartAsGuest(userName);
 			SFS sfs = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
 			GameRun.Until(() => sfs.State == SFS.SFSState.JOINED, 15f, "SmartFox lobby");
-			int skins = 0;
-			BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(GameInfo.instance.GameObjects.GetId("Skin1_TriviaFun")), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, 1, ObjectAction3.add, (bool ok, BackendResponse r) => { skins = (int)r.Response["total"]; });
-			GameRun.Until(() => skins == 1, 10f, "skin bought");
-			Account.instance.SetUserObjectAmount("Skin1_TriviaFun", skins);
 			// The popups the scene change closes through their own Hide, as the first scene holds them.
 			BuildMessagePopup();
 			BuildRewardsPopup();
