@@ -340,6 +340,8 @@ namespace Game.Tests
 			Assert.Contains(nick, MessagePopupBehaviour.instance.transform.Find("Popup/FrontPanel/Warning Label").GetComponent<UILabel>().text);
 			MessagePopupBehaviour.instance.Accept();
 			GameRun.Until(() => Account.instance.IsFriend(palId), 15f, "a new friend");
+			// the friend list below is the backend's, which holds the friendship once the acceptance is in
+			GameRun.Until(() => Pending(palId, "accepted") == 1, 15f, "the acceptance kept");
 
 			GameObject screen = BuildAchievements();
 			screen.SendMessage("FriendsAchivements");
