@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using CyteTec.Time;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.GameRun;
@@ -146,6 +148,20 @@ namespace Game.Tests
 				EngineLoop.RunFrames(10);
 			Assert.Equal(firstBefore + 60, ServerAmount(first, "credits"));
 			Assert.Equal(secondBefore, ServerAmount(second, "credits"));
+		}
+
+		/// <summary>
+		/// Unix times, from a UTC date, from a summer date in local time and from the clock, whatever
+		/// the machine's zone and its daylight saving time.
+		/// </summary>
+		[Fact]
+		public void DatesBecomeUnixTimes()
+		{
+			Assert.Equal(10L, TimeUtil.DateTimeToUnixTimestamp(new DateTime(1970, 1, 1, 0, 0, 10, DateTimeKind.Utc)));
+			Assert.Equal(1719835200L, TimeUtil.DateTimeToUnixTimestamp(new DateTime(2024, 7, 1, 12, 0, 0, DateTimeKind.Utc).ToLocalTime()));
+			long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			long now = TimeUtil.CurrentTimeMillis();
+			Assert.InRange(now, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
 		}
 
 		[Fact]

@@ -11,9 +11,8 @@ namespace CyteTec.Time{
 		/// </summary>
 		/// <returns>The time millis.</returns>
 		public static long CurrentTimeMillis() {
-			// Both sides are in local time, so the result is milliseconds since the epoch, as long
-			// as the offset from UTC is the same now and at the epoch.
-			TimeSpan currentTimeMillis = DateTime.Now - UNIX_BASE_TIME.ToLocalTime();
+			// Both sides are in UTC, so daylight saving time does not shift the result.
+			TimeSpan currentTimeMillis = DateTime.UtcNow - UNIX_BASE_TIME;
 			
 			return (long)currentTimeMillis.TotalMilliseconds;
 		}
@@ -23,10 +22,10 @@ namespace CyteTec.Time{
 		}
 		
 		public static long DateTimeToUnixTimestamp(DateTime dateTime) {
-			TimeSpan timestamp = dateTime - UNIX_BASE_TIME.ToLocalTime();
-			// One second is subtracted from the whole seconds, so a time exactly 10 seconds after
-			// the epoch returns 9.
-			return (long)timestamp.TotalSeconds - 1;
+			// A local (or unspecified) time is taken to UTC first; a time exactly 10 seconds after
+			// the epoch returns 10.
+			TimeSpan timestamp = dateTime.ToUniversalTime() - UNIX_BASE_TIME;
+			return (long)timestamp.TotalSeconds;
 		}
 		
 	}
