@@ -50,9 +50,8 @@ public class Notification
 		
 		string type = (parameters.ContainsKey(PARAMETER_TYPE)) ? (parameters[PARAMETER_TYPE] as string) : null ;
 		
-		// A context that is not a dictionary becomes null through the as cast, and the constructor
-		// would then throw.
-		Dictionary<string,object> context = (parameters.ContainsKey(PARAMETER_CONTEXT)) ? (parameters[PARAMETER_CONTEXT] as Dictionary<string,object>) : (new Dictionary<string,object>());
+		// A missing context, or one that is not a dictionary, becomes an empty one.
+		Dictionary<string,object> context = (parameters.ContainsKey(PARAMETER_CONTEXT) && parameters[PARAMETER_CONTEXT] is Dictionary<string,object>) ? (parameters[PARAMETER_CONTEXT] as Dictionary<string,object>) : (new Dictionary<string,object>());
 		
 		// Without both an id and a type, Parse returns null.
 		bool consistentObject = id!=null && type !=null;
@@ -62,11 +61,11 @@ public class Notification
 			try
 			{
 				// The type string must match an enum name or digit string exactly; otherwise
-				// Enum.Parse throws, since the finally does not catch.
+				// no notification is created.
 				NotificationType notificationType = (NotificationType)Enum.Parse(typeof(NotificationType), type);
 				notification = new Notification(id.Value, notificationType, context);
 			}
-			finally
+			catch (ArgumentException)
 			{
 				
 			}
@@ -82,7 +81,7 @@ public class Notification
 		Id = id;
 		Type = type;
 		Context = context;
-		// A missing or non-string action leaves the action at none.
+		// A missing, non-string or unknown action leaves the action at none.
 		Action = NotificationAction.none;
 		
 		string action = (context.ContainsKey(PARAMETER_CONTEXT_ACTION))? 
@@ -94,7 +93,7 @@ public class Notification
 			{
 				Action = (NotificationAction)Enum.Parse(typeof(NotificationAction), action);
 			}
-			finally 
+			catch (ArgumentException) 
 			{
 				
 			}

@@ -43,6 +43,21 @@ namespace Game.Tests
 				Assert.DoesNotContain("\"user1Id\":" + guest + ",", notification.Config);
 		}
 
+		/// <summary>
+		/// A notification with a type the game does not know is not made; one with an unknown action,
+		/// or with a context that is not a dictionary, is made with no action.
+		/// </summary>
+		[Fact]
+		public void NotificationWithUnknownValuesParses()
+		{
+			Assert.Null(Notification.Parse(new Dictionary<string, object> { { "id", 1 }, { "type", "poll" } }));
+			Notification unknownAction = Notification.Parse(new Dictionary<string, object> { { "id", 2 }, { "type", "action" },
+				{ "context", new Dictionary<string, object> { { "action", "share" } } } });
+			Assert.Equal(Notification.NotificationAction.none, unknownAction.Action);
+			Notification listContext = Notification.Parse(new Dictionary<string, object> { { "id", 3 }, { "type", "message" }, { "context", new List<object>() } });
+			Assert.Equal(Notification.NotificationAction.none, listContext.Action);
+		}
+
 		static List<int> Friends(int userId)
 		{
 			List<int> friends = null;
