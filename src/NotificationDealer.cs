@@ -300,10 +300,11 @@ public class NotificationDealer
                     break;
 
                     case BackendInteractionState.requested :
-                        // The popup is built inside this callback. The shared block below runs
-                        // earlier with messageType still null, so it never shows the requested
-                        // case.
-                        BackendMethods.TeamGetMyTeams((int)interaction["user1Id"], delegate(bool ok2, BackendResponse dataResponseMyTeams) {
+                        // The popup is built inside this callback, which deals with the request.
+                        // The shared block below runs earlier with messageType still null, so it
+                        // never shows the requested case.
+                        dealt = true;
+                        BackendMethods.TeamGetMyTeams(interaction.User1Id, delegate(bool ok2, BackendResponse dataResponseMyTeams) {
                             if (ok2) {
                                 List<object> myTeams = (List<object>)dataResponseMyTeams.Response["teams"];
                                 // A requester who already belongs to a team is rejected
@@ -382,6 +383,13 @@ public class NotificationDealer
                     TaskAction action = new TaskAction (callback, clbPar);
 
                     MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                }
+
+                // Valid but unhandled states are confirmed with "no_dealt" so that the backend
+                // stops resending them.
+                if (!dealt) {
+                    Logging.LogWarning("no dealt: {0}", notification.Config);
+                    BackendMethods.NotificationNotified(notification.Id, "no_dealt");
                 }
             }
         } else {
@@ -581,6 +589,13 @@ public class NotificationDealer
                     TaskAction action = new TaskAction (callback, clbPar);
 
                     MessagePopupBehaviour.instance.ShowTask(messageType, text, action, accept, cancel, null, null, true);
+                }
+
+                // Valid but unhandled states are confirmed with "no_dealt" so that the backend
+                // stops resending them.
+                if (!dealt) {
+                    Logging.LogWarning("no dealt: {0}", notification.Config);
+                    BackendMethods.NotificationNotified(notification.Id, "no_dealt");
                 }
             }
         } else {
