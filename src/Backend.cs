@@ -285,7 +285,7 @@ public class Backend : MonoBehaviour, IRegistar
         if (backendResult == false)
         {
             errorAux = new BackendError();
-            object obj = result["message"];
+            object obj = SecureDictionaryAccesor.GetValueRaw(result, "message", null);
             // With a plain string message, the whole result is passed so that code, type and
             // message are read from the top level.
             if (obj is string)

@@ -22,8 +22,9 @@ public class BackendError
 
     public void Reset()
     {
-        // Clears only isSet; code, type, message and context keep their values.
+        // Clears isSet and the context; code, type and message keep their values.
         isSet = false;
+        context.Clear();
     }
 
     public void Set(Dictionary<string, object> values, Dictionary<string, object> context = null)
