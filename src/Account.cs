@@ -689,8 +689,8 @@ public class Account : MonoBehaviour, IRegistar
                                     if (showPopupSpecial_Skin != null)
                                         showPopupSpecial_Skin();
                                 });
-                            onLoadInfo(ok);
                         }
+                        onLoadInfo(ok);
                     });
             }
             else

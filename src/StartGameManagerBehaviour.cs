@@ -143,8 +143,8 @@ public class StartGameManagerBehaviour : MonoBehaviour {
 						WaitingPopUpBehaviour.instance.Hide();
 					}
 					inProgressObject.Reset();
-					// Two pending units are added but the callback removes only one, so TotalCount
-					// must reach zero some other way before LOADING_INFO can advance.
+					// RefreshUserInfo reports twice, once for the objects and once for the
+					// profile, so two pending units are added and each report removes one.
 					inProgressObject.AddAnonymous(2);
 					Account.instance.RefreshUserInfo(
 						delegate(bool onLoad, List <int> expectedObjects) {

@@ -97,7 +97,9 @@ public class UserInfo
         LoadInfo3(userId, GameInfo.instance.GameObjects.GetId(progId_points), concreteGameName, progId_points, type_object_achievement, rankingPeriodGlobal, 
             (bool infoOk) =>
             {
-                if (infoOk)
+                // info is empty when the response lacked the points object, which LoadInfo3 still
+                // reports as done.
+                if (infoOk && info.Count > 0)
                 {
                     LoadObjects(userId, concreteGameName, (bool objectsOk) =>
                     {
