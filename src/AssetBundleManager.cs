@@ -154,12 +154,17 @@ public class AssetBundleManager : MonoBehaviour {
 
 		if (dictAssetBundleRefs.ContainsKey(bundleProgId))
 		{
-			// A concurrent request waits for the first download instead of starting a second one.
+			// A concurrent request waits for the first download instead of starting a second one;
+			// if the first caller has unloaded the bundle meanwhile, it is loaded again.
 			if (dictAssetBundleRefs[bundleProgId].State == AssetBundleRef.assetBundleState_t.LOADING)
 			{
 				while (dictAssetBundleRefs[bundleProgId].State == AssetBundleRef.assetBundleState_t.LOADING) 
 				{
 					yield return null;
+				}
+				if (dictAssetBundleRefs[bundleProgId].State == AssetBundleRef.assetBundleState_t.UNLOADED)
+				{
+					yield return StartCoroutine(LoadFromCacheOrDownload(bundleProgId));
 				}
 			}
 			else

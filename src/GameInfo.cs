@@ -244,7 +244,7 @@ public class GameInfo : MonoBehaviour
                 GameObjects.AddGameObject(info);
 
                 // Avatar pieces are indexed by "tab", falling back to "slot"; a piece with neither
-                // throws on the Equals call below.
+                // is not indexed.
                 if (info.Type!=null && type_object_avatarcomplement.Equals(info.Type))
                 {
                     
@@ -253,6 +253,10 @@ public class GameInfo : MonoBehaviour
                     if (String.IsNullOrEmpty(str_tab))
                     {
                         str_tab = info["slot"] as string;
+                    }
+                    if (str_tab == null)
+                    {
+                        continue;
                     }
                     
                     // Each gender keeps one body entry, [id as text, url]; a later body of the

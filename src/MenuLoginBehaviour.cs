@@ -301,11 +301,10 @@ public class MenuLoginBehaviour : MonoBehaviour
 
 	private void ClearUserNameInput()
 	{
-		// With no stored user, the field is filled with the localized placeholder text rather than
-		// left empty, so it passes the empty-name check.
+		// With no stored user, the field is left empty and shows its default text.
 		if (string.IsNullOrEmpty(LastUser))
 		{
-			userNameInput.text = Localization.LocalizeMod("USUARIO / EMAIL", 1, new string[0]);
+			userNameInput.text = string.Empty;
 		}
 		else
 		{

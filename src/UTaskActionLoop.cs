@@ -63,7 +63,8 @@ public abstract class UTaskActionLoop : MonoBehaviour {
 			this.isOn = true;
 			this.doNow = false;
 		}
-		if(this.isOn){
+		// Without a matching queue there is no action loop, and nothing to run.
+		if(this.isOn && null != this.actionLoop){
 			if(this.nextWorkInSeconds <= 0){
 				
 				// The inspector values are copied in before each run, so edits take effect on the

@@ -79,11 +79,14 @@ namespace UnityAllaTix
 				AllaTix.Instance().SavePlayerPrefs( at + PREF_REVERSE,  	reverse );
 		}
 
+		// Held here so that the timer is not collected while the service runs.
+		private static Timer timer;
+
 		public static void StartService(string developerId, string uniqueId, string appId, string country)
 		{
 			TimerCallback timerDelegate = new TimerCallback( RequestConfig );
 			string[] args = { uniqueId, developerId, appId, country };
-			Timer timer = new Timer(timerDelegate, args, 0, INTERVAL_REQUEST);	
+			timer = new Timer(timerDelegate, args, 0, INTERVAL_REQUEST);	
 		}
 	
 		private static void RequestConfig(string developerId, string uniqueId, string appId, string country)
@@ -114,11 +117,18 @@ namespace UnityAllaTix
 		private static void KeepConfigData(IAsyncResult result) 
 		{
 			Debug.Log("KeepConfigData");
-			WebResponse response = ((WebRequest) result.AsyncState).GetResponse();
-			string str = UnityAllaTixUtilities.StreamToString( response.GetResponseStream() );
-			parseXml( str );
-			string[] parser = ((string[]) result.AsyncState);
-			((WebRequest) result.AsyncState).EndGetResponse(result);
+			// This runs on a pool thread, where an exception would end the process: a failed
+			// request is logged and the next tick of the timer asks again.
+			try
+			{
+				WebResponse response = ((WebRequest) result.AsyncState).EndGetResponse(result);
+				string str = UnityAllaTixUtilities.StreamToString( response.GetResponseStream() );
+				parseXml( str );
+			}
+			catch (WebException e)
+			{
+				Debug.LogWarning("KeepConfigData: " + e.Message);
+			}
 		}
 		
 		private static void parseXml(string content)
