@@ -29,6 +29,7 @@ public class RankingBehaviour : MonoBehaviour
     int initialSearchedIndex;
     int finalSearchedIndex;
     bool lookForMode;
+    int searchRequest;	// Bumped by each search sent or cancelled; replies to an older number are dropped.
 
 	private delegate void AddEntries(List<Dictionary<string, object>> entries);
 
@@ -375,15 +376,20 @@ public class RankingBehaviour : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(searchedNick))
             {
-                // Cancelling the wait ends the search silently and returns to the normal ranking.
+                // Cancelling the wait ends the search silently, drops its replies and returns to
+                // the normal ranking.
+                int request = ++searchRequest;
                 WaitingPopUpBehaviour.instance.Show(() => 
                 {                    
+					searchRequest++;
 					WaitingPopUpBehaviour.instance.Hide(false);
 					UnsuccessfullSearch(false);
 				});
 
                 BackendMethods.FindUsers(searchedNick, false, Config.instance.COMMUNITY, from, to, (ok, result) =>
                 {
+                    if (request != searchRequest) return;
+
                     if (ok && result.Result)
                     {
                         List<object> responseUsersInfo = result.Response["users"] as List<object>;
@@ -397,6 +403,7 @@ public class RankingBehaviour : MonoBehaviour
                             
                             getRanking.Clear();
                             searchedEntries.Clear();
+                            int pending = responseUsersInfo.Count;
 
                             for (int i = 0; i < responseUsersInfo.Count; i++)
                             {
@@ -406,10 +413,12 @@ public class RankingBehaviour : MonoBehaviour
                                 UserInfo user_info = new UserInfo();
                                 RankingPeriods period = periodCicle[periodIndex];
 
-                                // One request per user; index identifies each reply, and entries
-                                // are shown once the reply for the last index arrives.
+                                // One request per user; the replies may come in any order, and the
+                                // entries are shown once every reply has come.
                                 GetUserInfo(user_info, user_id, period, i, (success, user, index) =>
                                 {
+                                    if (request != searchRequest) return;
+
                                     if (success)
                                     {
                                         int score = 0;
@@ -427,16 +436,17 @@ public class RankingBehaviour : MonoBehaviour
                                         element.Add("puntuacion", score);
 
                                         searchedEntries.Add(element);
-
-                                        if (index == responseUsersInfo.Count - 1)
-                                        {
-					                        WaitingPopUpBehaviour.instance.Hide(false);
-                                            AppendSearchedEntries();
-                                        }
                                     }
-                                    else
+
+                                    // A user whose info failed is left out; with none at all the
+                                    // search fails as a failed FindUsers does.
+                                    if (--pending == 0)
                                     {
 					                    WaitingPopUpBehaviour.instance.Hide(false);
+                                        if (searchedEntries.Count > 0)
+                                            AppendSearchedEntries();
+                                        else
+                                            UnsuccessfullSearch();
                                     }
                                 });
                             }

@@ -272,9 +272,9 @@ public class getRanking : MonoBehaviour
 	
 	private void OnUserLoadFinish(int userId) {
 		lock (loadingLock) {
-			userIdsLoading.Remove(userId);
-			// The row whose removal empties the set finishes the page.
-			if (userIdsLoading.Count == 0) {
+			// The row whose removal empties the set finishes the page; a row the set no longer
+			// holds, from a page abandoned since, finishes nothing.
+			if (userIdsLoading.Remove(userId) && userIdsLoading.Count == 0) {
 				AppendFinished();
 			}
 		}
