@@ -79,7 +79,8 @@ public class ChatBotManager
 							var chatBot = new GameObject();
 							var newChatBot = chatBot.AddComponent<ChatBotBehaviour>();
 							// Initialize ChatBot with desired period and probability to speak and with the callback to execute after the created funcionts
-							newChatBot.Init(chatBotId, botSpeakPeriod, botSpeakProbability, new Action(() => { chatBots.Add(newChatBot); }));
+							// A bot whose info arrives after DisconnectBots is disconnected, not added.
+							newChatBot.Init(chatBotId, botSpeakPeriod, botSpeakProbability, new Action(() => { if (canCteate) chatBots.Add(newChatBot); else newChatBot.Disconnect(); }));
 						}
 					}
 				}
@@ -107,6 +108,7 @@ public class ChatBotManager
 	
 	public void DisconnectBots()
 	{
+		canCteate = false;
 		// Removes from the front each time, so the loop ends once every bot is disconnected and
 		// removed.
 		while (chatBots.Count > 0)

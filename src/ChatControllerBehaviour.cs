@@ -137,8 +137,8 @@ public class ChatControllerBehaviour : MonoBehaviour {
         // Camera
         if (camera == null) {
             camera = NGUITools.FindCameraForLayer (gameObject.layer);
-            if (backgroundTransform == null) {
-                throw new ArgumentNullException("backgroundTransform");
+            if (camera == null) {
+                throw new ArgumentNullException("camera");
             }
         }
 

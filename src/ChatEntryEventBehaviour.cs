@@ -137,6 +137,10 @@ public class ChatEntryEventBehaviour : MonoBehaviour {
 			Texture2DCached.NewInstance(null, true).CacheUrl(value, 
 			                                                 new System.Action<Texture>(
 				(texture)=> {
+				// Skipped when the entry is destroyed before the icon arrives.
+				if(null==this){
+					return;
+				}
 				iconTexture.mainTexture = texture;
 				if(null!=texture){
 					// Shrinks only, never enlarges, keeping aspect ratio. Example: a 100x40

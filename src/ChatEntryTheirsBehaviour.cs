@@ -175,6 +175,10 @@ public class ChatEntryTheirsBehaviour : MonoBehaviour {
 			Texture2DCached.NewInstance(null, true).CacheUrl(value, 
 			                                                 new System.Action<Texture>(
 				(texture)=> {
+				// Skipped, as for the flag, when the entry is destroyed before the avatar arrives.
+				if(null==this){
+					return;
+				}
 				avatarTexture.mainTexture = texture;
 				if(null!=texture){
 					// Shrinks to fit within maxImagenWidth by maxImagenHeight keeping aspect

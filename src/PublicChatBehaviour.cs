@@ -92,11 +92,13 @@ public class PublicChatBehaviour : ChatBehaviour
                     (result, response) =>
                     {
 
-                        Dictionary<string, object> bytrick = response.Response;
-                        Dictionary<string, object> data = bytrick[GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString()] as Dictionary<string, object>;
+                        // A failed lookup, or one without the amount, still shows the line, at the level of
+                        // no points.
+                        Dictionary<string, object> bytrick = result ? response.Response : null;
+                        Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(bytrick, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
                         // The experience amount is turned into a level here; points and level are
                         // captured locals, so each message uses its own values.
-                        points = (int)data["amount"];
+                        points = SecureDictionaryAccesor.Get<int>(data, "amount");
                         level = Account.instance.GetLevelInt(points);
                         AddMessage(id, senderUserName, level, message, sender.IsItMe, avatarURL, country, gameObject);
                     });

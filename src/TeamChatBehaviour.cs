@@ -142,9 +142,11 @@ public class TeamChatBehaviour : ChatBehaviour {
                         (result, response) =>
                         {
 
-                            Dictionary<string, object> bytrick = response.Response;
-                            Dictionary<string, object> data = bytrick[GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString()] as Dictionary<string, object>;
-                            points = (int)data["amount"];
+                            // A failed lookup, or one without the amount, still shows the line, at the level of
+                            // no points.
+                            Dictionary<string, object> bytrick = result ? response.Response : null;
+                            Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(bytrick, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
+                            points = SecureDictionaryAccesor.Get<int>(data, "amount");
                             level = Account.instance.GetLevelInt(points);
                             AddMessage(id, senderUserName, level, message, sender_user.IsItMe, avatarURL, country, gameObject);
                         });
