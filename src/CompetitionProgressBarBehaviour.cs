@@ -22,6 +22,15 @@ public class CompetitionProgressBarBehaviour : MonoBehaviour
 		timeRemaining = transform.FindChild("DescriptionCompetition").GetComponent<UILabel>();
 	}
 
+	void OnEnable()
+	{
+		// Deactivation stops the coroutine; once Init has given the dates, it starts again here.
+		if (endTime != DateTime.MinValue)
+		{
+			StartCoroutine(UpdateProgress());
+		}
+	}
+
 	public void Init(DateTime setInitTime, DateTime setEndTime){
 		initTime = setInitTime;
 		endTime = setEndTime;
@@ -33,8 +42,8 @@ public class CompetitionProgressBarBehaviour : MonoBehaviour
 			TimeSpan spanTotalTime = endTime.Subtract(initTime);
 			totalTimeCompetition =  spanTotalTime.TotalSeconds;
 
-			// Coroutines cannot start on an inactive object, so Init is ignored for animation
-			// while hidden.
+			// Coroutines cannot start on an inactive object; while hidden, OnEnable starts it
+			// later.
 			if(gameObject.activeInHierarchy){
 				StartCoroutine(UpdateProgress());
 			}

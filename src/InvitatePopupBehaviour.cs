@@ -91,6 +91,10 @@ public class InvitatePopupBehaviour : MonoBehaviour {
                                 redMessageBackGround.SetActive(true);
                             }
 
+                        } else {
+                            messageLabel.text = Localization.Localize("team_invitation_error");
+                            messageLabel.color = Color.red;
+                            redMessageBackGround.SetActive(true);
                         }
                     });
                 } else {
@@ -98,6 +102,10 @@ public class InvitatePopupBehaviour : MonoBehaviour {
                     messageLabel.text = Localization.Localize("team_invitation_player_not_exist");
                     messageLabel.color = Color.red;
                 }
+            } else {
+                messageLabel.text = Localization.Localize("team_invitation_error");
+                messageLabel.color = Color.red;
+                redMessageBackGround.SetActive(true);
             }
         });
     }

@@ -165,9 +165,6 @@ public class MyTeamBehaviour : MonoBehaviour
                                             1,
                                             (boolPastComp, dataPastComp) => 
                                             {
-                                                // A failure here leaves the competition panel and
-                                                // player list unfilled, with no connection message,
-                                                // unlike the other requests.
                                                 if(boolPastComp)
                                                 {                                
                                                     List<object> pastCompetitions = dataPastComp.Response["competitions"] as List<object>;
@@ -179,6 +176,15 @@ public class MyTeamBehaviour : MonoBehaviour
                                                     {                                                    
                                                         LoadNoCompetitionInfo();
                                                     }
+                                                }
+                                                else
+                                                {
+                                                    // As for the other requests, a failure offers the
+                                                    // connection popup, which goes back a menu.
+                                                    MessagePopupPredefined.ShowNeedConnection((MessagePopupActions action) =>
+                                                    {
+                                                        MenuControllerBehaviour.instance.GoBack();
+                                                    });
                                                 }
                                             }
                                         );

@@ -50,11 +50,15 @@ public class MyTeamInfoCompetition : MonoBehaviour
 
 
     /// <summary>
-    /// Empty state with no competition. It does not load objects itself, so it needs Awake to have
-    /// run first.
+    /// Empty state with no competition.
     /// </summary>
     public void Init()
     {
+        if (lName == null)
+        {
+            LoadObjects();
+        }
+
         compiteButton.SetActive(false);
         timeRemainingObject.SetActive(false);
         competitionAwardText.text = string.Empty;

@@ -160,7 +160,7 @@ public class MyTeamPlayerInfo : MonoBehaviour {
                 buttonBan.SetActive(true);
                 buttonPromote.SetActive(false);
                 buttonBan.transform.FindChild("Label").GetComponent<UILabel>().text = Localization.Localize("team_button_leave");
-                buttonBan.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = "ExpelWhiteIcon";
+                buttonBan.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = "leaveTeamIcon";
             }
         }
     }

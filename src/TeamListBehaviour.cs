@@ -168,8 +168,8 @@ public class TeamListBehaviour : MonoBehaviour {
 
                         var wonCompetitions = 0;
 
-                        // wonCompetitions has already been passed to Init below by the time this
-                        // reply arrives, so the row is created with 0.
+                        // This reply arrives after Init below has drawn the row with 0, so it
+                        // sets the count on the row itself, if the row is still there.
                         BackendMethods3.GetEntityObjects(idTeam, "CompetitionWonCount", (boolUser2Object, dataUserObjects2) =>
                         {
                             if (boolUser2Object)
@@ -178,6 +178,8 @@ public class TeamListBehaviour : MonoBehaviour {
                                 if (listCompetitionWonCounter.Count != 0)
                                 {
                                     wonCompetitions = (int) (listCompetitionWonCounter[0] as Dictionary<string, object>)["amount"];
+                                    if (team != null)
+                                        team.GetComponent<CompetitionTeamListItem>().SetTeamTrophies(wonCompetitions);
                                 }
                             }
                         });
@@ -241,6 +243,8 @@ public class TeamListBehaviour : MonoBehaviour {
                                 if (listCompetitionWonCounter.Count != 0)
                                 {
                                     wonCompetitions = (int)(listCompetitionWonCounter[0] as Dictionary<string, object>)["amount"];
+                                    if (team != null)
+                                        team.GetComponent<CompetitionTeamListItem>().SetTeamTrophies(wonCompetitions);
                                 }
                             }
                         });
