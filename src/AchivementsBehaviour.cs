@@ -176,7 +176,7 @@ public class AchivementsBehaviour : MonoBehaviour
                     child.FindChild("Icon").GetComponent<UISprite>().alpha = 1;
                     child.FindChild("IconBackground").GetComponent<UISprite>().alpha = 1;
                     child.FindChild("Info/Description").GetComponent<UILabel>().alpha = 1;
-                    child.FindChild("Info/Description").GetComponent<UILabel>().alpha = 1;
+                    child.FindChild("Info/Background").GetComponent<UISprite>().alpha = 1;
                     child.FindChild("Info/Title").GetComponent<UILabel>().alpha = 1;
 				  	numLoadAchivements++;
 				}else
