@@ -57,9 +57,8 @@ public class LoginFacebookFromWeb : MonoBehaviour
 
     public void RecommendationFriends(string message, string title, Action<string> onDone)
     {
-        // Handlers accumulate with +=, so each earlier caller is notified again on every later
-        // response.
-        onRecommendationResponse += onDone;
+        // Only the latest caller is notified of the response; an earlier one is replaced.
+        onRecommendationResponse = onDone;
         Application.ExternalCall("InvitationFriends", EldeZo.instance.UserId + " " + message + " " + title);
     }
 
