@@ -56,6 +56,17 @@ namespace Game.Tests
 			EngineLoop.RunFrames(20);
 			Assert.Equal(new List<string> { "mate: hello" }, Lines(publicTable));
 			Assert.Equal(new List<string> { "mate: team hello" }, Lines(teamTable));
+
+			// the lines of a player the backend cannot tell about are shown all the same
+			SFS stranger = SecondPlayer(int.MaxValue, "stranger");
+			stranger.SendPublicMessage("hi");
+			SFSObject strangerLine = new SFSObject();
+			strangerLine.PutUtfString("message", "team hi");
+			strangerLine.PutInt("teamId", teamId);
+			stranger.Send(strangerLine);
+			GameRun.Until(() => publicTable.childCount == 2 && teamTable.childCount == 2, 10f, "the stranger's lines shown");
+			Assert.Contains("stranger: hi", Lines(publicTable));
+			Assert.Contains("stranger: team hi", Lines(teamTable));
 		}
 
 		/// <summary>The lines a chat table shows, as "name: message".</summary>

@@ -102,6 +102,11 @@ namespace Game.Tests
 			BackendMethods3.NotifyObjectConsecution3("AlbeRixCompetition1", Config.instance.COMMUNITY, ConsecutionMotiveV3.got, teamId,
 				Config.instance.CONCRETE_GAME_NAME, 30, 1, Config.instance.COMMUNITY, (ok, r) => { given = ok; });
 			GameRun.Until(() => given, 15f, "points given");
+			// and two competitions won
+			given = false;
+			BackendMethods3.NotifyObjectConsecution3("CompetitionWonCount", Config.instance.COMMUNITY, ConsecutionMotiveV3.got, teamId,
+				Config.instance.CONCRETE_GAME_NAME, 2, 1, Config.instance.COMMUNITY, (ok, r) => { given = ok; });
+			GameRun.Until(() => given, 15f, "competitions won given");
 			// another player's team with more points, above mine
 			int leaderId = 0;
 			string leaderName = "Leaders" + System.Environment.TickCount;
@@ -126,17 +131,32 @@ namespace Game.Tests
 			table.gameObject.AddComponent<UIGrid>();
 			list.AddComponent<UIDraggablePanel>();
 			TeamListBehaviour teams = list.AddComponent<TeamListBehaviour>();
+			teams.lookForInput = Child(list, "LookFor").AddComponent<UIInput>();
 			list.SetActive(true);
-			// the list opens on the top of the ranking, the leading team above mine
+			// the list opens on the top of the ranking, the leading team above mine, with my team's trophies
 			GameRun.Until(() => ShownTeams(table).Contains(leaderName) && ShownTeams(table).Contains(teamName), 15f, "ranking shown");
 			Assert.True(ShownTeams(table).IndexOf(leaderName) < ShownTeams(table).IndexOf(teamName));
+			GameRun.Until(() => Trophies(table, teamName) == "2", 15f, "competitions won in the ranking");
 			// then from my team's position on
 			teams.GoToMyPosition();
 			GameRun.Until(() => ShownTeams(table).Count > 0 && ShownTeams(table)[0] == teamName, 15f, "ranking from my team's position");
+			// and found by name, trophies too
+			teams.lookForInput.text = teamName;
+			teams.Search();
+			GameRun.Until(() => ShownTeams(table).Count == 1 && table.GetChild(0).name.StartsWith("TeamSearched") && Trophies(table, teamName) == "2", 15f, "my team found with its trophies");
 			int deleted = 0;
 			BackendMethods.TeamDelete(teamId, (ok, r) => { deleted++; });
 			BackendMethods.TeamDelete(leaderId, (ok, r) => { deleted++; });
 			GameRun.Until(() => deleted == 2, 15f, "teams deleted");
+		}
+
+		/// <summary>The trophies the row of that team shows, or null with no such row.</summary>
+		static string Trophies(Transform table, string teamName)
+		{
+			for (int i = 0; i < table.childCount; i++)
+				if (table.GetChild(i).Find("TeamName").GetComponent<UILabel>().text == teamName)
+					return table.GetChild(i).Find("trophyAmount").GetComponent<UILabel>().text;
+			return null;
 		}
 
 		/// <summary>The names on the team rows the list shows, by ranking position.</summary>
@@ -165,6 +185,23 @@ namespace Game.Tests
 			input.text = mail;
 			PopupRecommendationBehaviour.instance.ActionMailSendButton();
 			GameRun.Until(() => condition.text == Localization.Localize("recommendation_pending"), 15f, "pending status");
+		}
+
+		// Friends recommended through the web page: each answer the page sends back reaches the
+		// request that is waiting for it, and only that one.
+		[Fact]
+		public void WebRecommendationAnswerReachesItsOwnRequest()
+		{
+			GameRun.Start();
+			LoginFacebookFromWeb web = new GameObject("LoginFacebookFromWeb").AddComponent<LoginFacebookFromWeb>();
+			List<string> first = new List<string>();
+			List<string> second = new List<string>();
+			web.RecommendationFriends("message", "title", first.Add);
+			web.SendMessage("FacebookRecommendationResponse", "request1");
+			web.RecommendationFriends("message", "title", second.Add);
+			web.SendMessage("FacebookRecommendationResponse", "request2");
+			Assert.Equal(new List<string> { "request1" }, first);
+			Assert.Equal(new List<string> { "request2" }, second);
 		}
 
 		// The competition teaser shows the competition in progress.
@@ -204,10 +241,21 @@ namespace Game.Tests
 			ranking.SendMessage("MyPosition");
 			GameRun.Until(() => !page.Loading && RowNicks(page.transform).Contains("bruno"), 15f, "my position");
 
-			ranking.transform.Find("Ranking Panel/Center Anchor/Look For").GetComponent<UIInput>().text = " ana ";
+			UIInput lookFor = ranking.transform.Find("Ranking Panel/Center Anchor/Look For").GetComponent<UIInput>();
+			lookFor.text = " ana ";
 			ranking.SendMessage("LookFor");
 			GameRun.Until(() => RowNicks(page.transform).Contains("ana"), 15f, "searched nick");
 			Assert.False(MessagePopupBehaviour.instance.IsShowing);
+
+			// a search cancelled on its waiting popup gives back the ranking, and its late reply leaves it there
+			string late = "late" + System.Environment.TickCount;
+			SmartFoxTests.CreateUser(late);
+			lookFor.text = late;
+			ranking.SendMessage("LookFor");
+			WaitingPopUpBehaviour.instance.SendMessage("Cancel");
+			GameRun.Until(() => !page.Loading && RowNicks(page.transform).Count == 1, 15f, "ranking back");
+			Assert.Equal("1", page.transform.GetChild(0).Find("Position").GetComponent<MultiLabel>().text);
+			Assert.False(EngineLoop.RunUntil(() => RowNicks(page.transform).Contains(late), 3f), "the cancelled search's reply shown");
 		}
 
 		static int RowPoints(Transform rows)
