@@ -1575,12 +1575,12 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 	}
 
     /// <summary>
-    /// When the category choice runs out of time, the dice is rolled. CloseRainbow sets state to
-    /// answering first, so TiraDado's dicing check fails and no roll is sent.
+    /// When the category choice runs out of time, the dice is rolled. The roll comes first, while
+    /// the state is still dicing, because CloseRainbow sets it to answering.
     /// </summary>
     private void ExpiredTimeRainbow(){
-        CloseRainbow();
         TiraDado();
+        CloseRainbow();
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ public class EasterEgg : MonoBehaviour {
 
     private void Awake()
     {
+		this.responser = GameObject.Find("MenuPlayingScreen").GetComponent<ResponsesManager>();
 		// Hides the bonus on load, so it stays unseen until reactivated.
 		this.gameObject.SetActive(false);
     }

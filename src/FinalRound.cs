@@ -52,7 +52,7 @@ public class FinalRound : MonoBehaviour
             string zero = string.Empty;
             // Pads single-digit seconds so the label reads 00:09 rather than 00:9. "F0" rounds, so
             // 9.6 seconds left shows 10 without padding, but 9.4 shows 09.
-            if (timeRemain < 10)
+            if (timeRemain < 9.5f)
             {
                 zero = "0";
             }

@@ -538,6 +538,9 @@ public class IABot : MonoBehaviour
 		// Start from a random answer among 0..3; robots always keep it, so they hit about one time
 		// in four.
 		int ans = UnityEngine.Random.Range(0,4);
+		// In the quick round the bot answers its own question, in the classic game the one on
+		// screen.
+		Question question = state == status.quickModeAsk ? actQuestion : gMenuPlaying.GetComponent<ResponsesManager>().GetActualQuestion();
 
 		if(!isRobot)
 		{
@@ -547,7 +550,7 @@ public class IABot : MonoBehaviour
 				// answer.
 				if(UnityEngine.Random.Range(0f,1f) <= humanSfsController.GetRatioHumans() + desviation)
 				{	//Acierta
-					ans = gMenuPlaying.GetComponent<ResponsesManager>().GetActualQuestion().GetCorrectAnswer();
+					ans = question.GetCorrectAnswer();
 				}
 			}
 			else
@@ -555,7 +558,7 @@ public class IABot : MonoBehaviour
 				// staticRatio is a percentage, so it is compared against a 0..100 draw.
 				if(UnityEngine.Random.Range(0f,100f) <= staticRatio)
 				{	//Acierta
-					ans = gMenuPlaying.GetComponent<ResponsesManager>().GetActualQuestion().GetCorrectAnswer();
+					ans = question.GetCorrectAnswer();
   				}
 			}
 		}

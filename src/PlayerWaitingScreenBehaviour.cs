@@ -27,7 +27,7 @@ public class PlayerWaitingScreenBehaviour : MonoBehaviour
 	
 	public void SetNickName(string name)
 	{
-		gameObject.transform.FindChild("nickLabel").GetComponent<UILabel>().text = string.Empty;
+		gameObject.transform.FindChild("nickLabel").GetComponent<UILabel>().text = name;
 		nick = name;
 	}
 	

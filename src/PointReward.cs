@@ -162,8 +162,8 @@ public class PointReward : MonoBehaviour{
 		int playerRounds = 0;
 		int maxRounds = -1;
 
-		// If the player has no team or any lookup fails, nothing further runs, so whenDone is
-		// never called and no reward shows.
+		// If the player has no team or any lookup fails, rewards are requested without consuming a
+		// round, as once the round cap is reached.
 		if(idCompetition!=-1)
 		{
 			BackendMethods.TeamGetMyTeams(int.Parse(Account.instance.userid),delegate(bool respondMyTeams, BackendResponse dataResponseMyTeams) {
@@ -251,6 +251,8 @@ public class PointReward : MonoBehaviour{
 													if(whenDone!=null)
 														whenDone();
 												});
+											}else{
+												GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 											}
 										});
 									
@@ -261,12 +263,20 @@ public class PointReward : MonoBehaviour{
 										GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 										
 									}
+								}else{
+									GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 								}
 							});
+						}else{
+							GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 						}
 						});
 
+					}else{
+						GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 					}// tenemos equipo
+				}else{
+					GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 				}
 
 			});

@@ -3,6 +3,7 @@ using UnityEngine;
 using CyteTec.Concurrent;
 using CyteTec.Localization;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using CyteTec.Application;
 
 /// <summary>
@@ -147,7 +148,7 @@ public class PopupRecommendationBehaviour : MonoBehaviour {
 		// unions_done is 0, no check can open the popup.
 		unions_done = int.Parse (GetData ("bingo_configrecommendation_unions"));
 		paygateway_incompletes = int.Parse (GetData ("bingo_configrecommendation_paygateway"));
-		popup_probability = float.Parse (GetData ("bingo_configrecommendation_probability"));
+		popup_probability = float.Parse (GetData ("bingo_configrecommendation_probability"), CultureInfo.InvariantCulture);
 	}
 
 	private string GetData (string gameelement) {

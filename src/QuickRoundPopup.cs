@@ -240,6 +240,13 @@ public class QuickRoundPopup : MonoBehaviour
                         }
                     }
 
+                    // A count that names a room still open (a lower suffix was closed) moves on
+                    // to the next free suffix.
+                    while (roomsList.Exists(room => room.Name == String.Format("{0} ({1})", roomName, k)))
+                    {
+                        k++;
+                    }
+
                     roomName = String.Format("{0} ({1})", roomName, k);
 
                     CreateGame(roomName, roomSettings);

@@ -23,9 +23,9 @@ public class RandomQuestion : MonoBehaviour
     {
         progidToQuestion = new Dictionary<string, Dictionary<string,object>>();
         progidToResponse = new Dictionary<string, Dictionary<string,object>>();
-        // Questions are filtered by bitLevelActual, which is still 0 when Awake runs, so this
-        // first load keeps nothing. LoadQuestions must run again after SetLevel for the list to
-        // fill.
+        // Questions are filtered by bitLevelActual, which SetLevel has set by now: SFSController,
+        // whose Awake calls it, wakes before the components of MenuPlayingScreen, as they all read
+        // it in their own Awake.
         StartCoroutine(InitQuestionTest(() => LoadQuestions()));
     }
 
@@ -416,13 +416,12 @@ public class RandomQuestion : MonoBehaviour
 
         //quito el icono y pongo el de la pregunta que ha llegado
         int icatsearch = 0;
-        // The loop reads categories[icatsearch] before checking the bound; if bitCat was never
-        // set, -1 is compared against every entry. If the name matches no loaded question, Find
-        // returns null and the copy above it throws.
-        for (icatsearch = 0; categories[icatsearch] != bitCat && icatsearch < categories.Length; icatsearch++)
+        // A category bit that matches no single category falls back to the first icon. If the name
+        // matches no loaded question, Find returns null and the copy above it throws.
+        for (icatsearch = 0; icatsearch < categories.Length && categories[icatsearch] != bitCat; icatsearch++)
         {
         }
-        SetCategoryIcon(icatsearch);
+        SetCategoryIcon(icatsearch < categories.Length ? icatsearch : 0);
         return q;
     }
 

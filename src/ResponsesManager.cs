@@ -143,7 +143,7 @@ public class ResponsesManager : MonoBehaviour {
 				int ammount = 0;
 				// The bar value is the count of correct answers since the last hint, over the
 				// count needed to unlock a hint; every power-up entry gets the same value.
-				float barValue = iPowerUp / iPowerUpNeeded;
+				float barValue = (float)iPowerUp / iPowerUpNeeded;
 				switch(progId) {
 				case "PUp-01_TriviaFun":
 					ammount = Account.instance.GetUserObjectAmount(powerUpIds[i]);
@@ -630,9 +630,9 @@ public class ResponsesManager : MonoBehaviour {
 					}
 					// Slots are rerolled until the slot is not the correct answer, so the correct
 					// answer is never hidden.
-					int posOne = UnityEngine.Random.Range(1, 4);
+					int posOne = UnityEngine.Random.Range(1, 5);
 					while (posOne == this.gameObject.GetComponent<ResponsesManager>().GetActualQuestion().GetCorrectPos()) {
-						posOne = UnityEngine.Random.Range(1, 4);
+						posOne = UnityEngine.Random.Range(1, 5);
 					}
 					responseHiddenOne = GameObject.Find("response" + posOne.ToString());
 					// Both fields point at the same object, so the restore code works the same for
@@ -662,16 +662,16 @@ public class ResponsesManager : MonoBehaviour {
 					if (gameplayLogic.IsOnlineMode() && gameplayLogic.GetActualTurn() == gameplayLogic.GetMyTurn()) {
 						this.sfsController.GetComponent<SFSController>().SendTurnAction("clue", Localization.Localize("TriviaUseDobleClue", Account.instance.UserName));
 					}
-					int posOne = UnityEngine.Random.Range(1, 4);
+					int posOne = UnityEngine.Random.Range(1, 5);
 					while (posOne == this.gameObject.GetComponent<ResponsesManager>().GetActualQuestion().GetCorrectPos()) {
-						posOne = UnityEngine.Random.Range(1, 4);
+						posOne = UnityEngine.Random.Range(1, 5);
 					}
 					// The second slot must differ from both the correct answer and the first
 					// hidden slot.
-					int posTwo = UnityEngine.Random.Range (1, 4);
+					int posTwo = UnityEngine.Random.Range (1, 5);
 					while (posTwo == this.gameObject.GetComponent<ResponsesManager>().GetActualQuestion().GetCorrectPos() ||
 							posTwo == posOne) {
-						 posTwo = UnityEngine.Random.Range (1, 4);
+						 posTwo = UnityEngine.Random.Range (1, 5);
 					}
 					responseHiddenOne = GameObject.Find("response" + posOne.ToString());
 					responseHiddenTwo = GameObject.Find ("response" + posTwo.ToString ());

@@ -37,6 +37,7 @@ public class RoomMenuBehaviour : MonoBehaviour {
 	void Start () {
 		sfsClient = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>();
 		sfsClient.readyToPlay = true;
+		time = Time.time;
 	}
 	
 	void Update () {

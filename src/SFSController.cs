@@ -53,8 +53,8 @@ public class SFSController : MonoBehaviour
     private int[] turnos;
     private string[] sentNames;
     private string[] avatars;
-    string[] flags = new string[4];
-    string[] levels = new string[4];
+    string[] flags;
+    string[] levels;
     private float pingHostTime = 2.0f;
     private float pingTimeOut = 5.0f;
     private List<SFSUser> hostsGone = new List<SFSUser>();
@@ -111,6 +111,8 @@ public class SFSController : MonoBehaviour
         // MaxUsers is halved to get the player count. For example, a room with MaxUsers 8 gives 4
         // players. An "init" message can later replace this value.
         maxPlayers = sfsClient.room.MaxUsers / 2;
+        flags = new string[maxPlayers];
+        levels = new string[maxPlayers];
         roomName = sfsClient.room.Name;
 
         sfsClient.onObjectReceived += SFS_onObjectReceived;
@@ -1184,8 +1186,8 @@ public class SFSController : MonoBehaviour
     }
 
     /// <summary>
-    /// flags and levels are indexed by turn and hold four entries, so each turn must be between 0
-    /// and 3. The other arrays are indexed by participant.
+    /// flags and levels are indexed by turn and hold one entry per player of the room (four in a
+    /// classic room, eight in a quick one). The other arrays are indexed by participant.
     /// </summary>
     void SaveInfoRound(SFSObject data)
     {

@@ -99,5 +99,7 @@ public class SkinLoader : MonoBehaviour {
 		myDictionarySkin.TryGetValue("TopPanelPlayerOver", out myTexture);
 		
 		currentTexture = GameObject.Find ("panelPlayer3").transform.FindChild("backGroundClassicTexture").gameObject;
+		currentTexture.GetComponent<UITexture>().mainTexture = myTexture;
+		currentTexture.gameObject.GetComponent<UITexture>().MakePixelPerfect();
 	}
 }

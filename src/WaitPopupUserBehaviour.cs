@@ -56,6 +56,7 @@ public class WaitPopupUserBehaviour : MonoBehaviour
     });
              //Cambiamos el estado del jugador Preguntando/Contestando
         this.transform.FindChild("State").GetComponent<UILabel>().text = this.GetState(state);
+        SetTextureAvatar(state);
     }
 
     //Actualiza el estado de juego del usuario

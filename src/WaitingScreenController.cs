@@ -304,7 +304,7 @@ public class WaitingScreenController : MonoBehaviour
         timeRemaining = TIMETOSTART;
         MenuControllerBehaviour.instance.GoToMenu("MenuBuyBoletos");
         playingScreen.SetActive(true);
-        gameObject.SetActive(true);
+        gameObject.SetActive(false);
         menuBuy.GetComponent<MenuBuyingController>().ActivateBuyScreen(timeBuy);
         sfsController.GetComponent<SFSController>().ExitWaiting();
     }
@@ -318,6 +318,11 @@ public class WaitingScreenController : MonoBehaviour
         if (go != null)
         {
             Destroy(FindPlayer(nick));
+            // The local player's entry moves up one place when an entry before it goes.
+            if (playersWaiting.IndexOf(go) < myPlayer)
+            {
+                myPlayer--;
+            }
             playersWaiting.Remove(FindPlayer(nick));
             tablePlayers.GetComponent<UITablePositioned>().repositionNow = true;
             activeCount = false;

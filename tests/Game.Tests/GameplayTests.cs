@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Sfs2X;
 using Sfs2X.Entities.Data;
 using UnityEngine;
@@ -19,8 +20,9 @@ namespace Game.Tests
 		const string EASY = "questionlevel_easy_TriviaFun";
 
 		// StartGame draws a question of the room's level, each answer is counted and
-		// reported with game_status (time of right answers summed), and the server's endRound
-		// reaches FinalRound with the results and the XP.
+		// reported with game_status (time of right answers summed), the easter egg failed counts a
+		// miss on the question shown, and the server's endRound reaches FinalRound with the results
+		// and the XP.
 		[Fact]
 		public void QuickRoundIsPlayedAndEndRoundReachesTheResults()
 		{
@@ -52,9 +54,17 @@ namespace Game.Tests
 				Assert.Equal(1, Sum(status.GetIntArray("_suceed")));
 
 				GameRun.Until(() => responses.GetActualQuestion() != first, 5f, "next question");
-				Answer(playing, responses.GetActualQuestion().GetCorrectPos() % 4 + 1);
+				Question second = responses.GetActualQuestion();
+				Answer(playing, second.GetCorrectPos() % 4 + 1);
 				Assert.Equal(1, Sum(responses.counterFailed));
 				Assert.Equal(1, Sum(((SFSObject)calls[calls.Count - 1].Value).GetIntArray("_failed")));
+
+				GameRun.Until(() => responses.GetActualQuestion() != second, 5f, "third question");
+				GameObject egg = Child(playing, "EasterEgg");
+				egg.AddComponent<EasterEgg>();
+				egg.SetActive(true);
+				egg.SendMessage("Fail");
+				Assert.Equal(2, Sum(responses.counterFailed));
 
 				SFSObject end = new SFSObject();
 				end.PutUtfStringArray("nicks", new string[] { "quickplayer", "other" });
@@ -76,8 +86,9 @@ namespace Game.Tests
 			}
 		}
 
-		// The classic game's menu makes a classic room (level, skin, 4 players) that a second
-		// player's menu joins; in it the player rolls (the question comes back through the room),
+		// The classic game's menu, opened from a competition by a player with no team, makes a
+		// classic room (level, skin, 4 players) that a second player's menu joins; the skin dresses
+		// the players' panels; in it the player rolls (the question comes back through the room),
 		// two right answers each finish the turn (turn finishturn) and unlock the clue, the clue
 		// hides a wrong answer and is reported to the backend (NotifyObjectUse3), a wrong answer
 		// passes the turn (turn turnpass), the server's endRound reaches FinalRound's results and
@@ -90,6 +101,7 @@ namespace Game.Tests
 				calls.Add(new KeyValuePair<string, ISFSObject>(cmd, p));
 			};
 			RoomExtension.onRequest += watch;
+			Config.instance.configureGamePlay["competition"] = "true";
 			try
 			{
 				string room = ClassicRoomFromTheMenu("classicplayer");
@@ -101,13 +113,13 @@ namespace Game.Tests
 				Assert.Equal("Skin1_TriviaFun", ((Sfs2X.Entities.Variables.UserVariable)rival.room.GetVariable("skin")).GetStringValue());
 				Assert.Contains(calls, c => c.Key == "setVaraiblesToGlobalRequest");
 				UntilInTheGameScene();
-				int clues = 0;
-				BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(50), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, 3, ObjectAction3.add, (bool ok, BackendResponse r) => { clues = (int)r.Response["total"]; });
-				GameRun.Until(() => clues == 3, 10f, "clues bought");
-				Account.instance.SetUserObjectAmount(50, clues);
+				Account.instance.SetUserObjectAmount(50, AddOnBackend(50, 3));
 				GameObject playing = BuildGameplayScene(true);
 				ResponsesManager responses = playing.GetComponent<ResponsesManager>();
 				ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
+				// The skin's texture for the panel at the top is the third player's.
+				Assert.Same(GameObject.Find("Skin1").GetComponent<SerializableTextureDictionary>().Dictionary["TopPanelPlayerOver"],
+					GameObject.Find("panelPlayer3/backGroundClassicTexture").GetComponent<UITexture>().mainTexture);
 
 				UntilMyFirstRoll(classic, room, "classicplayer");
 				EngineLoop.RunFrames(2);
@@ -168,6 +180,7 @@ namespace Game.Tests
 			finally
 			{
 				RoomExtension.onRequest -= watch;
+				Config.instance.configureGamePlay.Remove("competition");
 			}
 		}
 
@@ -194,7 +207,8 @@ namespace Game.Tests
 		}
 
 		// A player without tickets stays on the buying screen; with a ticket EnterToWait
-		// shows the waiting screen and asks the room extension for the countdown (readyRequest wait).
+		// shows the waiting screen and asks the room extension for the countdown (readyRequest wait);
+		// leaving the waiting screen goes back to the buying screen and tells the room extension.
 		[Fact]
 		public void TicketEntersTheWaitingScreenAndAsksTheCountdown()
 		{
@@ -207,7 +221,7 @@ namespace Game.Tests
 			{
 				JoinQuickRoom("ticketplayer");
 				BuildGameplayScene(false);
-				GameObject waiting = BuildWaitingScreen(GameObject.Find("GUIRoot"));
+				GameObject waiting = GameObject.Find("GUIRoot/MenuWaitingScreen");
 				GameObject menu = BuildBuyTicketsMenu();
 				waiting.SetActive(false);
 				MenuBuyingController buying = menu.GetComponent<MenuBuyingController>();
@@ -228,10 +242,202 @@ namespace Game.Tests
 				KeyValuePair<string, ISFSObject> ready = calls.Find(c => c.Key == "readyRequest");
 				Assert.NotNull(ready.Value);
 				Assert.True(((SFSObject)ready.Value).GetBool("wait"));
+
+				waiting.GetComponent<WaitingScreenController>().menuBuy = menu;
+				waiting.GetComponent<WaitingScreenController>().ExitScreen(null);
+				EngineLoop.RunFrames(2);
+				Assert.False(waiting.activeSelf);
+				Assert.True(menu.activeSelf);
+				Assert.False(((SFSObject)calls.FindLast(c => c.Key == "readyRequest").Value).GetBool("wait"));
 			}
 			finally
 			{
 				RoomExtension.onRequest -= watch;
+			}
+		}
+
+		// The server starts a quick round of five (participants with turns 0 to 4) and the game
+		// starts with no error; a bot of the room, tuned to answer right every time, reports its
+		// first answer to its own question as right, whatever the player's question is (here one
+		// whose right answer is not the first).
+		[Fact]
+		public void QuickRoundOfFiveStartsAndItsBotAnswersItsOwnQuestionRight()
+		{
+			List<SFSObject> botStatus = new List<SFSObject>();
+			Action<string, string, ISFSObject, string> watch = delegate(string user, string cmd, ISFSObject p, string room) {
+				if (cmd == "game_status" && user.EndsWith("_BOT"))
+					botStatus.Add((SFSObject)p);
+			};
+			RoomExtension.onRequest += watch;
+			try
+			{
+				string room = JoinQuickRoom("fiveplayer");
+				GameObject playing = BuildGameplayScene(false);
+				ResponsesManager responses = playing.GetComponent<ResponsesManager>();
+				TrivialQuickRoundController quick = playing.GetComponent<TrivialQuickRoundController>();
+				RegisterBot();
+				List<string> errors = new List<string>();
+				Application.RegisterLogCallback((string message, string stackTrace, LogType type) => {
+					if (type == LogType.Exception)
+						errors.Add(message);
+				});
+
+				// The host makes a bot of a backend player, as the waiting room does.
+				int botId = SmartFoxTests.CreateUser("quickbot");
+				Dictionary<string, object> data = null;
+				BackendMethods.GetUserInfo(botId.ToString(), Config.instance.CONCRETE_GAME_NAME, EldeZo.instance.AppId, (bool ok, BackendResponse r) => { data = r.Response["datos"] as Dictionary<string, object>; });
+				GameRun.Until(() => data != null, 10f, "the bot's player");
+				GameObject.Find("SFSTrivialManager").GetComponent<SFSController>().CreateBot(botId.ToString(), data);
+				Sfs2X.Entities.Room quickRoom = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
+				GameRun.Until(() => quickRoom.UserCount == 2 && botStatus.Count > 0, 10f, "bot in the room");
+				IABot bot = GameObject.Find("quickbot_BOT").GetComponent<IABot>();
+				bot.staticRatio = 100f;
+				bot.desviation = 1f;
+
+				SFSObject start = new SFSObject();
+				start.PutUtfString("startgame", Guid.NewGuid().ToString());
+				RoomExtension.Send("startgame", start, room);
+				SFSObject participants = new SFSObject();
+				participants.PutIntArray("turns", new int[] { 0, 1, 2, 3, 4 });
+				participants.PutUtfStringArray("nicks", new string[] { "fiveplayer", "quickbot", "third", "fourth", "fifth" });
+				participants.PutUtfStringArray("avatars", new string[] { string.Empty, string.Empty, string.Empty, string.Empty, string.Empty });
+				RoomExtension.Send("participants", participants, room);
+				GameRun.Until(() => quick.state == TrivialQuickRoundController.status.answering, 5f, "quick round started");
+				EngineLoop.RunFrames(2);
+				Assert.Empty(errors);
+
+				while (responses.GetActualQuestion().GetCorrectPos() == 1)
+				{
+					Question shown = responses.GetActualQuestion();
+					Answer(playing, 1);
+					GameRun.Until(() => responses.GetActualQuestion() != shown, 5f, "next question");
+				}
+				Predicate<SFSObject> answered = s => Sum(s.GetIntArray("_suceed")) + Sum(s.GetIntArray("_failed")) > 0;
+				GameRun.Until(() => botStatus.Exists(answered), 15f, "the bot's first answer");
+				Assert.Equal(1, Sum(botStatus.Find(answered).GetIntArray("_suceed")));
+			}
+			finally
+			{
+				RoomExtension.onRequest -= watch;
+			}
+		}
+
+		// In a classic room's waiting screen each player the server lists shows its nick; when a
+		// player listed before the local one leaves, clicking the local player's row still asks for
+		// the local player's own colour.
+		[Fact]
+		public void ClassicWaitingRoomNamesThePlayersAndKeepsMyColourWhenOneBeforeMeLeaves()
+		{
+			List<KeyValuePair<string, ISFSObject>> calls = new List<KeyValuePair<string, ISFSObject>>();
+			Action<string, string, ISFSObject, string> watch = delegate(string user, string cmd, ISFSObject p, string room) {
+				calls.Add(new KeyValuePair<string, ISFSObject>(cmd, p));
+			};
+			RoomExtension.onRequest += watch;
+			try
+			{
+				string room = ClassicRoomFromTheMenu("colourplayer");
+				UntilInTheGameScene();
+				BuildGameplayScene(true);
+				RegisterPlayerRow();
+				Assert.Equal(0, BuildBuyTicketsMenu().GetComponent<MenuBuyingController>().EnterToWait(null));
+
+				string[] nicks = { "first", "colourplayer", "third" };
+				string[] colours = { "FFFF0000", "FF00FF00", "FF0000FF" };
+				for (int i = 0; i < nicks.Length; i++)
+				{
+					SFSObject ready = new SFSObject();
+					ready.PutBool("waitStatus", true);
+					ready.PutUtfString("nickName", nicks[i]);
+					ready.PutUtfString("color", colours[i]);
+					ready.PutUtfString("avatar", string.Empty);
+					ready.PutInt("turn", i);
+					ready.PutUtfString("country", "ES");
+					ready.PutInt("userXP", 0);
+					RoomExtension.Send("addPlayer", ready, room);
+				}
+				Transform table = GameObject.Find("MenuWaitingScreen/tablePlayers").transform;
+				GameRun.Until(() => table.childCount == 3, 5f, "three players listed");
+				for (int i = 0; i < nicks.Length; i++)
+					Assert.Equal(nicks[i], table.GetChild(i).Find("nickLabel").GetComponent<UILabel>().text);
+
+				SFSObject leaves = new SFSObject();
+				leaves.PutBool("waitStatus", false);
+				leaves.PutUtfString("nickName", "first");
+				RoomExtension.Send("addPlayer", leaves, room);
+				GameRun.Until(() => table.childCount == 2, 5f, "first player gone");
+				GameObject.Find("MenuWaitingScreen").SendMessage("ClickOnMyColor");
+				Assert.Equal("FF00FF00", ((SFSObject)calls.FindLast(c => c.Key == "colors" && ((SFSObject)c.Value).ContainsKey("changeColor")).Value).GetUtfString("changeColor"));
+			}
+			finally
+			{
+				RoomExtension.onRequest -= watch;
+			}
+		}
+
+		// A player who opens the rainbow while waiting for the turn and lets the category choice
+		// run out once the turn has come gets the dice rolled: a question comes as the choice closes.
+		[Fact]
+		public void RainbowLeftToRunOutRollsTheDice()
+		{
+			string room = ClassicRoomFromTheMenu("rainbowplayer");
+			UntilInTheGameScene();
+			// The experience of the rainbow's level, and one rainbow.
+			Account.instance.SetUserObjectAmount("experience_TriviaFun", AddOnBackend(2, 600));
+			Account.instance.SetUserObjectAmount(53, AddOnBackend(53, 1));
+			GameObject playing = BuildGameplayScene(true);
+			ResponsesManager responses = playing.GetComponent<ResponsesManager>();
+			ClassicTrivial classic = playing.GetComponent<ClassicTrivial>();
+			UntilMyFirstRoll(classic, room, "rainbowplayer");
+			EngineLoop.RunFrames(2);
+
+			// Two right answers unlock the power-ups, a wrong one passes the turn.
+			for (int i = 0; i < 3; i++)
+			{
+				Question before = responses.GetActualQuestion();
+				playing.SendMessage("TiraDado");
+				GameRun.Until(() => responses.GetActualQuestion() != before, 5f, "rolled question");
+				int correct = responses.GetActualQuestion().GetCorrectPos();
+				Answer(playing, i < 2 ? correct : correct % 4 + 1);
+			}
+			Assert.Equal(ClassicTrivial.status.waitingTurn, classic.state);
+			playing.SendMessage("OpenRainbow");
+			GameObject rainbow = GameObject.Find("PopUpRainbow");
+			Assert.NotNull(rainbow);
+
+			EngineLoop.RunUntil(() => false, 1f);
+			Question waited = responses.GetActualQuestion();
+			SFSObject myTurn = new SFSObject();
+			myTurn.PutInt("turn", 0);
+			RoomExtension.Send("newTurn", myTurn, room);
+			GameRun.Until(() => classic.state == ClassicTrivial.status.dicing, 5f, "my turn");
+			GameRun.Until(() => !rainbow.activeSelf, 8f, "category choice run out");
+			GameRun.Until(() => responses.GetActualQuestion() != waited, 2f, "rolled question");
+			Assert.Equal(ClassicTrivial.status.answering, classic.state);
+		}
+
+		// On a device whose culture writes decimals with a comma, the end of a registered player's
+		// game can still show the recommendation popup (it shows on a random share of the games).
+		[Fact]
+		public void EndOfGameRecommendationShowsOnACommaDecimalDevice()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+			try
+			{
+				GameRun.StartLoggedOut();
+				GameRun.LogIn("bruno", "bruno123");
+				GameObject popup = GameObject.Find("PopupsRoot/PopupRecommendation").transform.Find("Popup").gameObject;
+				popup.SetActive(false);
+				for (int i = 0; i < 20 && !popup.activeSelf; i++)
+				{
+					PopupRecommendationBehaviour.instance.CheckRecommendationEndGame();
+					EngineLoop.RunFrames(2);
+				}
+				Assert.True(popup.activeSelf);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
 			}
 		}
 
@@ -241,6 +447,39 @@ namespace Game.Tests
 			foreach (int v in values)
 				total += v;
 			return total;
+		}
+
+		/// <summary>Adds an amount of an object to the player on the backend, as a purchase does; returns the new total.</summary>
+		static int AddOnBackend(int objectId, int amount)
+		{
+			int total = -1;
+			BackendMethods3.NotifyObjectAction(new BackendObjectDefinition(objectId), ConsecutionMotiveV3.buy, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, amount, ObjectAction3.add, (bool ok, BackendResponse r) => { total = (int)r.Response["total"]; });
+			GameRun.Until(() => total >= 0, 10f, "object added on the backend");
+			return total;
+		}
+
+		/// <summary>The bot prefab the host loads, as the scene's assets hold it.</summary>
+		static void RegisterBot()
+		{
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			Child(prefabs, "TrivialBot").AddComponent<IABot>();
+			Resources.RegisterPrefab("GamePlay/TrivialBot", prefabs.transform.Find("TrivialBot").gameObject);
+		}
+
+		/// <summary>The waiting screen's player row prefab, as the scene's assets hold it.</summary>
+		static void RegisterPlayerRow()
+		{
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			GameObject row = Child(prefabs, "playerWaitingScreen");
+			Child(row, "backGroundAvatar").AddComponent<UISprite>();
+			Child(row, "nickLabel").AddComponent<UILabel>();
+			Child(row, "avatar").AddComponent<UITexture>().gameObject.AddComponent<Texture2DCached>();
+			row.AddComponent<UIButtonMessage>();
+			row.AddComponent<BoxCollider>();
+			row.AddComponent<PlayerWaitingScreenBehaviour>();
+			Resources.RegisterPrefab("playerWaitingScreen", row);
 		}
 
 		static Dictionary<string, object> ResponseTexts()
@@ -288,9 +527,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The gameplay scene under GUIRoot (the quick-round part, plus the classic panels, dice,
-		/// skin, waiting screen and end screen when classic); it is switched on at once so the
-		/// manager wakes first and the others find it, as in the scene.
+		/// The gameplay scene under GUIRoot (the quick-round part, the dice popup and the waiting
+		/// screen, plus the classic panels, dice, skin and end screen when classic); it is switched on
+		/// at once so the manager wakes first and the others find it, as in the scene.
 		/// </summary>
 		static GameObject BuildGameplayScene(bool classicMode)
 		{
@@ -358,7 +597,14 @@ namespace Game.Tests
 			final.gameplayController = playing;
 			final.endSound = new SoundConfig();
 			if (classicMode)
+			{
 				BuildClassicParts(guiRoot, playing, endClassic);
+			}
+			else
+			{
+				Child(guiRoot, "PopUpDicingScreen").AddComponent<popupDicingBehaviour>();
+				BuildWaitingScreen(guiRoot);
+			}
 
 			guiRoot.SetActive(true);
 			EngineLoop.RunFrames(2);
@@ -394,7 +640,9 @@ namespace Game.Tests
 			BuildAdRoot();
 
 			Child(guiRoot, "SkinLoader").AddComponent<SkinLoader>();
-			Child(guiRoot, "Skin1").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair>();
+			Child(guiRoot, "Skin1").AddComponent<SerializableTextureDictionary>().dictionaryConfig = new List<SerializableTextureDictionary.KeyValuePair> {
+				new SerializableTextureDictionary.KeyValuePair("TopPanelPlayerOver", new Texture2D(4, 4))
+			};
 			Child(playing, "backgroundTexture");
 			string[] clocks = { "clockTurn", "clockTurnTwo", "clockTurnThree", "clockTurnFour" };
 			for (int i = 1; i <= 4; i++)
@@ -510,10 +758,7 @@ namespace Game.Tests
 				ClassicRoomFromTheMenu("lonehost");
 				UntilInTheGameScene();
 				BuildGameplayScene(true);
-				GameObject prefabs = new GameObject("prefabs");
-				prefabs.SetActive(false);
-				Child(prefabs, "TrivialBot").AddComponent<IABot>();
-				Resources.RegisterPrefab("GamePlay/TrivialBot", prefabs.transform.Find("TrivialBot").gameObject);
+				RegisterBot();
 				Assert.Equal(0, BuildBuyTicketsMenu().GetComponent<MenuBuyingController>().EnterToWait(null));
 
 				Sfs2X.Entities.Room room = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;

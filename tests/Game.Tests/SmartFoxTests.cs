@@ -10,7 +10,7 @@ using static Program;
 namespace Game.Tests
 {
 	/// <summary>
-	/// SmartFox: connection and lobby, chat between players, quick rooms, host
+	/// SmartFox: connection and lobby, chat between players, quick rooms and their menu, host
 	/// election. A second player is a second SFS component in the same process.
 	/// </summary>
 	public class SmartFoxTests
@@ -88,6 +88,17 @@ namespace Game.Tests
 			int quickRooms = 0;
 			second.GetAvailableRooms((List<Room> rooms) => { quickRooms = rooms.Count; });
 			Assert.Equal(1, quickRooms);
+
+			// The room's menu, opened with the room already holding its minimum of players, shows
+			// them and counts down from the full 20 seconds.
+			GameObject menu = GameRun.Under("GUIRoot", "RoomMenu");
+			Child(menu, "Players").AddComponent<UILabel>();
+			Child(menu, "Timer").AddComponent<UILabel>();
+			menu.AddComponent<RoomMenuBehaviour>();
+			menu.SetActive(true);
+			EngineLoop.RunFrames(2);
+			Assert.Equal("2/2", menu.transform.Find("Players").GetComponent<UILabel>().text);
+			Assert.Equal("20", menu.transform.Find("Timer").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
