@@ -192,8 +192,7 @@ namespace Game.Tests
 			string room = JoinQuickRoom("decodeplayer");
 			GameObject playing = BuildGameplayScene(false);
 			Dictionary<string, object> texts = ResponseTexts();
-			SFSObject set = new SFSObject();
-			set.PutUtfString("question", "{\"name\":\"q_geo_easy_1\",\"answers\":\"1|0|2|3\",\"valid_response\":\"2\",\"category\":\"questioncategory_geography_TriviaFun\",\"level\":\"" + EASY + "\"}");
+			SFSObject set = GeographyQuestionSet();
 
 			for (int i = 0; i < 2; i++)
 			{
@@ -259,7 +258,7 @@ namespace Game.Tests
 		// The server starts a quick round of five (participants with turns 0 to 4) and the game
 		// starts with no error; a bot of the room, tuned to answer right every time, reports its
 		// first answer to its own question as right, whatever the player's question is (here one
-		// whose right answer is not the first).
+		// the server sets, whose right answer is the second).
 		[Fact]
 		public void QuickRoundOfFiveStartsAndItsBotAnswersItsOwnQuestionRight()
 		{
@@ -306,12 +305,9 @@ namespace Game.Tests
 				EngineLoop.RunFrames(2);
 				Assert.Empty(errors);
 
-				while (responses.GetActualQuestion().GetCorrectPos() == 1)
-				{
-					Question shown = responses.GetActualQuestion();
-					Answer(playing, 1);
-					GameRun.Until(() => responses.GetActualQuestion() != shown, 5f, "next question");
-				}
+				Question drawn = responses.GetActualQuestion();
+				RoomExtension.Send("questionSet", GeographyQuestionSet(), room);
+				GameRun.Until(() => responses.GetActualQuestion() != drawn, 5f, "the server's question");
 				Predicate<SFSObject> answered = s => Sum(s.GetIntArray("_suceed")) + Sum(s.GetIntArray("_failed")) > 0;
 				GameRun.Until(() => botStatus.Exists(answered), 15f, "the bot's first answer");
 				Assert.Equal(1, Sum(botStatus.Find(answered).GetIntArray("_suceed")));
@@ -480,6 +476,14 @@ namespace Game.Tests
 			row.AddComponent<BoxCollider>();
 			row.AddComponent<PlayerWaitingScreenBehaviour>();
 			Resources.RegisterPrefab("playerWaitingScreen", row);
+		}
+
+		/// <summary>The server's questionSet of an easy geography question whose right answer is the second.</summary>
+		static SFSObject GeographyQuestionSet()
+		{
+			SFSObject set = new SFSObject();
+			set.PutUtfString("question", "{\"name\":\"q_geo_easy_1\",\"answers\":\"1|0|2|3\",\"valid_response\":\"2\",\"category\":\"questioncategory_geography_TriviaFun\",\"level\":\"" + EASY + "\"}");
+			return set;
 		}
 
 		static Dictionary<string, object> ResponseTexts()
