@@ -423,6 +423,7 @@ namespace Game.Tests
 				GameRun.StartLoggedOut();
 				GameRun.LogIn("bruno", "bruno123");
 				GameObject popup = GameObject.Find("PopupsRoot/PopupRecommendation").transform.Find("Popup").gameObject;
+				// Hidden until shown, as the scene holds it.
 				popup.SetActive(false);
 				for (int i = 0; i < 20 && !popup.activeSelf; i++)
 				{
