@@ -23,9 +23,9 @@ public class RandomQuestion : MonoBehaviour
     {
         progidToQuestion = new Dictionary<string, Dictionary<string,object>>();
         progidToResponse = new Dictionary<string, Dictionary<string,object>>();
-        // Questions are filtered by bitLevelActual, which SetLevel has set by now: SFSController,
-        // whose Awake calls it, wakes before the components of MenuPlayingScreen, as they all read
-        // it in their own Awake.
+        // Questions are filtered by bitLevelActual, which SFSController.Awake has set through
+        // SetLevel by now: the scene's manager wakes before MenuPlayingScreen, whose other
+        // components read its game mode in their own Awake.
         StartCoroutine(InitQuestionTest(() => LoadQuestions()));
     }
 

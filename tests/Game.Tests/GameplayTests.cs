@@ -242,6 +242,7 @@ namespace Game.Tests
 				Assert.NotNull(ready.Value);
 				Assert.True(((SFSObject)ready.Value).GetBool("wait"));
 
+				// The buying screen it goes back to, as the scene sets it.
 				waiting.GetComponent<WaitingScreenController>().menuBuy = menu;
 				waiting.GetComponent<WaitingScreenController>().ExitScreen(null);
 				EngineLoop.RunFrames(2);
@@ -289,6 +290,7 @@ namespace Game.Tests
 				GameObject.Find("SFSTrivialManager").GetComponent<SFSController>().CreateBot(botId.ToString(), data);
 				Sfs2X.Entities.Room quickRoom = PerpetuousObjectBehaviour.Instance.GetComponent<SFS>().room;
 				GameRun.Until(() => quickRoom.UserCount == 2 && botStatus.Count > 0, 10f, "bot in the room");
+				// Tuned to answer right every time, whichever way of drawing its accuracy it took.
 				IABot bot = GameObject.Find("quickbot_BOT").GetComponent<IABot>();
 				bot.staticRatio = 100f;
 				bot.desviation = 1f;
@@ -395,11 +397,12 @@ namespace Game.Tests
 				int correct = responses.GetActualQuestion().GetCorrectPos();
 				Answer(playing, i < 2 ? correct : correct % 4 + 1);
 			}
+			// The category choice opened during the other player's turn, which comes back a second
+			// later.
 			Assert.Equal(ClassicTrivial.status.waitingTurn, classic.state);
 			playing.SendMessage("OpenRainbow");
 			GameObject rainbow = GameObject.Find("PopUpRainbow");
 			Assert.NotNull(rainbow);
-
 			EngineLoop.RunUntil(() => false, 1f);
 			Question waited = responses.GetActualQuestion();
 			SFSObject myTurn = new SFSObject();
