@@ -189,15 +189,16 @@ public class PointReward : MonoBehaviour{
 							}
 
 							BackendMethods3.EventGetCompetitions(CompetitionSituation.inprogress, Config.instance.COMMUNITY, 1, 1, delegate(bool boolResponse, BackendResponse dataResponse) {
-								if (boolResponse) {
+								// A competition that ended during the game is no longer in
+								// progress, and counts as a failed lookup.
+								if (boolResponse && (dataResponse.Response["competitions"] as List<object>).Count > 0) {
 									
 									List<object> competitionInProgress = dataResponse.Response["competitions"] as List<object>;
 									Dictionary<string, object> competition = competitionInProgress[0] as Dictionary<string, object>;
 									
 									List<object> my_integers = competition["integers"] as List<object>;
 									// The first integer of the first in-progress competition is
-									// taken as the round cap; this assumes at least one
-									// competition is returned.
+									// taken as the round cap.
 									maxRounds = (int)my_integers[0];
 									
 									// Once the cap is reached, rewards are still given but no
