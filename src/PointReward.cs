@@ -162,8 +162,8 @@ public class PointReward : MonoBehaviour{
 		int playerRounds = 0;
 		int maxRounds = -1;
 
-		// If the player has no team or any lookup fails, nothing further runs, so whenDone is
-		// never called and no reward shows.
+		// If the player has no team or any lookup fails, rewards are requested without consuming a
+		// round, as once the round cap is reached.
 		if(idCompetition!=-1)
 		{
 			BackendMethods.TeamGetMyTeams(int.Parse(Account.instance.userid),delegate(bool respondMyTeams, BackendResponse dataResponseMyTeams) {
@@ -189,15 +189,16 @@ public class PointReward : MonoBehaviour{
 							}
 
 							BackendMethods3.EventGetCompetitions(CompetitionSituation.inprogress, Config.instance.COMMUNITY, 1, 1, delegate(bool boolResponse, BackendResponse dataResponse) {
-								if (boolResponse) {
+								// A competition that ended during the game is no longer in
+								// progress, and counts as a failed lookup.
+								if (boolResponse && (dataResponse.Response["competitions"] as List<object>).Count > 0) {
 									
 									List<object> competitionInProgress = dataResponse.Response["competitions"] as List<object>;
 									Dictionary<string, object> competition = competitionInProgress[0] as Dictionary<string, object>;
 									
 									List<object> my_integers = competition["integers"] as List<object>;
 									// The first integer of the first in-progress competition is
-									// taken as the round cap; this assumes at least one
-									// competition is returned.
+									// taken as the round cap.
 									maxRounds = (int)my_integers[0];
 									
 									// Once the cap is reached, rewards are still given but no
@@ -251,6 +252,8 @@ public class PointReward : MonoBehaviour{
 													if(whenDone!=null)
 														whenDone();
 												});
+											}else{
+												GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 											}
 										});
 									
@@ -261,12 +264,20 @@ public class PointReward : MonoBehaviour{
 										GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 										
 									}
+								}else{
+									GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 								}
 							});
+						}else{
+							GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 						}
 						});
 
+					}else{
+						GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 					}// tenemos equipo
+				}else{
+					GetRewardsByRound(rewardSituation,context,rewardsRoot,whenDone);
 				}
 
 			});
