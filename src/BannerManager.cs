@@ -6,7 +6,7 @@ public class BannerManager
     private static string[] INTERSTITIAL_IMAGES = 
     {
         "bingo_interstitial_1_320x480.png",
-        "domino_interstitial_1_320x480",
+        "domino_interstitial_1_320x480.png",
         "ruleta_interstitial_1_320x480.png",
         "trivial_interstitial_1_320x480.png"
     };

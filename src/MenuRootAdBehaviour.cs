@@ -7,7 +7,7 @@ public class MenuRootAdBehaviour : MonoBehaviour {
 	private static Dictionary<string, string> GAME_TO_IMAGE = new Dictionary<string, string>
     {
         { "BingoFun", "bingo_interstitial_1_320x480.png" },
-        { "DominoFun", "domino_interstitial_1_320x480" },
+        { "DominoFun", "domino_interstitial_1_320x480.png" },
         { "RuletaFun", "ruleta_interstitial_1_320x480.png" },
         { "TriviaFun", "trivial_interstitial_1_320x480.png" },
     };
@@ -53,11 +53,11 @@ public class MenuRootAdBehaviour : MonoBehaviour {
 	
 	public void ShowNewInterstitial( TaskAction onHide, float percentage = 1.0f )
 	{
-		// When the ad is shown, onHide is not run here; only the VIP or failed-roll branch invokes
-		// it directly.
+		// The ad SDK takes no hide callback, so onHide runs once the ad has been asked for.
 		if( !Account.instance.IsVIP && RandomPercentage( percentage ) )
 		{
             TrackingAllaTixBehaviour.instance.ShowInterstial();
+			DoTaskWork( onHide );
 		} else {
 			DoTaskWork( onHide );
 		}   
