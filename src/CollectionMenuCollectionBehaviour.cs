@@ -84,10 +84,9 @@ public class CollectionMenuCollectionBehaviour : MonoBehaviour
 			//Create pages inside
 			for(int i = 0, j = 1; i < collectionItemsIds.Count; i+=ItemsPerPages, j++)
 			{
-				// GetRange throws if the last page would hold fewer than ItemsPerPages stickers,
-				// so the sticker count must be a multiple of ItemsPerPages; ItemsPerPages of zero
-				// never advances i.
-				GameObject page = CollectionMenuPageBehaviour.InstantiateNew(collectionId, this, collectionItemsIds.GetRange(i, ItemsPerPages));
+				// The last page takes the stickers left, which may be fewer than ItemsPerPages;
+				// ItemsPerPages of zero never advances i.
+				GameObject page = CollectionMenuPageBehaviour.InstantiateNew(collectionId, this, collectionItemsIds.GetRange(i, Math.Min(ItemsPerPages, collectionItemsIds.Count - i)));
 				page.name = string.Format("{0:00}_Page", j);
 				page.transform.parent = transform;
 				page.transform.localScale = Vector3.one;

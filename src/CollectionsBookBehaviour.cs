@@ -53,7 +53,8 @@ public class CollectionsBookBehaviour : MonoBehaviour
 
 			//Initalize all collections before load first
 			CollectionMenuCollectionBehaviour collection = collectionTransform.GetComponent<CollectionMenuCollectionBehaviour>();
-			totalPages += collection.Init(PagesOffset, collectionsId[i]);
+			// Each collection starts on a side of its own, so its pages count up to whole sides.
+			totalPages += (collection.Init(PagesOffset, collectionsId[i]) + PagesPerSide - 1) / PagesPerSide * PagesPerSide;
 			collection.onCollectionGot += OnCollectionGot;
 			collections.Add(collection);
 		}
@@ -99,11 +100,14 @@ public class CollectionsBookBehaviour : MonoBehaviour
 			for(int i = 0; i < transform.childCount; i++)
 			{
                 int i_ChildCount = transform.GetChild(i).transform.childCount;
-                pagesCount += i_ChildCount;                   
+                // The last side of a collection may hold fewer pages; the next collection starts
+                // on a new side.
+                int i_SidePages = (i_ChildCount + PagesPerSide - 1) / PagesPerSide * PagesPerSide;
+                pagesCount += i_SidePages;                   
                 if(pageIndex < pagesCount)
 				{
 					currentCollection = transform.GetChild(i).transform;
-					pageIndex -= pagesCount - i_ChildCount;
+					pageIndex -= pagesCount - i_SidePages;
 					
 					//Mostly no acurated when next item does not share page with previous item.
 					int modulo = pageIndex / PagesPerSide;
@@ -122,18 +126,15 @@ public class CollectionsBookBehaviour : MonoBehaviour
 					break;
 				}
 
-                // Integer division drops pages that do not fill a whole side, so side indices
-                // drift when a collection's page count is not a multiple of PagesPerSide.
-                int moduloDiv = i_ChildCount / PagesPerSide;
+                int moduloDiv = i_SidePages / PagesPerSide;
                 currentSideIndex += moduloDiv;
             }
 
 			//Activate pages
 			if(null != currentCollection)
 			{
-				// Assumes PagesPerSide consecutive pages exist from pageIndex within the same
-				// collection; GetChild throws past the end.
-				for(int currentPageIndex = pageIndex, i = 0; i < PagesPerSide; i++, currentPageIndex++)
+				// A collection's last side shows only the pages it has left.
+				for(int currentPageIndex = pageIndex, i = 0; i < PagesPerSide && currentPageIndex < currentCollection.childCount; i++, currentPageIndex++)
 				{
 					GameObject currentPage = currentCollection.GetChild(currentPageIndex).gameObject;
 					currentPage.SetActive(true);
@@ -288,11 +289,11 @@ public class CollectionsBookBehaviour : MonoBehaviour
 		}
 		//First, find index
 		int newSideIndex = 0;
-		// Side of a collection = sum of full sides of all previous collections; cover pages are
-		// counted too.
+		// Side of a collection = sum of the sides of all previous collections, a last side not
+		// full included; cover pages are counted too.
 		for(int i = 0; i < index; i++)
 		{
-			newSideIndex += transform.GetChild(i).childCount / PagesPerSide;		
+			newSideIndex += (transform.GetChild(i).childCount + PagesPerSide - 1) / PagesPerSide;		
 		}
 		GoToSide(newSideIndex);
 	}
@@ -312,7 +313,7 @@ public class CollectionsBookBehaviour : MonoBehaviour
 				side = (pagesBefore + modulo) / PagesPerSide;
 				break;
 			}
-			pagesBefore += collection.Pages;
+			pagesBefore += (collection.Pages + PagesPerSide - 1) / PagesPerSide * PagesPerSide;
 		}
 		GoToSide(side);
 	}
