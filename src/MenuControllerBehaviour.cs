@@ -172,8 +172,9 @@ public class MenuControllerBehaviour : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Leaves any pushed scene first, then polls every half second until loading ends. This keeps
-	/// the menu from being pushed into the level being unloaded.
+	/// Leaves any pushed scene first, then polls every half second until loading ends, that is
+	/// until the scene entry being left is popped. This keeps the menu from being pushed into the
+	/// level being unloaded.
 	/// </summary>
 	public IEnumerator _AvanceToMenuWithDelay(string menuName, bool pop = false){
 		
@@ -181,7 +182,7 @@ public class MenuControllerBehaviour : MonoBehaviour {
 			GoBack();
 		}
 		
-		while (Application.isLoadingLevel) {
+		while (Application.isLoadingLevel || (ScenesStack.Count > 0 && ScenesStack.Peek().isLoading)) {
 			yield return new WaitForSeconds(0.5f);			
 		}
 		AvanceToMenu(menuName, pop);
@@ -301,14 +302,16 @@ public class MenuControllerBehaviour : MonoBehaviour {
 
 	public void AvanceToScene(string sceneName = null, Action onLoadIsComplete = null){
 		// With no menu or scene history, the "scene" name is treated as a menu in the current
-		// level and shown without loading. FindMenu returning null here makes the next lines
-		// throw.
+		// level and shown without loading, and onLoadIsComplete runs at once. FindMenu
+		// returning null here makes the next lines throw.
 		if (menusStack.Count == 0 && scenesStack.Count == 0) { 
 			HideAllMenus ();
 			GameObject actualMenu = FindMenu(sceneName);
 			menusStack.Push(actualMenu);
 			actualMenu.SetActive(true);
 			UserListener.LogScreen(actualMenu.name);
+			if (onLoadIsComplete != null)
+				onLoadIsComplete();
 		}else
 		{
 			// Popups and notifications are cleared before the load. Objects from the level being
