@@ -280,8 +280,6 @@ public class MessagePopupBehaviour : UnityEngine.MonoBehaviour , ILaunchObserver
         {
             SetDoll(messagePopup.doll);
         }
-        // IconIsUrl comes from a flag the config never sets, so this branch stays off for every
-        // config built by its constructor.
         if (config.IconIsUrl)
         {
             Texture2DCached iconCache = Texture2DCached.NewInstance(null, true);

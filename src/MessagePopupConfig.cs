@@ -159,7 +159,7 @@ public class MessagePopupConfig
     public bool IconIsUrl
     {
         get
-        {return (isIcon);}
+        {return IconUrl != null;}
     }
 
     public string DollUrl{ get; private set; }
