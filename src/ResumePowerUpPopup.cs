@@ -41,12 +41,13 @@ public class ResumePowerUpPopup : MonoBehaviour {
 	
 	/// <summary>
 	/// Binds each power-up to the next Rewards child in order, so there must be at least as many
-	/// children as power-ups. Progids already bound are skipped, which makes repeat calls cheap.
+	/// children as power-ups. Progids already bound are skipped, which makes repeat calls cheap;
+	/// a power-up listed later takes the first child not yet bound.
 	/// </summary>
 	public void loadPowerUps (object sender, EventArgs e){
 		List<string> powerupProgIdList = GameInfo.instance.GameObjects.GetProgIdsByType("powerup") as List<string>;
 		
-		int i = 0;
+		int i = progIdToGameObject.Count;
 		
 		foreach ( string powerupProgId in powerupProgIdList) {
 			BackendGameObjectInfo go = GameInfo.instance.GameObjects [powerupProgId];

@@ -285,7 +285,7 @@ public class RewardsBehaviour : MonoBehaviour, ILaunchObserver, ILaunchable
     /// </summary>
     private void getAwards(RewardSituation rewardSituation, Dictionary<string, string> context, Action<bool> onDone)
     {
-        BackendMethods3.GetRewards(Config.instance.CONCRETE_GAME_NAME, rewardSituation, Account.instance.useridInt, ConsecutionMotiveV3.got, Config.instance.COMMUNITY, Config.instance.COMMUNITY, Config.instance.CONCRETE_GAME_NAME, context, (ok, message) =>
+        BackendMethods3.GetRewards(Config.instance.CONCRETE_GAME_NAME, rewardSituation, Account.instance.useridInt, ConsecutionMotiveV3.got, Config.instance.BACKEND_ENGINE, Config.instance.COMMUNITY, Config.instance.COMMUNITY, context, (ok, message) =>
             {
                 if (ok)
                 {

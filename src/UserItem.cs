@@ -71,12 +71,9 @@ public class UserItem : MonoBehaviour {
 
         if (user.ContainsVariable("credits"))
         {
-            // Credits are formatted only once per item; later updates keep the first text, e.g.
-            // 12500 stays "12,500 ≠" under an English culture.
-            if (string.IsNullOrEmpty(credits))
-            {
-                credits = user.GetVariable("credits").GetIntValue().ToString("N0", CyteTec.Localization.Localization.instance.CurrentCultureInfo) + " " + '≠';
-            }
+            // Formatted again on every update, e.g. 12500 shows "12,500 ≠" under an English
+            // culture.
+            credits = user.GetVariable("credits").GetIntValue().ToString("N0", CyteTec.Localization.Localization.instance.CurrentCultureInfo) + " " + '≠';
             userCredits.text = credits;
         }
 
