@@ -145,8 +145,13 @@ public class Slot : MonoBehaviour
 			audioPlaying = AudioManager.instance.PlaySound(audioStopping.clip, audioStopping.volume, audioStopping.pitch, false);
 		}
 		state = State.stopping;
-		// With zero stopping time downSpeed is 0, so SlowDown leaves the speed as it is.
+		// With zero stopping time downSpeed is 0, so SlowDown leaves the speed as it is; the reel
+		// drops to the minimum speed at once instead, and stops on the next item.
 		downSpeed = (stoppingTime > 0) ? (speed / stoppingTime) : 0;
+		if(stoppingTime <= 0)
+		{
+			speed = Mathf.Min(speed, SPEED_MIN);
+		}
 	}
 	
 	State Roll()
@@ -172,9 +177,9 @@ public class Slot : MonoBehaviour
 			transform.localPosition += new Vector3(0, SlotItemsCount * SlotItemsHeight, 0);
 		}
 		float posAux = transform.localPosition.y % SlotItemsHeight;
-		// Stops only when a frame lands within 5 units past an item boundary, so faster speeds can
-		// step over that window.
-		if((speed <= SPEED_MIN) && posAux >= 0 && posAux < 5f)
+		// Stops only once stopping, when a frame lands within 5 units past an item boundary, or
+		// within this frame's step when that is longer, so a slow frame cannot step over it.
+		if((state == State.stopping) && (speed <= SPEED_MIN) && posAux >= 0 && posAux < Mathf.Max(5f, speed * Time.deltaTime))
 		{
 			_state = State.stopped;
 		}
