@@ -174,10 +174,6 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 
     void Awake()
     {
-        // Subscribed in Awake but unsubscribed in OnDisable, so re-enabling the menu does not
-        // subscribe again.
-        PopupRecommendationBehaviour.instance.onRemeberRecommendationPopup += RememberShowPopupRecommendation;
-
         inProgressSetBody = new InPorgressObjects();
         inProgressSetBody.onChange += OnInProgressSetBody;
 
@@ -266,9 +262,6 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 
         slotsConfigured = new Dictionary<string, int>();
 
-        // Setup event handlers
-        Account.instance.onCreditsUpdated += onCreditUpdate;
-
         // Stack for item order
         slotOrder.Clear();
         // Pushed onto a stack, so enumerating slotOrder yields slots in reverse backend order.
@@ -294,7 +287,8 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 
     /// <summary>
     /// Two-step start-up gate. The first frame that sees userObjectsDirty moves to 1, and the
-    /// following frame runs DoOnEnable. After the count reaches 2, nothing more happens here.
+    /// following frame runs DoOnEnable. After the count reaches 2, nothing more happens here
+    /// until OnEnable sets it back to 0.
     /// </summary>
     void Update()
     {
@@ -326,6 +320,13 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 
         shopAvatarBehaviour.onBlockLoaded += _OnBlockLoaded;
         ToroBarBehaviour.Instance.SetEnableMiniProfile(false);
+
+        // Setup event handlers, released in OnDisable
+        Account.instance.onCreditsUpdated += onCreditUpdate;
+        PopupRecommendationBehaviour.instance.onRemeberRecommendationPopup += RememberShowPopupRecommendation;
+
+        // Every enable loads the menu again through Update.
+        initedCount = 0;
     }
 
 	void DoOnEnable(){
@@ -337,6 +338,11 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         // OnInProgressChange cannot report completion before the first tab has finished.
         inProgressObjects.Reset();
         inProgressObjects.AddAnonymous();
+
+		// Any failed texture download clears this flag. LoadEnded then shows the connection popup,
+		// and vestir ignores further dressing. Set before the first load starts, since a tab with
+		// nothing to load ends at once.
+		okFullLoad = true;
 
 		// Load facial
 		StartCoroutine(LoadTab("facial", () =>
@@ -373,10 +379,6 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 				flagGameObject.GetComponent<UITexture>().mainTexture = texture;
 			}
 		});
-
-		// Any failed texture download clears this flag. LoadEnded then shows the connection popup,
-		// and vestir ignores further dressing.
-		okFullLoad = true;
 
 		// Body urlavatares
 		StartCoroutine(SetBody(GameInfo.instance.GetInfoBodyAvatarGender(Account.instance.GenderSelected)));
