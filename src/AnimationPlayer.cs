@@ -104,14 +104,11 @@ public class AnimationPlayer : MonoBehaviour {
 		
 		if(null == gameObject) {
 			Logging.LogWarning("AnimationPlayer destroyed.");
-			// Yielding false does not end the coroutine; execution goes on past this check.
-			yield return false;
+			yield break;
 		}
 		if(0 == Clips.Count) {
 			Logging.LogWarning("Trying to play a null clip", null);
-			// With no clips the loop still runs, waits zero seconds each pass and then fires the
-			// end events.
-			yield return false;
+			yield break;
 		}
 		
 		this.repetitions = times;

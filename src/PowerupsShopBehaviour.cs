@@ -223,6 +223,7 @@ public class PowerupsShopBehaviour : MonoBehaviour {
 
         this.nameLabel.text = Localization.Localize (name);
         // Uses the same 99 cap as the item counter.
+        this.amountLabel.text = (amount >= 99) ? "99" : amount.ToString ();
         powerUp.transform.FindChild ("CounterPowerUp").GetComponent<UILabel> ().text = (amount >= 99) ? "99" : amount.ToString ();
 
         this.descriptionLabel.text = Localization.Localize (description);
