@@ -63,6 +63,14 @@ namespace Game.Tests
 			popup.gameObject.SendMessage("Close");
 			Assert.Equal(new List<MessagePopupActions> { MessagePopupActions.Cancel }, pressed);
 			Assert.False(popup.IsShown);
+
+			// An icon given by URL is downloaded and shown.
+			GameObject icon = popup.transform.FindChild("Popup/FrontPanel/UnlockedIcon").gameObject;
+			UITexture iconTexture = icon.AddComponent<UITexture>();
+			MessagePopupBehaviour.instance.Show(new MessagePopupConfig(new Dictionary<string, object> {
+				{ "text", "quit_game" }, { "urlIcon", "http://127.0.0.1:" + GameRun.BackendPort + "/files/flag_spain.png" } }),
+				(MessagePopupActions action) => { });
+			GameRun.Until(() => icon.activeSelf && iconTexture.mainTexture != null, 10f, "icon from its URL");
 		}
 
 		[Fact]

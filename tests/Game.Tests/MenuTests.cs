@@ -21,6 +21,7 @@ namespace Game.Tests
 			GameObject credits = Under("GUIRoot", "CreditsMenu");
 			GameObject help = Under("PopupsRoot", "HelpPopup");
 			GameObject vip = Under("PopupsRoot", "VipPopup");
+			GameObject noTeam = Under("PopupsRoot", "NoTeamScreen");
 			MenuControllerBehaviour menus = MenuControllerBehaviour.instance;
 			GameRun.UntilConnected();
 			GameRun.Until(() => menus.IsThisMenuActual("MenuPrelogin") && prelogin.activeSelf, 15f, "pre-login menu");
@@ -49,6 +50,40 @@ namespace Game.Tests
 			Assert.False(credits.activeSelf);
 			Assert.True(prelogin.activeSelf);
 			Assert.True(menus.IsThisMenuActual("MenuPrelogin"));
+
+			// An interstitial shown to a player without VIP still lets the caller go on.
+			bool followed = false;
+			MenuRootAdBehaviour.Instance.ShowNewInterstitial(new CyteTec.Concurrent.TaskAction((Dictionary<string, object> parameters) => { followed = true; }), 1f);
+			Assert.True(followed);
+
+			// The back key on the no-team screen goes to the main menu, which closes the screen.
+			menus.ShowPopupByName("NoTeamScreen");
+			Input.PressKey(KeyCode.Escape);
+			EngineLoop.Step();
+			Assert.False(noTeam.activeSelf);
+			Assert.True(menus.IsThisMenuActual("MainMenu"));
+			Assert.False(prelogin.activeSelf);
+		}
+
+		[Fact]
+		public void AMenuAskedForWithDelayInAPushedSceneOpensOnceBackInTheMenusScene()
+		{
+			GameRun.Start();
+			BuildPopupSingletons();
+			GameObject prelogin = Under("GUIRoot", "MenuPrelogin");
+			GameObject createAccount = Under("GUIRoot", "MenuCreateAccount");
+			MenuControllerBehaviour menus = MenuControllerBehaviour.instance;
+			GameRun.UntilConnected();
+			GameRun.Until(() => menus.IsThisMenuActual("MenuPrelogin") && prelogin.activeSelf, 15f, "pre-login menu");
+			menus.AvanceToScene("TrophiesScene");
+			GameRun.Until(() => Application.loadedLevelName == "TrophiesScene" && !ProgressHUD.instance.IsVisible, 5f, "trophies scene");
+
+			// As a join prompt accepted there asks: back to the menus scene, then account creation on top.
+			menus.AvanceToMenuWithDelay("MenuCreateAccount");
+			GameRun.Until(() => Application.loadedLevelName == "MenusScene" && menus.ScenesStack.Count == 0, 5f, "menus scene again");
+			GameRun.Until(() => createAccount.activeSelf, 5f, "account creation");
+			Assert.True(menus.IsThisMenuActual("MenuCreateAccount"));
+			Assert.False(prelogin.activeSelf);
 		}
 
 		[Fact]
@@ -104,9 +139,11 @@ namespace Game.Tests
 			EngineLoop.Step();
 			Assert.False(facialTab.isChecked);
 
-			// The catalogue has no "facial" tab: the shop still opens on it, with nothing to show.
+			// The catalogue has no "facial" tab: the shop still opens on it, with nothing to show,
+			// and with no connection failure reported.
 			GameRun.Until(() => facialTab.isChecked, 10f, "facial tab shown");
 			Assert.Equal(0, shop.transform.Find("Grid/Root/ClippingPanel/Grid").childCount);
+			Assert.False(MessagePopupBehaviour.instance.IsShown);
 		}
 
 		[Fact]
@@ -153,6 +190,32 @@ namespace Game.Tests
 			GameRun.Until(() => createAccount.activeSelf, 5f, "account creation");
 		}
 
+		[Fact]
+		public void AvatarShopOpenedAgainLoadsAgainAndFollowsTheCoins()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			GameObject credits = Under("GUIRoot", "CreditsMenu");
+			GameObject shop = BuildShopAvatarMenu();
+			GameObject waiting = WaitingPopUpBehaviour.instance.transform.Find("Popup").gameObject;
+			MenuControllerBehaviour.instance.AvanceToMenu("ShopAvatarMenu");
+			GameRun.Until(() => shop.activeSelf, 5f, "avatar shop");
+			UITexture body = shop.transform.Find("Profile/atachLeft/Avatar/slot_cuerpo/Texture").GetComponent<UITexture>();
+			GameRun.Until(() => !waiting.activeSelf && body.mainTexture != null, 10f, "avatar shop loaded");
+
+			// Another menu over the shop and back: the shop loads again, and its waiting popup goes.
+			MenuControllerBehaviour.instance.AvanceToMenu("CreditsMenu");
+			GameRun.Until(() => credits.activeSelf && !shop.activeSelf, 5f, "credits menu");
+			MenuControllerBehaviour.instance.GoBack();
+			Assert.True(shop.activeSelf && waiting.activeSelf);
+			GameRun.Until(() => !waiting.activeSelf, 10f, "avatar shop loaded again");
+
+			// Its coins follow the account's.
+			Account.instance.AddCredits(7, (bool ok, int total) => { });
+			Assert.Equal(Account.instance.Credits.ToString("N0", CyteTec.Localization.Localization.instance.CurrentCultureInfo),
+				shop.transform.Find("Profile/Coins/Label").GetComponent<UILabel>().text);
+		}
+
 		// ---- rest
 
 		[Fact]
@@ -179,7 +242,8 @@ namespace Game.Tests
 		{
 			int userId = GameRun.StartAsGuest();
 			BuildPopupSingletons();
-			GameObject book = BuildCollectionsBook();
+			// Three stickers a page: the collection's two fill its only page in part.
+			GameObject book = BuildCollectionsBook(3);
 			GameObject page = book.transform.Find("Collection/01_Page").gameObject;
 			GameRun.Until(() => page.transform.childCount == 2, 5f, "sticker items");
 			EngineLoop.Step();
@@ -195,6 +259,29 @@ namespace Game.Tests
 
 			// The collection's reward of the catalogue: the skin Skin7.
 			GameRun.Until(() => AccountTests.ServerAmount(userId, "Skin7_TriviaFun") == 1, 10f, "collection reward on the backend");
+		}
+
+		[Fact]
+		public void TheStickerBookTurnsToAShortLastSideAndBackToTheCover()
+		{
+			GameRun.StartAsGuest();
+			BuildPopupSingletons();
+			// One sticker a page: the cover and two pages, so the second side holds one page only.
+			GameObject book = BuildCollectionsBook(1);
+			Transform collection = book.transform.Find("Collection");
+			GameObject cover = collection.Find("00_Cover").gameObject;
+			GameObject first = collection.Find("01_Page").gameObject;
+			GameObject second = collection.Find("02_Page").gameObject;
+			Assert.True(cover.activeSelf && first.activeSelf);
+			Assert.False(second.activeSelf);
+
+			book.SendMessage("NextSide");
+			Assert.True(second.activeSelf);
+			Assert.False(cover.activeSelf || first.activeSelf);
+
+			book.SendMessage("NextSide");
+			Assert.True(cover.activeSelf && first.activeSelf);
+			Assert.False(second.activeSelf);
 		}
 
 		[Fact]
@@ -303,7 +390,7 @@ namespace Game.Tests
 		/// The sticker book with one collection (cover and title labels), two pages a side, and the
 		/// page and sticker prefabs the scene's assets hold.
 		/// </summary>
-		static GameObject BuildCollectionsBook()
+		static GameObject BuildCollectionsBook(int stickersPerPage)
 		{
 			GameObject prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
@@ -327,13 +414,13 @@ namespace Game.Tests
 			Child(collection, "00_Cover/Button/Price").AddComponent<UILabel>();
 			Child(collection, "00_Cover/CollectionTextureOn");
 			CollectionMenuCollectionBehaviour collectionBehaviour = collection.AddComponent<CollectionMenuCollectionBehaviour>();
-			collectionBehaviour.ItemsPerPages = 2;
+			collectionBehaviour.ItemsPerPages = stickersPerPage;
 			collectionBehaviour.collectionCompleteSound = new SoundConfig();
 			CollectionsBookBehaviour bookBehaviour = book.AddComponent<CollectionsBookBehaviour>();
 			bookBehaviour.PagesPerSide = 2;
 			bookBehaviour.gotCollectionAnimation = new GameObject("GotCollectionAnimation").AddComponent<Animation>();
 			bookBehaviour.gotCollectionAnimation.clip = new AnimationClip();
-			bookBehaviour.PagesOffset = new Vector2[] { Vector2.zero, Vector2.zero };
+			bookBehaviour.PagesOffset = new Vector2[] { Vector2.zero, Vector2.zero, Vector2.zero };
 			book.SetActive(true);
 			return book;
 		}

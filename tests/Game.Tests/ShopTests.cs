@@ -244,6 +244,13 @@ namespace Game.Tests
 			GameObject win = machine.transform.Find("Win").gameObject;
 			GameRun.Until(() => win.activeSelf, 30f, "reels stopped and award shown");
 			Assert.True(button.enabled);
+			// Every reel has stopped by then: none moves on.
+			float[] stopped = new float[reels.childCount];
+			for (int i = 0; i < reels.childCount; i++)
+				stopped[i] = reels.GetChild(i).localPosition.y;
+			EngineLoop.RunFrames(10);
+			for (int i = 0; i < reels.childCount; i++)
+				Assert.Equal(stopped[i], reels.GetChild(i).localPosition.y);
 
 			// The largest number of reels on the same item picks the prize of slot_machine's config.
 			Dictionary<int, int> same = new Dictionary<int, int>();
@@ -353,7 +360,8 @@ namespace Game.Tests
 		/// <summary>
 		/// The slot machine popup under PopupsRoot (closed), its reels as the scene sets them (the first
 		/// one rolls for a while, the others stop after the previous one; few items, so that reels often
-		/// match), and the blank art it loads.
+		/// match), and the blank art it loads. The second reel stops with no slowing down, and the last
+		/// one turns at the lowest speed, so it has none to lose.
 		/// </summary>
 		static GameObject BuildSlotMachine()
 		{
@@ -365,10 +373,10 @@ namespace Game.Tests
 				Slot reel = Child(machine, "ClippingSlots/Slots/Slot" + i).AddComponent<Slot>();
 				reel.SlotItemsCount = 3;
 				reel.SlotItemsHeight = 100;
-				reel.ConfigSpeed = 1000;
+				reel.ConfigSpeed = (i == 2) ? 100 : 1000;
 				reel.ConfigRollingTime = (i == 0) ? 1f : 0f;
 				reel.RandomStoppingRange = 0.5f;
-				reel.ConfigStoppingTime = 0.5f;
+				reel.ConfigStoppingTime = (i == 1) ? 0f : 0.5f;
 			}
 			Child(machine, "Win/RewardSlotAnimation/Text").AddComponent<UILabel>();
 			Child(machine, "Win/RewardSlotAnimation/TextNum").AddComponent<UILabel>();
