@@ -16,6 +16,7 @@ namespace Game.Tests
 		public void GuestFromThePreLoginMenuLoads()
 		{
 			GameRun.StartLoggedOut();
+			BuildLoginPopups();
 			GameObject menu = BuildPreLoginMenu();
 
 			menu.SendMessage("AnonymousLogin");
@@ -31,6 +32,7 @@ namespace Game.Tests
 		public void UserLogsInWithItsPasswordLoadsAndLogsOut()
 		{
 			GameRun.StartLoggedOut();
+			BuildLoginPopups();
 			MenuLoginBehaviour menu = BuildLoginMenu("ana", "ana123");
 
 			menu.SendMessage("Login");
@@ -131,6 +133,7 @@ namespace Game.Tests
 			StartGameManagerBehaviour.instance.retrySecondsCredits = 600f;
 			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "first user resumed");
 			StartGameManagerBehaviour.instance.Logout();
+			BuildLoginPopups();
 			BuildPreLoginMenu().SendMessage("AnonymousLogin");
 			GameRun.Until(() => StartGameManagerBehaviour.instance.State == StartGameManagerBehaviour.AccountState.LOGGED_IN, 20f, "second user LOGGED_IN");
 			int second = Account.instance.useridInt;
@@ -192,6 +195,13 @@ namespace Game.Tests
 			});
 			GameRun.Until(() => answered, 10f, "GetEntityObjects");
 			return amount;
+		}
+
+		/// <summary>The rewards and message popups the scene holds, which the main menu shown on login closes.</summary>
+		static void BuildLoginPopups()
+		{
+			BuildRewardsPopup();
+			BuildMessagePopup();
 		}
 
 		/// <summary>The scene's pre-login menu under GUIRoot: the gender check box and the play button's label.</summary>
