@@ -195,7 +195,7 @@ public class UIRoot : MonoBehaviour
 			if (cam == null) return 1f;
 			float height = cam.pixelRect.height;
 			if (height < 2f) return 1f;
-			return (float)activeHeight / height;
+			return activeHeight / height;
 		}
 	}
 }

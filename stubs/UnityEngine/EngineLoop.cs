@@ -471,7 +471,7 @@ namespace UnityEngine
 			}
 			if (root.activeInHierarchy)
 				Propagate(root, true);
-			return ReferenceEquals(sourceComponent, null) ? (Object)root : map[sourceComponent];
+			return ReferenceEquals(sourceComponent, null) ? root : map[sourceComponent];
 		}
 
 		static GameObject CloneTree(GameObject source, GameObject parent, Dictionary<Object, Object> map)
