@@ -381,7 +381,7 @@ namespace BackendStandIn
 		/// <summary>The profile keys the client copies into its user profile.</summary>
 		Dictionary<string, object> Profile(User user)
 		{
-			var profile = new Dictionary<string, object>() {
+			return new Dictionary<string, object>() {
 				{"id", user.Id},
 				{"userId", user.Id},
 				{"username", user.UserName},
@@ -398,7 +398,6 @@ namespace BackendStandIn
 				{"fbAccessToken", user.FbAccessToken},
 				{"friends", new List<object>(user.Friends.ConvertAll(delegate (int f) { return (object)f; }))}
 			};
-			return profile;
 		}
 
 		void AddEvent(string header, string text, string title)
