@@ -256,10 +256,10 @@ public class ResponsesManager : MonoBehaviour {
 			totalFailedQuestions++;
 			this.freePowerUp = 0;
 			userEnabled = false;
-			int guard = GetPosCat(cat);
+			int posCat = GetPosCat(cat);
 			// Misses count per category only while a game is running. Totals always count.
 			if(gameplayLogic.IsPlaying()) {
-				counterFailed[guard]++;
+				counterFailed[posCat]++;
 			}
 			gameplayLogic.FailQuestion(cat, selected);
 			// Answers hidden by a hint are shown again once the question is resolved, so the next
@@ -328,12 +328,12 @@ public class ResponsesManager : MonoBehaviour {
 			if (freePowerUp == freePowerUpNeeded) {
 				GetRandomPowerUp();
 			}
-			int guard = GetPosCat(cat);
+			int posCat = GetPosCat(cat);
 			// Hits per category always count. The consecutive streak that feeds the gold question
 			// only grows while playing.
-			counterSuceed[guard]++;
+			counterSuceed[posCat]++;
 			if(gameplayLogic.IsPlaying()) {
-				consecutiveSuceed[guard]++;
+				consecutiveSuceed[posCat]++;
 			}
 			// Only levels 1, 2 and 4 earn XP (5, 10, 15). Any other level still counts in stats
 			// but adds nothing.
@@ -374,7 +374,7 @@ public class ResponsesManager : MonoBehaviour {
 	/// </summary>
 	private void GetRandomPowerUp() {
 		freePowerUp = 0;
-		var arg0 = new Dictionary<string, string> {
+		var amountData = new Dictionary<string, string> {
             {"amount","1"},
             {"packId","Pack10_TriviaFun"}
         };
@@ -386,12 +386,12 @@ public class ResponsesManager : MonoBehaviour {
 		                           Config.instance.BACKEND_ENGINE,
 		                           Config.instance.COMMUNITY,
 		                           Config.instance.COMMUNITY,
-		                           arg0,
-						(bool arg1, BackendResponse arg2) => {
+		                           amountData,
+						(bool ok, BackendResponse message) => {
 			// Only the first dealt reward drives the popup sprite and text. The request runs
 			// asynchronously, while the ten-in-a-row notice below is sent straight away.
-			if(arg1) {
-				List<object> rewardsObj = (List<object>)arg2.Response["rewards"];
+			if(ok) {
+				List<object> rewardsObj = (List<object>)message.Response["rewards"];
 				List<RewardDealed> finalRewards = Account.instance.DealWithRewards(rewardsObj, () => { 
 					MessagePopupPredefined.ShowTaskUnlockSkin("Skin7_TriviaFun");
 					return ;
