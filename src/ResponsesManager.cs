@@ -114,8 +114,7 @@ public class ResponsesManager : MonoBehaviour {
 		questionColors = new Color[NUMBEROFCATEGORIES];
 		for(int i = 0; i < NUMBEROFCATEGORIES; ++i) {
 			BackendGameObjectInfo info = GameInfo.instance.GameObjects[categoriesProgId[i]];
-			string s = info.ProgId;
-			this.categories[i] = s;
+			this.categories[i] = info.ProgId;
 			//Obtain color in a hexString
 			questionColors[i] = ColourSerializer.Instance (ColourSerializer.ColourFormat.HEX_ARGB).Deserialize (info["colour"].ToString());
 		}
@@ -436,8 +435,7 @@ public class ResponsesManager : MonoBehaviour {
 	public void UpdateText() {
 		UpdateAmountPowerUps();
 		ResetColors();
-		string s = actualQuestion.GetTextQuestion();
-		textQuestion.text = s;
+		textQuestion.text = actualQuestion.GetTextQuestion();
 		label1.text = actualQuestion.GetAnswers()[0];
 		label2.text = actualQuestion.GetAnswers()[1];
 		label3.text = actualQuestion.GetAnswers()[2];
