@@ -1283,14 +1283,12 @@ public class SFSController : MonoBehaviour
             for (int i = 0; i < listColorUserInfo.Count; i++)
             {
                 ColorUserInfo colourUser = listColorUserInfo[i];
-                // This local hides the playerColor field and holds the panel position, not a
-                // colour.
-                string playerColor = colourUser.position.ToString();
+                string panelPosition = colourUser.position.ToString();
 
                 GameObject borderColor = null;
                 try
                 {
-                    borderColor = (gMenuPlaying.transform.FindChild("panelPlayer" + playerColor).transform.FindChild("borderColorPanel")).gameObject;
+                    borderColor = (gMenuPlaying.transform.FindChild("panelPlayer" + panelPosition).transform.FindChild("borderColorPanel")).gameObject;
                 }
                 catch
                 {
@@ -1514,7 +1512,7 @@ public class SFSController : MonoBehaviour
 
             if (obj.ContainsKey("spyResponse"))
             {
-                int finalString = obj.GetInt("spyResponse");
+                int spyResponse = obj.GetInt("spyResponse");
 
                 //Here we compare the user response to the nick to put in the correct row.
                 for (int i = 0; i < sentNames.Count(); i++)
@@ -1533,7 +1531,7 @@ public class SFSController : MonoBehaviour
                         }
 
                         string responseString = string.Empty;
-                        switch (finalString)
+                        switch (spyResponse)
                         {
                             case 1:
                                 responseString = "A";
