@@ -183,10 +183,10 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
         if (this.sfsController.GetComponent<SFSController>().gameplayMode == "TrivialClassicOnline")
         {
             this.dado.InitQuestions();
-            BackendGameObjectInfo trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["trivial_classic_time_TriviaFun"];
-            if (trivial_classic_time_TriviaFun != null)
+            BackendGameObjectInfo backConfig = GameInfo.instance.GameObjects["trivial_classic_time_TriviaFun"];
+            if (backConfig != null)
             {
-                string configTotalTime = trivial_classic_time_TriviaFun["config"] as string;
+                string configTotalTime = backConfig["config"] as string;
                 // Round length from backend config; the current value is the fallback when it does
                 // not convert.
                 this.totalTimeDuration = (float)SecurestringConverter.toDouble(configTotalTime, totalTimeDuration);
@@ -194,9 +194,9 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 
             this.audiosGameplay = this.gameObject.GetComponent<GamePlayAudio>();
 
-            trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["rights_to_win_TriviaFun"];
+            backConfig = GameInfo.instance.GameObjects["rights_to_win_TriviaFun"];
             object right = null;
-            right = (trivial_classic_time_TriviaFun["config"]);
+            right = (backConfig["config"]);
             // Number of consecutive correct answers needed per category for a trophy; CheckStatus
             // compares against it.
             this.NACIERTOS = int.Parse((string)right);
@@ -245,11 +245,11 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 
             this.pRainbow = GameObject.Find("activateRainbow");
             this.clocksTurn[0].SetActive(false);
-            trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["turn_time_TriviaFun"];
+            backConfig = GameInfo.instance.GameObjects["turn_time_TriviaFun"];
 
             this.NUMBEROFCATEGORIES = GameInfo.instance.GameObjects.GetTypesCount("questioncategory");
             object obj = null;
-            obj = (trivial_classic_time_TriviaFun["config"]);
+            obj = (backConfig["config"]);
             if (obj != null)
             {
                 // Turn length from config is sent to the server timer so that server and client
