@@ -200,16 +200,16 @@ public class PopupRecommendationBehaviour : MonoBehaviour {
 	
 	public void ActionMailSendButton() {
 		string input_email = mailInput.GetComponent<UIInput>().text;
-		string username = string.Empty;
+		string email = string.Empty;
 		// An invalid address is neither sent nor cleared; the player sees the error text instead.
 		if (CheckMail(input_email)) {
 			string userid = Account.instance.userid;
 			string nickname = Account.instance.UserName;
-			username = input_email;
+			email = input_email;
 			
 			mailInput.GetComponent<UIInput>().text = string.Empty;
 			
-			BackendMethods.RecommendMail (userid, nickname, Config.instance.COMMUNITY, username, Config.instance.CONCRETE_GAME_NAME, LanguageManager.instance.CurrentLanguage,RecomendMailResponse);
+			BackendMethods.RecommendMail (userid, nickname, Config.instance.COMMUNITY, email, Config.instance.CONCRETE_GAME_NAME, LanguageManager.instance.CurrentLanguage,RecomendMailResponse);
 		} else {
 			conditionLabel.text = Localization.Localize("recommendation_mail_error");
 		}
