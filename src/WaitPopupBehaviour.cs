@@ -20,8 +20,8 @@ public class WaitPopupBehaviour : MonoBehaviour {
 			{
 				// A player counts as having cards only when numCardboards exists and is above
 				// zero; a missing variable means none.
-				bool cardboardNumber = sfsClient.room.UserList[i].ContainsVariable("numCardboards") && sfsClient.room.UserList[i].GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
-				NewUser(id, cardboardNumber);
+				bool hasCardboards = sfsClient.room.UserList[i].ContainsVariable("numCardboards") && sfsClient.room.UserList[i].GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
+				NewUser(id, hasCardboards);
 			}
 		}
 
@@ -54,8 +54,8 @@ public class WaitPopupBehaviour : MonoBehaviour {
 		SFSUser user = (e.args["user"] as SFSUser);
 		
 		int id = System.Convert.ToInt32(user.GetVariable("id").GetStringValue());
-		bool cardboardNumber = user.ContainsVariable("numCardboards") && user.GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
-		NewUser(id, cardboardNumber);
+		bool hasCardboards = user.ContainsVariable("numCardboards") && user.GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
+		NewUser(id, hasCardboards);
 	}
 	
 	void HandleSFS_onUserExitsRoom (object sender, SFSArgs e)
@@ -76,8 +76,8 @@ public class WaitPopupBehaviour : MonoBehaviour {
 		{
 			SFSUser user = (e.args["sender"] as SFSUser);
 			int id = System.Convert.ToInt32(user.GetVariable("id").GetStringValue());
-			bool cardboardNumber = user.ContainsVariable("numCardboards") && user.GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
-			UpdateUser(id, cardboardNumber);
+			bool hasCardboards = user.ContainsVariable("numCardboards") && user.GetVariable("numCardboards").GetIntValue() > 0 ? true:false;
+			UpdateUser(id, hasCardboards);
 		}
 	}
 
