@@ -380,17 +380,17 @@ public class RandomQuestion : MonoBehaviour
 
 	public Question Decode (string json)
 	{
-		object keyIndex = null;
+		object nameValue = null;
 		string name = "";
 		int bitCat = -1;
-		keyIndex = null;
+		nameValue = null;
 		Dictionary<string,System.Object> parsedData = (Dictionary<string,object>)MiniJSON.JsonDecode(json);
 
 		// Read the "name" key from the dictionary
-		parsedData.TryGetValue("name", out keyIndex);
-		if(keyIndex != null)
+		parsedData.TryGetValue("name", out nameValue);
+		if(nameValue != null)
 		{
-			name = (string)keyIndex;
+			name = (string)nameValue;
 		}
 
 
