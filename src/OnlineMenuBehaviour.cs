@@ -34,8 +34,8 @@ public class OnlineMenuBehaviour : MonoBehaviour
             // A classic room at the checked level with a free seat: fewer users than players,
             // e.g. fewer than 4 with MaxUsers 8. Only the first match is joined; with none, a new
             // room is created.
-            if (room.GetVariable("tipo_trivial") != null && ((UserVariable)room.GetVariable("tipo_trivial")).GetStringValue() == "TrivialClassicOnline" &&
-                ((UserVariable)room.GetVariable("level")).GetStringValue() == level &&
+            if (room.GetVariable("tipo_trivial") != null && room.GetVariable("tipo_trivial").GetStringValue() == "TrivialClassicOnline" &&
+                room.GetVariable("level").GetStringValue() == level &&
                 room.UserCount < room.MaxUsers / 2)
             {
                 MenuControllerBehaviour.instance.ShowProgressHud("entrando_en_sala");

@@ -160,8 +160,8 @@ public class QuickRoundPopup : MonoBehaviour
             // A room qualifies when it is a quick-round room at the checked difficulty and less
             // than half full, e.g. fewer than 8 users with MaxUsers 16. Only the first match is
             // joined; with none, a new room is created.
-            if (room.GetVariable("tipo_trivial") != null && ((UserVariable)room.GetVariable("tipo_trivial")).GetStringValue() == "TrivialQuickRoundOnline" &&
-                ((UserVariable)room.GetVariable("level")).GetStringValue() == difficuly &&
+            if (room.GetVariable("tipo_trivial") != null && room.GetVariable("tipo_trivial").GetStringValue() == "TrivialQuickRoundOnline" &&
+                room.GetVariable("level").GetStringValue() == difficuly &&
                 room.UserCount < room.MaxUsers / 2)
             {
                 MenuControllerBehaviour.instance.ShowProgressHud("entrando_en_sala");

@@ -92,8 +92,8 @@ public class SFSController : MonoBehaviour
         pingCountDown = pingHostTime;
         host = FindNewHost();
 
-        gameplayMode = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("tipo_trivial"))).GetStringValue();
-        string level = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("level"))).GetStringValue();
+        gameplayMode = sfsClient.room.GetVariable("tipo_trivial").GetStringValue();
+        string level = sfsClient.room.GetVariable("level").GetStringValue();
         gMenuPlaying = GameObject.Find("MenuPlayingScreen");
         gMenuPlaying.GetComponent<RandomQuestion>().SetLevel(level);
 
@@ -158,7 +158,7 @@ public class SFSController : MonoBehaviour
                 endGameClassic.transform.Find("labelsFigures/labelFigure" + i).gameObject.GetComponent<UILabel>().text = string.Empty;
             }
 
-            GameObject.Find("SkinLoader").GetComponent<SkinLoader>().LoadSkin(((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("skin"))).GetStringValue());
+            GameObject.Find("SkinLoader").GetComponent<SkinLoader>().LoadSkin(sfsClient.room.GetVariable("skin").GetStringValue());
 
             List<string> colorList = new List<string>();
 
@@ -1351,7 +1351,7 @@ public class SFSController : MonoBehaviour
 
         if (sfsClient.room.ContainsVariable(variable))
         {
-            result = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable(variable))).GetStringValue();
+            result = sfsClient.room.GetVariable(variable).GetStringValue();
         }
 
         return result;
