@@ -271,7 +271,7 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
             for (int number = 0; number < progIds.Count; number++)
             {
                 BackendGameObjectInfo questioncategory_item = GameInfo.instance.GameObjects[progIds[number]];
-                GameObject category = UnityEngine.Object.Instantiate((GameObject)Resources.Load("RainwbowCategory")) as GameObject;
+                GameObject category = UnityEngine.Object.Instantiate(Resources.Load("RainwbowCategory")) as GameObject;
                 category.transform.parent = this.popupRainbow.transform;
                 // Rainbow buttons are stacked downward 80 units apart from y=100, for example at
                 // 100, 20 and -60 for three categories.
@@ -300,9 +300,9 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
                 category.GetComponent<RainbowCategory>().Initializate(id, name, number, url, color, bit);
                 for (int i = 1; i < 5; i++)
                 {
-                    GameObject picture = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SpriteOrTexture")) as GameObject;
+                    GameObject picture = UnityEngine.Object.Instantiate(Resources.Load("SpriteOrTexture")) as GameObject;
                     picture.GetComponent<SpriteOrTexture>().Inicializate(url);
-                    GameObject shadow = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SpriteOrTexture")) as GameObject;
+                    GameObject shadow = UnityEngine.Object.Instantiate(Resources.Load("SpriteOrTexture")) as GameObject;
                     shadow.GetComponent<SpriteOrTexture>().Inicializate(url);
                     shadow.GetComponent<SpriteOrTexture>().SetColor(this.shadowColor);
                     shadow.name = "Shadow" + number.ToString();

@@ -62,7 +62,7 @@ public class Question {
     prog = prog == null ? GetCategory() : prog;
 
     // Looks up a category name by its progid; returns an empty string when nothing matches.
-    List<string> categorias = (object)GameInfo.instance.GameObjects.GetProgIdsByType("questioncategory") as List<string>;
+    List<string> categorias = GameInfo.instance.GameObjects.GetProgIdsByType("questioncategory") as List<string>;
 
     for (int i = 0; i < categorias.Count; i++)
     {

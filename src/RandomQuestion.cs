@@ -89,11 +89,11 @@ public class RandomQuestion : MonoBehaviour
                 // Levels are bit flags. A question is kept when it shares any bit with
                 // bitLevelActual. If the level progid was not found, bitLevelActual is -1 and
                 // every nonzero level passes.
-                int questionLevel = ((string)q_info.GetValue<string>("level")).toInt(0);
+                int questionLevel = q_info.GetValue<string>("level").toInt(0);
                 if (!IsQuestionable (questionLevel))
                     continue;
                 string q_desc = q_data.GetValue<string> ("description");
-                int q_cat = ((string)q_info.GetValue<string>("category")).toInt(0);
+                int q_cat = q_info.GetValue<string>("category").toInt(0);
                 string responses = q_info.GetValueRaw ("responses") as string;
                 // Answer ids are split on commas with optional surrounding whitespace. The order
                 // is kept, and the first id is treated as the correct answer.
