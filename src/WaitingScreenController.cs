@@ -193,7 +193,7 @@ public class WaitingScreenController : MonoBehaviour
     {
         int idTicketEjet = GameInfo.instance.GameObjects.GetId("trivial_tickets_TriviaFun");
         activeCount = false;
-        timeRemaining = 5;
+        timeRemaining = TIMETOSTART;
         BackendMethods3.NotifyObjectUse3(idTicketEjet, ConsecutionMotiveNegativeV3.use, Account.instance.useridInt, Config.instance.CONCRETE_GAME_NAME, Config.instance.CONCRETE_GAME_NAME, 1, null);
         Account.instance.SetUserObjectAmount("trivial_tickets_TriviaFun", Account.instance.GetUserObjectAmount("trivial_tickets_TriviaFun", -1) - 1);
     }
