@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Sfs2X.Entities;
-using Sfs2X.Entities.Variables;
 
 /// <summary>
 /// The classic game's menu ("OnlineMenu"): joins an open classic room at the checked level, or

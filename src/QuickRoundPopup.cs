@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using CyteTec.Localization;
 using Sfs2X.Entities;
-using Sfs2X.Entities.Variables;
 
 public class QuickRoundPopup : MonoBehaviour
 {
