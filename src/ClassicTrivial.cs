@@ -183,10 +183,10 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
         if (this.sfsController.GetComponent<SFSController>().gameplayMode == "TrivialClassicOnline")
         {
             this.dado.InitQuestions();
-            BackendGameObjectInfo trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["trivial_classic_time_TriviaFun"];
-            if (trivial_classic_time_TriviaFun != null)
+            BackendGameObjectInfo backConfig = GameInfo.instance.GameObjects["trivial_classic_time_TriviaFun"];
+            if (backConfig != null)
             {
-                string configTotalTime = trivial_classic_time_TriviaFun["config"] as string;
+                string configTotalTime = backConfig["config"] as string;
                 // Round length from backend config; the current value is the fallback when it does
                 // not convert.
                 this.totalTimeDuration = (float)SecurestringConverter.toDouble(configTotalTime, totalTimeDuration);
@@ -194,9 +194,9 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 
             this.audiosGameplay = this.gameObject.GetComponent<GamePlayAudio>();
 
-            trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["rights_to_win_TriviaFun"];
+            backConfig = GameInfo.instance.GameObjects["rights_to_win_TriviaFun"];
             object right = null;
-            right = (trivial_classic_time_TriviaFun["config"]);
+            right = (backConfig["config"]);
             // Number of consecutive correct answers needed per category for a trophy; CheckStatus
             // compares against it.
             this.NACIERTOS = int.Parse((string)right);
@@ -245,11 +245,11 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 
             this.pRainbow = GameObject.Find("activateRainbow");
             this.clocksTurn[0].SetActive(false);
-            trivial_classic_time_TriviaFun = GameInfo.instance.GameObjects["turn_time_TriviaFun"];
+            backConfig = GameInfo.instance.GameObjects["turn_time_TriviaFun"];
 
             this.NUMBEROFCATEGORIES = GameInfo.instance.GameObjects.GetTypesCount("questioncategory");
             object obj = null;
-            obj = (trivial_classic_time_TriviaFun["config"]);
+            obj = (backConfig["config"]);
             if (obj != null)
             {
                 // Turn length from config is sent to the server timer so that server and client
@@ -271,7 +271,7 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
             for (int number = 0; number < progIds.Count; number++)
             {
                 BackendGameObjectInfo questioncategory_item = GameInfo.instance.GameObjects[progIds[number]];
-                GameObject category = UnityEngine.Object.Instantiate((GameObject)Resources.Load("RainwbowCategory")) as GameObject;
+                GameObject category = UnityEngine.Object.Instantiate(Resources.Load("RainwbowCategory")) as GameObject;
                 category.transform.parent = this.popupRainbow.transform;
                 // Rainbow buttons are stacked downward 80 units apart from y=100, for example at
                 // 100, 20 and -60 for three categories.
@@ -300,9 +300,9 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
                 category.GetComponent<RainbowCategory>().Initializate(id, name, number, url, color, bit);
                 for (int i = 1; i < 5; i++)
                 {
-                    GameObject picture = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SpriteOrTexture")) as GameObject;
+                    GameObject picture = UnityEngine.Object.Instantiate(Resources.Load("SpriteOrTexture")) as GameObject;
                     picture.GetComponent<SpriteOrTexture>().Inicializate(url);
-                    GameObject shadow = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SpriteOrTexture")) as GameObject;
+                    GameObject shadow = UnityEngine.Object.Instantiate(Resources.Load("SpriteOrTexture")) as GameObject;
                     shadow.GetComponent<SpriteOrTexture>().Inicializate(url);
                     shadow.GetComponent<SpriteOrTexture>().SetColor(this.shadowColor);
                     shadow.name = "Shadow" + number.ToString();

@@ -92,8 +92,8 @@ public class SFSController : MonoBehaviour
         pingCountDown = pingHostTime;
         host = FindNewHost();
 
-        gameplayMode = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("tipo_trivial"))).GetStringValue();
-        string level = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("level"))).GetStringValue();
+        gameplayMode = sfsClient.room.GetVariable("tipo_trivial").GetStringValue();
+        string level = sfsClient.room.GetVariable("level").GetStringValue();
         gMenuPlaying = GameObject.Find("MenuPlayingScreen");
         gMenuPlaying.GetComponent<RandomQuestion>().SetLevel(level);
 
@@ -158,7 +158,7 @@ public class SFSController : MonoBehaviour
                 endGameClassic.transform.Find("labelsFigures/labelFigure" + i).gameObject.GetComponent<UILabel>().text = string.Empty;
             }
 
-            GameObject.Find("SkinLoader").GetComponent<SkinLoader>().LoadSkin(((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable("skin"))).GetStringValue());
+            GameObject.Find("SkinLoader").GetComponent<SkinLoader>().LoadSkin(sfsClient.room.GetVariable("skin").GetStringValue());
 
             List<string> colorList = new List<string>();
 
@@ -1283,14 +1283,12 @@ public class SFSController : MonoBehaviour
             for (int i = 0; i < listColorUserInfo.Count; i++)
             {
                 ColorUserInfo colourUser = listColorUserInfo[i];
-                // This local hides the playerColor field and holds the panel position, not a
-                // colour.
-                string playerColor = colourUser.position.ToString();
+                string panelPosition = colourUser.position.ToString();
 
                 GameObject borderColor = null;
                 try
                 {
-                    borderColor = (gMenuPlaying.transform.FindChild("panelPlayer" + playerColor).transform.FindChild("borderColorPanel")).gameObject;
+                    borderColor = (gMenuPlaying.transform.FindChild("panelPlayer" + panelPosition).transform.FindChild("borderColorPanel")).gameObject;
                 }
                 catch
                 {
@@ -1353,7 +1351,7 @@ public class SFSController : MonoBehaviour
 
         if (sfsClient.room.ContainsVariable(variable))
         {
-            result = ((Sfs2X.Entities.Variables.UserVariable)(sfsClient.room.GetVariable(variable))).GetStringValue();
+            result = sfsClient.room.GetVariable(variable).GetStringValue();
         }
 
         return result;
@@ -1514,7 +1512,7 @@ public class SFSController : MonoBehaviour
 
             if (obj.ContainsKey("spyResponse"))
             {
-                int finalString = obj.GetInt("spyResponse");
+                int spyResponse = obj.GetInt("spyResponse");
 
                 //Here we compare the user response to the nick to put in the correct row.
                 for (int i = 0; i < sentNames.Count(); i++)
@@ -1533,7 +1531,7 @@ public class SFSController : MonoBehaviour
                         }
 
                         string responseString = string.Empty;
-                        switch (finalString)
+                        switch (spyResponse)
                         {
                             case 1:
                                 responseString = "A";
