@@ -29,7 +29,7 @@ public class ChatBotManager
 	{
 		InitChatMessages();
 		botSpeakPeriod = SecurestringConverter.toFloat(GameInfo.instance.GetValue(PROGID_BOT_SPEAK_PERIOD, "config", null) as string, DEFAULT_BOT_SPEAK_PERIOD);
-		botSpeakProbability = SecurestringConverter.toFloat(GameInfo.instance.GetValue(PROGID_BOT_SPEAK_PROBABILITY, "config", null) as string, 1.0f);
+		botSpeakProbability = SecurestringConverter.toFloat(GameInfo.instance.GetValue(PROGID_BOT_SPEAK_PROBABILITY, "config", null) as string, DEFAULT_BOT_SPEAK_PROBABILITY);
 	}
 
 	/// <summary>
