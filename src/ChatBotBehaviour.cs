@@ -32,13 +32,13 @@ public class ChatBotBehaviour : MonoBehaviour
     /// Properties stay at defaults until the backend replies; onBotCreated fires only on success,
     /// and failure destroys the bot.
     /// </summary>
-    public void Init(int bot_id, float speakPeriodSeconds = 0, float speedProbability = 1, Action onBotCreated = null)
+    public void Init(int bot_id, float speakPeriodSeconds = 0, float speakProbability = 1, Action onBotCreated = null)
     {
         // Unity's overloaded null check makes this false on a destroyed component.
         if (this != null && gameObject != null)
         {
 			this.speakPeriodSeconds = speakPeriodSeconds;
-			this.speakProbability = speedProbability;
+			this.speakProbability = speakProbability;
 
 			BackendMethods3.GetUserInfo(bot_id, 1, GameInfo.instance.GameObjects.GetId( "experience_TriviaFun" ).ToString(), "achievement", Config.instance.CONCRETE_GAME_NAME,
 			((bool success, BackendResponse response) =>

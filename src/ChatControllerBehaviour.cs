@@ -77,14 +77,14 @@ public class ChatControllerBehaviour : MonoBehaviour {
     /// </summary>
     void Start() {
         // Hide Position
-        var camWidth = CalculateLeftbound();
+        var leftBound = CalculateLeftbound();
         // Half the background width. With a left bound of -512 and a background scale of 400, the
         // panel is hidden at x = -712 and shown at x = -312.
-        float j = backgroundTransform.localScale.x * 0.5f;
-        this.hidePosition = new Vector3(camWidth - j, transform.localPosition.y, 0);
+        float halfWidth = backgroundTransform.localScale.x * 0.5f;
+        this.hidePosition = new Vector3(leftBound - halfWidth, transform.localPosition.y, 0);
 
         // Show Position
-        this.showPosition = new Vector3(camWidth + j, transform.localPosition.y, 0);
+        this.showPosition = new Vector3(leftBound + halfWidth, transform.localPosition.y, 0);
 
         var hideImmediate = true;
 		// Snaps off screen with a zero-length tween, then the whole object stays inactive until

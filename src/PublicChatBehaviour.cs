@@ -94,8 +94,8 @@ public class PublicChatBehaviour : ChatBehaviour
 
                         // A failed lookup, or one without the amount, still shows the line, at the level of
                         // no points.
-                        Dictionary<string, object> bytrick = result ? response.Response : null;
-                        Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(bytrick, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
+                        Dictionary<string, object> userInfo = result ? response.Response : null;
+                        Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(userInfo, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
                         // The experience amount is turned into a level here; points and level are
                         // captured locals, so each message uses its own values.
                         points = SecureDictionaryAccesor.Get<int>(data, "amount");

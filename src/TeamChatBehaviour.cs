@@ -144,8 +144,8 @@ public class TeamChatBehaviour : ChatBehaviour {
 
                             // A failed lookup, or one without the amount, still shows the line, at the level of
                             // no points.
-                            Dictionary<string, object> bytrick = result ? response.Response : null;
-                            Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(bytrick, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
+                            Dictionary<string, object> userInfo = result ? response.Response : null;
+                            Dictionary<string, object> data = SecureDictionaryAccesor.Get<Dictionary<string, object>>(userInfo, GameInfo.instance.GameObjects.GetId("experience_TriviaFun").ToString());
                             points = SecureDictionaryAccesor.Get<int>(data, "amount");
                             level = Account.instance.GetLevelInt(points);
                             AddMessage(id, senderUserName, level, message, sender_user.IsItMe, avatarURL, country, gameObject);
