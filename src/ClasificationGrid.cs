@@ -10,11 +10,11 @@ public class ClasificationGrid : MonoBehaviour {
     {
         if (grid == null)
         {
-            grid = GetComponent<UIGrid>() as UIGrid;
+            grid = GetComponent<UIGrid>();
         }
         if (draggablePanel == null)
         {
-            draggablePanel = GameObject.Find("Clasification Panel").GetComponent<UIDraggablePanel>() as UIDraggablePanel;
+            draggablePanel = GameObject.Find("Clasification Panel").GetComponent<UIDraggablePanel>();
         }
     }
 

@@ -98,7 +98,7 @@ public class UsersListBehaviour : MonoBehaviour {
 		// panel.
 		usersGrid.GetComponent<UIGrid>().repositionNow = true;
 
-		((UIAnchorRelativeOffsetInPixels)usersGrid.transform.parent.GetComponent<UIAnchorRelativeOffsetInPixels>()).enabled = false;
+		usersGrid.transform.parent.GetComponent<UIAnchorRelativeOffsetInPixels>().enabled = false;
 	}
 
 	void HandleSFS_onUserExitsRoom(object sender, SFSArgs e)
@@ -183,7 +183,7 @@ public class UsersListBehaviour : MonoBehaviour {
 
 	void ShowFriendProfile(GameObject go)
 	{
-		UserItem ui = (go.GetComponent<UserItem>() as UserItem);
+		UserItem ui = go.GetComponent<UserItem>();
 		SFSUser u = ui.user;
 		int id = int.Parse(u.GetVariable("id").GetStringValue());
 		FriendProfileBehaviour.Instance.Show(id);
