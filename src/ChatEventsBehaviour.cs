@@ -284,8 +284,7 @@ public class ChatEventsBehaviour : MonoBehaviour {
 	/// </summary>
 	/// <returns><c>true</c> if this instance should check last events; otherwise, <c>false</c>.</returns>
 	bool ShouldCheckLastEvents() {
-		bool result = shouldLastEventsCheck && nextLastEventsCheck <= 0.0f;
-		return result;
+		return shouldLastEventsCheck && nextLastEventsCheck <= 0.0f;
 	}
 
 }
