@@ -65,16 +65,16 @@ public class CompetitionProgressBarBehaviour : MonoBehaviour
 		while(true)
 		{
 			TimeSpan spanTime;
-			double dTimeUsed;
+			double dTimeRemaining;
 			if(initTime > DateTime.Now){
 				spanTime = initTime.Subtract(DateTime.Now);
-				dTimeUsed = spanTime.TotalSeconds;
+				dTimeRemaining = spanTime.TotalSeconds;
 				
 				TimeSpan spanTotalTime = endTime.Subtract(initTime);
 				totalTimeCompetition =  spanTotalTime.TotalSeconds;
 			}else{
 				spanTime = endTime.Subtract(DateTime.Now);
-				dTimeUsed = spanTime.TotalSeconds;
+				dTimeRemaining = spanTime.TotalSeconds;
 				
 				TimeSpan spanTotalTime = endTime.Subtract(initTime);
 				totalTimeCompetition =  spanTotalTime.TotalSeconds;
@@ -83,7 +83,7 @@ public class CompetitionProgressBarBehaviour : MonoBehaviour
 			// Example: 100 s total, 25 s left gives (100-25)/100 = 0.75. Before the start, time
 			// left is measured to the start against the full duration, so the bar may go negative;
 			// equal dates divide by zero.
-			float progress = (float)((totalTimeCompetition - dTimeUsed ) / totalTimeCompetition);
+			float progress = (float)((totalTimeCompetition - dTimeRemaining ) / totalTimeCompetition);
 			fillProgress.fillAmount = progress;
 			
 			timeRemaining.text = spanTime.Days.ToString("00") + " D : " + spanTime.Hours.ToString("00") + " H : " + spanTime.Minutes.ToString("00") + " M";

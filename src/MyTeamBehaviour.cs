@@ -277,15 +277,15 @@ public class MyTeamBehaviour : MonoBehaviour
 
         DateTime dtActual = DateTime.Now;
 
-        TimeSpan tspANZ = dtActual.Subtract(dtInit);
-        double dANZ = tspANZ.TotalSeconds;
+        TimeSpan tspElapsed = dtActual.Subtract(dtInit);
+        double dElapsed = tspElapsed.TotalSeconds;
 
-        TimeSpan tsdIni = dtEnd.Subtract(dtInit);
-        double dIni = tsdIni.TotalSeconds;
+        TimeSpan tspTotal = dtEnd.Subtract(dtInit);
+        double dTotal = tspTotal.TotalSeconds;
 
         // Fraction of time left: with 10 days in all and 4 gone, (10-4)/10 = 0.6. It goes below 0
         // after the end, and a zero-length competition divides by zero.
-        float percenAux = (float)((dIni - dANZ) / dIni);
+        float percenAux = (float)((dTotal - dElapsed) / dTotal);
 
         List<object> myTeams = (List<object>)dataResponseMyTeams.Response["teams"];
         if (myTeams.Count >= 1)
