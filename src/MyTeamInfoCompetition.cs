@@ -175,8 +175,8 @@ public class MyTeamInfoCompetition : MonoBehaviour
         gameURL = gameUrl;        
     }
 
-    public void SetNotPlayable(bool aux)
+    public void SetNotPlayable(bool notPlayable)
     {
-        notPlayable = aux;
+        this.notPlayable = notPlayable;
     }
 }
