@@ -263,18 +263,18 @@ public class CreateTeamPopupBehaviour : MonoBehaviour {
             flagRoot.SetActive(false);
             return;
         }
-        GameObject temp = sender as GameObject;
+        GameObject senderObject = sender as GameObject;
 
-        SerializableDictionary options = temp.GetComponent<SerializableDictionary>();
+        SerializableDictionary options = senderObject.GetComponent<SerializableDictionary>();
         var isInputField = options.Dictionary.ContainsKey("showFlagsMenu") ? options.Dictionary["showFlagsMenu"] : null;
 
         flagRoot.SetActive(isInputField.Equals("true") && showFlagsPanel ? true : false);
     }
 
     void UpdatedFlagAvatar(object sender) {
-        GameObject temp = sender as GameObject;
+        GameObject senderObject = sender as GameObject;
 
-        SerializableDictionary options = temp.GetComponent<SerializableDictionary>();
+        SerializableDictionary options = senderObject.GetComponent<SerializableDictionary>();
         var country = options.Dictionary.ContainsKey("country") ? options.Dictionary["country"] : null;
 
         BackendGameObjectInfo flagInfo = GameInfo.instance.GameObjects["flag" + country];
