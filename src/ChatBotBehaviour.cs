@@ -52,10 +52,10 @@ public class ChatBotBehaviour : MonoBehaviour
 					Avatar = response.Response["avatar"] as string;
 					Country = response.Response["country"] as string;
 					var data = response.Response;
-					var achievement = data[GameInfo.instance.GameObjects.GetId( "experience_TriviaFun" ).ToString()] as Dictionary<string, object>;
+					var experience = data[GameInfo.instance.GameObjects.GetId( "experience_TriviaFun" ).ToString()] as Dictionary<string, object>;
 					// Direct cast throws if "amount" is missing or not a boxed int, leaving the
 					// callback unfinished.
-					var amount = (int)achievement["amount"];
+					var amount = (int)experience["amount"];
 					Level = Account.instance.GetLevelInt(amount);
 					gameObject.name = "Bot_" + Name;
 					
