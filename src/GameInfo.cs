@@ -272,7 +272,7 @@ public class GameInfo : MonoBehaviour
                         listinfo.Clear();
                         listinfo.Add(id.ToString());
                         listinfo.Add((string)info["url"]);
-                        idsObjectsBodyAvatar.Add((int)id);
+                        idsObjectsBodyAvatar.Add(id);
                     }
                     else
                     {
@@ -280,7 +280,7 @@ public class GameInfo : MonoBehaviour
                         if (idslist == null)
                         {
                             idslist = new List<int>();
-                            idsObjectsForShopAvatarTabs[(string)str_tab] = idslist;
+                            idsObjectsForShopAvatarTabs[str_tab] = idslist;
                         }
                         // Ids are de-duplicated per tab because the same object can arrive again
                         // from the expected-object fetch.
@@ -365,7 +365,7 @@ public class GameInfo : MonoBehaviour
     //Called from shopItemsList(ShopAvatar)
     public bool isObjectBodyAvatar(int id)
     {
-        return idsObjectsBodyAvatar.Contains((int)id);
+        return idsObjectsBodyAvatar.Contains(id);
     }
 
     //Called from by Controller ShowBodyAvatar

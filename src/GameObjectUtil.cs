@@ -35,7 +35,7 @@ public class GameObjectUtil
     {
         if (transform == null)
         {
-            return (T)(System.Object)null;
+            return null;
         }
 
         T t = transform.GetComponent<T>();
