@@ -292,7 +292,7 @@ public class Account : MonoBehaviour, IRegistar
     {
         get
         {
-            return PlayerPrefs.GetInt(PREFSKEY_USERID, -1);
+            return PlayerPrefs.GetInt(PREFSKEY_USERID, USERID_NOLOGID);
         }
         private set
         {
@@ -309,11 +309,11 @@ public class Account : MonoBehaviour, IRegistar
         get
         {
             int userid = useridInt;
-            return userid != -1 ? userid.ToString() : null;
+            return userid != USERID_NOLOGID ? userid.ToString() : null;
         }
         set
         {
-            useridInt = SecurestringConverter.toInt(value, -1);
+            useridInt = SecurestringConverter.toInt(value, USERID_NOLOGID);
         }
     }
 

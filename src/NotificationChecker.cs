@@ -57,7 +57,7 @@ public class NotificationChecker : UTaskActionLoop
 
         // A check is skipped while the user id is -1 or a request is still pending, so polls never
         // overlap.
-        if (useridInt != -1 && !gettingNotifications)
+        if (useridInt != Account.USERID_NOLOGID && !gettingNotifications)
         {
             gettingNotifications = true;
 

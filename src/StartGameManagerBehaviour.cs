@@ -76,7 +76,7 @@ public class StartGameManagerBehaviour : MonoBehaviour {
 
 		// A stored user id other than -1 resumes the load flow; otherwise the game waits for a
 		// login.
-		this.State = Account.instance.useridInt != -1 ? AccountState.LOGING_START : AccountState.LOGGED_OUT;
+		this.State = Account.instance.useridInt != Account.USERID_NOLOGID ? AccountState.LOGING_START : AccountState.LOGGED_OUT;
 
 		InitConfigValuesAccount ();
 		InitConfigValuesGameInfo ();
@@ -386,7 +386,7 @@ public class StartGameManagerBehaviour : MonoBehaviour {
 		Account.instance.type_avatar_complement = "avatarcomplement";
 		Account.instance.community = Config.instance.COMMUNITY;
 		Account.instance.concrete_game_name = Config.instance.CONCRETE_GAME_NAME;
-		Account.instance.ranking_unranked = -1;	
+		Account.instance.ranking_unranked = GameInfoConsts.RANKING_UNRANKED;	
 		Account.instance.key_listener_level = "key_listener_level";
 	}
 	

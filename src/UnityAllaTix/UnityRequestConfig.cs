@@ -105,7 +105,7 @@ namespace UnityAllaTix
 		private static string GetConfigUrl(string developerId, string uniqueId, string appId, string country)
 		{
 			string date = "&time=" + System.DateTime.Now.ToString("HH:mm:ss");
-			string result = URL_CONFIG + "?os=unity&version=" + 14
+			string result = URL_CONFIG + "?os=unity&version=" + UnityObdanoAd.VERSION
 						  + "&userId=" + developerId
 						  + "&device_id=" + uniqueId
 						  + "&idApp=" + appId
