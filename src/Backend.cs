@@ -111,12 +111,12 @@ public class Backend : MonoBehaviour, IRegistar
     void Awake()
     {
         // destroy duplicate instances of the singletone
-        Backend test = SingletoneUnity.Instantiate<Backend>(this);
+        Backend existingInstance = SingletoneUnity.Instantiate<Backend>(this);
         // Only the first instance creates the protocol and persists; duplicates are destroyed at
         // once.
         if (null == INSTANCE)
         {
-            if ((test == null) || (this == test))
+            if ((existingInstance == null) || (this == existingInstance))
             {
                 INSTANCE = this;
                 protocol = BackendProtocolFactory.NewInstance(protocolType);

@@ -236,9 +236,9 @@ public class GameInfo : MonoBehaviour
 
         lock (GameObjects)
         {
-            foreach (var eto in objects)
+            foreach (var item in objects)
             {
-                var entry = eto as System.Collections.IDictionary;
+                var entry = item as System.Collections.IDictionary;
                 var info = new BackendGameObjectInfo(entry);
 
                 GameObjects.AddGameObject(info);

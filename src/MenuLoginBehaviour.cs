@@ -250,10 +250,10 @@ public class MenuLoginBehaviour : MonoBehaviour
 	/// </summary>
 	private bool Validate()
 	{
-		bool aLl = ValidateUserName();
+		bool user = ValidateUserName();
 		bool pass = ValidatePassword();
 
-		return aLl && pass;
+		return user && pass;
 	}
 
 	private bool ValidateUserName()

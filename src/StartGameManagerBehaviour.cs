@@ -298,10 +298,10 @@ public class StartGameManagerBehaviour : MonoBehaviour {
 		foreach(KeyValuePair<int, int> pair in Account.instance.userObjects) {
 			int idObject = pair.Key;
 			int quantity = pair.Value;
-			string progress = GameInfo.instance.GameObjects.GetProgId(idObject);
+			string progId = GameInfo.instance.GameObjects.GetProgId(idObject);
 		
-			if(!string.IsNullOrEmpty(progress)) {
-				GameStats.Instance.Set(progress, quantity);
+			if(!string.IsNullOrEmpty(progId)) {
+				GameStats.Instance.Set(progId, quantity);
 			}
 		}
 				
