@@ -786,10 +786,8 @@ public class Account : MonoBehaviour, IRegistar
                 string progKeyPoints = gameObjectPointsId.ToString();
                 if (userProfile.ContainsKey(progKeyPoints))
                 {             
-                    var points = userProfile[progKeyPoints] as Dictionary<string,object>;
-                    var points2 = points["global"] as Dictionary<string,object>;
-                     var points3 = (int)(((userProfile[progKeyPoints] as Dictionary<string,object>)["global"]) as Dictionary<string,object>)["amount"];
-                    userProfile.Add("points", points3);
+                     var points = (int)(((userProfile[progKeyPoints] as Dictionary<string,object>)["global"]) as Dictionary<string,object>)["amount"];
+                    userProfile.Add("points", points);
                     userProfile.Remove(progKeyPoints);
                 }    
 

@@ -329,8 +329,7 @@ public class Backend : MonoBehaviour, IRegistar
 
     public bool IsAnonymous()
     {
-        bool result = !IsRegistrant();
-        return result;
+        return !IsRegistrant();
     }
 
     public bool IsRegistrant()

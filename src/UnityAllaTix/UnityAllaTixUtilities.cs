@@ -31,13 +31,11 @@ namespace UnityAllaTix
 		}
 
 		public static string GetUA () {
-			string userAg = string.Empty;
-			return userAg;
+			return string.Empty;
 		}
 
 		public static string urlEncode (string unEncode) {
-			string urlEnc = unEncode;
-			return urlEnc;
+			return unEncode;
 		}
 
 
