@@ -325,19 +325,19 @@ public class NotificationDealer
                                     accept = "button_accept";
                                     cancel = "button_decline";
                                     popupAction = delegate (MessagePopupActions action) {
-                                        TeamRequestUpdateState updaateFriendshipState = TeamRequestUpdateState.rejected;
+                                        TeamRequestUpdateState updateTeamRequestState = TeamRequestUpdateState.rejected;
                                         switch (action)
                                         {
                                             case MessagePopupActions.Close :
                                             case MessagePopupActions.Cancel :
-                                                updaateFriendshipState = TeamRequestUpdateState.rejected;
+                                                updateTeamRequestState = TeamRequestUpdateState.rejected;
                                                 break;
                                         
                                             case MessagePopupActions.Accept :
-                                                updaateFriendshipState = TeamRequestUpdateState.accepted;
+                                                updateTeamRequestState = TeamRequestUpdateState.accepted;
                                                 break;
                                         }
-                                        BackendMethods.InteractionUpdate(interaction.Id, updaateFriendshipState.ToString(), Config.instance.COMMUNITY, Config.instance.CONCRETE_GAME_NAME, delegate (bool boolReponseUpdate, BackendResponse dataResponseUpdate) {
+                                        BackendMethods.InteractionUpdate(interaction.Id, updateTeamRequestState.ToString(), Config.instance.COMMUNITY, Config.instance.CONCRETE_GAME_NAME, delegate (bool boolReponseUpdate, BackendResponse dataResponseUpdate) {
                                             if (boolReponseUpdate) {
                                             }
                                         });
@@ -518,16 +518,16 @@ public class NotificationDealer
                         accept = "button_accept";
                         cancel = "button_decline";
                         popupAction = delegate (MessagePopupActions action) {
-                            TeamRequestUpdateState updateFriendshipState = TeamRequestUpdateState.rejected;
+                            TeamRequestUpdateState updateTeamRequestState = TeamRequestUpdateState.rejected;
                             switch (action)
                             {
                                 case MessagePopupActions.Close :
                                 case MessagePopupActions.Cancel :
-                                    updateFriendshipState = TeamRequestUpdateState.rejected;
+                                    updateTeamRequestState = TeamRequestUpdateState.rejected;
                                     break;
 
                                 case MessagePopupActions.Accept :
-                                    updateFriendshipState = TeamRequestUpdateState.accepted;
+                                    updateTeamRequestState = TeamRequestUpdateState.accepted;
 
                                     // The minimum level defaults to 5 when the
                                     // "level_required_team" object is missing or its config does
@@ -558,12 +558,12 @@ public class NotificationDealer
                                             }
                                         }, "button_accept", null, null, null, true, false);
 
-                                        updateFriendshipState = TeamRequestUpdateState.rejected;
+                                        updateTeamRequestState = TeamRequestUpdateState.rejected;
                                     }
 
                                     break;
                             }
-                            BackendMethods.InteractionUpdate(interaction.Id, updateFriendshipState.ToString(),
+                            BackendMethods.InteractionUpdate(interaction.Id, updateTeamRequestState.ToString(),
                                 Config.instance.COMMUNITY, Config.instance.CONCRETE_GAME_NAME, delegate (bool boolUpdate, BackendResponse dataUpdate)
                                 {
 
