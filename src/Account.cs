@@ -292,7 +292,7 @@ public class Account : MonoBehaviour, IRegistar
     {
         get
         {
-            return PlayerPrefs.GetInt(PREFSKEY_USERID, -1);
+            return PlayerPrefs.GetInt(PREFSKEY_USERID, USERID_NOLOGID);
         }
         private set
         {
@@ -309,11 +309,11 @@ public class Account : MonoBehaviour, IRegistar
         get
         {
             int userid = useridInt;
-            return userid != -1 ? userid.ToString() : null;
+            return userid != USERID_NOLOGID ? userid.ToString() : null;
         }
         set
         {
-            useridInt = SecurestringConverter.toInt(value, -1);
+            useridInt = SecurestringConverter.toInt(value, USERID_NOLOGID);
         }
     }
 
@@ -786,10 +786,8 @@ public class Account : MonoBehaviour, IRegistar
                 string progKeyPoints = gameObjectPointsId.ToString();
                 if (userProfile.ContainsKey(progKeyPoints))
                 {             
-                    var points = userProfile[progKeyPoints] as Dictionary<string,object>;
-                    var points2 = points["global"] as Dictionary<string,object>;
-                     var points3 = (int)(((userProfile[progKeyPoints] as Dictionary<string,object>)["global"]) as Dictionary<string,object>)["amount"];
-                    userProfile.Add("points", points3);
+                     var points = (int)(((userProfile[progKeyPoints] as Dictionary<string,object>)["global"]) as Dictionary<string,object>)["amount"];
+                    userProfile.Add("points", points);
                     userProfile.Remove(progKeyPoints);
                 }    
 
