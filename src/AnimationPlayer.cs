@@ -63,7 +63,7 @@ public class AnimationPlayer : MonoBehaviour {
 	/// Setting it to false you should take care of destroying the object.</param>
 	public void Init (Animation clip, bool destroyOnLoopEnds = true) {
 		// Wraps the single clip in an array so both overloads share one path.
-		Init((IEnumerable<Animation>) new Animation[1]{clip}, destroyOnLoopEnds);
+		Init(new Animation[1]{clip}, destroyOnLoopEnds);
 	}
 	
 	/// <summary>

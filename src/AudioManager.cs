@@ -66,7 +66,7 @@ public class AudioManager : MonoBehaviour {
 		_instance = this;
 		
 		DontDestroyOnLoad (gameObject);
-		music = (AudioSource) gameObject.GetComponent<AudioSource>();
+		music = gameObject.GetComponent<AudioSource>();
 		if(null != music) music.ignoreListenerVolume = true;
 		
 		// To initialize sound settings.

@@ -73,7 +73,7 @@ public class HelpBehaviour : MonoBehaviour
                 currentPage.SetActive(false);
             }
 
-            currentPage = (pages.FindChild("Page" + index) as Transform).gameObject;
+            currentPage = pages.FindChild("Page" + index).gameObject;
             currentPage.SetActive(true);
 
             UpdateState();

@@ -27,7 +27,7 @@ public class PopupSuccessBehaviour : MonoBehaviour
 		}
 		else
 		{
-			popupGameObject = (GameObject)transform.FindChild("Popup").gameObject;
+			popupGameObject = transform.FindChild("Popup").gameObject;
 			_instance = this;
 			
 			DontDestroyOnLoad(gameObject);

@@ -114,7 +114,7 @@ public class ProfileMenuBehaviour : MonoBehaviour
     {
         avatarImg.GetComponent<Texture2DCached>().CacheUrl(URLavatar, texture =>
         {
-            Texture avatarTexture = avatarImg.GetComponent<UITexture>().mainTexture as Texture;
+            Texture avatarTexture = avatarImg.GetComponent<UITexture>().mainTexture;
             
             if (avatarTexture != null)
             {

@@ -24,9 +24,9 @@ public class SkinItemBehaviour : MonoBehaviour
 	/// grid calls Init.
 	/// </summary>
 	private void Awake() {
-		this.backgroundSprite = (UISprite)transform.FindChild("Background").GetComponent<UISprite>();
-		this.checkmarkSprite = (UISprite)transform.FindChild("Checkmark").GetComponent<UISprite>();
-		this.locked = (GameObject)(transform.FindChild("Locked")).gameObject;
+		this.backgroundSprite = transform.FindChild("Background").GetComponent<UISprite>();
+		this.checkmarkSprite = transform.FindChild("Checkmark").GetComponent<UISprite>();
+		this.locked = transform.FindChild("Locked").gameObject;
 		labels = locked.transform.FindChild("FontBorder").GetComponentsInChildren<UILabel>(true);
 	}
 	
@@ -68,12 +68,12 @@ public class SkinItemBehaviour : MonoBehaviour
 			bool isLocked = !(Account.instance.IsVIP || hasObject);
 			
 			if(!isLocked) {
-				((UICheckbox)transform.GetComponent<UICheckbox>()).isChecked = true;
+				transform.GetComponent<UICheckbox>().isChecked = true;
 			}
 			
 			// The collider is disabled while locked, so a locked skin cannot be picked.
 			locked.SetActive(isLocked);
-			((BoxCollider)this.GetComponent<BoxCollider>()).enabled = !(this.locked.activeSelf);
+			this.GetComponent<BoxCollider>().enabled = !(this.locked.activeSelf);
 		}
 		foreach (UILabel label in labels) {
 			if (skinLevel >= 0)
