@@ -19,7 +19,6 @@ public class BannerManager
     {
         // Random.Range with int bounds excludes the maximum, so the index stays within
         // 0..Length-1.
-        var IMAGE = INTERSTITIAL_IMAGES[UnityEngine.Random.Range(0, INTERSTITIAL_IMAGES.Length)];
-        return IMAGE;
+        return INTERSTITIAL_IMAGES[UnityEngine.Random.Range(0, INTERSTITIAL_IMAGES.Length)];
     }
 }

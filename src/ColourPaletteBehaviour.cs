@@ -162,7 +162,6 @@ public class ColourPaletteBehaviour : MonoBehaviour {
 	}
 
 	private ColourPalette LookForPallete(string paletteId) {
-		ColourPalette p = slotToPalette.ContainsKey (paletteId) ? slotToPalette [paletteId] : null;
-		return p;
+		return slotToPalette.ContainsKey (paletteId) ? slotToPalette [paletteId] : null;
 	}
 }

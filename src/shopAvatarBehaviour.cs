@@ -1236,8 +1236,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         if (texture == null)
         {
             // ******** CONFIGURE ITEM
-            Texture objectTexture = item.transform.FindChild("Checkbox/texture").GetComponent<UITexture>().mainTexture;
-            texture = objectTexture;
+            texture = item.transform.FindChild("Checkbox/texture").GetComponent<UITexture>().mainTexture;
         }
 
         // ***** SECTION: GET PRICE
@@ -1681,8 +1680,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         }
 
         // ***** SECTION: COMBINE TEXTURES
-        Texture2D combinedTexture = UtilTexture.Combine(texture2DOffsetList.ToArray());
-        return combinedTexture;
+        return UtilTexture.Combine(texture2DOffsetList.ToArray());
     }
 
     public static WWW CreateUploadTextureWWW(Texture2D texture)
