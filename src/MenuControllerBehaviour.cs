@@ -514,16 +514,16 @@ public class MenuControllerBehaviour : MonoBehaviour {
         // already hidden popup and look like it did nothing.
         while (popupsStack.Count > 0 && popupsPeek().activeSelf == false)
         { 
-            GameObject items = popupsPop(popupsPeek());
-            if(items != null)
-                ClosePopupSafely(items); 
+            GameObject popup = popupsPop(popupsPeek());
+            if(popup != null)
+                ClosePopupSafely(popup); 
         }
 
         if (popupsStack.Count > 0)
         {
-            GameObject items = popupsPop(popupsPeek());
-            if(items != null)
-                ClosePopupSafely(items);
+            GameObject popup = popupsPop(popupsPeek());
+            if(popup != null)
+                ClosePopupSafely(popup);
         }
         else if (menusStack.Count > 1)
         {
@@ -631,17 +631,17 @@ public class MenuControllerBehaviour : MonoBehaviour {
     public void HideAllPopups()
 	{
 		while (popupsStack.Count > 0) {
-			GameObject items = popupsPop();
-			if(items != null)
-				ClosePopupSafely(items);
+			GameObject popup = popupsPop();
+			if(popup != null)
+				ClosePopupSafely(popup);
 		}
 	}
 
 	public void HidePopup(){
 		if (popupsStack.Count > 0) {
-			GameObject items = popupsPop();
-			if(items != null)
-				ClosePopupSafely(items);
+			GameObject popup = popupsPop();
+			if(popup != null)
+				ClosePopupSafely(popup);
 		}
 	}
 
@@ -709,14 +709,14 @@ public class MenuControllerBehaviour : MonoBehaviour {
 	}
 	
 	private string ProcessFunctionSender(object sender){
-		string sceneName = null;
+		string functionName = null;
 		GameObject source = sender as GameObject;
 		if (source != null) {
 			SerializableDictionary dic = source.GetComponent<SerializableDictionary>();
-			sceneName = (dic != null && dic.Dictionary.ContainsKey("functionName"))? 
+			functionName = (dic != null && dic.Dictionary.ContainsKey("functionName"))? 
 				dic.Dictionary["functionName"] : source.name;
 		}
-		return sceneName;
+		return functionName;
 	}
 
 	public void GoToWebValravo(object sender){
