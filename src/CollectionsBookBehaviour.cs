@@ -155,11 +155,11 @@ public class CollectionsBookBehaviour : MonoBehaviour
 		int collectionQuantity = 0;
 		// Builds parallel id and amount lists over every collection for the reward request;
 		// collectionQuantity counts owned collections.
-		foreach(string stickerProgId in GameInfo.instance.GameObjects.GetProgIdsByType("collection"))
+		foreach(string collectionProgId in GameInfo.instance.GameObjects.GetProgIdsByType("collection"))
 		{
-			collectionIds.Add(stickerProgId);
-			collectionAmounts.Add(Account.instance.GetUserObjectAmount(stickerProgId));
-			if(Account.instance.GetUserObjectAmount(stickerProgId) > 0)
+			collectionIds.Add(collectionProgId);
+			collectionAmounts.Add(Account.instance.GetUserObjectAmount(collectionProgId));
+			if(Account.instance.GetUserObjectAmount(collectionProgId) > 0)
 				collectionQuantity ++;
 		}
 		
@@ -193,7 +193,7 @@ public class CollectionsBookBehaviour : MonoBehaviour
           {	if(collectionQuantity == 2 && Account.instance.GetUserObjectAmount("collection3_TriviaFun") <= 0){
 				if(ok)
 				{
-					string message1 = null;
+					string description = null;
 					string sprite = null;
 					List<RewardDealed> rewardsDealed = Account.instance.DealWithRewards((List<object>)message.Response["rewards"], ()=>{
 						MessagePopupPredefined.ShowTaskUnlockSkin("Skin7_TriviaFun");
@@ -205,7 +205,7 @@ public class CollectionsBookBehaviour : MonoBehaviour
                         BackendGameObjectInfo objInfo = GameInfo.instance.GameObjects[rewardProgId];
 
 						if("collection3_TriviaFun".Equals(rewardProgId)){
-							message1 = objInfo["description"] as string;
+							description = objInfo["description"] as string;
 							sprite = objInfo["sprite"] as string;
 							unlocked = true;
 							break;
@@ -222,13 +222,13 @@ public class CollectionsBookBehaviour : MonoBehaviour
 									ShowOnCollectionUnlockedMessage(tempMessage, tempSprite);
 								},
 								new Dictionary<string, object>{
-									{"message", message1},
+									{"message", description},
 									{"sprite", sprite}
 								}
 							));
 						}
 						else{
-							ShowOnCollectionUnlockedMessage(message1, sprite);
+							ShowOnCollectionUnlockedMessage(description, sprite);
 						}
 					}
 				}
@@ -305,12 +305,12 @@ public class CollectionsBookBehaviour : MonoBehaviour
 		int pagesBefore = 0;
 		foreach(CollectionMenuCollectionBehaviour collection in collections)
 		{
-			int modulo = collection.FindItemPage(itemId);
-			if(modulo >= 0)
+			int itemPage = collection.FindItemPage(itemId);
+			if(itemPage >= 0)
 			{
 				// Example with PagesPerSide 2: 6 pages before and page 3 inside gives side 9/2 =
 				// 4. An item in no collection leaves side 0.
-				side = (pagesBefore + modulo) / PagesPerSide;
+				side = (pagesBefore + itemPage) / PagesPerSide;
 				break;
 			}
 			pagesBefore += (collection.Pages + PagesPerSide - 1) / PagesPerSide * PagesPerSide;
