@@ -200,16 +200,16 @@ public class CollectionMenuCollectionBehaviour : MonoBehaviour
 		}
 
 		WaitingPopUpBehaviour.instance.Show();
-		List<int> idsObject = new List<int>();
-		idsObject.Add(chargePrice);
+		List<int> prices = new List<int>();
+		prices.Add(chargePrice);
 		List<int> objectIds = new List<int>();
 		objectIds.Add(collectionId);
 		objectIds.AddRange(collectionItemsIds);
-		BackendMethods3.NotifyObjectsConsecution3(Account.instance.useridInt, ConsecutionMotiveV3.buy, Config.instance.CONCRETE_GAME_NAME, objectIds,null , idsObject, (bool result, BackendResponse message2)=>
+		BackendMethods3.NotifyObjectsConsecution3(Account.instance.useridInt, ConsecutionMotiveV3.buy, Config.instance.CONCRETE_GAME_NAME, objectIds,null , prices, (bool result, BackendResponse message)=>
 		        {
 			if(result)
 			{
-				List<object> objects = message2.Response["objects"] as List<object>;
+				List<object> objects = message.Response["objects"] as List<object>;
 				foreach(object o in objects)
 				{
 					Dictionary<string, object> objectTotal = o as Dictionary<string, object>;
