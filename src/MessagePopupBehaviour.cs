@@ -191,12 +191,12 @@ public class MessagePopupBehaviour : UnityEngine.MonoBehaviour , ILaunchObserver
 
                 if (lonhide != null)
                 {
-                    var x = lonhide as TaskAction;
-                    x.DoWork();
-                    if (x.parameters.ContainsKey(TASK_ON_HIDE_PARAMETER))
+                    var onHideTaskAction = lonhide as TaskAction;
+                    onHideTaskAction.DoWork();
+                    if (onHideTaskAction.parameters.ContainsKey(TASK_ON_HIDE_PARAMETER))
                     {
-                        onHideTask = x.parameters[TASK_ON_HIDE_PARAMETER] as MessagePopupTask;
-                        onHideAction = x.parameters[TASK_ON_HIDE_PARAMETER] as Action<MessagePopupActions>;
+                        onHideTask = onHideTaskAction.parameters[TASK_ON_HIDE_PARAMETER] as MessagePopupTask;
+                        onHideAction = onHideTaskAction.parameters[TASK_ON_HIDE_PARAMETER] as Action<MessagePopupActions>;
                     }
                 }
 
@@ -239,8 +239,8 @@ public class MessagePopupBehaviour : UnityEngine.MonoBehaviour , ILaunchObserver
         // Wraps a plain Action in a MessagePopupTask so Hide has one kind of callback to invoke.
         return Show(config, new MessagePopupTask((MessagePopupActions action, Dictionary<string, object> parameters) => 
         {
-            Action<MessagePopupActions> x = parameters["onHide"] as Action<MessagePopupActions>;
-            if (x != null) x(action);
+            Action<MessagePopupActions> onHideAction = parameters["onHide"] as Action<MessagePopupActions>;
+            if (onHideAction != null) onHideAction(action);
         }, new Dictionary<string, object>()
         {
             { "onHide", onHide != null ? onHide : null }
@@ -425,10 +425,10 @@ public class MessagePopupBehaviour : UnityEngine.MonoBehaviour , ILaunchObserver
             if (obj.activeSelf)
             {
                 UnityEngine.Transform textTransform = obj.transform.FindChild("Label");
-                UILabel uiTest = textTransform != null ? textTransform.GetComponent<UILabel>() : null;
-                if (uiTest != null)
+                UILabel label = textTransform != null ? textTransform.GetComponent<UILabel>() : null;
+                if (label != null)
                 {
-                    uiTest.text = CyteTec.Localization.Localization.Localize(text);
+                    label.text = CyteTec.Localization.Localization.Localize(text);
                 }
             }
         }
