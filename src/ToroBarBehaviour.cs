@@ -137,12 +137,12 @@ public class ToroBarBehaviour : MonoBehaviour
                 // Example: EnableBut(btn_vip) gives enable=false. btn_vip gets false == true,
                 // which is off, and the others get false == false, which is on.
                 bool state = enable == childrenFilter.Contains(pair.Key);
-                GameObject gameObject = sc.gameObject;
+                GameObject childObject = sc.gameObject;
                 // Only children whose state changed are reported, and the event fires only when at
                 // least one changed.
-                if (gameObject.activeSelf != state)
+                if (childObject.activeSelf != state)
                 {
-                    gameObject.SetActive(state);
+                    childObject.SetActive(state);
                     chilrenSent.Add(sc);
                 }
             }
