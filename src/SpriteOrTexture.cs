@@ -113,16 +113,16 @@ public class SpriteOrTexture : MonoBehaviour {
 
 
 
-	public void SetImage(SpriteOrTexture aux)
+	public void SetImage(SpriteOrTexture source)
 	{
 		
 		// Mirrors which child the source shows, then copies only into the children still active.
-		if (!aux.texture.activeSelf)
+		if (!source.texture.activeSelf)
 		{
 			
 			texture.SetActive(false);
 		}
-		else if (!aux.sprite.activeSelf)
+		else if (!source.sprite.activeSelf)
 		{
 			sprite.SetActive(false);
 			
@@ -131,12 +131,12 @@ public class SpriteOrTexture : MonoBehaviour {
 		if (sprite.activeSelf)
 		{
 			
-			sprite.GetComponent<UISprite>().spriteName=aux.sprite.GetComponent<UISprite>().spriteName;
+			sprite.GetComponent<UISprite>().spriteName=source.sprite.GetComponent<UISprite>().spriteName;
 		}
 		if (texture.activeSelf)
 		{
 			
-			texture.GetComponent<UITexture>().mainTexture = aux.texture.GetComponent<UITexture>().mainTexture ;
+			texture.GetComponent<UITexture>().mainTexture = source.texture.GetComponent<UITexture>().mainTexture ;
 		}
 		
 	}
