@@ -176,10 +176,10 @@ public class Slot : MonoBehaviour
 		{
 			transform.localPosition += new Vector3(0, SlotItemsCount * SlotItemsHeight, 0);
 		}
-		float posAux = transform.localPosition.y % SlotItemsHeight;
+		float posInItem = transform.localPosition.y % SlotItemsHeight;
 		// Stops only once stopping, when a frame lands within 5 units past an item boundary, or
 		// within this frame's step when that is longer, so a slow frame cannot step over it.
-		if((state == State.stopping) && (speed <= SPEED_MIN) && posAux >= 0 && posAux < Mathf.Max(5f, speed * Time.deltaTime))
+		if((state == State.stopping) && (speed <= SPEED_MIN) && posInItem >= 0 && posInItem < Mathf.Max(5f, speed * Time.deltaTime))
 		{
 			_state = State.stopped;
 		}
