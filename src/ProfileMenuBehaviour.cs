@@ -153,13 +153,13 @@ public class ProfileMenuBehaviour : MonoBehaviour
 
             // Buttons are named from Bandera1 upward.
             int i = 1;
-            foreach (int flag in flags)
+            foreach (int flagId in flags)
             {
                 GameObject flagTemplate = Instantiate(Resources.Load("FlagSelection/FlagButton")) as GameObject;
                 flagTemplate.name = "Bandera" + i;
                 flagTemplate.transform.parent = flagGrid.transform;
 
-                BackendGameObjectInfo goInfo = GameInfo.instance.GameObjects[flag];
+                BackendGameObjectInfo goInfo = GameInfo.instance.GameObjects[flagId];
                 string name = goInfo["name"] as string;
                 string url = goInfo["url"] as string;
                 string country = goInfo["country"] as string;
