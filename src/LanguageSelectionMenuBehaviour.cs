@@ -61,7 +61,7 @@ public class LanguageSelectionMenuBehaviour : MonoBehaviour
                 languageObjects[i].transform.FindChild("Icon").GetComponent<UISprite>().gameObject.SetActive(false);
             }
 
-            GameObject languageButtonBehaviour = LanguageButtonBehaviour.NewInstance(this, languageObjects[i], languages[i]);
+            GameObject languageButton = LanguageButtonBehaviour.NewInstance(this, languageObjects[i], languages[i]);
         }
     }
 
