@@ -1418,7 +1418,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
     /// </summary>
     private GameObject GetItemInTab(int idElement)
     {
-        int idElementInt = -1;
+        int idElementInt = INVALID_COMPLEMENT_ID;
         Regex regex = new Regex("(?<rest>[0-9]+[_]{1}[a-zA-Z]+[_]{1})(?<idElement>[0-9]+)");
         for (int i = 0; i < tabGrid.transform.childCount; i++)
         {
@@ -1765,7 +1765,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 		{
 			// -1 anchors the palette to the menu itself; any other id anchors it to that item in
 			// the current grid, which may be null.
-			cpb.Show(palette, parent == -1 ? this.gameObject : GetItemInTab(parent), ColorDealer);
+			cpb.Show(palette, parent == INVALID_COMPLEMENT_ID ? this.gameObject : GetItemInTab(parent), ColorDealer);
 			
 			this.slot = slot;
 		}
