@@ -86,7 +86,7 @@ public class ColourPaletteBehaviour : MonoBehaviour {
 				bubbleBottomRight = bubble.transform.TransformPoint (new Vector3 (0.5f * factor, -0.5f * factor, 0f));
 				// Only Up and the orientation with value 0 are tested here.
 				inside = orientation == ColourPaleteOrientation.Up && bubbleTopLeft.y > boundsTopLeft.y ||
-						(int)orientation == 0 && bubbleBottomRight.y < boundsBottomRight.y;
+						orientation == ColourPaleteOrientation.Down && bubbleBottomRight.y < boundsBottomRight.y;
 
 				if (!inside) {
 					break;
