@@ -1236,8 +1236,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         if (texture == null)
         {
             // ******** CONFIGURE ITEM
-            Texture objectTexture = item.transform.FindChild("Checkbox/texture").GetComponent<UITexture>().mainTexture;
-            texture = objectTexture;
+            texture = item.transform.FindChild("Checkbox/texture").GetComponent<UITexture>().mainTexture;
         }
 
         // ***** SECTION: GET PRICE
@@ -1419,7 +1418,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
     /// </summary>
     private GameObject GetItemInTab(int idElement)
     {
-        int idElementInt = -1;
+        int idElementInt = INVALID_COMPLEMENT_ID;
         Regex regex = new Regex("(?<rest>[0-9]+[_]{1}[a-zA-Z]+[_]{1})(?<idElement>[0-9]+)");
         for (int i = 0; i < tabGrid.transform.childCount; i++)
         {
@@ -1681,8 +1680,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         }
 
         // ***** SECTION: COMBINE TEXTURES
-        Texture2D combinedTexture = UtilTexture.Combine(texture2DOffsetList.ToArray());
-        return combinedTexture;
+        return UtilTexture.Combine(texture2DOffsetList.ToArray());
     }
 
     public static WWW CreateUploadTextureWWW(Texture2D texture)
@@ -1767,7 +1765,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 		{
 			// -1 anchors the palette to the menu itself; any other id anchors it to that item in
 			// the current grid, which may be null.
-			cpb.Show(palette, parent == -1 ? this.gameObject : GetItemInTab(parent), ColorDealer);
+			cpb.Show(palette, parent == INVALID_COMPLEMENT_ID ? this.gameObject : GetItemInTab(parent), ColorDealer);
 			
 			this.slot = slot;
 		}
