@@ -11,66 +11,47 @@ using com.valravo.CyteTec.Payment;
 /// </summary>
 public class CoinsShopBehaviour : MonoBehaviour
 {
-	// (tid:Identifier) Grid holding one option per sku
-	#region Unified Content
+	// Grid holding one option per sku
 	private Transform optionsGrid;
-	#endregion
 
-	// (tid:Identifier) Text identificator for logging purpose
-	#region Unified Content
+	// Text identificator for logging purpose
 	private static string TAG = "CoinsShopBehaviour";
-	#endregion
 	/// <summary>
 	/// Coin amount of the selected sku, refreshed by OnStateChange whenever a checkbox changes.
 	/// </summary>
 	public int amount { get; private set; }
 
-	// (tid:Identifier) Amount in euros
-	#region Unified Content
+	// Amount in euros
 	public float price{ get; private set;}
-	#endregion
 
-    // (tid:Identifier) Item is selected
-    #region Unified Content
+    // Item is selected
 	private PaymentWaySkuItem skuSelected;
-	#endregion
 
-    // (tid:Identifier) Poll buy URL 
-    #region Unified Content
+    // Poll buy URL 
 	private string buyUrl = string.Empty;
-	#endregion
 
-    // (tid:Identifier) List of available skus
-    #region Unified Content
+    // List of available skus
 	private List<PaymentWaySkuItem> skuList = new List<PaymentWaySkuItem>();
-	#endregion
-    // (tid:Identifier) List of checkboxes
-    #region Unified Content
+    // List of checkboxes
 	private UICheckbox[] checkBoxList;
-	#endregion
 
-    // (tid:Identifier) Gets the options grid
-    #region Unified Content
+    // Gets the options grid
 	void Awake()
 	{
 		// Found in Awake so OnEnable can clear the grid even on the first activation.
 		optionsGrid = transform.FindChild("FrontPanel/OptionsGrid");
 	}
-	#endregion
 
-    #region Unified Content
 	void Start()
 	{
 
 	}
-	#endregion
 	/// <summary>
 	/// Never read or written here; sku readiness is signalled through the onDone callbacks instead.
 	/// </summary>
 	private bool skusLoaded;
 
-    // (tid:Identifier) clears the options grid, then initializes PaymentWay and gets the skuList
-    #region Unified Content
+    // clears the options grid, then initializes PaymentWay and gets the skuList
 	void OnEnable()
 	{
 		// Cancelling the waiting popup closes the whole shop rather than leaving an empty menu
@@ -93,10 +74,8 @@ public class CoinsShopBehaviour : MonoBehaviour
 			WaitingPopUpBehaviour.instance.Hide(false);
 		});
 	}
-	#endregion
 
-    // (tid:Identifier) initializes PaymentWay and then loads the skus
-    #region Unified Content
+    // initializes PaymentWay and then loads the skus
 	private void Init(System.Action<bool> onDone)
 	{
 		PaymentWay paymentWay = PaymentWay.Instance;
@@ -140,10 +119,8 @@ public class CoinsShopBehaviour : MonoBehaviour
 			}
 		});
 	}
-	#endregion
 
-    // (tid:Identifier) Calls to backend to request for skus
-    #region Unified Content
+    // Calls to backend to request for skus
 	private void GetSkus(System.Action<bool> onDone)
 	{
 		PaymentWay paymentWay = PaymentWay.Instance;
@@ -186,19 +163,15 @@ public class CoinsShopBehaviour : MonoBehaviour
 			onDone(ok);
 		});
 	}
-	#endregion
 
-    // (tid:Identifier) desactivate payment way feature
-    #region Unified Content
+    // desactivate payment way feature
 	void OnDisable()
 	{
 		// Every enable calls Init again, so closing here keeps the two paired.
 		PaymentWay.Instance.Close();
 	}
-	#endregion
 
-    // (tid:Identifier) OnStateChange event retrieve the sku selected in checkbox
-    #region Unified Content
+    // OnStateChange event retrieve the sku selected in checkbox
 	private void OnStateChange(bool active)
 	{
 		// Finds the first checked box and takes the sku at the same position. If none is checked,
@@ -219,18 +192,14 @@ public class CoinsShopBehaviour : MonoBehaviour
 			i++;
 		}
 	}
-	#endregion
 
-    // (tid:Identifier) Only hides the menu
-    #region Unified Content
+    // Only hides the menu
 	private void Quit()
 	{
 		 gameObject.SetActive(false);
     }
-    #endregion
 
-    // (tid:Identifier) load each option , customize as per db  
-    #region Unified Content
+    // load each option , customize as per db  
 	private void loadInfoCoins(List<PaymentWaySkuItem> skuList)
 	{
 
@@ -297,10 +266,8 @@ public class CoinsShopBehaviour : MonoBehaviour
 		// even if no state-change event has fired yet.
 		OnStateChange(true);
 	}
-	#endregion
 
-    // (tid:Identifier) Registers an unfinished transaction in Backend and buys the selected sku, opening the payment url in the browser if any
-    #region Unified Content
+    // Registers an unfinished transaction in Backend and buys the selected sku, opening the payment url in the browser if any
 	private void Buy()
 	{
 		// Anonymous players are sent to the join prompt and cannot buy.
@@ -341,10 +308,8 @@ public class CoinsShopBehaviour : MonoBehaviour
 			});
 		}
 	}
-	#endregion
 
-    // (tid:Identifier) Notifies backend of full transaction, a full transaction is  a purchase within PaymentWay plugin
-    #region Unified Content
+    // Notifies backend of full transaction, a full transaction is  a purchase within PaymentWay plugin
 	public void NotifyFullTransaction(PaymentWayTransaction transaction)
 	{
 		PaymentWaySkuItem original = transaction.SkuOriginal;
@@ -377,15 +342,12 @@ public class CoinsShopBehaviour : MonoBehaviour
 				Logging.LogError(response.Error.message);
 		});
 	}
-	#endregion
 
-    // (tid:Identifier) Shows VIP info
-    #region Unified Content
+    // Shows VIP info
 	public void ShowVipPopup()
 	{
 		Quit();
 		MenuControllerBehaviour.instance.ShowVipPopup();
 	}
-	#endregion
 
 }

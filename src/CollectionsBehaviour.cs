@@ -5,38 +5,25 @@ using UnityEngine;
 /// requested sticker or on the first collection.
 /// </summary>
 public class CollectionsBehaviour : MonoBehaviour {
-    // (tid:Identifier) Index to sticker which the collection has to got to
-    #region Unified Content
+    // Index to sticker which the collection has to got to
 	public static int LastGotSticker = -1;
-	#endregion
 
-    // (tid:Identifier) If Start has already been called
-    #region Unified Content
+    // If Start has already been called
 	private bool started;
-	#endregion
 
-    // (tid:Identifier) CollectionBook object reference, which is inside CollectionBook Game Object
-    #region Unified Content
+    // CollectionBook object reference, which is inside CollectionBook Game Object
 	private CollectionsBookBehaviour book;
-	#endregion
 
-    // (tid:Identifier) CollectionMenuBlock object reference which is inside Block Game Object
-    #region Unified Content
+    // CollectionMenuBlock object reference which is inside Block Game Object
 	private CollectionMenuBlockBehaviour block;
-	#endregion
 
-    // (tid:Identifier) List of UICheckbox which belong to Separadores to use them to check if user has clicked on some one and activate it if user has not
-    #region Unified Content
+    // List of UICheckbox which belong to Separadores to use them to check if user has clicked on some one and activate it if user has not
 	private UICheckbox[] separators;
-	#endregion
 
-    // (tid:Identifier) Collections have a small arrow to go to next page or to previous page, this is the label which shows a more descriptive info for user
-    #region Unified Content
+    // Collections have a small arrow to go to next page or to previous page, this is the label which shows a more descriptive info for user
 	private UILabel[] changePageLabels;
-	#endregion
 
-    // (tid:Identifier) Awake should get the objects and store them for easy access while user is in CollectionMenu
-    #region Unified Content
+    // Awake should get the objects and store them for easy access while user is in CollectionMenu
 	void Awake()
 	{
 		book = transform.Find("CollectionsBook").GetComponent<CollectionsBookBehaviour>();
@@ -66,10 +53,8 @@ public class CollectionsBehaviour : MonoBehaviour {
 
 		book.onCollectionChange += block.OnCollectionChange;
 	}
-	#endregion
 
-    // (tid:Identifier) Check if book .started.... finally.. start the menu. Initialize header bar
-    #region Unified Content
+    // Check if book .started.... finally.. start the menu. Initialize header bar
     void OnEnable()
 	{
 		// Minimize menu requirements like Header
@@ -86,10 +71,8 @@ public class CollectionsBehaviour : MonoBehaviour {
 		transform.FindChild("Discount").gameObject.SetActive(false);
 		transform.FindChild("Discount/Label").GetComponent<UILabel>().text = CyteTec.Localization.Localization.Localize("vip_discount", GameInfo.instance.GetValue("vip_user", "config").ToString());
 	}
-	#endregion
 
-    // (tid:Identifier) Move the book to the last sticker visited or the first sticker in case of LastSticker = -1
-    #region Unified Content
+    // Move the book to the last sticker visited or the first sticker in case of LastSticker = -1
 	void Start () {
 		started = true;
 		if(LastGotSticker != -1)
@@ -100,10 +83,8 @@ public class CollectionsBehaviour : MonoBehaviour {
 		else
 			book.GoToCollection(0);
 	}
-	#endregion
 
-    // (tid:Identifier) Deactivates others collections and activates current collection, marks separators also
-    #region Unified Content
+    // Deactivates others collections and activates current collection, marks separators also
     public void OnClickSeparator(object sender)
 	{
 		// This ensures that when pressing yellow buttons for book change, separator is checked as a chain reaction
@@ -128,18 +109,14 @@ public class CollectionsBehaviour : MonoBehaviour {
 			}
 		}
 	}
-	#endregion
 
-    // (tid:Identifier) Marks Collection separatos as active
-    #region Unified Content
+    // Marks Collection separatos as active
     private void OnCollectionChange(int collectionIndex)
 	{
 		separators[collectionIndex].isChecked = true;
 	}
-	#endregion
 
-    // (tid:Identifier) Updates previous, next labels to show user current page
-    #region Unified Content
+    // Updates previous, next labels to show user current page
     private void OnPageChange(int firstIndexPage, int totalPages)
 	{
 		for (int i = 0; i < changePageLabels.Length; i++)
@@ -149,5 +126,4 @@ public class CollectionsBehaviour : MonoBehaviour {
 			changePageLabels[i].text = string.Format("{0}/{1}", firstIndexPage + i + 1, totalPages);
 		}
 	}
-	#endregion
 }

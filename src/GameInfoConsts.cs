@@ -15,25 +15,25 @@ public class GameInfoConsts
     /// <summary>
     /// Progression id for the player's credit balance.
     /// </summary>
-    public const string PROGID_CREDITS = "credits"; // (tid:Identifier) Progression id for credits
-    public const string PROGID_VIP_USER = "vip_user"; // (tid:Identifier) VIP percentage
+    public const string PROGID_CREDITS = "credits"; // Progression id for credits
+    public const string PROGID_VIP_USER = "vip_user"; // VIP percentage
 
-    public const string PROGID_FRIEND_LIMITS = "limited_friends"; // (tid:Identifier) Progression id for the amount of friends a user can add per minute
+    public const string PROGID_FRIEND_LIMITS = "limited_friends"; // Progression id for the amount of friends a user can add per minute
 
 
-    public const string PROGID_COLLECTION3 = "collection3_TriviaFun"; // (tid:Identifier) Progression id of the 3rd collection
+    public const string PROGID_COLLECTION3 = "collection3_TriviaFun"; // Progression id of the 3rd collection
 	
 	public const string KEY_LISTENER_LEVEL = "key_listener_level";
 	
-    public const string PROGID_LAST_LEVEL = "lastlevel_TriviaFun"; // (tid:Identifier) Progression id for the last attained level
-    public const string PROGID_ACHIEVEMENTS_COUNT = "achievement_count_TriviaFun"; // (tid:Identifier) Progression id of the achievement count
+    public const string PROGID_LAST_LEVEL = "lastlevel_TriviaFun"; // Progression id for the last attained level
+    public const string PROGID_ACHIEVEMENTS_COUNT = "achievement_count_TriviaFun"; // Progression id of the achievement count
 
     // User progression ids
     public const string USER_PROFILE_AVATAR = "avatar";
     public const string USER_PROFILE_USERNAME = "userName";
 
     // Info achievement to be customized on every game
-    public const string PROGID_ACHIEVEMENT_MAYOR = "achievement_alcalde_nombre_TriviaFun"; // (tid:Identifier) Progression id of the major achievement
+    public const string PROGID_ACHIEVEMENT_MAYOR = "achievement_alcalde_nombre_TriviaFun"; // Progression id of the major achievement
 
     // Types of objects retrieved from backend, this kind of objects are always progressions and they are the same for all the platforms, this will prove to be a forward to the server when naming tipes of games are created
     public const string TYPE_OBJECT_AVATARCOMPLEMENT = "avatarcomplement";
@@ -56,13 +56,13 @@ public class GameInfoConsts
     // CONSTS TVFUN
 
 
-    // (tid:Identifier) Progression id of the number of tickets
+    // Progression id of the number of tickets
     public const string PROGID_TICKETS = "trivial_tickets_TriviaFun";
 
-    // (tid:Identifier) Progression id of the total classic time
+    // Progression id of the total classic time
     public const string PROGID_CLASSIC_TIME = "trivial_classic_time_TriviaFun";
 
-    // (tid:Identifier) Progression id of the rights to win
+    // Progression id of the rights to win
     public const string PROGID_RIGHTS_WIN = "rights_to_win_TriviaFun";
 
     //Progression id of the Time between turn CLASSIC
@@ -78,23 +78,23 @@ public class GameInfoConsts
     //Progression id of the Experience Points
     public const string PROGID_EXPERIENCE = "experience_TriviaFun";
 
-    // (tid:Identifier) Progression id of the max time that the opponent bot waits the selection of the avatar
+    // Progression id of the max time that the opponent bot waits the selection of the avatar
 
     public const string PROGID_BOT_TIME_SLOT = "bot_max_time_slot_TriviaFun";
 
-    // (tid:Identifier) Progression id of Bot min time to answering
+    // Progression id of Bot min time to answering
 
     public const string PROGID_BOT_MIN_TIME_ANS = "bot_min_time_answering_TriviaFun";
 
     public const string PROGID_BOT_MAX_TIME_ANS = "bot_max_time_answering_TriviaFun";
 
-    // (tid:Identifier) Progression id of Bot IA DESV
+    // Progression id of Bot IA DESV
 
     public const string PROGID_BOT_MIN_DESV = "ia_desv_min_TriviaFun";
 
     public const string PROGID_BOT_MAX_DESV = "ia_desv_max_TriviaFun";
 
-    // (tid:Identifier) Progression id of Bot IA LEVELS
+    // Progression id of Bot IA LEVELS
 
     public const string PROGID_BOT_IA_MIN = "iamin_TriviaFun";
 
@@ -131,18 +131,18 @@ public class GameInfoConsts
 
     
 
-    // (tid:Identifier) Progression id of the bingo points
+    // Progression id of the bingo points
     public const string PROGID_POINTS = "experience_TriviaFun";
 
-    // (tid:Identifier) Progression id of the bingo friends added
+    // Progression id of the bingo friends added
     public const string PROGID_FRIENDS = "friends";
 
-    // (tid:Identifier) Progression id of the team level required object
+    // Progression id of the team level required object
     public const string PROGID_LEVEL_TEAM = "level_required_team";
 
-    // (tid:Identifier) Progression id of the team price object
+    // Progression id of the team price object
     public const string PROGID_PRICE_TEAM = "team_creation_price";
 
-    // (tid:Identifier) Progression id of the number of unfinished payment gateway transactions
+    // Progression id of the number of unfinished payment gateway transactions
     public const string PROGID_UNFISH_TRANS = "unfinished_gw_transactions";
 }
