@@ -84,7 +84,7 @@ public class ColourPaletteBehaviour : MonoBehaviour {
 
 				bubbleTopLeft = bubble.transform.TransformPoint (new Vector3 (-0.5f * factor, 0.5f * factor, 0f));
 				bubbleBottomRight = bubble.transform.TransformPoint (new Vector3 (0.5f * factor, -0.5f * factor, 0f));
-				// Only Up and the orientation with value 0 are tested here.
+				// Only Up and Down are tested here.
 				inside = orientation == ColourPaleteOrientation.Up && bubbleTopLeft.y > boundsTopLeft.y ||
 						orientation == ColourPaleteOrientation.Down && bubbleBottomRight.y < boundsBottomRight.y;
 
