@@ -1376,9 +1376,9 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
                 GameObject response = GameObject.Find("responsePlayer" + (i + 1).ToString());
                 response.GetComponent<UILabel>().text = string.Empty;
 
-                GameObject statue = GameObject.Find("statusPlayer" + (i + 1).ToString());
-                statue.GetComponent<UILabel>().text = CyteTec.Localization.Localization.Localize("TriviaThinking");
-                statue.GetComponent<UILabel>().color = this.colorTextThinking;
+                GameObject status = GameObject.Find("statusPlayer" + (i + 1).ToString());
+                status.GetComponent<UILabel>().text = CyteTec.Localization.Localization.Localize("TriviaThinking");
+                status.GetComponent<UILabel>().color = this.colorTextThinking;
 
                 Transform playerAvatar = GameObject.Find("spyPlayer" + (i + 1).ToString()).transform.FindChild("AvatarImg");
                 playerAvatar.GetComponent<Texture2DCached>().SetUrl(urlAvatars[i], (avatarTexture) =>
@@ -1425,10 +1425,10 @@ public class ClassicTrivial : MonoBehaviour, IGameplayController {
 		this.gameObject.GetComponent<ResponsesManager>().SetUserEnabled(true);
 		for(int i = 1; i <= 3; i++){
 			GameObject response = GameObject.Find("responsePlayer"+i.ToString());
-			GameObject statue = GameObject.Find("statusPlayer"+i.ToString());
-			if (statue != null) {
-				statue.GetComponent<UILabel> ().text = CyteTec.Localization.Localization.Localize("TriviaThinking");
-				statue.GetComponent<UILabel> ().color = this.colorTextThinking;
+			GameObject status = GameObject.Find("statusPlayer"+i.ToString());
+			if (status != null) {
+				status.GetComponent<UILabel> ().text = CyteTec.Localization.Localization.Localize("TriviaThinking");
+				status.GetComponent<UILabel> ().color = this.colorTextThinking;
 				response.GetComponent<UILabel> ().text = string.Empty;
 			}
 		}
