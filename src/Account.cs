@@ -865,9 +865,9 @@ public class Account : MonoBehaviour, IRegistar
                         {        
                             BackendMethods.GetObjectDataFromId(entityObject.Id, (bool okConfig, BackendResponse message) => 
                             {
-                                System.Collections.IDictionary responseCategories = message.Response["object"] as IDictionary;
-                                BackendGameObjectInfo objectCategories = new BackendGameObjectInfo(responseCategories);
-                                GameInfo.instance.GameObjects.AddGameObject(objectCategories);
+                                System.Collections.IDictionary objectData = message.Response["object"] as IDictionary;
+                                BackendGameObjectInfo objectInfo = new BackendGameObjectInfo(objectData);
+                                GameInfo.instance.GameObjects.AddGameObject(objectInfo);
                             });
                         }
                     }
@@ -974,8 +974,8 @@ public class Account : MonoBehaviour, IRegistar
                                     Points += points;
                                     SetUserValueObject("points", Points);
 
-                                    var responseCategories = response.Response;
-                                    var stat = responseCategories[concrete_game_name] as Dictionary<string, object>;
+                                    var responseData = response.Response;
+                                    var stat = responseData[concrete_game_name] as Dictionary<string, object>;
                                     if (stat != null) {
                                         int rankingPos = stat.Get<int>(BackendRankingPeriodType.global.ToString(), ranking_unranked);
                                         int rankingWeek = stat.Get<int>(BackendRankingPeriodType.weekly.ToString(), ranking_unranked);
