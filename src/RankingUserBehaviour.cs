@@ -87,7 +87,7 @@ public class RankingUserBehaviour : MonoBehaviour
     void ShowInfo()
     {
         // Reloads weekly data before opening the profile, whatever period the ranking shows.
-        if (userInfo.userId != -1)
+        if (userInfo.userId != UserInfo.NO_USERID)
         {
             userInfo.LoadInfo3(UserId, GameInfo.instance.GameObjects.GetId("experience_TriviaFun"),
                 Config.instance.CONCRETE_GAME_NAME, "experience_TriviaFun", "achievement", (int)RankingPeriods.weekly, (result) =>
