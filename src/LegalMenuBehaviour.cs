@@ -30,8 +30,8 @@ public class LegalMenuBehaviour : MonoBehaviour
         // Waits for the asynchronous load; the callback fills termsTXT before the label is set.
         yield return StartCoroutine( AssetBundleManager.Instance.GetAsset(terms, terms, value => termsTXT = value as TextAsset));
 
-        var nameLabel = transform.FindChild("PanelLegal/ClippingLegal/Label").GetComponent<UILabel>();
-        nameLabel.text = termsTXT.text;
+        var termsLabel = transform.FindChild("PanelLegal/ClippingLegal/Label").GetComponent<UILabel>();
+        termsLabel.text = termsTXT.text;
 
         currentLanguage = loc.currentLanguage;
     }
