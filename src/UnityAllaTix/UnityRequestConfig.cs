@@ -89,10 +89,10 @@ namespace UnityAllaTix
 			timer = new Timer(timerDelegate, args, 0, INTERVAL_REQUEST);	
 		}
 	
-		private static void RequestConfig(string developerId, string uniqueId, string appId, string country)
+		private static void RequestConfig(string uniqueId, string developerId, string appId, string country)
 		{	
 			AsyncCallback callbackGetData = new AsyncCallback( KeepConfigData );
-			string url = GetConfigUrl(uniqueId, developerId, appId, country);
+			string url = GetConfigUrl(developerId, uniqueId, appId, country);
 			UnityAllaTixUtilities.GetUrl( url, callbackGetData );
 		}
 
