@@ -88,10 +88,10 @@ public class WaitPopupUserBehaviour : MonoBehaviour
     }
 
     //Localizacion del estado del usuario
-    private string GetState(bool wait)
+    private string GetState(bool ready)
     {
         // True shows the ready text and false the waiting text.
-        if (wait == true) {
+        if (ready == true) {
             return CyteTec.Localization.Localization.Localize("Listo");
         }
         return CyteTec.Localization.Localization.Localize("Espera");
