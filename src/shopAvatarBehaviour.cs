@@ -67,7 +67,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
     private Vector2 texturesOrigin;
     private float texturesAvatarRatio;
     private Dictionary<string, int> avatarCacheSlots;
-    private HashSet<string> slotToRemovable;
+    private HashSet<string> slotsNotRemovable;
     private InPorgressObjects inProgressSetBody;
     private InPorgressObjects inProgressObjects;
     private InPorgressObjects inProgressTabs;
@@ -206,7 +206,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
         slotToBehaviour = new Dictionary<string, SlotBehaviour>();
         slotToPalette = new Dictionary<string, string>();
         slotToModel = new Dictionary<string, BackendGameObjectInfo>();
-        slotToRemovable = new HashSet<string>();
+        slotsNotRemovable = new HashSet<string>();
         // Get slots dictionary
         ICollection<int> facials = GameInfo.instance.GetIdsForShopAvatarTab("facial");
         ICollection<int> models = GameInfo.instance.GetIdsForShopAvatarTab("model");
@@ -257,7 +257,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 
             // According to removible
             if(((string)slotInfo["removible"]).Equals("false"))
-                slotToRemovable.Add(slotName);
+                slotsNotRemovable.Add(slotName);
         }
 
         slotsConfigured = new Dictionary<string, int>();
@@ -1355,9 +1355,9 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
 					i++;
 				}
 
-				// Restores happen only for slots in slotToRemovable, i.e. those whose "removible"
+				// Restores happen only for slots in slotsNotRemovable, i.e. those whose "removible"
 				// is "false".
-				hasAssociatedSlotsConfigured = hasAssociatedSlotsConfigured && slotToRemovable.Contains(slot);
+				hasAssociatedSlotsConfigured = hasAssociatedSlotsConfigured && slotsNotRemovable.Contains(slot);
 				if (hasAssociatedSlotsConfigured)
 				{
 					foreach (string otherSlot in slotsToDeactivate[slot])
