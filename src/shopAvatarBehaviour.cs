@@ -1673,7 +1673,7 @@ public class shopAvatarBehaviour : MonoBehaviour, IMenu
                 Texture2D texture = texture2DOffset.texture;
 
                 texture2DOffset.x -= (int)(priorityXToMove + texture.width / 2);
-                texture2DOffset.y -= (int)(texture.height / 2);
+                texture2DOffset.y -= texture.height / 2;
 
                 texture2DOffsetList.Add(texture2DOffset);
             }
