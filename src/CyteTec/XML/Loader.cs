@@ -121,9 +121,9 @@ namespace CyteTec.XML
         }
 
         // Añadir un hijo
-        public XmlNode AddChild(string value, string content)
+        public XmlNode AddChild(string name, string content)
         {
-            XmlNode childNode = new XmlNode(xml, value, content, this);
+            XmlNode childNode = new XmlNode(xml, name, content, this);
             children.Add(childNode);
             return childNode;
         }

@@ -48,9 +48,9 @@ namespace UnityAllaTix.XML
 			get { return (children.Count == 0); }
 		}
 			
-		public XmlNode AddChild( string value, string content )
+		public XmlNode AddChild( string name, string content )
 		{
-			XmlNode child = new XmlNode( xml, value, content, this );
+			XmlNode child = new XmlNode( xml, name, content, this );
 			children.Add( child );
 			return child;
 		}
